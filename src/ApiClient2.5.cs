@@ -1,0 +1,238 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Threading.Tasks;
+using System.Collections.Generic;
+
+public partial class ApiClient2 : ApiClientBase
+{
+    /// <summary>
+    /// Posts the body from BuildCustomRequest and stores the reply text with UpdateLabel. Any
+    /// failure returns the result of ToFailedResponse instead of throwing.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteLbebhnPost(string url, Dictionary<string, string> headers)
+    {
+        // The try block also covers building the request, so bad url or header input ends in the
+        // failure result too.
+        try
+        {
+            byte[] body;
+            var request = BuildCustomRequest(url, headers, out body);
+            // The using block closes the request stream before GetResponseAsync is called, because
+            // HttpWebRequest expects the whole body to be written first.
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                // Writes the whole body in one call. An empty array sends an empty body.
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            // GetResponseAsync throws a WebException for error status codes, so an error reply
+            // goes to the catch block and never becomes a label. The text is decoded with
+            // StreamReader's default: UTF-8 unless a byte order mark says otherwise.
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.UpdateLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
+        }
+    }
+
+    /// <summary>
+    /// Takes the same steps as ExecuteLbebhnPost. Only the label call and the failure converter
+    /// differ.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteLbebhnPostRetry(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildCustomRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.ChangeLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedFetchResponse(exception);
+        }
+    }
+
+    /// <summary>
+    /// Takes the same steps as the other variants, but builds the request with
+    /// CreateTaggedPostRequest.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteKnlejjPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = CreateTaggedPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.PushLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedPostResponse(exception);
+        }
+    }
+
+    private async Task<LabeledTarget> ExecuteMencjmPostWrite0(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildPlaceableRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.PutLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToErrorResponse(exception);
+        }
+    }
+
+    private async Task<LabeledTarget> ExecuteIiphmfdPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildDebugRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.PushLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedResult(exception);
+        }
+    }
+
+    /// <summary>
+    /// Shares CreateChangesRequest with ExecuteNgpmfaaPostWrite0 but stores the reply with
+    /// RenameLabel.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteNgpmfaaPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = CreateChangesRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync())
+                                .GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.RenameLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedPostResponse(exception);
+        }
+    }
+
+    private async Task<LabeledTarget> ExecuteClneheHapPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = CreatePostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            // Unlike the other variants, this sets Label directly instead of calling a label
+            // method.
+            return new LabeledTarget { Label = responseText };
+        }
+        catch (Exception exception)
+        {
+            return ToFailedFetchResponse(exception);
+        }
+    }
+
+    private async Task<LabeledTarget> ExecuteEgaapamPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildFormRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync())
+                                .GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.EditLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
+        }
+    }
+
+    /// <summary>
+    /// Shares CreateChangesRequest with ExecuteNgpmfaaPost but stores the reply with SaveLabel and
+    /// maps errors with HandleError.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteNgpmfaaPostWrite0(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = CreateChangesRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText =
+                new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream())
+                .ReadToEnd();
+            var target = new LabeledTarget();
+            target.SaveLabel(responseText);
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return HandleError(exception);
+        }
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Threading.Tasks;
+
+public partial class AsyncCommandHandler
+{
+    /// <summary>
+    /// Returns early without contacting the server while a login is running, or when no token
+    /// exists unless ForceSync is given.
+    /// </summary>
+    public async Task<StateHolder> SyncSessionAsync(LoginResult command)
+    {
+        if (deviceId == null || deviceLabel == null)
+        {
+            InitializeDevice();
+        }
+        // Set before any early return, and only the active/pending/restored branch below can
+        // change it again.
+        hasPendingUpdate = true;
+        if (isLoggingIn)
+        {
+            StateHolder busy = new StateHolder();
+            busy.ApplyPayload(LoginResult.Done);
+            return busy;
+        }
+        if (!accountState.AuthenticationToken.HasValue && command != LoginResult.ForceSync)
+        {
+            StateHolder inactive = new StateHolder();
+            inactive.SetPayloadRef(LoginResult.Active);
+            return inactive;
+        }
+        DocumentRecord record = await sessionStore.RefreshSessionAsync(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
+        StateHolder result = new StateHolder();
+        result.WritePayload(record.ReadItem114());
+        switch (record.ReadItem87())
+        {
+            case LoginResult.Active:
+            case LoginResult.Pending:
+            case LoginResult.Restored:
+                if (record.ReadItem97() == RecordStatus.Default || accountState.IsRecentlySaved)
+                {
+                    hasPendingUpdate = record.ReadItem15() == LoginResult.Done;
+                    accountState.SaveFullSnapshot();
+                    AppBootstrap.Session.NotifySessionUpdated();
+                }
+                break;
+            case LoginResult.Cancelled:
+            case LoginResult.Expired:
+                // Clears the stored token, then persists that cleared state.
+                accountState.SetTokenFromLogin(default(System.Guid?));
+                accountState.SaveSessionInfo();
+                break;
+            case LoginResult.Retry:
+                result.WriteLabel(record.ReadLabel89());
+                break;
+            case LoginResult.Done:
+                break;
+        }
+        // Checked after every switch outcome, so a pending reset overrides whatever payload the
+        // record supplied.
+        if (AppBootstrap.Session.HasPendingReset())
+        {
+            AppBootstrap.Session.ClearPendingReset();
+            result.OverwritePayload(LoginResult.Pending);
+        }
+        return result;
+    }
+}

@@ -1,0 +1,67 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+
+public partial class CryptoHelper
+{
+    public static string EncryptPayloadFixedIterations(string plainTextString)
+    {
+        byte[] salt = GenerateRandomBytes322();
+        byte[] iv = GenerateRandomBytes322();
+        var plainText = Encoding.UTF8.GetBytes(plainTextString);
+        // Key length follows the block size: 256-bit blocks give a 32-byte key.
+        var key = new Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
+        using (var symmetricKey = new RijndaelManaged())
+        {
+            symmetricKey.BlockSize = BlockSizeBits;
+            symmetricKey.Mode = CipherMode.CBC;
+            symmetricKey.Padding = PaddingMode.PKCS7;
+            using (var encryptor = symmetricKey.CreateEncryptor(key, iv))
+            {
+                using (var memoryStream = new MemoryStream())
+                {
+                    using (var cryptoStream = new CryptoStream(memoryStream, encryptor, CryptoStreamMode.Write))
+                    {
+                        cryptoStream.Write(plainText, 0, plainText.Length);
+                        // Must run before memoryStream is read below, or the final PKCS7-padded
+                        // block is missing.
+                        cryptoStream.FlushFinalBlock();
+                        // The layout is salt, then IV, then ciphertext, so decryption must split
+                        // it in that order using the same lengths.
+                        var cipherTextWithSaltAndIv = salt.Concat(iv).ToArray().Concat(memoryStream.ToArray()).ToArray();
+                        memoryStream.Close();
+                        cryptoStream.Close();
+                        return Convert.ToBase64String(cipherTextWithSaltAndIv);
+                    }
+                }
+            }
+        }
+    }
+
+    private static byte[] GenerateSalt()
+    {
+        var data = new byte[105];
+        new RNGCryptoServiceProvider().GetBytes(data);
+        return data;
+    }
+
+    private static byte[] GenerateSeed()
+    {
+        var data = new byte[8 / 2];
+        new RNGCryptoServiceProvider().GetBytes(data);
+        return data;
+    }
+
+    private static byte[] GenerateKeyMaterial()
+    {
+        // A DerivationIterations value below 270 gives an empty array or throws. 1000 gives 74
+        // bytes.
+        var data = new byte[DerivationIterations / 10 - 26];
+        new RNGCryptoServiceProvider().GetBytes(data);
+        return data;
+    }
+
+    static string passPhrase = "PASSPHRASE_PLACEHOLDER";
+}

@@ -1,0 +1,19 @@
+using MarkLight.Views.UI;
+
+namespace MarkLight.Examples.UI.Basic
+{
+	/// <summary>
+	/// Declares no members; all behaviour comes from UIView.
+	/// </summary>
+	[HideInPresenter]
+	public class ButtonsExample : UIView
+	{
+		public _int ButtonClickCount;
+
+		public void ButtonClick()
+		{
+			// Incrementing through Value lets bound views see the new count.
+			ButtonClickCount.Value++;
+		}
+	}
+}

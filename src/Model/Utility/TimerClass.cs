@@ -1,0 +1,719 @@
+using System;
+using System.Collections.Generic;
+using Model.Utility;
+using UnityEngine;
+
+
+/// <summary>
+/// Countdown that raises Elapsed once its end time passes, checked each frame by the master loop.
+/// Instances come only from the static factories, so each one starts in the shared master list,
+/// halted until a Start or Resume call.
+/// </summary>
+public class CountdownTimer : IDisposable
+{
+
+	/// <summary>
+	/// Raised from the master loop's Update on the Unity main thread. With no subscribers the timer
+	/// still halts once its end time passes.
+	/// </summary>
+	public event EventHandler Elapsed;
+
+	//--- Handler registration
+
+	public void AddElapsedHandler(EventHandler handler)
+	{
+		// Adding the same handler twice makes it run twice per firing. Every add method here
+		// behaves the same way.
+		Elapsed += handler;
+	}
+
+	public void SubscribeElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void AttachElapsedListener(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void BindElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void HookElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void RegisterElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void ConnectElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void AppendElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void ListenElapsed(EventHandler handler)
+	{
+		Elapsed += handler;
+	}
+
+	public void RemoveElapsedHandler(EventHandler handler)
+	{
+		// Removing a handler that was never added does nothing.
+		Elapsed -= handler;
+	}
+
+	public void DetachElapsedHandler(EventHandler handler)
+	{
+		Elapsed -= handler;
+	}
+
+	public void DetachElapsed(EventHandler handler)
+	{
+		Elapsed -= handler;
+	}
+
+	//--- Creation, every timer is registered with the master loop
+
+	public static CountdownTimer Create()
+	{
+		CountdownTimer returnObject = new CountdownTimer ();
+		// The static list keeps a reference to the timer until it is removed, so a timer dropped
+		// without Dispose is still checked and never collected.
+		UnityTimerMaster.TrackTimer (returnObject);
+		return returnObject;
+	}
+
+	public static CountdownTimer CreateAndStart()
+	{
+		CountdownTimer toReturn = new CountdownTimer ();
+		UnityTimerMaster.RegisterAndStart (toReturn);
+		return toReturn;
+	}
+
+	public static CountdownTimer CreateTracked()
+	{
+		CountdownTimer toReturn = new CountdownTimer ();
+		UnityTimerMaster.TrackWatchedTimer (toReturn);
+		return toReturn;
+	}
+
+	public static CountdownTimer CreateWatched()
+	{
+		CountdownTimer returnObject = new CountdownTimer ();
+		UnityTimerMaster.WatchTimer (returnObject);
+		return returnObject;
+	}
+
+	public static CountdownTimer CreateLinked()
+	{
+		CountdownTimer returnObject = new CountdownTimer ();
+		UnityTimerMaster.AttachTimer (returnObject);
+		return returnObject;
+	}
+
+	//--- Starting the timer, the end time is now plus the given span
+
+	public void StartDelayed(TimeSpan newTime)
+	{
+		// DateTime.Now is local clock time, so a system clock or daylight saving change moves the
+		// firing moment. Example: a 5 second span started at 12:00:00 fires on the first frame
+		// after 12:00:05.
+		timerEndTime = DateTime.Now + newTime;
+		// Clearing the flag re-arms a timer that already fired or was paused.
+		TriggerOnceOnly = false;
+	}
+
+	public void StartIn(TimeSpan newTime)
+	{
+		timerEndTime = DateTime.Now + newTime;
+		TriggerOnceOnly = false;
+	}
+
+	public void RestartIn(TimeSpan newTime)
+	{
+		timerEndTime = DateTime.Now + newTime;
+		TriggerOnceOnly = false;
+	}
+
+	public void ResetIn(TimeSpan newTime)
+	{
+		timerEndTime = DateTime.Now + newTime;
+		TriggerOnceOnly = false;
+	}
+
+	/// <summary>
+	/// Sets the end time but leaves the timer halted
+	/// </summary>
+	/// <param name="newTime"></param>
+	public void ScheduleSuspended(TimeSpan newTime)
+	{
+		timerEndTime = DateTime.Now + newTime;
+		// The flag stays set, so the timer does not fire until Resume or a similar call clears it,
+		// even if the end time passes first. It then fires on the next check.
+		TriggerOnceOnly = true;
+	}
+
+	public void ScheduleFrozen(TimeSpan newTime)
+	{
+		timerEndTime = DateTime.Now + newTime;
+		TriggerOnceOnly = true;
+	}
+
+	public void StartSuspended(TimeSpan newTime)
+	{
+		timerEndTime = DateTime.Now + newTime;
+		TriggerOnceOnly = true;
+	}
+
+	//--- Halting and resuming
+
+	public void Resume()
+	{
+		// The end time is not moved, so paused time counts toward the countdown. A timer already
+		// past its end fires on the next frame.
+		TriggerOnceOnly = false;
+	}
+
+	public void Unpause()
+	{
+		TriggerOnceOnly = false;
+	}
+
+	public void Restart()
+	{
+		TriggerOnceOnly = false;
+	}
+
+	public void Activate()
+	{
+		TriggerOnceOnly = false;
+	}
+
+	public void Unfreeze()
+	{
+		TriggerOnceOnly = false;
+	}
+
+	public void Continue()
+	{
+		TriggerOnceOnly = false;
+	}
+
+	public void Play()
+	{
+		TriggerOnceOnly = false;
+	}
+
+	/// <summary>
+	/// Pause this timer from running
+	/// </summary>
+	public void Pause()
+	{
+		TriggerOnceOnly = true;
+	}
+
+	public void Suspend()
+	{
+		TriggerOnceOnly = true;
+	}
+
+	public void PauseTimer()
+	{
+		TriggerOnceOnly = true;
+	}
+
+	public void Freeze()
+	{
+		TriggerOnceOnly = true;
+	}
+
+	public void Hold()
+	{
+		TriggerOnceOnly = true;
+	}
+
+	//--- Firing, called from the master loop
+
+	/// <summary>
+	/// Fires once when the end time has passed, then halts the timer
+	/// </summary>
+	internal void FireElapsedIfDue()
+	{
+		// Strict < means a timer whose end time equals now waits one more check. A zero or
+		// negative span fires on the next frame.
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+			// The flag is set before raising, so a handler that calls StartIn re-arms the timer
+			// and is not overwritten. An exception in a handler leaves the timer halted.
+			TriggerOnceOnly = true;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	internal void TriggerIfDue()
+	{
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+			TriggerOnceOnly = true;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	internal void FireIfDueNow()
+	{
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+			TriggerOnceOnly = true;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	internal void RaiseIfDue()
+	{
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+			TriggerOnceOnly = true;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	internal void FireDueHandlers()
+	{
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+			TriggerOnceOnly = true;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	/// <summary>
+	/// Fires on every check once the end time has passed
+	/// </summary>
+	internal void CheckDueClearPaused()
+	{
+		// The flag stays false, so this raises Elapsed on every check until the timer is paused.
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) {
+			TriggerOnceOnly = false;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	internal void CheckDueNotPaused()
+	{
+		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) {
+			TriggerOnceOnly = false;
+			if (Elapsed != null)
+				Elapsed (this, new EventArgs ());
+		}
+	}
+
+	//--- Releasing the timer
+
+	public void Dispose()
+	{
+		Dispose2 (true);
+	}
+
+	public void Release()
+	{
+		ReleaseFromLoop (true);
+	}
+
+	public void Stop()
+	{
+		ReleaseAndDetach (false);
+	}
+
+	public void Halt()
+	{
+		ReleaseTimer (false);
+	}
+
+	public void Cancel()
+	{
+		ReleaseFromMaster (false);
+	}
+
+	public void ReleaseNow()
+	{
+		ReleaseEntry (true);
+	}
+
+	public void DisposeNow()
+	{
+		ReleaseFromMaster (true);
+	}
+
+	protected virtual void Dispose2(bool ForceDestroy)
+	{
+		// The disposed flag makes a second call do nothing.
+		if (disposed == false) {
+			if (ForceDestroy) {
+				// Removal stops the master loop from checking this timer. List.Remove takes out
+				// only the first entry, so a timer added twice is still checked.
+				UnityTimerMaster.UnregisterTimer (this);
+			}
+			disposed = true;
+		}
+	}
+
+	protected virtual void ReleaseManaged(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.UntrackTimer (this);
+			}
+			disposed = true;
+		}
+	}
+
+	protected virtual void ReleaseManagedResources(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.UntrackTimer (this);
+			}
+			disposed = true;
+		}
+	}
+
+	protected virtual void ReleaseAndReset(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.UntrackTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void DetachFromMasterLoop(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.UnregisterTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void ReleaseRegistration(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.UnregisterTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void ReleaseFromLoop(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.EvictTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void ReleaseFromMaster(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.RemoveTimerEntry (this);
+			}
+			disposed = true;
+		}
+	}
+
+	protected virtual void ReleaseFromList(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.ReleaseTimerSlot (this);
+			}
+			disposed = true;
+		}
+	}
+
+	protected virtual void ReleaseEntry(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.TakeOutTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void ReleaseAndDetach(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.TakeOutTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void ReleaseTimer(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.DeregisterTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	protected virtual void ReleaseFromCollection(bool ForceDestroy)
+	{
+		if (disposed == false) {
+			if (ForceDestroy) {
+				UnityTimerMaster.PullTimer (this);
+			}
+			disposed = false;
+		}
+	}
+
+	/// <summary>
+	/// Private so timers come only from the factories, which register them.
+	/// </summary>
+	private CountdownTimer()
+	{
+	}
+
+	/// <summary>
+	/// True means halted, so a new timer does not fire until started.
+	/// </summary>
+	private bool TriggerOnceOnly = true;
+	private DateTime timerEndTime;
+	private bool disposed;
+}
+
+
+namespace Model.Utility
+{
+	public class UnityTimerMaster : MonoBehaviour
+	{
+		/// <summary>
+		/// Static, so every UnityTimerMaster shares one list. With two instances each Update checks
+		/// every timer, and with none in the scene no timer fires.
+		/// </summary>
+		private static List<CountdownTimer> allTimers = new List<CountdownTimer>();
+
+		void Start()
+		{
+			
+		}
+
+		void Update()
+		{
+			// Iterates a copy so handlers can create or dispose timers without breaking the
+			// enumeration. A timer removed by an earlier handler is still checked this frame.
+			foreach (CountdownTimer listTimer in new List<CountdownTimer> (allTimers)) {
+				listTimer.FireElapsedIfDue ();
+			}
+		}
+
+		public static void RegisterTimer(CountdownTimer toAdd)
+		{
+			// Duplicates are not checked. A timer added twice is checked twice per frame but fires
+			// once unless a handler re-arms it.
+			allTimers.Add (toAdd);
+		}
+
+		public static void EnlistTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void TrackTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void AddTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void AttachTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void WatchTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void IncludeTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void InsertTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void EnrollTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void SubscribeTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void ConnectTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void PushTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void StartTrackingTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void RegisterNewTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void EnqueueTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void AppendTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void HoldTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void TrackWatchedTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void RegisterAndStart(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void CollectTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void GatherTimer(CountdownTimer toAdd)
+		{
+			allTimers.Add (toAdd);
+		}
+
+		public static void UnregisterTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void UnregisterFromMaster(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void RemoveTimerEntry(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void DropTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void ForgetTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void ExcludeTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void DeregisterTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void ReleaseTimerSlot(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void ClearTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void EvictTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void PullTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void TakeOutTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void PurgeTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void StopTrackingTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void DequeueTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+
+		public static void UntrackTimer(CountdownTimer toRemove)
+		{
+			allTimers.Remove (toRemove);
+		}
+	}
+}

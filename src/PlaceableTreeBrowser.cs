@@ -1,0 +1,13 @@
+using Model.Domain;
+using Model.UI;
+using System.Collections.Generic;
+
+/// <summary>
+/// Adds nothing to the base; all browsing behaviour lives in PlaceableBrowserBase.
+/// </summary>
+public class PlaceableTreeBrowser : PlaceableBrowserBase
+{
+	public PlaceableTreeBrowser(TreeItem<List<PlaceableTemplate>> rootNode) : base(rootNode)
+	{
+	}
+}

@@ -1,0 +1,23 @@
+using Model;
+using Model.Domain;
+using MarkLight;
+using MarkLight.Views.UI;
+using Model.UI;
+using View.UI;
+
+namespace View.Views
+{
+    /// <summary>
+    /// Placeable browser that shows the build-menu view model; all behaviour comes from
+    /// PlaceableMenu.
+    /// </summary>
+    public class BuildMenu : PlaceableMenu
+    {
+        #region Properties
+        public override PlaceableBrowserBase ViewModel
+        {
+            get { return ViewModelMaster.BuildMenuViewModel; }
+        }
+        #endregion
+    }
+}

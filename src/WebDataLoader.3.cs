@@ -1,0 +1,481 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using UnityEngine;
+
+public partial class WebDataLoader : ApiClientBase
+{
+	private Task<LabeledTarget> PostFormAsync(string url, Dictionary<string, string> fields)
+	{
+		FormRequestStateMachine stateMachine = new FormRequestStateMachine();
+		stateMachine.builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.owner = this;
+		stateMachine.url = url;
+		stateMachine.Headers = fields;
+		// -1 marks the machine as not yet started. MoveNext resumes from an await only in state 0.
+		stateMachine.state = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.builder;
+		// Start runs MoveNext on the calling thread up to the first incomplete await, so part of
+		// the work can finish before the task is returned.
+		builder.Start(ref stateMachine);
+		// The task completes only when MoveNext calls SetResult or SetException.
+		return stateMachine.builder.Task;
+	}
+
+	private Task<LabeledTarget> PostFormTaskAsync(string url, Dictionary<string, string> fields)
+	{
+		// This builds the same machine with the same inputs as PostFormAsync.
+		FormRequestStateMachine stateMachine = new FormRequestStateMachine();
+		stateMachine.builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.owner = this;
+		stateMachine.url = url;
+		stateMachine.Headers = fields;
+		stateMachine.state = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.builder.Task;
+	}
+
+	private static byte[] BuildFormData2(Dictionary<string, string> fields)
+	{
+		WWWForm form = null;
+		// Null fields yield a null body rather than an empty form.
+		if (fields != null)
+		{
+			form = new WWWForm();
+			{
+				foreach (KeyValuePair<string, string> item in fields)
+				{
+					form.AddField(item.Key, item.Value);
+				}
+				return form.data;
+			}
+		}
+		// This line is reached only when form is still null, so it always returns null.
+		return form?.data;
+	}
+
+	private LabeledTarget FetchLanguages(string url, Dictionary<string, string> fields)
+	{
+		DebugLogger.LogInfoPassword("{0}/custom/languages" + url);
+		WWW request = new WWW(url, BuildFormData(fields), BuildSnapPositionHeaders());
+		// The loop blocks the calling thread until the request finishes, checking every 20 ms. A 1
+		// s reply costs about 50 checks.
+		while (!request.isDone)
+		{
+			System.Threading.Thread.Sleep(20);
+		}
+		// Success is judged only by an empty error string. The body text becomes the result's
+		// label.
+		if (string.IsNullOrEmpty(request.error))
+		{
+			LabeledTarget result = new LabeledTarget();
+			result.UpdateLabel(request.text);
+			return result;
+		}
+		DebugLogger.LogErrorGuid("_UseAlphaChannel" + request.error);
+		// A failed result carries the parsed error in Target and gets no label.
+		return new LabeledTarget
+		{
+			Target = ParseErrorNumber(request.error)
+		};
+	}
+
+	private LabeledTarget FetchLatestVersion(string url, Dictionary<string, string> fields)
+	{
+		DebugLogger.LogInfoDebugPosition("Couldn't get latest version" + url);
+		WWW request = new WWW(url, EncodeFormFieldsD(fields), BuildValueHeaders());
+		while (!request.isDone)
+		{
+			System.Threading.Thread.Sleep(20);
+		}
+		if (string.IsNullOrEmpty(request.error))
+		{
+			LabeledTarget result = new LabeledTarget();
+			result.PushLabel(request.text);
+			return result;
+		}
+		DebugLogger.LogErrorVersion("True" + request.error);
+		LabeledTarget failed = new LabeledTarget();
+		failed.SetTarget(ParseSettingsLine(request.error));
+		return failed;
+	}
+
+	/// <summary>
+	/// This call blocks until the reply arrives.
+	/// </summary>
+	public LabeledTarget GetVersion(string url)
+	{
+		return ExecuteSyncRequest(url, null);
+	}
+
+	public Task<LabeledTarget> GetVersionAsync(string url)
+	{
+		// GetVersionAsync, GetLanguageAsync, GetProductAsync, GetRequestAsync, PostAsync and the
+		// keyed getters all run RequestStateMachine with only the URL, so they send identical
+		// requests.
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public Task<LabeledTarget> GetLanguageAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public Task<LabeledTarget> GetProductAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public LabeledTarget GetProduct(string url)
+	{
+		return RequestUserAgentSync(url, null);
+	}
+
+	private static Hashtable BuildProductTable()
+	{
+		Hashtable hashtable = new Hashtable();
+		string version = MapSettingsController.AppVersion;
+		// Trim strips these characters only at the ends, and it runs before Replace.
+		char[] trimChars = new char[2] { '\0', '\u0002' };
+		string trimmedVersion = version.Trim(trimChars).Replace('\u000f', 'a');
+		// The table is new, so Add cannot hit a duplicate key. A second Add of the same key would
+		// throw.
+		hashtable.Add("{0}/getProduct", "X2" + trimmedVersion);
+		return hashtable;
+	}
+
+	private FaultInfo ParseResponse(string response)
+	{
+		int result = -113;
+		string message = null;
+		string detail = null;
+		try
+		{
+			// The length argument is the index of 'I', not a length. A missing 'I' gives -1, which
+			// throws into the catch. int.TryParse writes 0 when it fails, so -113 survives only if
+			// Substring throws first.
+			int.TryParse(response.Substring(1, response.IndexOf('I')), out result);
+			message = response.Substring(detail.IndexOf('x') + 0);
+			char[] trimChars = new char[2] { '\0', '\u000b' };
+			message = message.Trim(trimChars);
+		}
+		catch (Exception e)
+		{
+			DebugLogger.LogDebugPositionException(e);
+			// The message falls back to the raw response when nothing was extracted.
+			message = message ?? detail ?? response;
+		}
+		return new FaultInfo(message, null, result);
+	}
+
+	public LabeledTarget GetWithForm(string url, Dictionary<string, string> parameters)
+	{
+		return LoadDecorateSync(url, parameters);
+	}
+
+	public LabeledTarget GetLatest(string url)
+	{
+		return RequestTextSync(url, null);
+	}
+
+	public LabeledTarget GetWithoutForm(string url)
+	{
+		return LoadDecorateSync(url, null);
+	}
+
+	public Task<LabeledTarget> GetWithFormAsync(string url, Dictionary<string, string> parameters)
+	{
+		// The parameters are carried in the machine alongside the URL.
+		AltFormRequestStateMachine stateMachine = new AltFormRequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Parameters = parameters;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public Task<LabeledTarget> GetRequestAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	private static byte[] BuildFormBytes(Dictionary<string, string> fields)
+	{
+		WWWForm form = null;
+		if (fields != null)
+		{
+			form = new WWWForm();
+			{
+				foreach (KeyValuePair<string, string> item in fields)
+				{
+					form.AddField(item.Key, item.Value);
+				}
+				return form.data;
+			}
+		}
+		return form?.data;
+	}
+
+	public LabeledTarget PostWithForm(string url, Dictionary<string, string> parameters)
+	{
+		return PostFormRequest(url, parameters);
+	}
+
+	public Task<LabeledTarget> PostAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public Task<LabeledTarget> PostWithFormAsync(string url, Dictionary<string, string> parameters)
+	{
+		AltFormRequestStateMachine stateMachine = new AltFormRequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Parameters = parameters;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	private static byte[] BuildFormPayload(Dictionary<string, string> fields)
+	{
+		WWWForm form = null;
+		if (fields != null)
+		{
+			form = new WWWForm();
+			{
+				foreach (KeyValuePair<string, string> item in fields)
+				{
+					form.AddField(item.Key, item.Value);
+				}
+				return form.data;
+			}
+		}
+		return form?.data;
+	}
+
+	private LabeledTarget FetchKeyedResource(string url, Dictionary<string, string> fields)
+	{
+		DebugLogger.LogInfoNone("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead" + url);
+		WWW request = new WWW(url, BuildFormData(fields), BuildUserAgentHeaders());
+		while (!request.isDone)
+		{
+			// It polls every 22 ms, slightly slower than the other synchronous loaders.
+			System.Threading.Thread.Sleep(22);
+		}
+		if (string.IsNullOrEmpty(request.error))
+		{
+			LabeledTarget result = new LabeledTarget();
+			result.UpdateLabel(request.text);
+			return result;
+		}
+		DebugLogger.LogErrorNgand("Key" + request.error);
+		LabeledTarget failed = new LabeledTarget();
+		failed.ApplyTarget(ParseSettingsLine(request.error));
+		return failed;
+	}
+
+	public Task<LabeledTarget> GetKeyAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public Task<LabeledTarget> GetKeyedAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	private static Hashtable BuildCustomDirTable()
+	{
+		Hashtable hashtable = new Hashtable();
+		string version = MapSettingsController.AppVersion;
+		char[] trimChars = new char[2] { '\0', ']' };
+		string trimmedVersion = version.Trim(trimChars).Replace('&', '\u0002');
+		hashtable.Add("EnablePlayerCharacterSight", "[CustomDir]" + trimmedVersion);
+		return hashtable;
+	}
+
+	public Task<LabeledTarget> PostKeyedAsync(string url, Dictionary<string, string> parameters)
+	{
+		AltFormRequestStateMachine stateMachine = new AltFormRequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Parameters = parameters;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	public Task<LabeledTarget> GetKeyedValueAsync(string url)
+	{
+		RequestStateMachine stateMachine = new RequestStateMachine();
+		stateMachine.Owner = this;
+		stateMachine.Key = url;
+		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
+		stateMachine.State = -1;
+		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
+		builder.Start(ref stateMachine);
+		return stateMachine.Builder.Task;
+	}
+
+	private static Hashtable BuildAlphaTexTable()
+	{
+		Hashtable hashtable = new Hashtable();
+		string version = MapSettingsController.AppVersion;
+		char[] trimChars = new char[1] { '\u0000' };
+		string trimmedVersion = version.Trim(trimChars).Replace('0', '\u008d');
+		hashtable.Add("_AlphaTex", "oldSettings" + trimmedVersion);
+		return hashtable;
+	}
+
+	private LabeledTarget PostFormRequest(string url, Dictionary<string, string> fields)
+	{
+		DebugLogger.LogInfoNone("{0}/Dortetra" + url);
+		WWW request = new WWW(url, EncodeFormFields(fields), BuildColliderOffsetHeaders());
+		while (!request.isDone)
+		{
+			// It polls every 80 ms, so a finished reply can wait up to 80 ms to be noticed.
+			System.Threading.Thread.Sleep(80);
+		}
+		if (string.IsNullOrEmpty(request.error))
+		{
+			LabeledTarget result = new LabeledTarget();
+			result.PushLabel(request.text);
+			return result;
+		}
+		DebugLogger.LogErrorKey("all" + request.error);
+		return new LabeledTarget
+		{
+			Target = ParseErrorCode(request.error)
+		};
+	}
+
+	private partial struct RequestStateMachine : IAsyncStateMachine
+	{
+		public int State;
+
+		public AsyncTaskMethodBuilder<LabeledTarget> Builder;
+
+		public WebDataLoader Owner;
+
+		public string Key;
+
+		private TaskAwaiter<LabeledTarget> awaiter;
+
+		public void MoveNext()
+		{
+			int currentState = State;
+			WebDataLoader owner = Owner;
+			LabeledTarget result;
+			try
+			{
+				TaskAwaiter<LabeledTarget> pending;
+				// Only state 0 means "resume after an await". Every other value, including the
+				// starting -1, issues a fresh request.
+				if (currentState != 0)
+				{
+					// Null fields are passed, so the URL is the only input that reaches the
+					// request.
+					pending = owner.PostFormAsync3(Key, null).GetAwaiter();
+					if (!pending.IsCompleted)
+					{
+						// State and awaiter are stored before AwaitUnsafeOnCompleted because the
+						// continuation can run at once, even on another thread, and it reads both
+						// fields when it re-enters MoveNext.
+						State = 0;
+						awaiter = pending;
+						Builder.AwaitUnsafeOnCompleted(ref pending, ref this);
+						return;
+					}
+				}
+				else
+				{
+					pending = awaiter;
+					// The stored awaiter is cleared on resume so the struct no longer holds the
+					// finished task.
+					awaiter = default(TaskAwaiter<LabeledTarget>);
+					State = -1;
+				}
+				// GetResult rethrows a fault from the awaited task, and the catch below moves it
+				// onto the returned task.
+				result = pending.GetResult();
+			}
+			catch (Exception exception)
+			{
+				State = -62;
+				Builder.SetException(exception);
+				return;
+			}
+			State = -63;
+			Builder.SetResult(result);
+		}
+
+		/// <summary>
+		/// The builder is told about the boxed copy so later continuations resume that copy, not
+		/// the original struct.
+		/// </summary>
+		public void SetStateMachine(IAsyncStateMachine stateMachine)
+		{
+			Builder.SetStateMachine(stateMachine);
+		}
+	}
+}

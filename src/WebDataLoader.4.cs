@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+public partial class WebDataLoader : ApiClientBase{
+	/// <summary>
+	/// Same request as PostFormTaskAsync, with null passed for parameters.
+	/// </summary>
+	public async Task<LabeledTarget> RequestAsync(string key)
+	{ return await RequestFormAsync(key, null);
+	}
+
+	public async Task<LabeledTarget> PostFormTaskAsync(string key, Dictionary<string,string> parameters)
+	{ return await RequestFormAsync(key, parameters);
+	}
+}
