@@ -38,25 +38,25 @@ public class ApiClient : ApiClientBase
         return completion.Task;
     }
 
-    public LabeledTarget GetSync(string url)
+    public override LabeledTarget Fetch(string url)
     {
         var request = UnityWebRequest.Get(url);
         return SendSync(request);
     }
 
-    public LabeledTarget PostSyncWithUserAgent(string url, Dictionary<string, string> form)
+    public override LabeledTarget FetchWithHeaders(string url, Dictionary<string, string> form)
     {
         var request = UnityWebRequest.Post(url, form);
         return SendSync(request);
     }
 
-    public Task<LabeledTarget> GetAsyncUserAgent(string url)
+    public override Task<LabeledTarget> FetchAsync(string url)
     {
         var request = UnityWebRequest.Get(url);
         return SendAsync(request);
     }
 
-    public Task<LabeledTarget> PostAsyncUserAgentAlt(string url, Dictionary<string, string> form)
+    public override Task<LabeledTarget> FetchWithHeadersAsync(string url, Dictionary<string, string> form)
     {
         var request = UnityWebRequest.Post(url, form);
         return SendAsync(request);

@@ -14,18 +14,7 @@ public partial class ApiClient2 : ApiClientBase
 	/// </summary>
 	public Task<LabeledTarget> FetchRecordAsync(string url)
 	{
-		ApiClient2.GetStateMachine stateMachine = default(ApiClient2.GetStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		// -1 marks the machine as not yet started. Start then runs it on the calling thread up to
-		// its first incomplete await.
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.GetStateMachine>(ref stateMachine);
-		// The task is read from the machine's own Builder field after Start, so the caller gets
-		// the task that the running machine completes.
-		return stateMachine.Builder.Task;
+		return FetchAsync(url);
 	}
 
 	/// <summary>
@@ -35,27 +24,12 @@ public partial class ApiClient2 : ApiClientBase
 	/// </summary>
 	public Task<LabeledTarget> PostRecordAsync(string url, Dictionary<string, string> headers)
 	{
-		ApiClient2.RequestStateMachine stateMachine = default(ApiClient2.RequestStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Headers = headers;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.RequestStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchWithHeadersAsync(url, headers);
 	}
 
 	public Task<LabeledTarget> FetchBatchAsync(string url)
 	{
-		ApiClient2.GetStateMachine stateMachine = default(ApiClient2.GetStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.GetStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchAsync(url);
 	}
 
 	/// <summary>
@@ -80,7 +54,7 @@ public partial class ApiClient2 : ApiClientBase
 	private HttpWebRequest CreateChangesRequest(string url, Dictionary<string, string> headers, out byte[] body)
 	{
 		HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
-		body = this.SerializeHeaderBytes(headers);
+		body = this.SerializeToJsonBytes(headers);
 		string appVersion = MapSettingsController.AppVersion;
 		char[] array = new char[1];
 		array[0] = '\u001e';
@@ -111,12 +85,12 @@ public partial class ApiClient2 : ApiClientBase
 			// The whole reply is read into one string before any result is built.
 			string s = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.WriteLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
 		{
-			result = this.ToFailedPostResponse(ex);
+			result = this.ToFailedResponse(ex);
 		}
 		return result;
 	}
@@ -127,7 +101,7 @@ public partial class ApiClient2 : ApiClientBase
 		try
 		{
 			byte[] array;
-			HttpWebRequest httpWebRequest = this.BuildPayloadRequest(url, headers, out array);
+			HttpWebRequest httpWebRequest = this.BuildJsonPostRequest(url, headers, out array);
 			using (Stream requestStream = httpWebRequest.GetRequestStream())
 			{
 				requestStream.Write(array, 0, array.Length);
@@ -140,7 +114,7 @@ public partial class ApiClient2 : ApiClientBase
 		}
 		catch (Exception ex)
 		{
-			result = this.ToFailedPostResponse(ex);
+			result = this.ToFailedResponse(ex);
 		}
 		return result;
 	}
@@ -154,7 +128,7 @@ public partial class ApiClient2 : ApiClientBase
 			// builders is applied. The default HttpWebRequest timeout also applies.
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ApplyLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -170,19 +144,19 @@ public partial class ApiClient2 : ApiClientBase
 	/// </summary>
 	private LabeledTarget ToErrorResult(Exception exception)
 	{
-		DebugLogger.LogExceptionDetails(exception);
+		DebugLogger.LogExceptionReport(exception);
 		WebException ex = exception as WebException;
 		LabeledTarget result;
 		if (ex != null)
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.WriteTarget(this.ParseWebErrorCode(ex));
+			labeledTarget.Target = this.ParseWebErrorParen(ex);
 			result = labeledTarget;
 		}
 		else
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ApplyTarget(new FaultInfo(exception.Message, exception, 71));
+			labeledTarget.Target = new FaultInfo(exception.Message, exception, 71);
 			result = labeledTarget;
 		}
 		return result;
@@ -191,7 +165,7 @@ public partial class ApiClient2 : ApiClientBase
 	private HttpWebRequest CreateBatchRequest(string url, Dictionary<string, string> headers, out byte[] body)
 	{
 		HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
-		body = this.SerializeMessageBytes(headers);
+		body = this.SerializeToJsonBytes(headers);
 		string s = "FilterClearAllowed" + MapSettingsController.AppVersion.Trim(new char[2]
 		{
 			'ü',
@@ -206,15 +180,7 @@ public partial class ApiClient2 : ApiClientBase
 
 	public Task<LabeledTarget> PostRecordFormAsync(string url, Dictionary<string, string> headers)
 	{
-		ApiClient2.RequestStateMachine stateMachine = default(ApiClient2.RequestStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Headers = headers;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.RequestStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchWithHeadersAsync(url, headers);
 	}
 
 	public LabeledTarget PostSignedRecord(string url, Dictionary<string, string> headers)
@@ -223,14 +189,14 @@ public partial class ApiClient2 : ApiClientBase
 		try
 		{
 			byte[] array;
-			HttpWebRequest httpWebRequest = this.BuildDebugRequest(url, headers, out array);
+			HttpWebRequest httpWebRequest = this.BuildJsonPostRequest(url, headers, out array);
 			using (Stream requestStream = httpWebRequest.GetRequestStream())
 			{
 				requestStream.Write(array, 0, array.Length);
 			}
 			string text = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ChangeLabel(text);
+			labeledTarget.Label = text;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -242,26 +208,12 @@ public partial class ApiClient2 : ApiClientBase
 
 	public Task<LabeledTarget> FetchPageAsync(string url)
 	{
-		ApiClient2.GetStateMachine stateMachine = default(ApiClient2.GetStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.GetStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchAsync(url);
 	}
 
 	public Task<LabeledTarget> FetchStatusAsync(string url)
 	{
-		ApiClient2.GetStateMachine stateMachine = default(ApiClient2.GetStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.GetStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchAsync(url);
 	}
 
 	public LabeledTarget PostBatch(string url, Dictionary<string, string> headers)
@@ -277,12 +229,12 @@ public partial class ApiClient2 : ApiClientBase
 			}
 			string s = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ApplyLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
 		{
-			result = this.ToFailedPostResponse(ex);
+			result = this.ToFailedResponse(ex);
 		}
 		return result;
 	}
@@ -293,19 +245,19 @@ public partial class ApiClient2 : ApiClientBase
 	/// </summary>
 	private LabeledTarget ToFailedResult(Exception exception)
 	{
-		DebugLogger.LogDotException(exception);
+		DebugLogger.LogExceptionReport(exception);
 		WebException ex = exception as WebException;
 		LabeledTarget result;
 		if (ex != null)
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.SetTarget(this.ParseWebErrorParen(ex));
+			labeledTarget.Target = this.ParseWebErrorParen(ex);
 			result = labeledTarget;
 		}
 		else
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.SetTarget(new FaultInfo(exception.Message, exception, -84));
+			labeledTarget.Target = new FaultInfo(exception.Message, exception, -84);
 			result = labeledTarget;
 		}
 		return result;
@@ -318,7 +270,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.RenameLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -355,7 +307,7 @@ public partial class ApiClient2 : ApiClientBase
 		}
 		catch (Exception ex)
 		{
-			DebugLogger.LogXmlException(ex);
+			DebugLogger.LogExceptionReport(ex);
 			// error is only assigned by the last statement in try, so here it is still null. The
 			// result is therefore text when the search succeeded, otherwise the raw message.
 			error = (error ?? text ?? webException.Message);
@@ -369,15 +321,7 @@ public partial class ApiClient2 : ApiClientBase
 
 	public Task<LabeledTarget> PostBatchAsync(string url, Dictionary<string, string> headers)
 	{
-		ApiClient2.RequestStateMachine stateMachine = default(ApiClient2.RequestStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Headers = headers;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.RequestStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchWithHeadersAsync(url, headers);
 	}
 
 	/// <summary>
@@ -406,7 +350,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.RenameLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -429,7 +373,7 @@ public partial class ApiClient2 : ApiClientBase
 			}
 			string s = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.WriteLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -456,15 +400,7 @@ public partial class ApiClient2 : ApiClientBase
 
 	public Task<LabeledTarget> PostEncodedBatchAsync(string url, Dictionary<string, string> headers)
 	{
-		ApiClient2.RequestStateMachine stateMachine = default(ApiClient2.RequestStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Headers = headers;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.RequestStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchWithHeadersAsync(url, headers);
 	}
 
 	public LabeledTarget GetStatus(string url)
@@ -474,7 +410,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.SetLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -486,15 +422,7 @@ public partial class ApiClient2 : ApiClientBase
 
 	public Task<LabeledTarget> PostChangesAsync(string url, Dictionary<string, string> headers)
 	{
-		ApiClient2.RequestStateMachine stateMachine = default(ApiClient2.RequestStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Headers = headers;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.RequestStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchWithHeadersAsync(url, headers);
 	}
 
 	public LabeledTarget GetCatalog(string url)
@@ -504,7 +432,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ApplyLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -527,12 +455,12 @@ public partial class ApiClient2 : ApiClientBase
 			}
 			string text = new StreamReader(((HttpWebResponse)httpWebRequest.GetResponse()).GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.PutLabel(text);
+			labeledTarget.Label = text;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
 		{
-			result = this.ToFailedFetchResponse(ex);
+			result = this.ToFailedResponse(ex);
 		}
 		return result;
 	}
@@ -553,15 +481,7 @@ public partial class ApiClient2 : ApiClientBase
 
 	public Task<LabeledTarget> PostSignedRecordAsync(string url, Dictionary<string, string> headers)
 	{
-		ApiClient2.RequestStateMachine stateMachine = default(ApiClient2.RequestStateMachine);
-		stateMachine.Owner = this;
-		stateMachine.Url = url;
-		stateMachine.Headers = headers;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start<ApiClient2.RequestStateMachine>(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return FetchWithHeadersAsync(url, headers);
 	}
 
 	/// <summary>
@@ -585,7 +505,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string text = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.EditLabel(text);
+			labeledTarget.Label = text;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -602,7 +522,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.RenameLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -619,7 +539,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string text = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.SaveLabel(text);
+			labeledTarget.Label = text;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -636,12 +556,12 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string text = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ModifyLabel(text);
+			labeledTarget.Label = text;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
 		{
-			result = this.ToFailedFetchResponse(ex);
+			result = this.ToFailedResponse(ex);
 		}
 		return result;
 	}
@@ -671,7 +591,7 @@ public partial class ApiClient2 : ApiClientBase
 		{
 			string s = new StreamReader(WebRequest.Create(url).GetResponse().GetResponseStream()).ReadToEnd();
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ApplyLabel(s);
+			labeledTarget.Label = s;
 			result = labeledTarget;
 		}
 		catch (Exception ex)
@@ -716,13 +636,13 @@ public partial class ApiClient2 : ApiClientBase
 	/// </summary>
 	private LabeledTarget ToErrorResponse(Exception exception)
 	{
-		DebugLogger.LogX2StackException(exception);
+		DebugLogger.LogExceptionReport(exception);
 		WebException ex = exception as WebException;
 		LabeledTarget result;
 		if (ex != null)
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.ApplyTarget(this.ParseFiveDigitError(ex));
+			labeledTarget.Target = this.ParseWebErrorParen(ex);
 			result = labeledTarget;
 		}
 		else

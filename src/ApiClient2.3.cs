@@ -20,7 +20,7 @@ request.Method="POST";request.ContentType="application/json";request.ContentLeng
 /// ToErrorResponse result.
 /// </summary>
 public LabeledTarget SendJsonPost(string url,Dictionary<string,string>fields)
-{try{byte[]body;var request=BuildJsonPostRequest(url,fields,out body)    ;using(var stream=request.GetRequestStream())stream.Write(body,0    ,body.Length);var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()    ).ReadToEnd();var resp=new LabeledTarget();resp.ModifyLabel(responseFromServer);return resp;}catch(Exception error){return ToErrorResponse(error);}}
+{try{byte[]body;var request=BuildJsonPostRequest(url,fields,out body)    ;using(var stream=request.GetRequestStream())stream.Write(body,0    ,body.Length);var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()    ).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer;return resp;}catch(Exception error){return ToErrorResponse(error);}}
 /// <summary>
 /// Example: {a:"x", b:"y"} gives "{ a: 'x', b: 'y' }"; an empty dictionary gives "{  }".
 /// </summary>
@@ -28,8 +28,7 @@ private byte[ ]SerializeToJsonBytes(Dictionary<string,string>fields    )
 {var entries=new List<string>();foreach(var field in fields)entries.Add(field.Key+": '"+field.Value+"'"    );var postData="{ "+String
 .Join(", ",entries)+" }";return Encoding.ASCII.GetBytes(postData);}public async Task<LabeledTarget>SendPostAsync(string url,Dictionary<string,string>fields    )
 {try {byte[]body;var request=BuildJsonPostRequest(url,fields,out body)    ;using(var stream=await request.GetRequestStreamAsync(    )    )await stream.WriteAsync(body,0,body.Length);var
- responseFromServer=new StreamReader((await request.GetResponseAsync()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.ModifyLabel
-(responseFromServer);return resp;    }catch(Exception error){return ToErrorResponse(error);}}private FaultInfo ParseWebErrorParen
+ responseFromServer=new StreamReader((await request.GetResponseAsync()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer;return resp;    }catch(Exception error){return ToErrorResponse(error);}}private FaultInfo ParseWebErrorParen
 (WebException webError){var fault=default(FaultInfo);int statusCode=400;string message=null;string statusText=null;try{ statusText=webError.Message.Substring(webError.Message.
 IndexOf('('));statusCode=int.Parse(statusText.Substring(1,3));message=statusText.Substring(statusText.IndexOf(' ')+1).Trim('\r');}catch(Exception parseError){DebugLogger.LogExceptionReport(parseError
 );message=message??statusText??webError.Message;}finally{fault=new FaultInfo(message,webError,statusCode);}return fault;}static ApiClient2()
@@ -39,8 +38,8 @@ IndexOf('('));statusCode=int.Parse(statusText.Substring(1,3));message=statusText
 ServicePointManager.ServerCertificateValidationCallback=ValidateCertChainOffline;}
 public LabeledTarget SendPlaceableSync(string url,Dictionary<string,string>fields)
 {try{byte[]body;var request=CreateBatchRequest(url,fields,out body)    ;using(var stream=request.GetRequestStream())stream.Write(body,0    ,body.Length)
-;var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.EditLabel(responseFromServer)
-;return resp;}catch(Exception error){return ToFailedPostResponse(error)    ;}}public LabeledTarget SendJsonRaw(string url,Dictionary<string,string>fields    )
+;var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer
+;return resp;}catch(Exception error){return ToFailedResponse(error)    ;}}public LabeledTarget SendJsonRaw(string url,Dictionary<string,string>fields    )
 {try{byte[]body;var request=BuildJsonPostRequest(url,fields,out body);using(var stream=request.GetRequestStream())stream.Write(body,0
 ,body.Length)    ;var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget(    
 )    {Label=responseFromServer};return resp;    }catch(Exception error){return ToFailedResponse(error);}}
@@ -52,9 +51,9 @@ public async Task<LabeledTarget>GetStringAsync(string url)
 {try{var responseFromServer=new StreamReader((await((HttpWebRequest)WebRequest.Create(url)).    GetResponseAsync()).GetResponseStream()).ReadToEnd(    );var resp=new LabeledTarget();
 // FetchSync is the blocking form of GetStringAsync, with the same label update and failure
 // mapping.
-resp.ReplaceLabel(responseFromServer);return resp;}catch(Exception error){return ToFailedFetchResponse(error);}}public LabeledTarget FetchSync(string url)
+resp.Label = responseFromServer;return resp;}catch(Exception error){return ToFailedResponse(error);}}public LabeledTarget FetchSync(string url)
 {try{var senRes=new StreamReader((HttpWebRequest.Create(url)as HttpWebRequest).GetResponse().GetResponseStream()).ReadToEnd()    ;var resp=new LabeledTarget(    )    ;
 // Same as FetchSync, but the body is stored with PushLabel.
-resp.ReplaceLabel(senRes);return resp;}catch(Exception error){return ToFailedFetchResponse(error);}}public LabeledTarget LoadSync(string url)
+resp.Label = senRes;return resp;}catch(Exception error){return ToFailedResponse(error);}}public LabeledTarget LoadSync(string url)
 {try{var senRes=new StreamReader((HttpWebRequest.Create(url)as HttpWebRequest).GetResponse().GetResponseStream()).ReadToEnd();var resp=new LabeledTarget()    ;
-resp.PushLabel(senRes);return resp;}catch(Exception error){return ToFailedFetchResponse(error);}}}
+resp.Label = senRes;return resp;}catch(Exception error){return ToFailedResponse(error);}}}

@@ -24,12 +24,12 @@ public partial class ApiClient2 : ApiClientBase
       responseString = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()).ReadToEnd();
 
       LabeledTarget result = new LabeledTarget();
-      result.WriteLabel(responseString);
+      result.Label = responseString;
       return result;
     }
     catch (Exception ex)
     {
-      return ToFailedFetchResponse(ex);
+      return ToFailedResponse(ex);
     }
   }
 
@@ -41,7 +41,7 @@ public partial class ApiClient2 : ApiClientBase
       string text = reader.ReadToEnd();
 
       LabeledTarget result = new LabeledTarget();
-      result.ApplyLabel(text);
+      result.Label = text;
       return result;
     }
     catch (Exception ex)
@@ -57,7 +57,7 @@ public partial class ApiClient2 : ApiClientBase
     {
       HttpWebRequest request;
       byte[] formArray;
-      request = CreatePostRequest(url, parameters, out formArray);
+      request = BuildJsonPostRequest(url, parameters, out formArray);
 
       using (var stream = await request.GetRequestStreamAsync())
         stream.Write(formArray, 0, formArray.Length);
@@ -125,7 +125,7 @@ public partial class ApiClient2 : ApiClientBase
     {
       HttpWebRequest request;
       byte[] formArray;
-      request = CreatePostRequest(url, parameters, out formArray);
+      request = BuildJsonPostRequest(url, parameters, out formArray);
 
       string responseString;
       using (var stream = request.GetRequestStream())
@@ -139,23 +139,23 @@ public partial class ApiClient2 : ApiClientBase
     }
     catch (Exception ex)
     {
-      return ToFailedPostResponse(ex);
+      return ToFailedResponse(ex);
     }
   }
 
   private LabeledTarget HandleError(Exception e)
   {
-    DebugLogger.LogCursorExceptionError(e);
+    DebugLogger.LogExceptionReport(e);
 
     if (e is WebException)
     {
       return new LabeledTarget()
       {
-        Target = ParseWebErrorCode((WebException)e)
+        Target = ParseWebErrorParen((WebException)e)
       };
     }
     LabeledTarget result = new LabeledTarget();
-    result.SetTarget(new FaultInfo(e.Message, e, -97));
+    result.Target = new FaultInfo(e.Message, e, -97);
     return result;
   }
 
@@ -182,19 +182,19 @@ public partial class ApiClient2 : ApiClientBase
       string text = reader.ReadToEnd();
 
       LabeledTarget result = new LabeledTarget();
-      result.PushLabel(text);
+      result.Label = text;
       return result;
     }
     catch (Exception ex)
     {
-      return ToFailedFetchResponse(ex);
+      return ToFailedResponse(ex);
     }
   }
 
   private HttpWebRequest BuildPostRequest(string url, Dictionary<string, string> parameters, out byte[] formObject)
   {
     HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-    formObject = SerializeHeaderBytes(parameters);
+    formObject = SerializeToJsonBytes(parameters);
 
     request.UserAgent = string.Concat("_ClampVert", Application.version.Trim('u').Replace('u', '.'));
     request.Method = "TMP Fonts/Feltpen";
@@ -239,7 +239,7 @@ public partial class ApiClient2 : ApiClientBase
     }
     catch (Exception ex)
     {
-      DebugLogger.LogDungeonBuilderException(ex);
+      DebugLogger.LogExceptionReport(ex);
 
       description = description ?? statusPart ?? ((Exception)webException).Message;
     }

@@ -17,7 +17,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = BuildCustomRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             // The using block closes the request stream before GetResponseAsync is called, because
             // HttpWebRequest expects the whole body to be written first.
             using (Stream requestStream = await request.GetRequestStreamAsync())
@@ -31,7 +31,7 @@ public partial class ApiClient2 : ApiClientBase
             // StreamReader's default: UTF-8 unless a byte order mark says otherwise.
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.UpdateLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
@@ -49,7 +49,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = BuildCustomRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
                 requestStream.Write(body, 0, body.Length);
@@ -57,12 +57,12 @@ public partial class ApiClient2 : ApiClientBase
 
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.ChangeLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
         {
-            return ToFailedFetchResponse(exception);
+            return ToFailedResponse(exception);
         }
     }
 
@@ -75,7 +75,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = CreateTaggedPostRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
                 requestStream.Write(body, 0, body.Length);
@@ -83,12 +83,12 @@ public partial class ApiClient2 : ApiClientBase
 
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.PushLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
         {
-            return ToFailedPostResponse(exception);
+            return ToFailedResponse(exception);
         }
     }
 
@@ -97,7 +97,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = BuildPlaceableRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
                 requestStream.Write(body, 0, body.Length);
@@ -105,7 +105,7 @@ public partial class ApiClient2 : ApiClientBase
 
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.PutLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
@@ -119,7 +119,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = BuildDebugRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
                 requestStream.Write(body, 0, body.Length);
@@ -127,7 +127,7 @@ public partial class ApiClient2 : ApiClientBase
 
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.PushLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
@@ -154,12 +154,12 @@ public partial class ApiClient2 : ApiClientBase
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync())
                                 .GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.RenameLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
         {
-            return ToFailedPostResponse(exception);
+            return ToFailedResponse(exception);
         }
     }
 
@@ -168,7 +168,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = CreatePostRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
                 requestStream.Write(body, 0, body.Length);
@@ -181,7 +181,7 @@ public partial class ApiClient2 : ApiClientBase
         }
         catch (Exception exception)
         {
-            return ToFailedFetchResponse(exception);
+            return ToFailedResponse(exception);
         }
     }
 
@@ -190,7 +190,7 @@ public partial class ApiClient2 : ApiClientBase
         try
         {
             byte[] body;
-            var request = BuildFormRequest(url, headers, out body);
+            var request = BuildJsonPostRequest(url, headers, out body);
             using (Stream requestStream = await request.GetRequestStreamAsync())
             {
                 requestStream.Write(body, 0, body.Length);
@@ -199,7 +199,7 @@ public partial class ApiClient2 : ApiClientBase
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync())
                                 .GetResponseStream()).ReadToEnd();
             var target = new LabeledTarget();
-            target.EditLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)
@@ -227,7 +227,7 @@ public partial class ApiClient2 : ApiClientBase
                 new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream())
                 .ReadToEnd();
             var target = new LabeledTarget();
-            target.SaveLabel(responseText);
+            target.Label = responseText;
             return target;
         }
         catch (Exception exception)

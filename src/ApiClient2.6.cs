@@ -13,7 +13,7 @@ public partial class ApiClient2 : ApiClientBase {
     /// </summary>
     public async Task<LabeledTarget> SendAndParseAsync(string Url, Dictionary<string, string> Headers) {
         try {
-            var request = BuildDebugRequest(Url, Headers, out byte[] body);
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
 
             // This writes the POST data
             using (var requestStream = await request.GetRequestStreamAsync())
@@ -30,7 +30,7 @@ public partial class ApiClient2 : ApiClientBase {
             // Get response, in this case we know result is text
             var text = reader.ReadToEnd();
             var result = new LabeledTarget();
-            result.ApplyLabel(text); // Transform http response
+            result.Label = text; // Transform http response
             return result;
         }
         catch (Exception ex) {
@@ -56,7 +56,7 @@ public partial class ApiClient2 : ApiClientBase {
             // Get response, in this case we know result is text
             var text = reader.ReadToEnd();
             var result = new LabeledTarget();
-            result.StoreLabel(text); // Transform http response
+            result.Label = text; // Transform http response
             return result;
         }
         catch (Exception ex) {
@@ -66,7 +66,7 @@ public partial class ApiClient2 : ApiClientBase {
 
     public async Task<LabeledTarget> SendWhenNotStartedAsync(string Url, Dictionary<string, string> Headers) {
         try {
-            var request = CreatePostRequest(Url, Headers, out byte[] body);
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
 
             // This writes the POST data
             using (var requestStream = await request.GetRequestStreamAsync())
@@ -76,7 +76,7 @@ public partial class ApiClient2 : ApiClientBase {
             var reader = new StreamReader(response.GetResponseStream());
             var text = reader.ReadToEnd();
             var result = new LabeledTarget();
-            result.SetLabel(text); // Transform http response
+            result.Label = text; // Transform http response
             return result;
         }
         catch (Exception ex) {
@@ -107,7 +107,7 @@ public partial class ApiClient2 : ApiClientBase {
 
     public async Task<LabeledTarget> SendAndMapBodyAsync(string Url, Dictionary<string, string> Headers) {
         try {
-            var request = BuildPlaceableRequest(Url, Headers, out byte[] body);
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
 
             // This writes the POST data
             using (var requestStream = await request.GetRequestStreamAsync())
@@ -127,7 +127,7 @@ public partial class ApiClient2 : ApiClientBase {
 
     public async Task<LabeledTarget> SendAndMapAsync(string Url, Dictionary<string, string> Headers) {
         try {
-            var request = BuildCustomRequest(Url, Headers, out byte[] body);
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
 
             // This writes the POST data
             using (var requestStream = await request.GetRequestStreamAsync())

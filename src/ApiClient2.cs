@@ -8,14 +8,14 @@ using System.Net.Security;
 
 public partial class ApiClient2 : ApiClientBase
 {
-    public LabeledTarget FetchString(string url)
+    public override LabeledTarget Fetch(string url)
     {
         try
         {
             string result = new StreamReader(((HttpWebRequest)WebRequest.Create(url)).GetResponse().GetResponseStream()).ReadToEnd();
 
             LabeledTarget response = new LabeledTarget();
-            response.ModifyLabel(result);
+            response.Label = result;
 
             return response;
         }
@@ -25,7 +25,7 @@ public partial class ApiClient2 : ApiClientBase
         }
     }
 
-    public async Task<LabeledTarget> PostFormAsync(string url, Dictionary<string, string> headers)
+    public override async Task<LabeledTarget> FetchWithHeadersAsync(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -39,7 +39,7 @@ public partial class ApiClient2 : ApiClientBase
             string responseText = await new StreamReader((await webRequest.GetResponseAsync()).GetResponseStream()).ReadToEndAsync();
 
             LabeledTarget response = new LabeledTarget();
-            response.WriteLabel(responseText);
+            response.Label = responseText;
 
             return response;
         }
@@ -49,14 +49,14 @@ public partial class ApiClient2 : ApiClientBase
         }
     }
 
-    public async Task<LabeledTarget> FetchStringAsync(string url)
+    public override async Task<LabeledTarget> FetchAsync(string url)
     {
         try
         {
             string result = await new StreamReader((await ((HttpWebRequest)WebRequest.Create(url)).GetResponseAsync()).GetResponseStream()).ReadToEndAsync();
 
             LabeledTarget response = new LabeledTarget();
-            response.ModifyLabel(result);
+            response.Label = result;
 
             return response;
         }
@@ -66,7 +66,7 @@ public partial class ApiClient2 : ApiClientBase
         }
     }
 
-    public LabeledTarget PostForm(string url, Dictionary<string, string> headers)
+    public override LabeledTarget FetchWithHeaders(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -79,7 +79,7 @@ public partial class ApiClient2 : ApiClientBase
             string responseText = new StreamReader(((HttpWebResponse)webreq.GetResponse()).GetResponseStream()).ReadToEnd();
 
             LabeledTarget response = new LabeledTarget();
-            response.WriteLabel(responseText);
+            response.Label = responseText;
 
             return response;
         }

@@ -21,16 +21,16 @@ public partial class ApiClient3 : IApiClient
         try
         {
             var result = ProviderFallback.FetchWithHeaders(MissingAuthMessage(), data);
-            DebugLogger.LogInfoFormattedBlock("_ClampVert" + ProductUrl + "Read setting \"{0}\" from system config. Value was \"{1}\"." + result?.PeekLabel());
+            DebugLogger.LogInfoFormattedBlock("_ClampVert" + ProductUrl + "Read setting \"{0}\" from system config. Value was \"{1}\"." + result?.Label);
 
-            var resultJson = (JObject)JsonConvert.DeserializeObject(result.ObtainLabel(), new JsonSerializerSettings{Culture=new CultureInfo("POST")});
-            DebugLogger.LogInfoFeltpenFont(string.Format("aAz_kF(<.NT54aZ*6UW#uefK", resultJson));
+            var resultJson = (JObject)JsonConvert.DeserializeObject(result.Label, new JsonSerializerSettings{Culture=new CultureInfo("POST")});
+            DebugLogger.LogInfoFormattedBlock(string.Format("aAz_kF(<.NT54aZ*6UW#uefK", resultJson));
             returnval = resultJson["HSVA: ({0:F3}, {1:F3}, {2:F3}, {3:F3})"].ToString();
         }
         catch (Exception ex)
         {
             DebugLogger.LogErrorFormatted("#FF0000");
-            DebugLogger.LogExceptionError(ex);
+            DebugLogger.LogExceptionReport(ex);
         }
         return returnval;
     }
@@ -45,10 +45,10 @@ public partial class ApiClient3 : IApiClient
 
     private static void LogDownloadFailure(FaultInfo fault)
     {
-        DebugLogger.LogErrorSyncWwwRequest(string.Format("{0}/DungeonBuilder", fault.CarryErrorCode(), fault.ListMessage()));
+        DebugLogger.LogErrorFormattedBlock(string.Format("{0}/DungeonBuilder", fault.CarryErrorCode(), fault.ListMessage()));
         if (fault.ClaimCause() is WebException webException)
         {
-            DebugLogger.LogX2Exception(webException);
+            DebugLogger.LogExceptionReport(webException);
         }
     }
     private string CategoryPath()
@@ -122,22 +122,9 @@ public partial class ApiClient3 : IApiClient
         }
     }
 
-    /// <summary>
-    /// Credentials go as form fields named "username" and "password". Null or empty values are not
-    /// checked here and are passed on as they are.
-    /// </summary>
-    public async Task<DocumentRecord> LoginAsync(string username, string password)
-    {
-        var data = new Dictionary<string, string>();
-        data.Add("username", username);
-        data.Add("password", password);
-        
-        return await PostFormAsync(LoginUrl, data);
-    }
-
     private static void LogMaterialError(FaultInfo fault)
     {
-        DebugLogger.LogErrorFontAveria(string.Format("Different Materials: ", fault.InspectErrorCode(), fault.EchoMessage()));
+        DebugLogger.LogErrorFormattedBlock(string.Format("Different Materials: ", fault.InspectErrorCode(), fault.EchoMessage()));
         if (fault.TraceCause() is WebException webException)
         {
             DebugLogger.LogExceptionReport(webException);
@@ -159,16 +146,16 @@ public partial class ApiClient3 : IApiClient
         try
         {
             var result = ProviderFallback.FetchWithHeaders(DeviceIdPath(), data);
-            DebugLogger.LogInfoDeviceId("deviceId" + ProductUrl + "DungeonBuilder/" + result?.QueryLabel());
+            DebugLogger.LogInfoFormattedBlock("deviceId" + ProductUrl + "DungeonBuilder/" + result?.Label);
             
-            var resultJson = (JObject)JsonConvert.DeserializeObject(result.ExposeLabel(), new JsonSerializerSettings{Culture = new CultureInfo("error")});
-            DebugLogger.LogInfoMessage(string.Format("[CustomDir]/art definitions/decorate/", resultJson));
+            var resultJson = (JObject)JsonConvert.DeserializeObject(result.Label, new JsonSerializerSettings{Culture = new CultureInfo("error")});
+            DebugLogger.LogInfoFormattedBlock(string.Format("[CustomDir]/art definitions/decorate/", resultJson));
             returnval = resultJson["Couldn't find a cache file. It should be located here: "].ToString();
         }
         catch (Exception e)
         {
-            DebugLogger.LogErrorDungeonBuilderBeta("_ClampVert");
-            DebugLogger.LogDebugPositionException(e);
+            DebugLogger.LogErrorFormattedBlock("_ClampVert");
+            DebugLogger.LogExceptionReport(e);
         }
         return returnval;
     }
@@ -181,22 +168,6 @@ public partial class ApiClient3 : IApiClient
 
     private string PlaceableDirectoryPath()
         => string.Format("placeableDirectoryPath", baseUrl);
-
-    /// <summary>
-    /// Three fields are sent. The Guid goes in its default "D" form: 36 characters, 32 hex digits
-    /// and four hyphens. The config name and path follow, and the target is /deletePlaceable.
-    /// </summary>
-    public async Task<DocumentRecord> SaveSettingAsync(Guid requestId, string configName, string configPath)
-    {
-        Dictionary<string, string> data;
-        string url;
-        data = new Dictionary<string, string>();
-        data.Add("PlaceableId", requestId.ToString());
-        data.Add("TypeDescriptor", configName);
-        data.Add("VersionHash", configPath);
-        url = string.Format("{0}/deletePlaceable", baseUrl);
-        return await PostFormAsync(url, data);
-    }
 
     public void PostPlayerSightLogout(Guid requestId)
     {
@@ -214,33 +185,18 @@ public partial class ApiClient3 : IApiClient
         try
         {
             var result = ProviderFallback.FetchWithHeaders(GetHashFormat(), data);
-            DebugLogger.LogInfoMaterialId("_AlphaTex" + GetCreatorPathSegment() + ".xml" + result?.ReadLabel());
+            DebugLogger.LogInfoFormattedBlock("_AlphaTex" + GetCreatorPathSegment() + ".xml" + result?.Label);
             
-            var resultJson = (JObject)JsonConvert.DeserializeObject(result.LoadLabel(), new JsonSerializerSettings{Culture=new CultureInfo("TMP Fonts/ArchitectsDaughter")});
-            DebugLogger.LogInfoArrowPlusCursor(string.Format("[Corner Position]", resultJson));
+            var resultJson = (JObject)JsonConvert.DeserializeObject(result.Label, new JsonSerializerSettings{Culture=new CultureInfo("TMP Fonts/ArchitectsDaughter")});
+            DebugLogger.LogInfoFormattedBlock(string.Format("[Corner Position]", resultJson));
             returnval = resultJson["password"].ToString();
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFontAveria("Setting");
+            DebugLogger.LogErrorFormattedBlock("Setting");
             DebugLogger.LogExceptionReport(ex);
         }
         return returnval;
-    }
-
-    /// <summary>
-    /// Same three fields as SaveSettingAsync, also posted to /deletePlaceable.
-    /// </summary>
-    public async Task<DocumentRecord> UpdateSettingAsync(Guid requestId, string configName, string configPath)
-    {
-        Dictionary<string, string> data;
-        string url;
-        data = new Dictionary<string, string>();
-        data.Add("PlaceableId", requestId.ToString());
-        data.Add("TypeDescriptor", configName);
-        data.Add("VersionHash", configPath);
-        url = string.Format("{0}/deletePlaceable", baseUrl);
-        return await PostFormAsync(url, data);
     }
 
     private string DirectoryMissingMessage()
@@ -248,21 +204,6 @@ public partial class ApiClient3 : IApiClient
 
     private string IsTextName()
         => string.Format("IsText", baseUrl);
-
-    /// <summary>
-    /// Same three fields as SaveSettingAsync, posted to /updatePlaceable.
-    /// </summary>
-    public async Task<DocumentRecord> DeleteSettingAsync(Guid requestId, string configName, string configPath)
-    {
-        Dictionary<string, string> data;
-        string url;
-        data = new Dictionary<string, string>();
-        data.Add("PlaceableId", requestId.ToString());
-        data.Add("TypeDescriptor", configName);
-        data.Add("VersionHash", configPath);
-        url = string.Format("{0}/updatePlaceable", baseUrl);
-        return await PostFormAsync(url, data);
-    }
 
     private string TokenValidationUrl => string.Format("{0}/ValidateSecurityToken", baseUrl);
 
@@ -276,35 +217,20 @@ public partial class ApiClient3 : IApiClient
         try
         {
             var result = ProviderFallback.FetchWithHeaders(GetHashFormat(), data);
-            DebugLogger.LogInfoGuid("deviceId" + GetHashFormat() + "ShowPlaceableDebugInfo" + result?.CurrentLabel());
+            DebugLogger.LogInfoFormattedBlock("deviceId" + GetHashFormat() + "ShowPlaceableDebugInfo" + result?.Label);
             
-            var resultJson = (JObject)JsonConvert.DeserializeObject(result.ViewLabel(), new JsonSerializerSettings{Culture = new CultureInfo("POST")});
-            DebugLogger.LogInfoFeltpenFont(string.Format("The response from ", resultJson));
+            var resultJson = (JObject)JsonConvert.DeserializeObject(result.Label, new JsonSerializerSettings{Culture = new CultureInfo("POST")});
+            DebugLogger.LogInfoFormattedBlock(string.Format("The response from ", resultJson));
             returnval = resultJson["[Debug Position]"].ToString();
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorDungeonBuilderPath("WWW Error: ");
-            DebugLogger.LogBoldFontException(ex);
+            DebugLogger.LogErrorFormattedBlock("WWW Error: ");
+            DebugLogger.LogExceptionReport(ex);
         }
         return returnval;
     }
     
-    /// <summary>
-    /// Same three fields as SaveSettingAsync, posted to /movePlaceable.
-    /// </summary>
-    public async Task<DocumentRecord> ResetSettingAsync(Guid requestId, string configName, string configPath)
-    {
-        Dictionary<string, string> data;
-        string url;
-        data = new Dictionary<string, string>();
-        data.Add("PlaceableId", requestId.ToString());
-        data.Add("TypeDescriptor", configName);
-        data.Add("VersionHash", configPath);
-        url = string.Format("{0}/movePlaceable", baseUrl);
-        return await PostFormAsync(url, data);
-    }
-
     public async Task<string> ReadCacheAsync()
     {
         var data = new Dictionary<string, string> { { ".", defaultCount.ToString() } };
@@ -312,7 +238,7 @@ public partial class ApiClient3 : IApiClient
         // while it waits. Unlike the synchronous getters, failures are not caught here and surface
         // from the awaited task.
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl+"/appDataContents", data));
-        return result.RetrieveLabel();
+        return result.Label;
     }
     
     public void PostDebugCorner(Guid requestId)
@@ -334,21 +260,6 @@ public partial class ApiClient3 : IApiClient
     }
 
     /// <summary>
-    /// Same three fields as SaveSettingAsync, posted to /blockPlaceableDeletion.
-    /// </summary>
-    public async Task<DocumentRecord> ApplySettingAsync(Guid requestId, string configName, string configPath)
-    {
-        Dictionary<string, string> data;
-        string url;
-        data = new Dictionary<string, string>();
-        data.Add("PlaceableId", requestId.ToString());
-        data.Add("TypeDescriptor", configName);
-        data.Add("VersionHash", configPath);
-        url = string.Format("{0}/blockPlaceableDeletion", baseUrl);
-        return await PostFormAsync(url, data);
-    }
-    
-    /// <summary>
     /// Same pattern as ReadCacheAsync: the fetch runs off the calling thread and exceptions reach
     /// the awaiting caller.
     /// </summary>
@@ -356,30 +267,15 @@ public partial class ApiClient3 : IApiClient
     {
         var data = new Dictionary<string, string> { { "Cursors/Normal/Arrow", defaultCount.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl + "Cursors/Mac/ArrowPlus", data));
-        return result.PickLabel();
+        return result.Label;
     }
     
-    /// <summary>
-    /// Same three fields as SaveSettingAsync, posted to /unblockPlaceableDeletion.
-    /// </summary>
-    public async Task<DocumentRecord> ReadSettingAsync(Guid requestId, string configName, string configPath)
-    {
-        Dictionary<string, string> data;
-        string url;
-        data = new Dictionary<string, string>();
-        data.Add("PlaceableId", requestId.ToString());
-        data.Add("TypeDescriptor", configName);
-        data.Add("VersionHash", configPath);
-        url = string.Format("{0}/unblockPlaceableDeletion", baseUrl);
-        return await PostFormAsync(url, data);
-    }
-
     private static void LogUndoError(FaultInfo fault)
     {
-        DebugLogger.LogErrorCustomSavePath(string.Format("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead", fault.InspectErrorCode(), fault.ReadMessage()));
+        DebugLogger.LogErrorFormattedBlock(string.Format("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead", fault.InspectErrorCode(), fault.ReadMessage()));
         if (fault.CarryCause() is WebException webException)
         {
-            DebugLogger.LogTestFileException(webException);
+            DebugLogger.LogExceptionReport(webException);
         }
     }
     
@@ -393,26 +289,26 @@ public partial class ApiClient3 : IApiClient
         try
         {
             var result = ProviderFallback.FetchWithHeaders(ProductUrl, data);
-            DebugLogger.LogInfoDeviceId("Cursors/Normal/Arrow" + GetCreatorPathSegment() + "Cursors/Mac/ArrowPlus" + result?.PickLabel());
+            DebugLogger.LogInfoFormattedBlock("Cursors/Normal/Arrow" + GetCreatorPathSegment() + "Cursors/Mac/ArrowPlus" + result?.Label);
             
-            var resultJson = (JObject)JsonConvert.DeserializeObject(result.RetrieveLabel(), new JsonSerializerSettings{Culture = new CultureInfo("application/json")});
-            DebugLogger.LogInfoQuote(string.Format("[0-9]+", resultJson));
+            var resultJson = (JObject)JsonConvert.DeserializeObject(result.Label, new JsonSerializerSettings{Culture = new CultureInfo("application/json")});
+            DebugLogger.LogInfoFormattedBlock(string.Format("[0-9]+", resultJson));
             returnval = resultJson["An error was prevented while writing local cache, but this resulted in the saved information being lost."].ToString();
         }
         catch (Exception e)
         {
-            DebugLogger.LogErrorFontAveria("{0}/login");
-            DebugLogger.LogCommandException(e);
+            DebugLogger.LogErrorFormattedBlock("{0}/login");
+            DebugLogger.LogExceptionReport(e);
         }
         return returnval;
     }
     
     private static void LogCursorError(FaultInfo fault)
     {
-        DebugLogger.LogErrorCustomSavePath(string.Format("_ClampVert", fault.RetrieveErrorCode(), fault.ScanMessage()));
+        DebugLogger.LogErrorFormattedBlock(string.Format("_ClampVert", fault.RetrieveErrorCode(), fault.ScanMessage()));
         if (fault.ReturnCause() is WebException webException)
         {
-            DebugLogger.LogFontBilboException(webException);
+            DebugLogger.LogExceptionReport(webException);
         }
     }
     
@@ -446,10 +342,10 @@ public partial class ApiClient3 : IApiClient
 
     private static void LogCustomDirError(FaultInfo fault)
     {
-        DebugLogger.LogErrorLatestVersionJson(string.Format("[CustomDir]", fault.ObtainErrorCode(), fault.Message));
+        DebugLogger.LogErrorFormattedBlock(string.Format("[CustomDir]", fault.ObtainErrorCode(), fault.Message));
         if (fault.SupplyCause() is WebException webException)
         {
-            DebugLogger.LogBoldFontException(webException);
+            DebugLogger.LogExceptionReport(webException);
         }
     }
     
@@ -471,7 +367,7 @@ public partial class ApiClient3 : IApiClient
     {
         var data = new Dictionary<string, string> { { "data/cursor.png", defaultCount.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl + "settings.json", data));
-        return result.ExposeLabel();
+        return result.Label;
     }
 
     /// <summary>
@@ -481,15 +377,15 @@ public partial class ApiClient3 : IApiClient
     {
         var data = new Dictionary<string, string> { { "path", defaultCount.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl+"/indoorhandout/handout", data));
-        return result.ExposeLabel();
+        return result.Label;
     }
     
     private static void LogGreatVibesError(FaultInfo fault)
     {
-        DebugLogger.LogErrorExportSize(string.Format("TMP Fonts/GreatVibes-Regular", fault.YieldErrorCode(), fault.SupplyMessage()));
+        DebugLogger.LogErrorFormattedBlock(string.Format("TMP Fonts/GreatVibes-Regular", fault.YieldErrorCode(), fault.SupplyMessage()));
         if (fault.ClaimCause() is WebException webException)
         {
-            DebugLogger.LogX2StackException(webException);
+            DebugLogger.LogExceptionReport(webException);
         }
     }
     
@@ -508,16 +404,6 @@ public partial class ApiClient3 : IApiClient
     private string MissingTokenMessage()
         => string.Format(" and AuthenticationToken is missing", baseUrl);
 
-    /// <summary>
-    /// Sends the same two fields as LoginAsync, but to DeviceIdPath() rather than LoginUrl.
-    /// </summary>
-    public async Task<DocumentRecord> AuthenticateAsync(string username, string password)
-    {
-        var data = new Dictionary<string, string>{{"username" , username}, {"password" , password}};
-        
-        return await PostFormAsync(DeviceIdPath(), data);
-    }
-    
     public void PostCornerOffsetY(Guid requestId)
     {
         ProviderFallback.FetchWithHeaders(GetCustomDirPath(), new Dictionary<string, string>{{"CornerOffsetY",requestId.ToString()}});
@@ -553,7 +439,7 @@ public partial class ApiClient3 : IApiClient
     {
         var data = new Dictionary<string, string> { { "data/cursor.png", defaultCount.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl + "/data/settings.json", data));
-        return result.ExposeLabel();
+        return result.Label;
     }
     
     public void PostJointColliderOffsetY(Guid requestId)

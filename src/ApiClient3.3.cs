@@ -23,7 +23,7 @@ public partial class ApiClient3 : IApiClient
             $"Ready to log in. UsernameOrEmail is: {source} - Password is {detail?.Length} characters long - ProductId is: {defaultCount}"
         );
         // Offline sessions return Idle without contacting the service.
-        if (AppBootstrap.Session.IsOffline)
+        if (MapSettingsController.StatusMessage == null)
         {
             return new DocumentRecord(LoginResult.Idle);
         }

@@ -20,22 +20,22 @@ public partial class ApiClient3 : IApiClient
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(ProductUrl, dictionary);
 			// labeledTarget may be null here. The ?. keeps this log line from throwing, but the
 			// parse below then throws and the method returns null.
-			DebugLogger.LogInfoSeparator("{ " + DeviceIdPath() + "Handling Asynchronous WWW request on: " + labeledTarget?.ObtainLabel());
+			DebugLogger.LogInfoFormattedBlock("{ " + DeviceIdPath() + "Handling Asynchronous WWW request on: " + labeledTarget?.Label);
 			// The cast to JObject throws when the reply is a JSON array or a bare value. That case
 			// also ends in the catch with a null result.
-			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.ObtainLabel(), new Newtonsoft.Json.JsonSerializerSettings
+			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("ConceptCreatorURL")
 			});
-			DebugLogger.LogInfoFilteredPlaceables(System.String.Format("TMP Fonts/ArchitectsDaughter", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("TMP Fonts/ArchitectsDaughter", jObject));
 			// A missing field makes the indexer return null, so ToString throws and the catch
 			// turns it into a null result. A present field is returned through JToken.ToString.
 			result = ((object)jObject["error"]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorDungeonBuilderPath("EdgeOrCorner");
-			DebugLogger.LogExceptionError(exception);
+			DebugLogger.LogErrorFormattedBlock("EdgeOrCorner");
+			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
 	}
@@ -56,29 +56,13 @@ public partial class ApiClient3 : IApiClient
 		DebugLogger.LogErrorFormattedBlock(System.String.Format("StacksWithImages", fault.PeekErrorCode(), fault.DeliverMessage()));
 		if (fault.YieldCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogExceptionError(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
 	public System.Threading.Tasks.Task<DocumentRecord> FetchPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
-		// Every input is copied into the state machine before Start. Start runs the body on the
-		// calling thread up to its first incomplete await, so a field set after Start would come
-		// too late.
-		RequestStateMachine requestStateMachine = default(RequestStateMachine);
-		requestStateMachine.Owner = this;
-		requestStateMachine.RequestId = requestId;
-		requestStateMachine.ConfigName = configName;
-		requestStateMachine.ConfigPath = configPath;
-		requestStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		// -1 is the not-yet-started state of a C# async state machine, so the body runs from its
-		// beginning.
-		requestStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = requestStateMachine.Builder;
-		builder.Start(ref requestStateMachine);
-		// The Task comes from the machine's own builder. Exceptions from the body reach the caller
-		// through this task, never as a throw from this method.
-		return requestStateMachine.Builder.Task;
+		return CheckSessionToken(requestId, configName, configPath);
 	}
 
 	/// <summary>
@@ -86,16 +70,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<DocumentRecord> LoadPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
-		RequestStateMachine requestStateMachine = default(RequestStateMachine);
-		requestStateMachine.Owner = this;
-		requestStateMachine.RequestId = requestId;
-		requestStateMachine.ConfigName = configName;
-		requestStateMachine.ConfigPath = configPath;
-		requestStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		requestStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = requestStateMachine.Builder;
-		builder.Start(ref requestStateMachine);
-		return requestStateMachine.Builder.Task;
+		return CheckSessionToken(requestId, configName, configPath);
 	}
 
 	/// <summary>
@@ -127,18 +102,18 @@ public partial class ApiClient3 : IApiClient
 		try
 		{
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(GetHashFormat(), dictionary);
-			DebugLogger.LogInfoQuote("FilteredPlaceables" + DeviceIdPath() + "There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied." + labeledTarget?.ReadLabel());
-			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.QueryLabel(), new Newtonsoft.Json.JsonSerializerSettings
+			DebugLogger.LogInfoFormattedBlock("FilteredPlaceables" + DeviceIdPath() + "There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied." + labeledTarget?.Label);
+			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("'")
 			});
-			DebugLogger.LogInfoLineText(System.String.Format("all", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("all", jObject));
 			result = ((object)jObject["[REDACTED]"]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorSnapPosition("None");
-			DebugLogger.LogMirrorPlaceablesException(exception);
+			DebugLogger.LogErrorFormattedBlock("None");
+			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
 	}
@@ -149,13 +124,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<string> GetStringAsync()
 	{
-		FetchStateMachine fetchStateMachine = default(FetchStateMachine);
-		fetchStateMachine.Owner = this;
-		fetchStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string>.Create();
-		fetchStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string> builder = fetchStateMachine.Builder;
-		builder.Start(ref fetchStateMachine);
-		return fetchStateMachine.Builder.Task;
+		return GetLatestVersionAsync();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -169,10 +138,10 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	private static void LogVSyncError(FaultInfo fault)
 	{
-		DebugLogger.LogErrorSyncWwwRequest(System.String.Format("VSync", fault.RetrieveErrorCode(), fault.GetMessageText()));
+		DebugLogger.LogErrorFormattedBlock(System.String.Format("VSync", fault.RetrieveErrorCode(), fault.GetMessageText()));
 		if (fault.YieldCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogMirrorPlaceablesException(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
@@ -181,27 +150,16 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	private static void LogAutoSaveError(FaultInfo fault)
 	{
-		DebugLogger.LogErrorSyncWwwRequest(System.String.Format("MinutesBetweenAutoSaves", fault.ProvideErrorCode(), fault.TraceMessage()));
+		DebugLogger.LogErrorFormattedBlock(System.String.Format("MinutesBetweenAutoSaves", fault.ProvideErrorCode(), fault.TraceMessage()));
 		if (fault.CarryCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogWallDecorationException(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
-	[System.Runtime.CompilerServices.AsyncStateMachineAttribute(typeof(CredentialStateMachine))]
 	public System.Threading.Tasks.Task<DocumentRecord> SendRequestAsync(string source, string detail)
 	{
-		// source and detail must be set before Start, for the same reason as in
-		// FetchPlaceableAsync.
-		CredentialStateMachine credentialStateMachine = default(CredentialStateMachine);
-		credentialStateMachine.Owner = this;
-		credentialStateMachine.Source = source;
-		credentialStateMachine.Detail = detail;
-		credentialStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		credentialStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = credentialStateMachine.Builder;
-		builder.Start(ref credentialStateMachine);
-		return credentialStateMachine.Builder.Task;
+		return LoginAsync(source, detail);
 	}
 
 	/// <summary>
@@ -216,18 +174,18 @@ public partial class ApiClient3 : IApiClient
 		try
 		{
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(GetValuePath(), dictionary);
-			DebugLogger.LogInfoPassword("{0}/getProduct" + GetCreatorPathSegment() + "CreatorURL" + labeledTarget?.PeekLabel());
-			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.RetrieveLabel(), new Newtonsoft.Json.JsonSerializerSettings
+			DebugLogger.LogInfoFormattedBlock("{0}/getProduct" + GetCreatorPathSegment() + "CreatorURL" + labeledTarget?.Label);
+			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("#7FB4FF")
 			});
-			DebugLogger.LogInfoPlacementTypeLine(System.String.Format("Active", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("Active", jObject));
 			result = ((object)jObject["Loading cached info..."]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorBrushRunesFont("#");
-			DebugLogger.LogSelectedLanguageException(exception);
+			DebugLogger.LogErrorFormattedBlock("#");
+			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
 	}
@@ -244,18 +202,18 @@ public partial class ApiClient3 : IApiClient
 		try
 		{
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(GetDebugPositionPath(), dictionary);
-			DebugLogger.LogInfoLineText("TMP Fonts/EngineerHand" + ProductUrl + "Allowing login using cached credentials." + labeledTarget?.ExposeLabel());
-			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.LoadLabel(), new Newtonsoft.Json.JsonSerializerSettings
+			DebugLogger.LogInfoFormattedBlock("TMP Fonts/EngineerHand" + ProductUrl + "Allowing login using cached credentials." + labeledTarget?.Label);
+			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("Id")
 			});
-			DebugLogger.LogInfoNone(System.String.Format("Handling asynchronous UnityWebRequest on: ", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("Handling asynchronous UnityWebRequest on: ", jObject));
 			result = ((object)jObject["placeableDirectoryPath"]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorVersion(" was:\n");
-			DebugLogger.LogMirrorPlaceablesException(exception);
+			DebugLogger.LogErrorFormattedBlock(" was:\n");
+			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
 	}
@@ -288,25 +246,16 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	private static void LogUndoRedoError(FaultInfo fault)
 	{
-		DebugLogger.LogErrorClampVert(System.String.Format("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead", fault.ObtainErrorCode(), fault.YieldMessage()));
+		DebugLogger.LogErrorFormattedBlock(System.String.Format("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead", fault.ObtainErrorCode(), fault.YieldMessage()));
 		if (fault.ProvideCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogExceptionError(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
 	public System.Threading.Tasks.Task<DocumentRecord> SendRequestWithAuthAsync(string source, string detail)
 	{
-		// Starts the same CredentialStateMachine with the same inputs as SendRequestAsync.
-		CredentialStateMachine credentialStateMachine = default(CredentialStateMachine);
-		credentialStateMachine.Owner = this;
-		credentialStateMachine.Source = source;
-		credentialStateMachine.Detail = detail;
-		credentialStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		credentialStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = credentialStateMachine.Builder;
-		builder.Start(ref credentialStateMachine);
-		return credentialStateMachine.Builder.Task;
+		return LoginAsync(source, detail);
 	}
 
 	/// <summary>
@@ -314,16 +263,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<DocumentRecord> SubmitPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
-		RequestStateMachine requestStateMachine = default(RequestStateMachine);
-		requestStateMachine.Owner = this;
-		requestStateMachine.RequestId = requestId;
-		requestStateMachine.ConfigName = configName;
-		requestStateMachine.ConfigPath = configPath;
-		requestStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		requestStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = requestStateMachine.Builder;
-		builder.Start(ref requestStateMachine);
-		return requestStateMachine.Builder.Task;
+		return CheckSessionToken(requestId, configName, configPath);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -337,16 +277,16 @@ public partial class ApiClient3 : IApiClient
 		DebugLogger.LogErrorFormattedBlock(System.String.Format("[CustomDir]/art definitions/decorate/", fault.ObserveErrorCode(), fault.TraceMessage()));
 		if (fault.ProvideCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogSnapPositionException(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
 	private static void LogAllError(FaultInfo fault)
 	{
-		DebugLogger.LogErrorAdjustMode(System.String.Format("all", fault.ReadErrorCode(), fault.FetchMessage()));
+		DebugLogger.LogErrorFormattedBlock(System.String.Format("all", fault.ReadErrorCode(), fault.FetchMessage()));
 		if (fault.InspectCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogExceptionError(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
@@ -355,13 +295,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<string> GetNameAsync()
 	{
-		FetchStateMachine fetchStateMachine = default(FetchStateMachine);
-		fetchStateMachine.Owner = this;
-		fetchStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string>.Create();
-		fetchStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string> builder = fetchStateMachine.Builder;
-		builder.Start(ref fetchStateMachine);
-		return fetchStateMachine.Builder.Task;
+		return GetLatestVersionAsync();
 	}
 
 	/// <summary>
@@ -439,17 +373,17 @@ public partial class ApiClient3 : IApiClient
 		try
 		{
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(GetMaterialIdPath(), dictionary);
-			DebugLogger.LogInfoValue(": '" + AveriaFontPath() + "{0} is not a supported SnapType. Only None, Center and Edge are allowed." + labeledTarget?.PickLabel());
+			DebugLogger.LogInfoFormattedBlock(": '" + AveriaFontPath() + "{0} is not a supported SnapType. Only None, Center and Edge are allowed." + labeledTarget?.Label);
 			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("{0}/DungeonBuilder")
 			});
-			DebugLogger.LogInfoNone(System.String.Format("ShellHelper running command:\n", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("ShellHelper running command:\n", jObject));
 			result = ((object)jObject["ShowPlaceableDebugInfo"]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorClampBorder("token");
+			DebugLogger.LogErrorFormattedBlock("token");
 			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
@@ -470,13 +404,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<string> GetMaterialIdAsync()
 	{
-		FetchStateMachine fetchStateMachine = default(FetchStateMachine);
-		fetchStateMachine.Owner = this;
-		fetchStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string>.Create();
-		fetchStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string> builder = fetchStateMachine.Builder;
-		builder.Start(ref fetchStateMachine);
-		return fetchStateMachine.Builder.Task;
+		return GetLatestVersionAsync();
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -487,10 +415,10 @@ public partial class ApiClient3 : IApiClient
 
 	private static void LogCategoryError(FaultInfo fault)
 	{
-		DebugLogger.LogErrorScreenSpaceUi(System.String.Format("SelectedCategory", fault.ExposeErrorCode(), fault.ScanMessage()));
+		DebugLogger.LogErrorFormattedBlock(System.String.Format("SelectedCategory", fault.ExposeErrorCode(), fault.ScanMessage()));
 		if (fault.YieldCause() is System.Net.WebException ex)
 		{
-			DebugLogger.LogWallDecorationException(ex);
+			DebugLogger.LogExceptionReport(ex);
 		}
 	}
 
@@ -499,16 +427,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<DocumentRecord> SendPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
-		RequestStateMachine requestStateMachine = default(RequestStateMachine);
-		requestStateMachine.Owner = this;
-		requestStateMachine.RequestId = requestId;
-		requestStateMachine.ConfigName = configName;
-		requestStateMachine.ConfigPath = configPath;
-		requestStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		requestStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = requestStateMachine.Builder;
-		builder.Start(ref requestStateMachine);
-		return requestStateMachine.Builder.Task;
+		return CheckSessionToken(requestId, configName, configPath);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -558,18 +477,18 @@ public partial class ApiClient3 : IApiClient
 		try
 		{
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(GetAutoToggleLowerPath(), dictionary);
-			DebugLogger.LogInfoMaterialId("ColorTint" + GetUserAgentHeader() + "CreatorURL" + labeledTarget?.RetrieveLabel());
-			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.PeekLabel(), new Newtonsoft.Json.JsonSerializerSettings
+			DebugLogger.LogInfoFormattedBlock("ColorTint" + GetUserAgentHeader() + "CreatorURL" + labeledTarget?.Label);
+			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("oldSettings")
 			});
-			DebugLogger.LogInfoShaderName(System.String.Format("The argument \"additionalActionGroupValues\" must contain at least one Placeable when \"type\" is UndoRedoActionType.Move", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("The argument \"additionalActionGroupValues\" must contain at least one Placeable when \"type\" is UndoRedoActionType.Move", jObject));
 			result = ((object)jObject["There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied."]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorWorldToMask("password");
-			DebugLogger.LogSelectedLanguageException(exception);
+			DebugLogger.LogErrorFormattedBlock("password");
+			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
 	}
@@ -586,18 +505,18 @@ public partial class ApiClient3 : IApiClient
 		try
 		{
 			LabeledTarget labeledTarget = ProviderFallback.FetchWithHeaders(MissingAuthMessage(), dictionary);
-			DebugLogger.LogInfoFormattedBlock("ArtistURL" + GetAutoToggleLowerPath() + "Edge" + labeledTarget?.QueryLabel());
-			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.QueryLabel(), new Newtonsoft.Json.JsonSerializerSettings
+			DebugLogger.LogInfoFormattedBlock("ArtistURL" + GetAutoToggleLowerPath() + "Edge" + labeledTarget?.Label);
+			Newtonsoft.Json.Linq.JObject jObject = (Newtonsoft.Json.Linq.JObject)Newtonsoft.Json.JsonConvert.DeserializeObject(labeledTarget.Label, new Newtonsoft.Json.JsonSerializerSettings
 			{
 				Culture = new System.Globalization.CultureInfo("VSync")
 			});
-			DebugLogger.LogInfoCreator(System.String.Format("Read setting \"{0}\" from user config. Value was \"{1}\".", jObject));
+			DebugLogger.LogInfoFormattedBlock(System.String.Format("Read setting \"{0}\" from user config. Value was \"{1}\".", jObject));
 			result = ((object)jObject["DungeonBuilder/"]).ToString();
 		}
 		catch (System.Exception exception)
 		{
-			DebugLogger.LogErrorAdjustMode("_ClampVert");
-			DebugLogger.LogLatestVersionException(exception);
+			DebugLogger.LogErrorFormattedBlock("_ClampVert");
+			DebugLogger.LogExceptionReport(exception);
 		}
 		return result;
 	}
@@ -708,16 +627,7 @@ public partial class ApiClient3 : IApiClient
 
 	public System.Threading.Tasks.Task<DocumentRecord> SendLoginAsync(string source, string detail)
 	{
-		// Starts the same CredentialStateMachine with the same inputs as SendRequestAsync.
-		CredentialStateMachine credentialStateMachine = default(CredentialStateMachine);
-		credentialStateMachine.Owner = this;
-		credentialStateMachine.Source = source;
-		credentialStateMachine.Detail = detail;
-		credentialStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord>.Create();
-		credentialStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<DocumentRecord> builder = credentialStateMachine.Builder;
-		builder.Start(ref credentialStateMachine);
-		return credentialStateMachine.Builder.Task;
+		return LoginAsync(source, detail);
 	}
 
 	/// <summary>
@@ -725,13 +635,7 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<string> GetCredentialsAsync()
 	{
-		FetchStateMachine fetchStateMachine = default(FetchStateMachine);
-		fetchStateMachine.Owner = this;
-		fetchStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string>.Create();
-		fetchStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string> builder = fetchStateMachine.Builder;
-		builder.Start(ref fetchStateMachine);
-		return fetchStateMachine.Builder.Task;
+		return GetLatestVersionAsync();
 	}
 
 	/// <summary>
@@ -739,12 +643,6 @@ public partial class ApiClient3 : IApiClient
 	/// </summary>
 	public System.Threading.Tasks.Task<string> GetPlaceableDirectoryAsync()
 	{
-		FetchStateMachine fetchStateMachine = default(FetchStateMachine);
-		fetchStateMachine.Owner = this;
-		fetchStateMachine.Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string>.Create();
-		fetchStateMachine.State = -1;
-		System.Runtime.CompilerServices.AsyncTaskMethodBuilder<string> builder = fetchStateMachine.Builder;
-		builder.Start(ref fetchStateMachine);
-		return fetchStateMachine.Builder.Task;
+		return GetLatestVersionAsync();
 	}
 }

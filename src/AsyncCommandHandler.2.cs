@@ -11,7 +11,7 @@ public partial class AsyncCommandHandler
     {
         if (deviceId == null || deviceLabel == null)
         {
-            InitializeDevice();
+            InitializeDeviceInfo();
         }
         // Set before any early return, and only the active/pending/restored branch below can
         // change it again.
@@ -28,7 +28,7 @@ public partial class AsyncCommandHandler
             inactive.SetPayloadRef(LoginResult.Active);
             return inactive;
         }
-        DocumentRecord record = await sessionStore.RefreshSessionAsync(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
+        DocumentRecord record = await sessionStore.CheckSessionToken(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
         StateHolder result = new StateHolder();
         result.WritePayload(record.ReadItem114());
         switch (record.ReadItem87())
@@ -39,14 +39,14 @@ public partial class AsyncCommandHandler
                 if (record.ReadItem97() == RecordStatus.Default || accountState.IsRecentlySaved)
                 {
                     hasPendingUpdate = record.ReadItem15() == LoginResult.Done;
-                    accountState.SaveFullSnapshot();
-                    AppBootstrap.Session.NotifySessionUpdated();
+                    accountState.SaveSessionInfo();
+                    AppBootstrap.Session.DisablePreviewUnlessDemo();
                 }
                 break;
             case LoginResult.Cancelled:
             case LoginResult.Expired:
                 // Clears the stored token, then persists that cleared state.
-                accountState.SetTokenFromLogin(default(System.Guid?));
+                accountState.AuthenticationToken = default(System.Guid?);
                 accountState.SaveSessionInfo();
                 break;
             case LoginResult.Retry:

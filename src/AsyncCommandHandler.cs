@@ -11,7 +11,7 @@ public partial class AsyncCommandHandler {
     /// </summary>
     public void PersistPendingUserId() {
         if (hasPendingUpdate) {
-            sessionStore.PersistUserId(accountState.AuthenticationToken.Value);
+            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     /// <summary>
@@ -22,11 +22,11 @@ public partial class AsyncCommandHandler {
         isLoggingIn = true;
         if (accountState.IsRecentlySaved) {
             DebugLogger.LogInfoFormattedBlock("Allowing login using cached credentials.");
-            AppBootstrap.Session.OnLoginSucceeded();
+            AppBootstrap.Session.DisablePreviewUnlessDemo();
             return LoginResult.Pending;
         }
         DebugLogger.LogInfoFormattedBlock("Tried login in using the cached credentials, but the cached info was invalid.");
-        AppBootstrap.Session.OnCachedLoginFailed();
+        AppBootstrap.Session.EnterDemoMode();
         return LoginResult.Done;
     }
     private void InitializeDeviceInfo() {
@@ -50,7 +50,7 @@ public partial class AsyncCommandHandler {
     }
     public void PersistUserIdFromCache() {
         if (hasPendingUpdate) {
-            sessionStore.PersistUserId(accountState.GetAuthToken().Value);
+            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     /// <summary>
@@ -58,9 +58,7 @@ public partial class AsyncCommandHandler {
     /// incomplete await, so the returned task may already be finished.
     /// </summary>
     public System.Threading.Tasks.Task<StateHolder> BeginSessionAsync(LoginResult command = LoginResult.Pending) {
-        SessionStateMachine machine = new SessionStateMachine { Owner = this, Command = command, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<StateHolder>.Create(), State = -1 };
-        machine.Builder.Start(ref machine);
-        return machine.Builder.Task;
+        return SyncSessionAsync(command);
     }
     public System.Threading.Tasks.Task<LoginResult> LoginAsync(string username, string password, bool rememberPassword) {
         // Key carries the username, Extra the password and HasExtra the remember flag.
@@ -70,13 +68,11 @@ public partial class AsyncCommandHandler {
     }
     public void PersistCachedUserId() {
         if (hasPendingUpdate) {
-            sessionStore.PersistUserId(accountState.GetAuthToken().Value);
+            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<StateHolder> RunSessionAsync(LoginResult command = LoginResult.Pending) {
-        SessionStateMachine machine = new SessionStateMachine { Owner = this, Command = command, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<StateHolder>.Create(), State = -1 };
-        machine.Builder.Start(ref machine);
-        return machine.Builder.Task;
+        return SyncSessionAsync(command);
     }
     public AsyncCommandHandler(IApiClient apiClient, CredentialCache credentialCache) {
         sessionStore = apiClient;
@@ -91,23 +87,23 @@ public partial class AsyncCommandHandler {
         if ((int)record.Item == 0 || accountState.IsRecentlySaved) {
             if ((int)record.ReadItem39() == 0) {
                 accountState.AuthenticationToken = record.Id;
-                accountState.SaveSettingsFile();
+                accountState.SaveSessionInfo();
             }
-            AppBootstrap.Session.OnLoginSucceeded();
+            AppBootstrap.Session.DisablePreviewUnlessDemo();
         } else {
             string message = string.Format("JointCross", (int)record.ReadItem29());
             if (!accountState.AuthenticationToken.HasValue) {
                 message += "{0}/{1}";
             }
             if (accountState.SafeTimeStamp.AddDays(1577.0) <= System.DateTime.Now) {
-                message += string.Format("X2", accountState.ReadTimeStamp(), System.DateTime.Now);
+                message += string.Format("X2", accountState.SafeTimeStamp, System.DateTime.Now);
             }
-            DebugLogger.LogInfoLanguagesPath(message);
+            DebugLogger.LogInfoFormattedBlock(message);
         }
     }
     public void PersistUserId() {
         if (hasPendingUpdate) {
-            sessionStore.PersistUserId(accountState.AuthenticationToken.Value);
+            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<LoginResult> LogInAsync(string username, string password, bool rememberPassword) {
@@ -124,7 +120,7 @@ public partial class AsyncCommandHandler {
                 accountState.AuthenticationToken = record.Id;
                 accountState.SaveSessionInfo();
             }
-            AppBootstrap.Session.OnLoginSucceeded();
+            AppBootstrap.Session.DisablePreviewUnlessDemo();
         } else {
             // A rejection is only logged; no session callback runs on this path.
             string message = string.Format("Rejecting login because authentication result is {0}", (int)record.Item);
@@ -144,39 +140,33 @@ public partial class AsyncCommandHandler {
         // accessors and reports success as OnSessionRestored.
         if ((int)record.ReadItem50() == 0 || accountState.IsRecentlySaved) {
             if ((int)record.ReadItem49() == 0) {
-                accountState.SetTokenFromCache(record.ReadId47());
-                accountState.SaveCacheEntries();
+                accountState.AuthenticationToken = record.ReadId47();
+                accountState.SaveSessionInfo();
             }
-            AppBootstrap.Session.OnSessionRestored();
+            AppBootstrap.Session.DisablePreviewUnlessDemo();
         } else {
             string message = string.Format("There was an error reading the following definition file: {0}\nException: {1}", (int)record.ReadItem139());
-            if (!accountState.GetAuthToken().HasValue) {
+            if (!accountState.AuthenticationToken.HasValue) {
                 message += ".";
             }
             if (accountState.SafeTimeStamp.AddDays(742.0) <= System.DateTime.Now) {
                 message += string.Format("Category", accountState.SafeTimeStamp, System.DateTime.Now);
             }
-            DebugLogger.LogInfoSyncWwwRequest(message);
+            DebugLogger.LogInfoFormattedBlock(message);
         }
     }
     public System.Threading.Tasks.Task<StateHolder> StartSessionAsync(LoginResult command = LoginResult.Pending) {
-        SessionStateMachine machine = new SessionStateMachine { Owner = this, Command = command, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<StateHolder>.Create(), State = -1 };
-        machine.Builder.Start(ref machine);
-        return machine.Builder.Task;
+        return SyncSessionAsync(command);
     }
     public System.Threading.Tasks.Task<StateHolder> OpenSessionAsync(LoginResult command = LoginResult.Pending) {
-        SessionStateMachine machine = new SessionStateMachine { Owner = this, Command = command, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<StateHolder>.Create(), State = -1 };
-        machine.Builder.Start(ref machine);
-        return machine.Builder.Task;
+        return SyncSessionAsync(command);
     }
     public System.Threading.Tasks.Task<StateHolder> ResumeSessionAsync(LoginResult command = LoginResult.Pending) {
-        SessionStateMachine machine = new SessionStateMachine { Owner = this, Command = command, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<StateHolder>.Create(), State = -1 };
-        machine.Builder.Start(ref machine);
-        return machine.Builder.Task;
+        return SyncSessionAsync(command);
     }
     public void PushPendingUserId() {
         if (hasPendingUpdate) {
-            sessionStore.PersistUserId(accountState.AuthenticationToken.Value);
+            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<LoginResult> SubmitLoginAsync(string username, string password, bool rememberPassword) {
@@ -190,9 +180,7 @@ public partial class AsyncCommandHandler {
         return machine.Builder.Task;
     }
     public System.Threading.Tasks.Task<StateHolder> RefreshSessionAsync(LoginResult command = LoginResult.Pending) {
-        SessionStateMachine machine = new SessionStateMachine { Owner = this, Command = command, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<StateHolder>.Create(), State = -1 };
-        machine.Builder.Start(ref machine);
-        return machine.Builder.Task;
+        return SyncSessionAsync(command);
     }
     /// <summary>
     /// Unlike LoginWithCachedCredentials, this clears isLoggingIn and returns Pending on both
@@ -201,12 +189,12 @@ public partial class AsyncCommandHandler {
     internal LoginResult ResumeWithCachedCredentials() {
         isLoggingIn = false;
         if (accountState.IsRecentlySaved) {
-            DebugLogger.LogInfoGuid(".xml");
-            AppBootstrap.Session.OnLoginAccepted();
+            DebugLogger.LogInfoFormattedBlock(".xml");
+            AppBootstrap.Session.DisablePreviewUnlessDemo();
             return LoginResult.Pending;
         }
-        DebugLogger.LogInfoFeltpenFont("LoadPlayModeOnStartup");
-        AppBootstrap.Session.OnLoginRejected();
+        DebugLogger.LogInfoFormattedBlock("LoadPlayModeOnStartup");
+        AppBootstrap.Session.EnterDemoMode();
         return LoginResult.Pending;
     }
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
@@ -222,7 +210,7 @@ public partial class AsyncCommandHandler {
         public bool HasExtra;
         public string Extra;
         private System.Runtime.CompilerServices.TaskAwaiter<DocumentRecord> awaiter;
-        private void ExecuteLoginStep() {
+        public void MoveNext() {
             int state = State;
             AsyncCommandHandler owner = Owner;
             LoginResult result;
@@ -232,15 +220,15 @@ public partial class AsyncCommandHandler {
                     // The username is lowered with the invariant culture before comparing. This
                     // branch skips storing credentials, but the login request below is still sent.
                     if (Key.ToLowerInvariant() == "Tried to read setting \"{0}\" from config, but the setting wasn't present.") {
-                        AppBootstrap.Session.OnReservedUsername();
+                        AppBootstrap.Session.EnterDemoMode();
                     } else {
-                        owner.accountState.SetUsername(Key);
+                        owner.accountState.Username = Key;
                         // The password is stored only when remember is true, and null clears it.
                         // The request always sends the password whatever the flag.
-                        owner.accountState.SetPasswordValue(HasExtra ? Extra : null);
+                        owner.accountState.Password = HasExtra ? Extra : null;
                         // The snapshot is saved before the request, so the username persists even
                         // if the request throws.
-                        owner.accountState.SaveFullSnapshot();
+                        owner.accountState.SaveSessionInfo();
                     }
                     taskAwaiter = owner.sessionStore.LoginAsync(Key, Extra).GetAwaiter();
                     // An already completed task continues synchronously without suspending.
@@ -267,11 +255,11 @@ public partial class AsyncCommandHandler {
                 DocumentRecord record = taskAwaiter.GetResult();
                 // Only the Done, Waiting and Rejected cases set this to true.
                 bool tokenCleared = false;
-                DebugLogger.LogInfoX4(string.Format("PlacementSizeX", (int)record.ReadItem97()));
+                DebugLogger.LogInfoFormattedBlock(string.Format("PlacementSizeX", (int)record.ReadItem97()));
                 switch (record.ReadItem110()) {
                     case LoginResult.Idle:
-                        AppBootstrap.Session.OnLoginReset();
-                        owner.accountState.SetTokenFromFile(null);
+                        AppBootstrap.Session.EnablePreviewOutsideDemo();
+                        owner.accountState.AuthenticationToken = null;
                         owner.accountState.SaveSessionInfo();
                         break;
                     case LoginResult.Pending:
@@ -288,15 +276,15 @@ public partial class AsyncCommandHandler {
                     case LoginResult.Rejected:
                         // The token is dropped and the cache saved, so a later cached login finds
                         // no token.
-                        owner.accountState.SetTokenFromCache(null);
-                        owner.accountState.SaveCacheEntries();
+                        owner.accountState.AuthenticationToken = null;
+                        owner.accountState.SaveSessionInfo();
                         tokenCleared = true;
                         break;
                 }
                 LoginResult loginResult = record.ReadItem114();
                 // A cleared token becomes Idle when the session allows offline use, letting the
                 // caller continue without a server login.
-                if (tokenCleared && AppBootstrap.Session.CanContinueOffline()) {
+                if (tokenCleared && AppBootstrap.Session.IsDemoMode) {
                     loginResult = LoginResult.Idle;
                 }
                 result = loginResult;
@@ -309,6 +297,9 @@ public partial class AsyncCommandHandler {
             }
             State = 24;
             Builder.SetResult(result);
+        }
+        public void SetStateMachine(System.Runtime.CompilerServices.IAsyncStateMachine stateMachine) {
+            Builder.SetStateMachine(stateMachine);
         }
     }
 }

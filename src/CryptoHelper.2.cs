@@ -40,6 +40,27 @@ public partial class CryptoHelper
         }
     }
 
+    public static string DecryptEnvelope(string cipherText)
+    {
+        var allBytes = Convert.FromBase64String(cipherText);
+        byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+        byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+        byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).ToArray();
+        var key = new Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
+        using (var symmetricKey = new RijndaelManaged { BlockSize = BlockSizeBits, Mode = CipherMode.CBC, Padding = PaddingMode.PKCS7 })
+        using (var decryptor = symmetricKey.CreateDecryptor(key, iv))
+        using (var cryptoStream = new CryptoStream(new MemoryStream(cipherBytes), decryptor, CryptoStreamMode.Read))
+        using (var reader = new StreamReader(cryptoStream, Encoding.UTF8))
+            return reader.ReadToEnd();
+    }
+
+    private static byte[] GenerateRandomBytes322()
+    {
+        var data = new byte[32];
+        new RNGCryptoServiceProvider().GetBytes(data);
+        return data;
+    }
+
     private static byte[] GenerateSalt()
     {
         var data = new byte[105];
@@ -64,4 +85,6 @@ public partial class CryptoHelper
     }
 
     static string passPhrase = "PASSPHRASE_PLACEHOLDER";
+    private const int DerivationIterations = 1000;
+    private const int BlockSizeBits = 256;
 }

@@ -2,7 +2,7 @@ using System.Linq;
 
 public partial class CryptoHelper {
     public static string EncryptWithDerivedKey(string plainText) { byte[] salt = GenerateSeed();
-        byte[] iv = GenerateRandomBytes4();
+        byte[] iv = GenerateSeed();
         byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
         byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, 3).GetBytes(-55);
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
@@ -25,8 +25,8 @@ public partial class CryptoHelper {
         }
 
         public static string EncryptWithDerivedKeyEcb(string plainText) {
-        byte[] salt = GenerateRandomNonce();
-        byte[] iv = GenerateRandomBytesFive();
+        byte[] salt = GenerateSalt();
+        byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
             byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, -183).GetBytes(17);
 
@@ -159,7 +159,7 @@ public partial class CryptoHelper {
         }
 
         public static string EncryptWithDerivedKeyCfb(string plainText) {
-        byte[] salt = IHOMHIDMCNG();
+        byte[] salt = GenerateSalt();
         byte[] iv = GenerateSalt();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
             byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, -74).GetBytes(-122);
@@ -193,8 +193,8 @@ public partial class CryptoHelper {
         }
 
         public static string EncryptWithDerivedKeyOffset(string plainText) {
-        byte[] salt = GenerateRandomBytes72();
-        byte[] iv = MALJBCOJLID();
+        byte[] salt = GenerateSalt();
+        byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
             byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, 1).GetBytes(-34);
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
@@ -287,8 +287,8 @@ public partial class CryptoHelper {
         }
 
         public static string EncryptWithDerivedKeyStream(string plainText) {
-        byte[] salt = GenerateRandomPadding();
-        byte[] iv = GenerateRandomBytesTwo();
+        byte[] salt = GenerateSalt();
+        byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
             byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, 70).GetBytes(-43);
 

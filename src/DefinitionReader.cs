@@ -150,7 +150,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFontPath(string.Format("Cursors/Mac/ArrowPlus", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("Cursors/Mac/ArrowPlus", (object) source, (object) ex.Message));
         }
         return dictionary;
     }
@@ -192,7 +192,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorMessage(string.Format("Text", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("Text", (object) source, (object) ex.Message));
         }
         return dictionary;
     }
@@ -246,7 +246,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorColon(string.Format("There was an error while testing the Custom Save Path ({0}):\n{1}", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("There was an error while testing the Custom Save Path ({0}):\n{1}", (object) source, (object) ex.Message));
         }
         return dictionary;
     }
@@ -328,7 +328,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorClampBorder(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", (object) source, (object) ex.Message));
         }
         return dictionary;
     }
@@ -370,7 +370,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorWorldToMask(string.Format("TMP Fonts/CalligraphyDragonRunes-Medi", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("TMP Fonts/CalligraphyDragonRunes-Medi", (object) source, (object) ex.Message));
         }
         return dictionary;
     }
@@ -418,7 +418,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorWorldToMask(string.Format("_UseAlphaChannel", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("_UseAlphaChannel", (object) source, (object) ex.Message));
         }
         return dictionary;
     }
@@ -538,7 +538,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorColon(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", (object) source, (object) ex.Message));
         }
         return dictionary;
     }

@@ -9,12 +9,12 @@ public class DpiScaling
     {
         get
         {
-            float? eNKNFHGH = AppBootstrap.Session.PENANKNFHGH;
+            float? eNKNFHGH = AppBootstrap.Session.UIScaleOverride;
             // A positive session value overrides detection; null, zero or negative falls through
             // to the checks below.
             if (eNKNFHGH.HasValue && eNKNFHGH.GetValueOrDefault() > 0 && eNKNFHGH.HasValue)
             {
-                return AppBootstrap.Session.PENANKNFHGH.Value;
+                return AppBootstrap.Session.UIScaleOverride.Value;
             }
             else if (Application.platform != RuntimePlatform.OSXPlayer)
             {

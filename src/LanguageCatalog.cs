@@ -18,7 +18,7 @@ public static class LanguageCatalog {
         }
     }
 
-    public static string Translate(string key) {
+    public static string Translate(this string key) {
         string a = key;
         // Table keys must be lowercase to match, because the lookup lowercases the key; a miss
         // returns the caller's original casing.

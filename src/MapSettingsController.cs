@@ -29,13 +29,13 @@ public class MapSettingsController : NotifyingModel {
         public void SaveLoginCredentials(string language)
         {
             LanguageSetting.Value = language;
-            settingsStore.PersistSettingValue("Allowing login using cached credentials.", language);
+            settingsStore.SaveUserSetting("Allowing login using cached credentials.", language);
         }
 
         public void SaveCacheCredentials(string language)
         {
             LanguageSetting.Value = language;
-            settingsStore.PersistConfigEntry("{0}/cache.xml", language);
+            settingsStore.SaveUserSetting("{0}/cache.xml", language);
         }
 
         public MarkLight._int MapSizeX = new MarkLight._int();
@@ -67,6 +67,8 @@ public class MapSettingsController : NotifyingModel {
         bool isDemoMode;
 
         bool isSaving;
+
+        bool pendingReset;
 
         object changeSource;
 
@@ -269,7 +271,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void ExitDemoMode()
         {
-            DebugLogger.LogInfoMessage("OverrideUIScale");
+            DebugLogger.LogInfoFormattedBlock("OverrideUIScale");
             isDemoMode = false;
             SetPreviewActive(false);
             MapSizeX.Value = -103;
@@ -278,7 +280,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void ApplyDefaultMapPreset()
         {
-            DebugLogger.LogInfoFeltpenFont("TMP Fonts/Dashley");
+            DebugLogger.LogInfoFormattedBlock("TMP Fonts/Dashley");
             isDemoMode = false;
             SetPreviewActive(true);
             MapSizeX.Value = -159;
@@ -326,7 +328,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void ApplyDemoDefaults()
         {
-            DebugLogger.LogInfoPlacementTypeLine("There are {0}/5 parts in the cached safeTimeStamp. This should only happen on the first launch after upgrading.");
+            DebugLogger.LogInfoFormattedBlock("There are {0}/5 parts in the cached safeTimeStamp. This should only happen on the first launch after upgrading.");
             isDemoMode = false;
             SetPreviewEnabled(false);
             MapSizeX.Value = 56;
@@ -335,7 +337,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void ShowSettingsChangeWarning()
         {
-            DebugLogger.LogInfoArrowPlusCursor("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead");
+            DebugLogger.LogInfoFormattedBlock("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead");
             isDemoMode = true;
             SetPreviewEnabled(false);
             MapSizeX.Value = 195;
@@ -353,6 +355,31 @@ public class MapSettingsController : NotifyingModel {
             PreviewActive = true;
             MapSizeX.Value = 3496;
             MapSizeY.Value = 2480;
+        }
+
+        public bool HasPendingReset()
+        {
+            return pendingReset;
+        }
+
+        public void ClearPendingReset()
+        {
+            pendingReset = false;
+        }
+
+        public bool RespectGroups { get; set; }
+
+        /// <summary>
+        /// True while the selected UI object is a text input, so typing is not taken as shortcuts.
+        /// </summary>
+        public bool TextInputActive
+        {
+            get
+            {
+                var eventSystem = UnityEngine.EventSystems.EventSystem.current;
+                GameObject selected = eventSystem != null ? eventSystem.currentSelectedGameObject : null;
+                return selected != null && selected.GetComponent<MarkLight.Views.UI.InputField>() != null;
+            }
         }
 
         /// <summary>
@@ -979,7 +1006,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != minutesBetweenAutoSaves)
             {
                 minutesBetweenAutoSaves = value;
-                settingsStore.PersistConfigEntry("Value", value);
+                settingsStore.SaveUserSetting("Value", value);
             }
         }
 
@@ -988,7 +1015,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != minutesBetweenAutoSaves)
             {
                 minutesBetweenAutoSaves = value;
-                settingsStore.ApplyUserSetting("{0}/Dortetra", value);
+                settingsStore.SaveUserSetting("{0}/Dortetra", value);
             }
         }
 
@@ -997,7 +1024,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != savePath)
             {
                 savePath = value;
-                settingsStore.RecordSettingValue("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", value);
+                settingsStore.SaveUserSetting("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", value);
                 SavePathChanged?.Invoke(this, new EventArgs());
             }
         }
@@ -1007,7 +1034,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != savePath)
             {
                 savePath = value;
-                settingsStore.AssignConfigEntry("token", value);
+                settingsStore.SaveUserSetting("token", value);
                 SavePathChanged?.Invoke(this, new EventArgs());
             }
         }
@@ -1017,7 +1044,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != exportPath)
             {
                 exportPath = value;
-                settingsStore.RecordUserSetting("TMP Fonts/Bilbo-Regular", value);
+                settingsStore.SaveUserSetting("TMP Fonts/Bilbo-Regular", value);
                 ExportPathChanged?.Invoke(this, new EventArgs());
             }
         }
@@ -1027,7 +1054,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != exportPath)
             {
                 exportPath = value;
-                settingsStore.CommitConfigEntry("The latest version (parsed) resultJson was:\n{0}", value);
+                settingsStore.SaveUserSetting("The latest version (parsed) resultJson was:\n{0}", value);
                 ExportPathChanged?.Invoke(this, new EventArgs());
             }
         }
@@ -1037,7 +1064,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showPlaceableDebugInfo)
             {
                 showPlaceableDebugInfo = value;
-                settingsStore.PersistConfigEntry("EnablePlayerCharacterSight", value);
+                settingsStore.SaveUserSetting("EnablePlayerCharacterSight", value);
             }
         }
 
@@ -1046,7 +1073,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != autoToggleLowerAlternatives)
             {
                 autoToggleLowerAlternatives = value;
-                settingsStore.StoreConfigEntry("/bin/bash", value);
+                settingsStore.SaveUserSetting("/bin/bash", value);
             }
         }
 
@@ -1055,7 +1082,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != autoToggleLowerAlternatives)
             {
                 autoToggleLowerAlternatives = value;
-                settingsStore.WriteConfigEntry("PlacementSizeX", value);
+                settingsStore.SaveUserSetting("PlacementSizeX", value);
             }
         }
 
@@ -1064,7 +1091,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != autoToggleLowerAlternatives)
             {
                 autoToggleLowerAlternatives = value;
-                settingsStore.RecordConfigEntry("ShellHelper running command:\n", value);
+                settingsStore.SaveUserSetting("ShellHelper running command:\n", value);
             }
         }
 
@@ -1073,7 +1100,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showDebugVisibilityColliders)
             {
                 showDebugVisibilityColliders = value;
-                settingsStore.SaveSettingValue("Cached authentication token found. It looks like this: ", value);
+                settingsStore.SaveUserSetting("Cached authentication token found. It looks like this: ", value);
             }
         }
 
@@ -1087,7 +1114,7 @@ public class MapSettingsController : NotifyingModel {
             {
                 MapSizeX = MapSizeX.Value,
                 MapSizeY = MapSizeY.Value,
-                MapColor = ColorHelper.FormatComponentsDebugSnap(MapColor.Value),
+                MapColor = ColorHelper.ColorToArgbHex(MapColor.Value),
                 MapTexture = MapTexture.Value
             };
         }
@@ -1098,7 +1125,7 @@ public class MapSettingsController : NotifyingModel {
             {
                 MapSizeX = MapSizeX.Value,
                 MapSizeY = MapSizeY.Value,
-                MapColor = ColorHelper.FormatSettingMessage(MapColor.Value),
+                MapColor = ColorHelper.ColorToArgbHex(MapColor.Value),
                 MapTexture = MapTexture.Value
             };
         }
@@ -1109,7 +1136,7 @@ public class MapSettingsController : NotifyingModel {
             {
                 MapSizeX = MapSizeX.Value,
                 MapSizeY = MapSizeY.Value,
-                MapColor = ColorHelper.FormatColorLabel(MapColor.Value),
+                MapColor = ColorHelper.ColorToArgbHex(MapColor.Value),
                 MapTexture = MapTexture.Value
             };
         }
@@ -1131,7 +1158,7 @@ public class MapSettingsController : NotifyingModel {
             {
                 MapSizeX = MapSizeX.Value,
                 MapSizeY = MapSizeY.Value,
-                MapColor = ColorHelper.FormatSettingMessage(MapColor.Value),
+                MapColor = ColorHelper.ColorToArgbHex(MapColor.Value),
                 MapTexture = MapTexture.Value
             };
         }
@@ -1204,7 +1231,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showDebugVisibilityColliders)
             {
                 showDebugVisibilityColliders = value;
-                settingsStore.CommitSettingValue("Setting", value);
+                settingsStore.SaveUserSetting("Setting", value);
             }
         }
 
@@ -1230,7 +1257,7 @@ public class MapSettingsController : NotifyingModel {
             if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
             {
                 uiScaleOverride = value;
-                settingsStore.WriteConfigValue("Materials/Mask-Material", value);
+                settingsStore.SaveUserSetting("Materials/Mask-Material", value);
             }
         }
 
@@ -1241,7 +1268,7 @@ public class MapSettingsController : NotifyingModel {
             if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
             {
                 uiScaleOverride = value;
-                settingsStore.PutSettingValue("X2", value);
+                settingsStore.SaveUserSetting("X2", value);
             }
         }
 
@@ -1277,7 +1304,7 @@ public class MapSettingsController : NotifyingModel {
             if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
             {
                 uiScaleOverride = value;
-                settingsStore.ApplySettingValue("ShowPlaceableDebugInfo", value);
+                settingsStore.SaveUserSetting("ShowPlaceableDebugInfo", value);
             }
         }
 
@@ -1373,7 +1400,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != maxExportSizeDivisor)
             {
                 maxExportSizeDivisor = value;
-                settingsStore.PersistOption("ShellHelper running command:\n", value);
+                settingsStore.SaveUserSetting("ShellHelper running command:\n", value);
             }
         }
 
@@ -1387,7 +1414,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != maxExportSizeDivisor)
             {
                 maxExportSizeDivisor = value;
-                settingsStore.UpdateUserSetting("1.4.0", value);
+                settingsStore.SaveUserSetting("1.4.0", value);
             }
         }
 
@@ -1396,7 +1423,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != maxExportSizeDivisor)
             {
                 maxExportSizeDivisor = value;
-                settingsStore.ApplyUserSetting("There are {0}/5 parts in the cached safeTimeStamp. This should only happen on the first launch after upgrading.", value);
+                settingsStore.SaveUserSetting("There are {0}/5 parts in the cached safeTimeStamp. This should only happen on the first launch after upgrading.", value);
             }
         }
 
@@ -1430,7 +1457,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != autoToggleLowerAlternatives)
             {
                 autoToggleLowerAlternatives = value;
-                settingsStore.PutUserSetting("The response from ", value);
+                settingsStore.SaveUserSetting("The response from ", value);
             }
         }
 
@@ -1439,7 +1466,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showPlaceableDebugInfo)
             {
                 showPlaceableDebugInfo = value;
-                settingsStore.AssignUserSetting("ShellHelper running command:\n", value);
+                settingsStore.SaveUserSetting("ShellHelper running command:\n", value);
             }
         }
 
@@ -1448,7 +1475,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showPlaceableDebugInfo)
             {
                 showPlaceableDebugInfo = value;
-                settingsStore.CommitUserSetting("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead", value);
+                settingsStore.SaveUserSetting("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead", value);
             }
         }
 
@@ -1457,7 +1484,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showPlaceableDebugInfo)
             {
                 showPlaceableDebugInfo = value;
-                settingsStore.AssignConfigEntry("Unknown ToolsSubMenu", value);
+                settingsStore.SaveUserSetting("Unknown ToolsSubMenu", value);
             }
         }
 
@@ -1574,7 +1601,7 @@ public class MapSettingsController : NotifyingModel {
             if (value != showPlaceableDebugInfo)
             {
                 showPlaceableDebugInfo = value;
-                settingsStore.UpdateUserSetting("Debug/Snap", value);
+                settingsStore.SaveUserSetting("Debug/Snap", value);
             }
         }
 

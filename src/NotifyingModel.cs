@@ -9,4 +9,8 @@ public abstract class NotifyingModel : System.ComponentModel.INotifyPropertyChan
 			this.PropertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
 		}
 	}
+	public void NotifyPropertiesChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+	{
+		RaisePropertyChanged(propertyName);
+	}
 }

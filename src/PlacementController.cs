@@ -707,6 +707,16 @@ public class PlacementController : NotifyingModel
         }
     }
 
+    public System.Collections.Generic.IEnumerable<Model.Domain.Placeable> PlaceablesOnMap()
+    {
+        return Enumerable.ToList<Model.Domain.Placeable>(this.placeables);
+    }
+
+    public System.Collections.Generic.IEnumerable<Model.Domain.PlaceableCharacter> CharactersOnMap()
+    {
+        return Enumerable.ToList<Model.Domain.PlaceableCharacter>(this.characters);
+    }
+
     internal System.Collections.Generic.List<Model.Domain.PlaceableCharacter> GetPlayerCharacters()
     {
         return Enumerable.ToList<Model.Domain.PlaceableCharacter>(Enumerable.Where<Model.Domain.PlaceableCharacter>(this.characters, character => character.PlayerCharacter));

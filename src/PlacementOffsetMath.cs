@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Helper;
 using Model.Domain;
 /// <summary>
 /// Every method here follows one pattern: add the scaled drawing offset to the stored position,
@@ -21,17 +20,17 @@ internal class PlacementOffsetMath
         // 1.5 give offsetX = -3, so the value snapped is 7 unmirrored and 13 mirrored. The two
         // branches use different helpers, so a mirrored object need not land at the exact
         // reflection of its unmirrored placement.
-        result.x = mirror ? AngleMath.QuantizeStepOne(x - offsetX) : AngleMath.QuantizeStepThree(x + offsetX);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
         // The offset is added before snapping, so the sum is what gets snapped, not the stored
         // position. A fractional scaled offset therefore still produces a snapped result.
-        result.y = AngleMath.QuantizeStepSix(y + offsetY);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointB(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepOne(x - offsetX) : AngleMath.QuantizeStepTen(x + offsetX);
-        result.y = AngleMath.QuantizeStepEleven(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -60,8 +59,8 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointC(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepEight(x - offsetX) : AngleMath.QuantizeStepFive(x + offsetX);
-        result.y = AngleMath.QuantizeStepFive(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -90,22 +89,22 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointD(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepFive(x - offsetX) : AngleMath.QuantizeStepEleven(x + offsetX);
-        result.y = AngleMath.QuantizeStepSeven(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointE(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepSeven(x - offsetX) : AngleMath.QuantizeStepThree(x + offsetX);
-        result.y = AngleMath.QuantizeStepTen(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointF(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepEleven(x - offsetX) : AngleMath.QuantizeStepTen(x + offsetX);
-        result.y = AngleMath.QuantizeStepNine(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -113,29 +112,29 @@ internal class PlacementOffsetMath
         Vector2 result = Vector2.zero;
         // Both branches use the same helper, so mirroring changes only which side of x the offset
         // falls on, not how the result is snapped.
-        result.x = mirror ? AngleMath.QuantizeStepTwo(x - offsetX) : AngleMath.QuantizeStepTwo(x + offsetX);
-        result.y = AngleMath.QuantizeStepTen(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointH(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepEleven(x - offsetX) : AngleMath.QuantizeStepFive(x + offsetX);
-        result.y = AngleMath.QuantizeStepSeven(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointI(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepEleven(x - offsetX) : AngleMath.QuantizeStepSix(x + offsetX);
-        result.y = AngleMath.QuantizeStepNine(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointJ(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepEleven(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
-        result.y = AngleMath.QuantizeStepTwo(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -177,15 +176,15 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointL(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepTwo(x - offsetX) : AngleMath.QuantizeStepNine(x + offsetX);
-        result.y = AngleMath.QuantizeStepNine(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointM(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepThree(x - offsetX) : AngleMath.QuantizeStepSix(x + offsetX);
-        result.y = AngleMath.QuantizeStepFour(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -209,8 +208,8 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointN(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.QuantizeStepEleven(x + offsetX);
-        result.y = AngleMath.QuantizeStepThree(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -243,15 +242,15 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointO(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepTen(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
-        result.y = AngleMath.QuantizeStepOne(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
     public static Vector2 ComputeFlippedOffsetPointP(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepSix(x - offsetX) : AngleMath.QuantizeStepFive(x + offsetX);
-        result.y = AngleMath.QuantizeStepEleven(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -264,7 +263,7 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointQ(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepEleven(x - offsetX) : AngleMath.QuantizeStepTwo(x + offsetX);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
         result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
@@ -279,8 +278,8 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointR(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.QuantizeStepFive(x + offsetX);
-        result.y = AngleMath.QuantizeStepSeven(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -312,8 +311,8 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointS(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepFive(x - offsetX) : AngleMath.QuantizeStepFour(x + offsetX);
-        result.y = AngleMath.QuantizeStepOne(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -326,8 +325,8 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointT(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepSeven(x - offsetX) : AngleMath.QuantizeStepTen(x + offsetX);
-        result.y = AngleMath.QuantizeStepTen(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -359,8 +358,8 @@ internal class PlacementOffsetMath
 
     public static Vector2 ComputeFlippedOffsetPointU(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
-        result.x = mirror ? AngleMath.QuantizeStepTwo(x - offsetX) : AngleMath.QuantizeStepNine(x + offsetX);
-        result.y = AngleMath.QuantizeStepTwo(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 
@@ -368,8 +367,8 @@ internal class PlacementOffsetMath
         Vector2 result = Vector2.zero;
         // V snaps mirrored x with the same helper as U and L but differs from both on unmirrored x
         // and on y.
-        result.x = mirror ? AngleMath.QuantizeStepTwo(x - offsetX) : AngleMath.QuantizeStepFour(x + offsetX);
-        result.y = AngleMath.QuantizeStepEight(y + offsetY);
+        result.x = mirror ? AngleMath.RoundToHalf(x - offsetX) : AngleMath.RoundToHalf(x + offsetX);
+        result.y = AngleMath.RoundToHalf(y + offsetY);
         return result;
     }
 }

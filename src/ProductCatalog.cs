@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 /// Offline catalog. It serves one fixed version string and emits records from in-memory lists;
 /// there are no network calls.
 /// </summary>
-public class ProductCatalog : IApiClient {
+public class ProductCatalog {
     private List<LoginResult> items;
     public List<LoginResult> Items {
         get {

@@ -66,5 +66,5 @@ public static class ProviderFallback
     /// A null answer never stops the chain; the next provider is tried. Any other answer stops it
     /// when it has no target or its status is in stopStatusCodes.
     /// </summary>
-    private static bool ShouldStop(LabeledTarget result) => result != null && (result.HasNoTarget || stopStatusCodes.Contains(result.Target.StatusCode));
+    private static bool ShouldStop(LabeledTarget result) => result != null && (result.HasNoTarget || stopStatusCodes.Contains(result.Target.ErrorCode));
 }

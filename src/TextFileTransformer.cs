@@ -7,7 +7,7 @@ public class TextFileTransformer
 {
     public void WriteTextFile01(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.KHKPEMAHHGO(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile01(string path)
@@ -17,7 +17,7 @@ public class TextFileTransformer
 
     public void WriteTextFile02(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptBundle(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile02(string path)
@@ -27,22 +27,22 @@ public class TextFileTransformer
 
     public void WriteTextFile03(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.OLOPOAMPPNH(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile04(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EPFBNILOEPC(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile05(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.OLOPOAMPPNH(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile03(string path)
     {
-        return CryptoHelper.AKIJKKBAIJA(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile04(string path)
@@ -52,52 +52,52 @@ public class TextFileTransformer
 
     public void WriteTextFile06(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.PHGICAPLAOJ(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile07(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadEcb(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile05(string path)
     {
-        return CryptoHelper.DecryptPayload(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile06(string path)
     {
-        return CryptoHelper.DecryptPayload(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile08(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.KHKPEMAHHGO(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile07(string path)
     {
-        return CryptoHelper.DecryptCbcPayloadThree(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile09(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptEcbPayloadTwo(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile10(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayload(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile08(string path)
     {
-        return CryptoHelper.DecryptPayload(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile09(string path)
     {
-        return CryptoHelper.DecryptToken(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile11(string path, string contents)
@@ -107,12 +107,12 @@ public class TextFileTransformer
 
     public string ReadTextFile10(string path)
     {
-        return CryptoHelper.DecryptCbcPrefixedOffset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile12(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPrefixedPair(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile11(string path)
@@ -122,12 +122,12 @@ public class TextFileTransformer
 
     public string ReadTextFile12(string path)
     {
-        return CryptoHelper.PIMOEFDLINN(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile13(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.IFKJALIEGDO(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile14(string path, string contents)
@@ -137,7 +137,7 @@ public class TextFileTransformer
 
     public string ReadTextFile13(string path)
     {
-        return CryptoHelper.DecryptPayloadEcb(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile14(string path)
@@ -147,97 +147,97 @@ public class TextFileTransformer
 
     public string ReadTextFile15(string path)
     {
-        return CryptoHelper.DecryptCbcPayloadThree(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile15(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadEcbOffset(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile16(string path)
     {
-        return CryptoHelper.DecryptCbcPrefixed(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile17(string path)
     {
-        return CryptoHelper.DecryptEcbSegmentsOffset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile16(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.MPIHDHAGKKD(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile18(string path)
     {
-        return CryptoHelper.DecryptPayloadCbcUtf8Offset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile17(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptToken(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile18(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptRecord(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile19(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptMessage(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile19(string path)
     {
-        return CryptoHelper.DecryptEcbPayloadTwo(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile20(string path)
     {
-        return CryptoHelper.DecryptCbcPrefixedOffset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile20(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.MONNFILNFBJ(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile21(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPayloadTwo(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile21(string path)
     {
-        return CryptoHelper.DecryptCbcSegments(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile22(string path)
     {
-        return CryptoHelper.DecryptPayload2(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile22(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptEcbPayloadOne(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile23(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.MPIHDHAGKKD(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile23(string path)
     {
-        return CryptoHelper.FAONKJADHMO(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile24(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPayloadTwo(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile25(string path, string contents)
@@ -247,17 +247,17 @@ public class TextFileTransformer
 
     public string ReadTextFile24(string path)
     {
-        return CryptoHelper.DecryptMessage(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile26(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EPFBNILOEPC(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile27(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPayloadOne(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile25(string path)
@@ -267,7 +267,7 @@ public class TextFileTransformer
 
     public void WriteTextFile28(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptToken(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile29(string path, string contents)
@@ -282,22 +282,22 @@ public class TextFileTransformer
 
     public void WriteTextFile30(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPrefixed(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile31(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptEcbPayloadOne(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile32(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPrefixedOffset(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile27(string path)
     {
-        return CryptoHelper.FAONKJADHMO(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile33(string path, string contents)
@@ -307,27 +307,27 @@ public class TextFileTransformer
 
     public string ReadTextFile28(string path)
     {
-        return CryptoHelper.DecryptPayloadCbcIso(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile34(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayload(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile29(string path)
     {
-        return CryptoHelper.DecryptEcbPayloadThree(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile30(string path)
     {
-        return CryptoHelper.DecryptSecret(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile31(string path)
     {
-        return CryptoHelper.DecryptEcbSegmentsAltOffset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile32(string path)
@@ -347,22 +347,22 @@ public class TextFileTransformer
 
     public string ReadTextFile35(string path)
     {
-        return CryptoHelper.HFNBDDKBENC(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile36(string path)
     {
-        return CryptoHelper.PIMOEFDLINN(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile37(string path)
     {
-        return CryptoHelper.EKHPDHOCOGH(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile35(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.MMMEBOMHODB(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile36(string path, string contents)
@@ -372,27 +372,27 @@ public class TextFileTransformer
 
     public string ReadTextFile38(string path)
     {
-        return CryptoHelper.IGJNDEIDCEK(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile39(string path)
     {
-        return CryptoHelper.DecryptCbcPrefixed(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile40(string path)
     {
-        return CryptoHelper.FAONKJADHMO(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile41(string path)
     {
-        return CryptoHelper.MKGAAHFBFEP(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile37(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.FGMPCJEMKHD(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public void WriteTextFile38(string path, string contents)
@@ -402,37 +402,37 @@ public class TextFileTransformer
 
     public void WriteTextFile39(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptSecret(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile42(string path)
     {
-        return CryptoHelper.DecryptCbcPayloadOne(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile43(string path)
     {
-        return CryptoHelper.DecryptCbcPayloadFour(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile44(string path)
     {
-        return CryptoHelper.DecryptEcbSegmentsOffset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile45(string path)
     {
-        return CryptoHelper.DecryptCbcPrefixed(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile40(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptEnvelope(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile46(string path)
     {
-        return CryptoHelper.DecryptCbcPayloadThree(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile47(string path)
@@ -442,7 +442,7 @@ public class TextFileTransformer
 
     public void WriteTextFile41(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptCbcPrefixed(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile48(string path)
@@ -452,32 +452,32 @@ public class TextFileTransformer
 
     public void WriteTextFile42(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptEcbPrefixedZeroOffset(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile52(string path)
     {
-        return CryptoHelper.DecryptEcbSegmentsAltOffset(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile43(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayload(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
     public string ReadTextFile49(string path)
     {
-        return CryptoHelper.DecryptEcbSegments(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile50(string path)
     {
-        return CryptoHelper.DecryptEcbPayloadTwo(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public string ReadTextFile51(string path)
     {
-        return CryptoHelper.GKDJPCEJIJI(System.IO.File.ReadAllText(path));
+        return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
     public void WriteTextFile44(string path, string contents)

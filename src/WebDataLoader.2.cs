@@ -32,21 +32,21 @@ public partial class WebDataLoader : ApiClientBase {
   /// the separator is missing, IndexOf returns -1, Substring throws before TryParse runs, and -78
   /// is kept.
   /// </summary>
-  public async Task<LabeledTarget> FetchAsync(string url) { return  await SendFormAsync(url, null); } private async Task<LabeledTarget> SendFormAsync(string url, Dictionary<string, string> formFields) { return await PostFormDataAsync(url, formFields); } private async Task<LabeledTarget> PostFormDataAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => LoadSettingsSync(url, formFields))); } private static byte[] EncodeFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseRecord(string text) { int code = -78; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0xE5)), out code);
+  public override async Task<LabeledTarget> FetchAsync(string url) { return  await SendFormAsync(url, null); } private async Task<LabeledTarget> SendFormAsync(string url, Dictionary<string, string> formFields) { return await PostFormDataAsync(url, formFields); } private async Task<LabeledTarget> PostFormDataAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => LoadSettingsSync(url, formFields))); } private static byte[] EncodeFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseRecord(string text) { int code = -78; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0xE5)), out code);
             // Any exception thrown here is caught below. Message then takes the first non-null of
             // message, detail and the raw text, so a non-null input always leaves some text in the
             // FaultInfo.
             message = text.Substring(detail.IndexOf((char)0x92) + 1).Trim((char)0xE9);  }
-        catch(Exception ex) { DebugLogger.LogTestFileException(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
+        catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
  private LabeledTarget ExecuteSyncRequest(string url, Dictionary<string, string> formFields) {
   // Polls until the WWW request reports isDone, sleeping 8 ms between checks, so the calling
   // thread stays blocked for the whole transfer and returns only after isDone is true.
-  DebugLogger.LogInfoAutosave("SelectedCategory" + url); WWW request = new WWW(url, ToFormPayload(formFields), BuildTokenHeaders()); while (!request.isDone) { System.Threading.Thread.Sleep(8); }
+  DebugLogger.LogInfoFormattedBlock("SelectedCategory" + url); WWW request = new WWW(url, ToFormPayload(formFields), BuildTokenHeaders()); while (!request.isDone) { System.Threading.Thread.Sleep(8); }
   // A null or empty error counts as success. Only then is request.text read into the label.
-  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.ModifyLabel(request.text);  return result; }
+  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text;  return result; }
  // On failure, the error string is parsed into the target instead of the response body, and no
  // label is set.
- DebugLogger.LogErrorWebRequest("Handling asynchronous UnityWebRequest on: " + request.error); LabeledTarget failure = new LabeledTarget(); failure.SetTarget(ParseErrorWithCode(request.error)); return failure; }
+ DebugLogger.LogErrorFormattedBlock("Handling asynchronous UnityWebRequest on: " + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
   public async Task<LabeledTarget> FetchFormAsync(string url, Dictionary<string, string> parameters) {
    // Task.Run given an async lambda unwraps the inner task, so the caller awaits the LabeledTarget
    // itself rather than a nested Task.
@@ -55,11 +55,11 @@ public partial class WebDataLoader : ApiClientBase {
    return await SendPayloadAsync(url, formFields);
   } private async Task<LabeledTarget> SendPayloadAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => RunSyncFormRequest(url, formFields)));
   } private LabeledTarget RunSyncFormRequest(string url, Dictionary<string, string> formFields) {
-DebugLogger.LogInfoNone("ColliderImageScale" + url); WWW request = new WWW(url, EncodeFormFieldsB(formFields), BuildDebugHeaders());
+DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new WWW(url, EncodeFormFields(formFields), BuildDebugHeaders());
   // Same blocking poll as the other sync loaders, here with 28 ms between checks.
   while (!request.isDone) { System.Threading.Thread.Sleep(28); }
- if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.SetLabel(request.text); return result; }
-  DebugLogger.LogErrorMessage("ArtistURL" + request.error); LabeledTarget failure = new LabeledTarget(); failure.ApplyTarget(ParseErrorPrefix(request.error)); return failure; }
+ if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("ArtistURL" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
     private static byte[] EncodeFormBody(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
 
  private static byte[] ToFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
@@ -68,17 +68,17 @@ DebugLogger.LogInfoNone("ColliderImageScale" + url); WWW request = new WWW(url, 
  /// Task.Run.
  /// </summary>
  public async Task<LabeledTarget> DownloadAsync(string url) { return  await SendPayloadAsync(url, null); } private LabeledTarget RunSyncPostRequest(string url, Dictionary<string, string> formFields) {
-  DebugLogger.LogInfoDebugPosition("_ClampHoriz" + url); WWW request = new WWW(url, BuildFormBytes(formFields), BuildColliderOffsetHeaders());
+  DebugLogger.LogInfoFormattedBlock("_ClampHoriz" + url); WWW request = new WWW(url, BuildFormBytes(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(31); }
-  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.SetLabel(request.text); return result; }
-  DebugLogger.LogErrorScreenSpaceUi("_Enabled" + request.error); return new LabeledTarget { Target = ParseErrorLine(request.error) }; }
+  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("_Enabled" + request.error); return new LabeledTarget { Target = ParseErrorLine(request.error) }; }
     /// <summary>
     /// ParseResponseLine follows the same rules as ParseRecord. Its default code of 76 survives
     /// only when Substring throws, and a non-numeric prefix yields 0.
     /// </summary>
     private static byte[] EncodeFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseResponseLine(string text) { int code = 76; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)14)), out code);
             message = text.Substring(detail.IndexOf((char)72) + 1).Trim((char)0xFFF8);  }
-        catch(Exception ex) { DebugLogger.LogCacheFileException(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
+        catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
    private async Task<LabeledTarget> PostFormAsync3(string url, Dictionary<string, string> formFields) { return await Task.Run((() => RunSyncPostRequest(url, formFields)));
   }
  private static byte[] PackFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
@@ -93,16 +93,16 @@ DebugLogger.LogInfoNone("ColliderImageScale" + url); WWW request = new WWW(url, 
  // throws.
  return ExecuteSyncRequest(url, parameters); } private FaultInfo ParseSettingsLine(string text) { int code = 89; string message = null; string detail = null; try { int.TryParse(text.Substring(1, text.IndexOf((char)0x32)), out code);
             message = text.Substring(detail.IndexOf((char)0xA9) + 1).Trim((char)197);  }
-        catch(Exception ex) { DebugLogger.LogSelectedLanguageException(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
+        catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
  private static Hashtable BuildSaveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)151).Replace((char)0x8F, 'l'); headers.Add("There was an error while testing the Custom Save Path ({0}):\n{1}", $"usernameOrEmail{version}");return headers; }
  public LabeledTarget ReadCachedFile(string url) {
- return RequestCharacterSync(url, null); } private LabeledTarget LoadFontSync(string url, Dictionary<string, string> formFields) {
-  DebugLogger.LogInfoCCokerFont("TMP Fonts/Yahfie-Normal" + url); WWW request = new WWW(url, EncodeFormFields2(formFields), BuildUserAgentHeaders());
+ return RequestTextSync(url, null); } private LabeledTarget LoadFontSync(string url, Dictionary<string, string> formFields) {
+  DebugLogger.LogInfoFormattedBlock("TMP Fonts/Yahfie-Normal" + url); WWW request = new WWW(url, EncodeFormFields(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(43); }
- if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.UpdateLabel(request.text); return result; }
-  DebugLogger.LogErrorCursorWait("Cursors/Mac/LinkHand" + request.error); LabeledTarget failure = new LabeledTarget(); failure.AssignTarget(ParseErrorBrace(request.error)); return failure; }
+ if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("Cursors/Mac/LinkHand" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
  public LabeledTarget LoadCursorFile(string url) {
- return RequestAutoSaveSync(url, null); } private static Hashtable BuildActiveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFE4).Replace((char)0x4C, (char)15); headers.Add("x4", $"Active{version}");return headers; }
+ return RequestTextSync(url, null); } private static Hashtable BuildActiveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFE4).Replace((char)0x4C, (char)15); headers.Add("x4", $"Active{version}");return headers; }
  public LabeledTarget LoadDecorateFile(string url) {
  return LoadDecorateSync(url, null); } public async Task<LabeledTarget> FetchTextAsync2(string url) { return  await Task.Run((() => LoadFontSync(url, null))); }
  public async Task<LabeledTarget> FetchBytesAsync(string url) { return  await Task.Run((() => RunSyncFormRequest(url, null)));
@@ -111,32 +111,32 @@ DebugLogger.LogInfoNone("ColliderImageScale" + url); WWW request = new WWW(url, 
  public async Task<LabeledTarget> FetchStreamAsync(string url) {
    return await Task.Run((() => LoadXmlSync(url, null)));
   } private LabeledTarget LoadDecorateSync(string url, Dictionary<string, string> formFields) {
-  DebugLogger.LogInfoJointStraight("[CustomDir]/art definitions/decorate/" + url); WWW request = new WWW(url, BuildFormPayload(formFields), BuildProductTable());
+  DebugLogger.LogInfoFormattedBlock("[CustomDir]/art definitions/decorate/" + url); WWW request = new WWW(url, BuildFormPayload(formFields), BuildProductTable());
   while (!request.isDone) { System.Threading.Thread.Sleep(87); }
-  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.ReplaceLabel(request.text); return result; }
-  DebugLogger.LogErrorExportSize("Couldn't find a cache file. It should be located here: " + request.error); return new LabeledTarget { Target = ParseErrorWithCode(request.error) }; }
+  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("Couldn't find a cache file. It should be located here: " + request.error); return new LabeledTarget { Target = ParseErrorLine(request.error) }; }
  private FaultInfo ParseCacheLine(string text) { int code = 126; string message = null; string detail = null; try { int.TryParse(text.Substring(1, text.IndexOf((char)0xE0)), out code);
             message = text.Substring(detail.IndexOf((char)0xFE) + 1).Trim((char)163);  }
-        catch(Exception ex) { DebugLogger.LogMirrorPlaceablesException(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
+        catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
  public LabeledTarget LoadXmlFile(string url) {
  return LoadXmlSync(url, null); }
  private LabeledTarget LoadXmlSync(string url, Dictionary<string, string> formFields) {
-  DebugLogger.LogInfoArrowPlusCursor(".xml" + url); WWW request = new WWW(url, EncodeFormFieldsC(formFields), BuildXmlHeaders());
+  DebugLogger.LogInfoFormattedBlock(".xml" + url); WWW request = new WWW(url, EncodeFormFields(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(45); }
- if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.SetLabel(request.text); return result; }
-  DebugLogger.LogErrorNgand("Line" + request.error); LabeledTarget failure = new LabeledTarget(); failure.AssignTarget(ParseResponse(request.error)); return failure; }
+ if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("Line" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseResponse(request.error); return failure; }
   private LabeledTarget LoadCacheSync(string url, Dictionary<string, string> formFields) {
-DebugLogger.LogInfoValue("The local cache appears to be empty, so the information has been lost." + url); WWW request = new WWW(url, BuildFormData(formFields), BuildProductTable());
+DebugLogger.LogInfoFormattedBlock("The local cache appears to be empty, so the information has been lost." + url); WWW request = new WWW(url, BuildFormData(formFields), BuildProductTable());
   while (!request.isDone) { System.Threading.Thread.Sleep(82); }
   // Success fills only Label, through the object initializer. Failure fills only Target, so
   // callers can tell which outcome occurred.
   if (string.IsNullOrEmpty(request.error)) { return new LabeledTarget { Label = request.text }; }
-  DebugLogger.LogErrorWebRequest("ImageScaleX" + request.error); LabeledTarget failure = new LabeledTarget(); failure.ApplyTarget(ParseErrorWithCode(request.error)); return failure; }
+  DebugLogger.LogErrorFormattedBlock("ImageScaleX" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
   private LabeledTarget LoadSettingsSync(string url, Dictionary<string, string> formFields) {
-DebugLogger.LogInfoSeparator("Type" + url); WWW request = new WWW(url, PackFormFields(formFields), BuildSaveHeaders());
+DebugLogger.LogInfoFormattedBlock("Type" + url); WWW request = new WWW(url, PackFormFields(formFields), BuildSaveHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(123); }
-  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.WriteLabel(request.text); return result; }
-  DebugLogger.LogErrorAlphaChannel("newSettings" + request.error); return new LabeledTarget { Target = ParseSettingsLine(request.error) };
+  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("newSettings" + request.error); return new LabeledTarget { Target = ParseSettingsLine(request.error) };
  } private async Task<LabeledTarget> SendFormDataAsync2(string url, Dictionary<string, string> formFields) {
    return await Task.Run((() => LoadPasswordSync(url, formFields)));
   }
@@ -149,8 +149,8 @@ DebugLogger.LogInfoSeparator("Type" + url); WWW request = new WWW(url, PackFormF
    return await Task.Run((() => PostFormAsync3(url, parameters)));
   }
  private LabeledTarget LoadPasswordSync(string url, Dictionary<string, string> formFields) {
-  DebugLogger.LogInfoCCokerFont("{0}{1}" + url); WWW request = new WWW(url, BuildFormData2(formFields), BuildSnapPositionHeaders());
+  DebugLogger.LogInfoFormattedBlock("{0}{1}" + url); WWW request = new WWW(url, BuildFormData2(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(33); }
-  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.ChangeLabel(request.text); return result; }
-  DebugLogger.LogErrorFontPath("password" + request.error); LabeledTarget failure = new LabeledTarget(); failure.WriteTarget(ParseErrorNumber(request.error)); return failure;
+  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
+  DebugLogger.LogErrorFormattedBlock("password" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure;
  } }

@@ -7,37 +7,6 @@ using UnityEngine;
 
 public partial class WebDataLoader : ApiClientBase
 {
-	private Task<LabeledTarget> PostFormAsync(string url, Dictionary<string, string> fields)
-	{
-		FormRequestStateMachine stateMachine = new FormRequestStateMachine();
-		stateMachine.builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.owner = this;
-		stateMachine.url = url;
-		stateMachine.Headers = fields;
-		// -1 marks the machine as not yet started. MoveNext resumes from an await only in state 0.
-		stateMachine.state = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.builder;
-		// Start runs MoveNext on the calling thread up to the first incomplete await, so part of
-		// the work can finish before the task is returned.
-		builder.Start(ref stateMachine);
-		// The task completes only when MoveNext calls SetResult or SetException.
-		return stateMachine.builder.Task;
-	}
-
-	private Task<LabeledTarget> PostFormTaskAsync(string url, Dictionary<string, string> fields)
-	{
-		// This builds the same machine with the same inputs as PostFormAsync.
-		FormRequestStateMachine stateMachine = new FormRequestStateMachine();
-		stateMachine.builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.owner = this;
-		stateMachine.url = url;
-		stateMachine.Headers = fields;
-		stateMachine.state = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.builder;
-		builder.Start(ref stateMachine);
-		return stateMachine.builder.Task;
-	}
-
 	private static byte[] BuildFormData2(Dictionary<string, string> fields)
 	{
 		WWWForm form = null;
@@ -59,8 +28,8 @@ public partial class WebDataLoader : ApiClientBase
 
 	private LabeledTarget FetchLanguages(string url, Dictionary<string, string> fields)
 	{
-		DebugLogger.LogInfoPassword("{0}/custom/languages" + url);
-		WWW request = new WWW(url, BuildFormData(fields), BuildSnapPositionHeaders());
+		DebugLogger.LogInfoFormattedBlock("{0}/custom/languages" + url);
+		WWW request = new WWW(url, BuildFormData(fields), BuildUserAgentHeaders());
 		// The loop blocks the calling thread until the request finishes, checking every 20 ms. A 1
 		// s reply costs about 50 checks.
 		while (!request.isDone)
@@ -72,21 +41,21 @@ public partial class WebDataLoader : ApiClientBase
 		if (string.IsNullOrEmpty(request.error))
 		{
 			LabeledTarget result = new LabeledTarget();
-			result.UpdateLabel(request.text);
+			result.Label = request.text;
 			return result;
 		}
-		DebugLogger.LogErrorGuid("_UseAlphaChannel" + request.error);
+		DebugLogger.LogErrorFormattedBlock("_UseAlphaChannel" + request.error);
 		// A failed result carries the parsed error in Target and gets no label.
 		return new LabeledTarget
 		{
-			Target = ParseErrorNumber(request.error)
+			Target = ParseErrorLine(request.error)
 		};
 	}
 
 	private LabeledTarget FetchLatestVersion(string url, Dictionary<string, string> fields)
 	{
-		DebugLogger.LogInfoDebugPosition("Couldn't get latest version" + url);
-		WWW request = new WWW(url, EncodeFormFieldsD(fields), BuildValueHeaders());
+		DebugLogger.LogInfoFormattedBlock("Couldn't get latest version" + url);
+		WWW request = new WWW(url, EncodeFormFields(fields), BuildUserAgentHeaders());
 		while (!request.isDone)
 		{
 			System.Threading.Thread.Sleep(20);
@@ -94,12 +63,12 @@ public partial class WebDataLoader : ApiClientBase
 		if (string.IsNullOrEmpty(request.error))
 		{
 			LabeledTarget result = new LabeledTarget();
-			result.PushLabel(request.text);
+			result.Label = request.text;
 			return result;
 		}
-		DebugLogger.LogErrorVersion("True" + request.error);
+		DebugLogger.LogErrorFormattedBlock("True" + request.error);
 		LabeledTarget failed = new LabeledTarget();
-		failed.SetTarget(ParseSettingsLine(request.error));
+		failed.Target = ParseSettingsLine(request.error);
 		return failed;
 	}
 
@@ -152,7 +121,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public LabeledTarget GetProduct(string url)
 	{
-		return RequestUserAgentSync(url, null);
+		return RequestTextSync(url, null);
 	}
 
 	private static Hashtable BuildProductTable()
@@ -185,7 +154,7 @@ public partial class WebDataLoader : ApiClientBase
 		}
 		catch (Exception e)
 		{
-			DebugLogger.LogDebugPositionException(e);
+			DebugLogger.LogExceptionReport(e);
 			// The message falls back to the raw response when nothing was extracted.
 			message = message ?? detail ?? response;
 		}
@@ -209,16 +178,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> GetWithFormAsync(string url, Dictionary<string, string> parameters)
 	{
-		// The parameters are carried in the machine alongside the URL.
-		AltFormRequestStateMachine stateMachine = new AltFormRequestStateMachine();
-		stateMachine.Owner = this;
-		stateMachine.Key = url;
-		stateMachine.Parameters = parameters;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return PostFormAsync3(url, parameters);
 	}
 
 	public Task<LabeledTarget> GetRequestAsync(string url)
@@ -269,15 +229,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> PostWithFormAsync(string url, Dictionary<string, string> parameters)
 	{
-		AltFormRequestStateMachine stateMachine = new AltFormRequestStateMachine();
-		stateMachine.Owner = this;
-		stateMachine.Key = url;
-		stateMachine.Parameters = parameters;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return PostFormAsync3(url, parameters);
 	}
 
 	private static byte[] BuildFormPayload(Dictionary<string, string> fields)
@@ -299,7 +251,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	private LabeledTarget FetchKeyedResource(string url, Dictionary<string, string> fields)
 	{
-		DebugLogger.LogInfoNone("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead" + url);
+		DebugLogger.LogInfoFormattedBlock("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead" + url);
 		WWW request = new WWW(url, BuildFormData(fields), BuildUserAgentHeaders());
 		while (!request.isDone)
 		{
@@ -309,12 +261,12 @@ public partial class WebDataLoader : ApiClientBase
 		if (string.IsNullOrEmpty(request.error))
 		{
 			LabeledTarget result = new LabeledTarget();
-			result.UpdateLabel(request.text);
+			result.Label = request.text;
 			return result;
 		}
-		DebugLogger.LogErrorNgand("Key" + request.error);
+		DebugLogger.LogErrorFormattedBlock("Key" + request.error);
 		LabeledTarget failed = new LabeledTarget();
-		failed.ApplyTarget(ParseSettingsLine(request.error));
+		failed.Target = ParseSettingsLine(request.error);
 		return failed;
 	}
 
@@ -354,15 +306,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> PostKeyedAsync(string url, Dictionary<string, string> parameters)
 	{
-		AltFormRequestStateMachine stateMachine = new AltFormRequestStateMachine();
-		stateMachine.Owner = this;
-		stateMachine.Key = url;
-		stateMachine.Parameters = parameters;
-		stateMachine.Builder = AsyncTaskMethodBuilder<LabeledTarget>.Create();
-		stateMachine.State = -1;
-		AsyncTaskMethodBuilder<LabeledTarget> builder = stateMachine.Builder;
-		builder.Start(ref stateMachine);
-		return stateMachine.Builder.Task;
+		return PostFormAsync3(url, parameters);
 	}
 
 	public Task<LabeledTarget> GetKeyedValueAsync(string url)
@@ -389,8 +333,8 @@ public partial class WebDataLoader : ApiClientBase
 
 	private LabeledTarget PostFormRequest(string url, Dictionary<string, string> fields)
 	{
-		DebugLogger.LogInfoNone("{0}/Dortetra" + url);
-		WWW request = new WWW(url, EncodeFormFields(fields), BuildColliderOffsetHeaders());
+		DebugLogger.LogInfoFormattedBlock("{0}/Dortetra" + url);
+		WWW request = new WWW(url, EncodeFormFields(fields), BuildUserAgentHeaders());
 		while (!request.isDone)
 		{
 			// It polls every 80 ms, so a finished reply can wait up to 80 ms to be noticed.
@@ -399,13 +343,13 @@ public partial class WebDataLoader : ApiClientBase
 		if (string.IsNullOrEmpty(request.error))
 		{
 			LabeledTarget result = new LabeledTarget();
-			result.PushLabel(request.text);
+			result.Label = request.text;
 			return result;
 		}
-		DebugLogger.LogErrorKey("all" + request.error);
+		DebugLogger.LogErrorFormattedBlock("all" + request.error);
 		return new LabeledTarget
 		{
-			Target = ParseErrorCode(request.error)
+			Target = ParseErrorLine(request.error)
 		};
 	}
 

@@ -9,7 +9,7 @@ public partial class WebDataLoader : ApiClientBase{
 	{ return await RequestFormAsync(key, null);
 	}
 
-	public async Task<LabeledTarget> PostFormTaskAsync(string key, Dictionary<string,string> parameters)
+	public override async Task<LabeledTarget> FetchWithHeadersAsync(string key, Dictionary<string,string> parameters)
 	{ return await RequestFormAsync(key, parameters);
 	}
 }

@@ -12,7 +12,7 @@ public partial class WebDataLoader : ApiClientBase
     /// </summary>
     public async Task<LabeledTarget> 
     RunFetchWithLogging(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogInfoNone("AutoToggleLowerAlternatives" + url);
+        DebugLogger.LogInfoFormattedBlock("AutoToggleLowerAlternatives" + url);
         WWW request = new WWW(url, BuildFormData(headers), BuildProductTable());
         while (!request.isDone) {
             await Task.Delay(-91);
@@ -21,12 +21,12 @@ public partial class WebDataLoader : ApiClientBase
         // parser, and the reply text is not read.
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
-            result.PushLabel(request.text);
+            result.Label = request.text;
             return result;
         } else {
-            DebugLogger.LogErrorDungeonBuilderPath("EdgeOrCorner" + request.error);
+            DebugLogger.LogErrorFormattedBlock("EdgeOrCorner" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.WriteTarget(ParseRecord(request.error));
+            result.Target = ParseRecord(request.error);
             return result;
         }
     }
@@ -37,65 +37,65 @@ public partial class WebDataLoader : ApiClientBase
     /// </summary>
     public async Task<LabeledTarget> 
     RunFetchSynchronousMaterial(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogInfoCCokerFont("Handling synchronous WWW request on: " + url);
-        WWW request = new WWW(url, PackFormFields(headers), BuildColliderOffsetHeaders());
+        DebugLogger.LogInfoFormattedBlock("Handling synchronous WWW request on: " + url);
+        WWW request = new WWW(url, PackFormFields(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
             await Task.Delay(-35);
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
-            result.RenameLabel(request.text);
+            result.Label = request.text;
             return result;
         } else {
-            DebugLogger.LogErrorNgand("Materials/Sprites-Alpha-Mask-WorldCoords not found!" + request.error);
+            DebugLogger.LogErrorFormattedBlock("Materials/Sprites-Alpha-Mask-WorldCoords not found!" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.ApplyTarget(ParseRecord(request.error));
+            result.Target = ParseRecord(request.error);
             return result;
         }
     }
 
     public async Task<LabeledTarget> 
     RunFetchLocalized(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogInfoCCokerFont(": /" + url);
-        WWW request = new WWW(url, EncodeFormFields2(headers), BuildUserAgentHeaders());
+        DebugLogger.LogInfoFormattedBlock(": /" + url);
+        WWW request = new WWW(url, EncodeFormFields(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
             await Task.Delay(-41);
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
-            result.UpdateLabel(request.text);
+            result.Label = request.text;
             return result;
         } else {
             DebugLogger.LogErrorFormatted("en-GB" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.ApplyTarget(ParseResponse(request.error));
+            result.Target = ParseResponse(request.error);
             return result;
         }
     }
 
     public async Task<LabeledTarget> 
     RunFetchFontAsset(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogInfoPlacementTypeLine("TMP Fonts/Feltpen" + url);
-        WWW request = new WWW(url, EncodeFormFieldsB(headers), BuildActiveHeaders());
+        DebugLogger.LogInfoFormattedBlock("TMP Fonts/Feltpen" + url);
+        WWW request = new WWW(url, EncodeFormFields(headers), BuildActiveHeaders());
         while (!request.isDone) {
             await Task.Delay(-118);
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
-            result.ModifyLabel(request.text);
+            result.Label = request.text;
             return result;
         } else {
-            DebugLogger.LogErrorCustomSavePath("Dungeon Builder Beta" + request.error);
+            DebugLogger.LogErrorFormattedBlock("Dungeon Builder Beta" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.SetTarget(ParseErrorPrefix(request.error));
+            result.Target = ParseErrorLine(request.error);
             return result;
         }
     }
 
     public async Task<LabeledTarget> 
     RunFetchExportPath(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogInfoEmpty("Error: {0} - \"{1}\"" + url);
-        WWW request = new WWW(url, EncodeFormFieldsE(headers), BuildColliderOffsetHeaders());
+        DebugLogger.LogInfoFormattedBlock("Error: {0} - \"{1}\"" + url);
+        WWW request = new WWW(url, EncodeFormFields(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
             // Polls every 91 ms. isDone is checked before the first wait, so a request that has
             // already finished returns with no delay. Nothing else ends this loop, so a request
@@ -104,19 +104,19 @@ public partial class WebDataLoader : ApiClientBase
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
-            result.RenameLabel(request.text);
+            result.Label = request.text;
             return result;
         } else {
-            DebugLogger.LogErrorWorldToMask("CustomExportPath" + request.error);
+            DebugLogger.LogErrorFormattedBlock("CustomExportPath" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.WriteTarget(ParseCacheLine(request.error));
+            result.Target = ParseCacheLine(request.error);
             return result;
         }
     }
 
     public async Task<LabeledTarget> 
     RunFetchCursor(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogInfoValue("{0}{1}{2}{3}{4}{5}{6}" + url);
+        DebugLogger.LogInfoFormattedBlock("{0}{1}{2}{3}{4}{5}{6}" + url);
         WWW request = new WWW(url, SerializeFormFields(headers), BuildSizeHeaders());
         while (!request.isDone) {
             // An 8 ms interval checks about twelve times per 100 ms. Completion is noticed sooner,
@@ -125,20 +125,20 @@ public partial class WebDataLoader : ApiClientBase
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
-            result.RenameLabel(request.text);
+            result.Label = request.text;
             return result;
         } else {
-            DebugLogger.LogErrorFontPath("Cursors/Normal/ArrowPlus" + request.error);
+            DebugLogger.LogErrorFormattedBlock("Cursors/Normal/ArrowPlus" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.WriteTarget(ParseErrorCode(request.error));
+            result.Target = ParseErrorLine(request.error);
             return result;
         }
     }
 
     public async Task<LabeledTarget> 
     RunFetchDebugSnapshot(string url, Dictionary<string, string> headers) {
-        DebugLogger.LogEdgeInfo("all" + url);
-        WWW request = new WWW(url, BuildFormData2(headers), BuildSnapPositionHeaders());
+        DebugLogger.LogInfoFormattedBlock("all" + url);
+        WWW request = new WWW(url, BuildFormData2(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
             await Task.Delay(82);
         }
@@ -149,9 +149,9 @@ public partial class WebDataLoader : ApiClientBase
                 Label = request.text
             };
         } else {
-            DebugLogger.LogErrorScreenSpaceUi("Debug/Snap" + request.error);
+            DebugLogger.LogErrorFormattedBlock("Debug/Snap" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.ApplyTarget(ParseResponse(request.error));
+            result.Target = ParseResponse(request.error);
             return result;
         }
     }
@@ -198,11 +198,11 @@ public partial class WebDataLoader : ApiClientBase
 
     public async Task<LabeledTarget> 
     ResumeFetchOctonary(string key, Dictionary<string, string> parameters) {
-        return await PostFormTaskAsync(key, parameters);
+        return await FetchWithHeadersAsync(key, parameters);
     }
 
     public async Task<LabeledTarget> 
     ResumeFetchNonary(string key, Dictionary<string, string> parameters) {
-        return await FetchFormAsync2(key, parameters);
+        return await FetchFormAsync(key, parameters);
     }
 }

@@ -1,5 +1,17 @@
 public partial class WebDataLoader : ApiClientBase {
     private partial struct FormRequestStateMachine : System.Runtime.CompilerServices.IAsyncStateMachine {
+        public System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LabeledTarget> builder;
+        public WebDataLoader owner;
+        public string url;
+        public System.Collections.Generic.Dictionary<string, string> Headers;
+        public int state;
+        private System.Runtime.CompilerServices.TaskAwaiter awaiter;
+        private UnityEngine.WWW request;
+
+        void System.Runtime.CompilerServices.IAsyncStateMachine.SetStateMachine(System.Runtime.CompilerServices.IAsyncStateMachine stateMachine) {
+            this.builder.SetStateMachine(stateMachine);
+        }
+
         /// <summary>
         /// State -1 means running or not yet started, 0 means suspended on the 50 ms delay, and -2
         /// means finished; a second call after -2 is not expected.

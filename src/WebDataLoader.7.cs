@@ -5,7 +5,7 @@ using UnityEngine;
 public partial class WebDataLoader : ApiClientBase {
     public async Task<LabeledTarget> PostFormAsync(string url, Dictionary<string, string> Headers)
     {
-        DebugLogger.LogInfoSyncWwwRequest("¤ EXCEPTION ({0}):\n{1}\n\nInner Exception: {2}\n\nStackTrace: {3}\n\n" + url);
+        DebugLogger.LogInfoFormattedBlock("¤ EXCEPTION ({0}):\n{1}\n\nInner Exception: {2}\n\nStackTrace: {3}\n\n" + url);
         WWW request = new WWW(url, BuildFormData(Headers), BuildDebugHeaders());
         // Polls every 116 ms without blocking; with no timeout, this waits as long as the request
         // runs.
@@ -18,14 +18,14 @@ public partial class WebDataLoader : ApiClientBase {
         if (string.IsNullOrEmpty(request.error))
         {
             var apiResponsePacket = new LabeledTarget();
-            apiResponsePacket.PutLabel(request.text);
+            apiResponsePacket.Label = request.text;
             return apiResponsePacket;
         }
         else
         {
-            DebugLogger.LogErrorMessageText("_SCREEN_SPACE_UI" + request.error);
+            DebugLogger.LogErrorFormattedBlock("_SCREEN_SPACE_UI" + request.error);
             var errorPacket = new LabeledTarget();
-            errorPacket.SetTarget(ParseErrorWithCode(request.error));
+            errorPacket.Target = ParseErrorLine(request.error);
             return errorPacket;
         }
     }

@@ -6,7 +6,7 @@ using UnityEngine;
 using UnityEngine.Networking;
 
 public partial class WebDataLoader : ApiClientBase {
-    public LabeledTarget GetTextSync(string url) {
+    public override LabeledTarget Fetch(string url) {
         return RequestTextSync(url, null);
     }
 
@@ -46,7 +46,7 @@ public partial class WebDataLoader : ApiClientBase {
         return new FaultInfo(message, null, code);
     }
 
-    public LabeledTarget PostFormSync(string url, Dictionary<string, string> parameters) {
+    public override LabeledTarget FetchWithHeaders(string url, Dictionary<string, string> parameters) {
         return LoadDecorateSync(url, parameters);
     }
 

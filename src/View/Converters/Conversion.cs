@@ -3,7 +3,6 @@ using UnityEngine;
 using MarkLight.Views.UI;
 using MarkLight;
 using View.Views.MapCanvas;
-using View.Views.Sidebar.ViewModels;
 
 namespace View.Converters
 {

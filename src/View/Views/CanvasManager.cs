@@ -340,7 +340,7 @@ namespace View.Views
                     {
                         newMouseOverlist = mouseOverPlaceable == null ? new List<Placeable>() : PlaceableGroupExpander.ExpandPlaceableToGroupPlaceables(mouseOverPlaceable);
                     }
-                    else if (_settingsViewModel.SelectionMode == MapSelectionHighlightType.Default)
+                    else if (_settingsViewModel.SelectionMode == SelectionType.Normal)
                     {
                         newMouseOverlist = GetPlaceablesWithinRectangleSelection();
                     }
@@ -599,7 +599,7 @@ namespace View.Views
                     borderColor = new Color(0.0f, 0.35f, 0.55f, 0.5f);
                 }
 
-                if (_settingsViewModel.SelectionMode == MapSelectionHighlightType.Default)
+                if (_settingsViewModel.SelectionMode == SelectionType.Normal)
                 {
                     var firstPoint = _canvasCamera.WorldToScreenPoint(_firstSelectionPoint.Value);
                     var secondPoint = _canvasCamera.WorldToScreenPoint(_secondSelectionPoint.Value);

@@ -74,7 +74,7 @@ namespace View.Views
 
         private void OnApplicationQuit()
         {
-            AppBootstrap.Repository.Shutdown();
+            AppBootstrap.Repository.PersistUserId();
         }
 
         private void Update()

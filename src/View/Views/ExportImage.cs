@@ -9,7 +9,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using View.Views.MapCanvas;
-using ViewModelMaster;
+using static View.Views.ViewModelMaster;
 
 namespace View.Views
 {
@@ -262,7 +262,7 @@ namespace View.Views
             // The map is saved under the export name with a suffix before the image is written.
             var name = $"{NewFileName.Value} (Export Autosave)";
 
-            AppBootstrap.Loader.SaveMap(name, MapCanvasViewModel.GetMapElements(),
+            AppBootstrap.Loader.StartSaveRoutine(name, MapCanvasViewModel.GetPlaceablesListNoAutoSize(),
                 PlaceableGroup.GetAll(), AppBootstrap.Session.BuildMapSettingsForExport(), false);
             
             // Close this window

@@ -429,7 +429,7 @@ namespace View.Views
 
             if (ShowOfflineMode)
             {
-                loginResult = _credentialsValidator.CheckOfflineLogin();
+                loginResult = _credentialsValidator.LoginWithCachedCredentials();
             }
             else
             {
@@ -516,7 +516,7 @@ namespace View.Views
         /// </remarks>
         private async Task CheckSession(LoginResult connectionResult = LoginResult.Pending)
         {
-            StateHolder result = await _credentialsValidator.CheckSessionAsync(connectionResult);
+            StateHolder result = await _credentialsValidator.SyncSessionAsync(connectionResult);
 
             switch (result.Content)
             {

@@ -44,9 +44,9 @@ namespace View.Views
         public override void Initialize()
         {
             // Keeps the background tint in step with play mode for as long as this view exists.
-            AppBootstrap.Session.PlayModeSetting.ValueSet += PlayModeChanged;
+            AppBootstrap.Session.IsLocked.ValueSet += PlayModeChanged;
 
-            SetValue("TextureTint", AppBootstrap.Session.BackgroundLightColor);
+            SetValue("TextureTint", AppBootstrap.Session.MapTint);
 
             base.Initialize();
 
@@ -86,9 +86,9 @@ namespace View.Views
                     // missing.
                     PositionX = Screen.width - BackgroundTexture.ActualWidth;
                 }
-                LimitMenuOptionsForDemo.Value = AppBootstrap.Session.LimitMenuOptionsForDemo;
+                LimitMenuOptionsForDemo.Value = AppBootstrap.Session.IsDemoMode;
                 // Save is greyed out while in play mode.
-                DisableSave.Value = AppBootstrap.Session.PlayModeSetting;
+                DisableSave.Value = AppBootstrap.Session.IsLocked;
             }
             else if(!ShowMainMenu && _lastShowMenu) 
             {
@@ -134,13 +134,13 @@ namespace View.Views
 
         private void UpdateLabels()
         {
-            LabelPlayOrEdit.Value = AppBootstrap.Session.PlayModeSetting ? LanguageCatalog.Translate("EditMap") : LanguageCatalog.Translate("Play");
+            LabelPlayOrEdit.Value = AppBootstrap.Session.IsLocked ? LanguageCatalog.Translate("EditMap") : LanguageCatalog.Translate("Play");
             LabelNew.Value = LanguageCatalog.Translate("New");
             LabelSave.Value = LanguageCatalog.Translate("Save");
             LabelSaveAs.Value = LanguageCatalog.Translate("SaveAs");
             var loadText = LanguageCatalog.Translate("Load");
             // In the demo, the Load label carries an extra note.
-            if (AppBootstrap.Session.LimitMenuOptionsForDemo)
+            if (AppBootstrap.Session.IsDemoMode)
                 loadText += " " + LanguageCatalog.Translate("PaperSizeNotInDemo");
             LabelLoad.Value = loadText;
             LabelMapSettings.Value = LanguageCatalog.Translate("MapSettings");
@@ -161,7 +161,7 @@ namespace View.Views
             }
             // Flipping the setting raises ValueSet, which retints the background through
             // PlayModeChanged.
-            AppBootstrap.Session.PlayModeSetting.Value = !AppBootstrap.Session.PlayModeSetting.Value;
+            AppBootstrap.Session.IsLocked.Value = !AppBootstrap.Session.IsLocked.Value;
         }
         
         // Create a new map.  
@@ -188,12 +188,12 @@ namespace View.Views
 
             // A non-null CurrentMap means the map already has a save name, so it is saved again
             // silently under that name.
-            if(AppBootstrap.Loader.CurrentMap != null)
+            if(AppBootstrap.Loader.SelectedSave != null)
             {
                 // Map already saved, save this new map by the same name. 
                 DungeonBuilderMainView.Saving = true;
                 // The save runs as a coroutine and may finish after this method returns.
-                StartCoroutine(AppBootstrap.Loader.SaveMap(AppBootstrap.Loader.CurrentMap.SaveName, ViewModelMaster.MapCanvasViewModel.GetMapCanvas(), PlaceableGroup.GetAll(), AppBootstrap.Session.GetDndVersion(), true));
+                StartCoroutine(AppBootstrap.Loader.StartSaveRoutine(AppBootstrap.Loader.SelectedSave.SaveName, ViewModelMaster.MapCanvasViewModel.GetPlaceablesListNoAutoSize(), PlaceableGroup.GetAll(), AppBootstrap.Session.BuildMapSettings(), true));
                 CanvasManager.UnFreeze(this);
               
             }
@@ -232,7 +232,7 @@ namespace View.Views
         // Show the info description as we mouse over the menu option.  
         public void TogglePlayModeMouseEnter()
         {
-            if (AppBootstrap.Session.PlayModeSetting)
+            if (AppBootstrap.Session.IsLocked)
             {
                 ToolTip.ShowToolTip(LanguageCatalog.Translate("EditMap"), LanguageCatalog.Translate("EditMapTip"), this);
             }
@@ -364,7 +364,7 @@ namespace View.Views
 
         private void PlayModeChanged(object sender, EventArgs e)
         {
-            SetValue("TextureTint", AppBootstrap.Session.BackgroundLightColor);
+            SetValue("TextureTint", AppBootstrap.Session.MapTint);
         }
     }
 }

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using AppBootstrap;
+using static AppBootstrap;
 using MarkLight;
 using MarkLight.Views.UI;
 using Model.Domain;
@@ -126,7 +126,7 @@ namespace View.Views
         {
             // First throws if AppState.MapTexture is not one of the keys in _textures, so the
             // stored texture must be "None", "Paper 1" or "Paper 2".
-            _currentTextureIndex = _textures.IndexOf(_textures.First(x => x.Key == AppState.MapTexture.Value));
+            _currentTextureIndex = _textures.IndexOf(_textures.First(x => x.Key == Session.MapTexture.Value));
             _colorButtons = new List<MarkLight.Views.UI.Button>
             {
                 ColorButton0,
@@ -190,10 +190,10 @@ namespace View.Views
             MapHeight.Value = Math.Min(50000, MapHeight.Value);
             // Writes to AppState only when the value differs, so an unchanged size is not set
             // again.
-            if (AppState.MapWidth.Value != MapWidth.Value)
-                AppState.MapWidth.Value = MapWidth.Value;
-            if (AppState.MapHeight.Value != MapHeight.Value)
-                AppState.MapHeight.Value = MapHeight.Value;
+            if (Session.MapSizeX.Value != MapWidth.Value)
+                Session.MapSizeX.Value = MapWidth.Value;
+            if (Session.MapSizeY.Value != MapHeight.Value)
+                Session.MapSizeY.Value = MapHeight.Value;
         }
     
         public void NextTextureClicked()
@@ -212,7 +212,7 @@ namespace View.Views
         {
             // Puts back every setting previewed while the dialog was open, including colour and
             // texture.
-            AppState.ApplyMapSettings(_oldSettings);
+            Session.ApplyMapSettings(_oldSettings);
             CloseWindow();
         }
     
@@ -221,12 +221,12 @@ namespace View.Views
             CloseWindow();
             // Records the current settings together with the snapshot taken on opening, so undo
             // returns to the state before the dialog.
-            ViewModelMaster.UndoRedoViewModel.AddAction(new MapSettingsChangeAction(AppState.GetMapSettings(), _oldSettings));
+            ViewModelMaster.UndoRedoViewModel.AddAction(new MapSettingsChangeAction(Session.BuildMapSettings(), _oldSettings));
             if (_creatingNewMap)
             {
-                ViewModelMaster.MapCanvasViewModel.ResetCanvas();
+                ViewModelMaster.MapCanvasViewModel.ClearAllPlaceables();
                 MapFactory.CreateNewMap();
-                AppState.PlayMode.Value = false;
+                Session.IsLocked.Value = false;
             }
         }
     
@@ -237,8 +237,8 @@ namespace View.Views
             // would overwrite the state being saved.
             if (!IsVisible.Value && _showMapSettings)
             {
-                _oldMapColorButton = _colorButtons.FirstOrDefault(x => x.BackgroundColor.Value == AppState.MapColor.Value);
-                _oldSettings = AppState.GetMapSettings();
+                _oldMapColorButton = _colorButtons.FirstOrDefault(x => x.BackgroundColor.Value == Session.MapColor.Value);
+                _oldSettings = Session.BuildMapSettings();
                 _currentTextureIndex = _textures.IndexOf(_textures.First(x => x.Key == _oldSettings.MapTexture));
                 SetColor(_oldSettings.MapColor);
                 CanvasManager.Freeze(this);
@@ -297,7 +297,7 @@ namespace View.Views
             // The demo list keeps all twelve entries so the layout matches, but every locked entry
             // has value 5 and therefore gives A5 dimensions. The selection is capped at index 1,
             // A4.
-            if (AppState.LimitSizesForDemo)
+            if (Session.IsDemoMode)
             {
                 var selectedIndex = MapSizes.SelectedIndex;
                 MapSizes.Clear();
@@ -362,7 +362,7 @@ namespace View.Views
             TextureName.Value = _textures[_currentTextureIndex].Value;
             TextureImage.ImageComponent.sprite = FilePathToSpriteConverter.ToSprite($"MapTexturePreviews/{_textures[_currentTextureIndex].Key}", true);
             // Applied immediately so the map previews the texture; Cancel restores the old one.
-            AppState.MapTexture.Value = _textures[_currentTextureIndex].Key;
+            Session.MapTexture.Value = _textures[_currentTextureIndex].Key;
         }
     
         void CloseWindow()
@@ -375,16 +375,16 @@ namespace View.Views
         {
             int longDimension, shortDimension;
             // A square map falls into the portrait branch.
-            if (AppState.MapWidth > AppState.MapHeight)
+            if (Session.MapSizeX > Session.MapSizeY)
             {
-                longDimension = AppState.MapWidth;
-                shortDimension = AppState.MapHeight;
+                longDimension = Session.MapSizeX;
+                shortDimension = Session.MapSizeY;
                 MapOrientations.SelectedIndex = 0;
             }
             else
             {
-                longDimension = AppState.MapHeight;
-                shortDimension = AppState.MapWidth;
+                longDimension = Session.MapSizeY;
+                shortDimension = Session.MapSizeX;
                 MapOrientations.SelectedIndex = 1;
             }
             // These pairs must match the ones in UpdateCustomValuesFromPaperSelection; otherwise a
@@ -540,7 +540,7 @@ namespace View.Views
                 foreach (var button in _colorButtons)
                     button.ToggleValue.Value = button.BackgroundColor.Value == mapColor;
                 MapColor.Value = mapColor;
-                AppState.MapColor.Value = mapColor;
+                Session.MapColor.Value = mapColor;
             }
         }
     }

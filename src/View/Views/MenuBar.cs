@@ -1,5 +1,5 @@
 using System;
-using AppBootstrap;
+using static AppBootstrap;
 using MarkLight;
 using MarkLight.Views.UI;
 
@@ -15,14 +15,14 @@ namespace View.Views
         public override void Initialize()
         {
             // The tint is applied once here and again on every set of PlayMode.
-            AppState.PlayMode.ValueSet += PlayModeChanged;
-            SetValue("TextureTint", AppState.TextureTint);
+            Session.IsLocked.ValueSet += PlayModeChanged;
+            SetValue("TextureTint", Session.MapTint);
             base.Initialize();
         }
     
         void PlayModeChanged(object sender, EventArgs e)
         {
-            SetValue("TextureTint", AppState.TextureTint);
+            SetValue("TextureTint", Session.MapTint);
         }
     }
 }

@@ -7,7 +7,6 @@ using UnityEngine;
 using MarkLight;
 using MarkLight.Views.UI;
 using System.ComponentModel;
-using View.UI;
 
 namespace View.Views
 {
@@ -71,7 +70,7 @@ namespace View.Views
             UpdateColors();
 
             _settingsViewModel.MapSizeChanged += UpdateColors;
-        	ViewModelMaster.ToolsMenuViewModel.SelectedMenuChanged += SelectedMenuChanged;
+        	ViewModelMaster.ToolsMenuViewModel.Changed += SelectedMenuChanged;
         	
             // Overrides any inspector value; item height and width limits come out at 110, five
             // pixels under the item size.

@@ -2,7 +2,6 @@ using MarkLight;
 using MarkLight.Views.UI;
 using System.IO;
 using Model;
-using View.UI;
 
 namespace View.Views
 {
@@ -112,7 +111,7 @@ namespace View.Views
 
         public void DeleteCache()
         {
-            AppBootstrap.Cache.DeleteUserCache();
+            AppBootstrap.Cache.DeleteCacheFile();
             // Nothing here re-enables the button after the cache is deleted.
             DeleteCacheDisabled.Value = true;
         }
@@ -225,7 +224,7 @@ namespace View.Views
         {
             // With no override set, the default folder is shown. Backslashes become '/', so later
             // comparisons use the same form.
-            _saveFolderBefore = _settingsService.SavePath ?? AppBootstrap.Loader.MapDataDirectory;
+            _saveFolderBefore = _settingsService.SavePath ?? AppBootstrap.Loader.SaveDirectory;
             _saveFolderBefore = _saveFolderBefore.Replace("\\", "/");
             SaveFolder.Value = _saveFolderBefore;
 

@@ -53,14 +53,14 @@ namespace View.Views
         
         public override void Initialize()
         {
-            MapColor.Value = AppBootstrap.Session.MapBackgroundColor;
+            MapColor.Value = AppBootstrap.Session.MapColor;
 
             // When the window opens, UpdateLabels replaces this with the translated header.
             HeaderText.Value = SaveMode ? "Save Map" : "Load Map";
 
-            _autoSaveTimeBetweenSaves = AppBootstrap.Session.AutoSaveIntervalMinutes;
+            _autoSaveTimeBetweenSaves = AppBootstrap.Session.MinutesBetweenAutoSaves;
 
-            AppBootstrap.Loader.SavesChanged += SavesChanged;
+            AppBootstrap.Loader.SaveListChanged += SavesChanged;
             // Called once by hand so the list is filled before any change event arrives. This also
             // starts the timer and clears the Saving flag.
             SavesChanged(null, null);
@@ -113,12 +113,12 @@ namespace View.Views
             // SavesChanged sets this back to false.
             DungeonBuilderMainView.Saving = true;
             StartCoroutine(
-                AppBootstrap.Loader.SaveMap(
+                AppBootstrap.Loader.StartSaveRoutine(
                     NewSaveName.Value, 
                     ViewModelMaster.MapCanvasViewModel.GetPlaceablesListNoAutoSize().Where(
                         x => x.Template.Category != "Debug" && x.Name != "[Debug Position]" && x.Name != "[Snap Position]" && x.Name != "[Corner Position]").ToList(),
                     PlaceableGroup.GetAll(),
-                    AppBootstrap.Session.GetMapSettings(),
+                    AppBootstrap.Session.BuildMapSettings(),
                     true));
             // The window closes straight away while the save coroutine is still running.
             CloseWindow();
@@ -131,12 +131,12 @@ namespace View.Views
         {
             DungeonBuilderMainView.Saving = true;
             StartCoroutine(
-                AppBootstrap.Loader.SaveMap(
+                AppBootstrap.Loader.StartSaveRoutine(
                     null, 
                     ViewModelMaster.MapCanvasViewModel.GetPlaceablesListNoAutoSize().Where(
                         x => x.Template.Category != "Debug" && x.Name != "[Debug Position]" && x.Name != "[Snap Position]" && x.Name != "[Corner Position]").ToList(),
                     PlaceableGroup.GetAll(),
-                    AppBootstrap.Session.GetMapSettings(),
+                    AppBootstrap.Session.BuildMapSettings(),
                     false));
         }
 
@@ -153,13 +153,13 @@ namespace View.Views
         public IEnumerator LoadSlowly(MapSaveInfo saveToLoad)
         {
             ShowSaveLoad = false;
-            AppBootstrap.Session.PlayModeActive.Value = false;
+            AppBootstrap.Session.IsLocked.Value = false;
             CursorManager.SetCursorPreset09(CursorType.Wait);
             // Waiting one frame lets the hidden window and the wait cursor appear before the
             // blocking load.
             yield return null;
 
-            var mapSave = AppBootstrap.Loader.LoadMap(Saves.SelectedItem);
+            var mapSave = AppBootstrap.Loader.LoadDefaultSave(Saves.SelectedItem);
             ViewModelMaster.MapCanvasViewModel.CommitAllPlaceables();
             AppBootstrap.Session.ApplyMapSettings(mapSave.MapSettings);
             yield return null;
@@ -243,7 +243,7 @@ namespace View.Views
             // Delete runs only when an item is selected. The confirmation state is cleared either
             // way.
             if(Saves.SelectedItem != null)
-                AppBootstrap.Loader.DeleteSave(Saves.SelectedItem);
+                AppBootstrap.Loader.DeleteSaveInfo(Saves.SelectedItem);
             AwaitingDeleteConfirmation.Value = false;
         }
 
@@ -290,7 +290,7 @@ namespace View.Views
             {
                 UpdateLabels();
                 CanvasManager.Freeze(this);
-                MapColor.Value = AppBootstrap.Session.MapBackgroundColor;
+                MapColor.Value = AppBootstrap.Session.MapColor;
             }
 
             SaveModeEnabled.Value = SaveMode;

@@ -25,17 +25,17 @@ namespace View.Views
             _mapCanvasViewModel = ViewModelMaster.MapCanvasViewModel;
             _mapCanvasViewModel.PropertyChanged += MapCanvasPropertyChanged;
             MapCanvasScrollView.ZoomLevelChanged += ZoomLevelChanged;
-            AppBootstrap.Session.PlayModeActive.ValueSet += PlayModeChanged;
+            AppBootstrap.Session.IsLocked.ValueSet += PlayModeChanged;
 
             // The tint is read once at start and again every time the play mode value is set.
-            SetValue("TextureTint", AppBootstrap.Session.TextureTint);
+            SetValue("TextureTint", AppBootstrap.Session.MapTint);
 
             base.Initialize();
         }
 
         private void PlayModeChanged(object sender, EventArgs e)
         {
-            SetValue("TextureTint", AppBootstrap.Session.TextureTint);
+            SetValue("TextureTint", AppBootstrap.Session.MapTint);
         }
 
         public void ZoomTextMouseEnter()
@@ -66,7 +66,7 @@ namespace View.Views
                         if (_mapCanvasViewModel.SelectedTemplate.Credits != null)
                             PlaceableCredits.Value = _mapCanvasViewModel.SelectedTemplate.Credits.ToString();
                     }
-                    else if (_mapCanvasViewModel.AdjustSelection != null && ViewModelMaster.ToolsMenuViewModel.ActiveSubMenu == ToolsSubMenu.Adjust)
+                    else if (_mapCanvasViewModel.AdjustSelection != null && ViewModelMaster.ToolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.Adjust)
                     {
                         // An empty adjust selection leaves both fields blank.
                         if (_mapCanvasViewModel.AdjustSelection.Count == 1)

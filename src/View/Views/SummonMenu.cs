@@ -3,7 +3,6 @@ using Model.Domain;
 using MarkLight;
 using MarkLight.Views.UI;
 using Model.UI;
-using View.UI;
 
 namespace View.Views
 {

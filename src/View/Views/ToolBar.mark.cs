@@ -34,7 +34,7 @@ namespace View.Views
             UndoDisabled.Value = true;
             RedoDisabled.Value = true;
 
-            AppBootstrap.Session.PlayModeActive.ValueSet += PlayModeActiveChanged;
+            AppBootstrap.Session.IsLocked.ValueSet += PlayModeActiveChanged;
 
             // The handler is subscribed before the value is set, so the initial true reaches the
             // session and the icon.
@@ -95,7 +95,7 @@ namespace View.Views
 
         private void PlayModeActiveChanged(object sender, EventArgs e)
         {
-            PlayModeActive.Value = AppBootstrap.Session.PlayModeActive;
+            PlayModeActive.Value = AppBootstrap.Session.IsLocked;
         }
 
         private void Update()
@@ -133,7 +133,7 @@ namespace View.Views
                 {
                     SetActiveSelection(SelectionType.Isometric);
                 }
-                else if (Input.GetKeyUp(KeyCode.D) && !AppBootstrap.Session.PlayModeActive)
+                else if (Input.GetKeyUp(KeyCode.D) && !AppBootstrap.Session.IsLocked)
                 {
                     RespectGroups.Value = !RespectGroups.Value;
                 }
@@ -243,7 +243,7 @@ namespace View.Views
             ToggleIsometricSelection.ToggleValue.Value = selectionType == SelectionType.Isometric;
             IconSelectionIsometric.Alpha.Value = (selectionType == SelectionType.Isometric ? 0.8f : 0.6f);
 
-            AppBootstrap.Session.SelectionType = selectionType;
+            AppBootstrap.Session.SelectionMode = selectionType;
         }
     }
 }

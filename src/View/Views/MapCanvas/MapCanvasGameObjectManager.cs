@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using UnityEngine;
 using View.Converters;
-using ViewModel;
-using ViewModel.ViewModelDomain;
 using Conversion = View.Converters.Conversion;
 using System;
 using System.Linq;
@@ -11,7 +9,6 @@ using TMPro;
 using Model.Domain;
 using UnityEngine.UI;
 using DigitalRuby.AdvancedPolygonCollider;
-using View.Views.UI;
 
 namespace View.Views.MapCanvas
 {
@@ -662,7 +659,7 @@ namespace View.Views.MapCanvas
                     // decoration, is not this placeable, and sits lower in z. When nothing
                     // qualifies, null is stored as the parent.
                     var potentialParent = CanvasManager
-                                         .GetCollidingPlaceables(_mapPlaceablesToGameObjects[placeable])
+                                         .GetCollidingPlaceables(_mapPlaceablesToGameObjects[placeable], false)
                                          .FirstOrDefault(x => !CanvasManager.PlaceableShouldRevealWithPlaceableBelow(x) && x != placeable && x.Position.z < placeable.Position.z);
                     _wallDecorationsToParents[placeable] = potentialParent;
                 }

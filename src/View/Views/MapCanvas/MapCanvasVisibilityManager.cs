@@ -52,7 +52,7 @@ namespace View.Views.MapCanvas
         {
             _collidersAndBlockersMask = LayerMask.GetMask("VisibilityColliders", "VisibilityBlockers");
             _mapCanvasAndBlockersMask = LayerMask.GetMask("MapCanvas", "VisibilityBlockers");
-            AppBootstrap.Session.PlayModeActive.ValueSet += PlayModeActive_ValueSet;
+            AppBootstrap.Session.IsLocked.ValueSet += PlayModeActive_ValueSet;
             // Instance stays null until this Start has run.
             Instance = this;
         }
@@ -66,7 +66,7 @@ namespace View.Views.MapCanvas
         {
             // _processing prevents re-entering the fog pass while one is running. It runs only in
             // design mode after play mode has been entered.
-            if (AppBootstrap.Session.DesignModeActive && _handleFogOfWar && !_processing)
+            if (AppBootstrap.Session.PlayerCharacterSight && _handleFogOfWar && !_processing)
             {
                 _processing = true;
                 HandleFogOfWar();
@@ -76,11 +76,11 @@ namespace View.Views.MapCanvas
 
         private void PlayModeActive_ValueSet(object sender, EventArgs e)
         {
-            if (AppBootstrap.Session.PlayModeActive)
+            if (AppBootstrap.Session.IsLocked)
             {
                 // HideOnPlay groups are hidden as manual hides, so sight never reveals them.
                 HidePlaceables(PlaceableGroupExpander.GroupElementIdsToPlaceables(PlaceableGroup.GetAll().Where(g => g.HideOnPlay)), true);
-                if (AppBootstrap.Session.DesignModeActive) // show temporary hide in design mode if has sight
+                if (AppBootstrap.Session.PlayerCharacterSight) // show temporary hide in design mode if has sight
                 {
                     if (ViewModelMaster.MapCanvasViewModel.CharactersOnMap().Any(x => x.SightRadius > 0))
                     {
@@ -104,7 +104,7 @@ namespace View.Views.MapCanvas
                 _createdSightBlockers.Clear();
                 _revealedPlaceables.Clear();
                 _placeablesToPlaceablesThatShouldFadeToAltWithIt.Clear();
-                ViewModelMaster.MapCanvasViewModel.RemovePlaceables(_temporaryPlaceables, true);
+                ViewModelMaster.MapCanvasViewModel.DeletePlaceables(_temporaryPlaceables, true);
                 for (var i = SightBlockerParent.childCount - 1; i >= 0; i--)
                 {
                     Destroy(SightBlockerParent.GetChild(i).gameObject);
@@ -157,7 +157,7 @@ namespace View.Views.MapCanvas
                 }
             }
 
-            if (AppBootstrap.Session.DesignModeShowsWalls && someCharacterMoved)
+            if (AppBootstrap.Session.AutoToggleLowerAlternatives && someCharacterMoved)
             {
                 _placeablesToKeepInAlt.Clear();
                 foreach (PlaceableCharacter character in characters)
@@ -359,14 +359,14 @@ namespace View.Views.MapCanvas
                     // two-tile margin. Map y runs downward from 0, so the y bounds are negative.
                     if (!_createdSightBlockers.Contains(newPoint) &&
                         newPoint.x > -2 * IsoPlacementMath.TileWidth &&
-                        newPoint.x < (int)AppBootstrap.Session.MapWidthInUnits + 2 * IsoPlacementMath.TileWidth &&
+                        newPoint.x < (int)AppBootstrap.Session.MapSizeX + 2 * IsoPlacementMath.TileWidth &&
                         newPoint.y < 2 * IsoPlacementMath.TileHeight &&
-                        newPoint.y > -1 * ((int)AppBootstrap.Session.MapHeightInUnits + 2 * IsoPlacementMath.TileHeight))
+                        newPoint.y > -1 * ((int)AppBootstrap.Session.MapSizeY + 2 * IsoPlacementMath.TileHeight))
                     {
-                        Transform newSightBlocker = Instantiate(AppBootstrap.Session.BlackBackground ? SightBlockerPrefab : SightBlockerPrefabWhite, SightBlockerParent);
+                        Transform newSightBlocker = Instantiate(AppBootstrap.Session.UseDarkFogOfWar ? SightBlockerPrefab : SightBlockerPrefabWhite, SightBlockerParent);
                         // The prefab follows the background setting and is then tinted with
                         // VisibilityColour.
-                        newSightBlocker.GetComponent<SpriteRenderer>().color = (Color)AppBootstrap.Session.VisibilityColour;
+                        newSightBlocker.GetComponent<SpriteRenderer>().color = (Color)AppBootstrap.Session.MapColor;
                         newSightBlocker.position = new Vector3(newPoint.x, newPoint.y, -900); // under sight wavies
                         _createdSightBlockers.Add(newPoint);
                     }
@@ -407,14 +407,14 @@ namespace View.Views.MapCanvas
                     Vector3 originalPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(triggeredPlaceable);
                     // The template name must exist in ExistingMasters, or the indexer throws.
                     PlaceableTemplate template = PlaceableTemplate.ExistingMasters[triggeredPlaceable.Template.TogglesInPlayModeToPlaceableName];
-                    Placeable newPlaceable = ViewModelMaster.MapCanvasViewModel.NewPlaceable(originalPosition.x, originalPosition.y, template, null, triggeredPlaceable.Mirror);
+                    Placeable newPlaceable = ViewModelMaster.MapCanvasViewModel.CreatePreviewPlaceable(originalPosition.x, originalPosition.y, template, null, triggeredPlaceable.Mirror);
                     // The replacement carries the original trigger settings, so it can be
                     // triggered in turn. It keeps the original z, and it is removed when play mode
                     // ends.
                     newPlaceable.TriggerSettings = triggerSettings;
                     HidePlaceables(new List<Placeable> { triggeredPlaceable }, true);
                     List<Placeable> newPlaceables = new List<Placeable>() { newPlaceable };
-                    ViewModelMaster.MapCanvasViewModel.AddPlaceablesToMap(newPlaceables, true, false);
+                    ViewModelMaster.MapCanvasViewModel.AddPlaceables(newPlaceables, true, false);
                     newPlaceable.Position = new Vector3(newPlaceable.Position.x, newPlaceable.Position.y, triggeredPlaceable.Position.z);
                     _temporaryPlaceables.Add(newPlaceable);
                 }
@@ -578,7 +578,7 @@ namespace View.Views.MapCanvas
                                     }
                                 }
                             }
-                            if (AppBootstrap.Session.DesignModeShowsWalls && placeable.Template.NameOfLowerAlternative != null && !CanvasManager.PlaceableShouldRevealWithPlaceableBelow(placeable))
+                            if (AppBootstrap.Session.AutoToggleLowerAlternatives && placeable.Template.NameOfLowerAlternative != null && !CanvasManager.PlaceableShouldRevealWithPlaceableBelow(placeable))
                             {
                                 if (beholder != null)
                                 {
@@ -627,7 +627,7 @@ namespace View.Views.MapCanvas
 
         private void AddToggleWithInformationIfValid(Placeable placeable, Transform gameObject, RaycastHit2D hit, Placeable hitPlaceable)
         {
-            if (AppBootstrap.Session.DesignModeShowsWalls &&
+            if (AppBootstrap.Session.AutoToggleLowerAlternatives &&
                 placeable != null && placeable.Template.NameOfLowerAlternative != null &&
                 hitPlaceable != null)
             {

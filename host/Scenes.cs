@@ -1,0 +1,115 @@
+using System;
+using System.Linq;
+using MarkLight;
+using TMPro;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using View.Views;
+using Model.Utility;
+using View.Views.MapCanvas;
+
+namespace Host
+{
+    /// <summary>
+    /// Builds the two scenes the code loads by name, as the engine's scene files would.
+    /// </summary>
+    public static class Scenes
+    {
+        public static void Register()
+        {
+            SceneManager.RegisterScene("SplashScreen", BuildSplashScreen);
+            SceneManager.RegisterScene("DungeonBuilder", BuildMainScene);
+        }
+
+        static T Add<T>(string name, Transform parent = null) where T : Component
+        {
+            var gameObject = new GameObject(name);
+            if (parent != null)
+                gameObject.transform.SetParent(parent, false);
+            return gameObject.AddComponent<T>();
+        }
+
+        static Transform Label(string name, Transform parent) => Add<TextMeshPro>(name, parent).transform;
+
+        static void BuildSplashScreen()
+        {
+            var camera = Add<Camera>("SplashCamera");
+            camera.orthographicSize = 5.4f;
+            var splashObject = new GameObject("SplashScreen");
+            var parent = splashObject.transform;
+            var splash = splashObject.AddComponent<SplashScreen>();
+            splash.SplashCamera = camera;
+            splash.SplashScreenSprite = Add<SpriteRenderer>("SplashScreenSprite", parent);
+            splash.DevelopedBy = Label("DevelopedBy", parent);
+            splash.MadePossibleByYou = Label("MadePossibleByYou", parent);
+            splash.Loading = Label("Loading", parent);
+            splash.ComponentLoading = Label("ComponentLoading", parent);
+            splash.Version = Label("Version", parent);
+            splash.ServerVersion = Label("ServerVersion", parent);
+        }
+
+        static void BuildMainScene()
+        {
+            var camera = Add<Camera>("CanvasCamera");
+            camera.orthographicSize = 5.4f;
+            Add<UnityTimerMaster>("UnityTimerMaster");
+
+            // The root view; the views below it that no other view holds as a field.
+            var root = Add<DungeonBuilderMainView>("DungeonBuilderMainView").transform;
+            AddView<LogIn>(root);
+            AddView<ToolsMenu>(root);
+            AddView<MenuBar>(root);
+            AddView<ToolBar>(root);
+            AddView<StatusBar>(root);
+            AddView<MainMenu>(root);
+            AddView<ToolTip>(root);
+            AddView<About>(root);
+            AddView<InstallationNotice>(root);
+            AddView<MapSettings>(root);
+            AddView<Preferences>(root);
+            AddView<SaveLoad>(root);
+            AddView<ExportImage>(root);
+            AddView<InstallImageMagickPrompt>(root);
+            AddView<MapCanvasScrollView>(root);
+
+            // The map canvas behaviours and the prefabs and parents they reference.
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            var p = prefabs.transform;
+            var canvas = Add<CanvasManager>("CanvasManager");
+            canvas.BlockerHorizontalPrefab = Sprite("BlockerHorizontal", p, 0);
+            canvas.BlockerVerticalPrefab = Sprite("BlockerVertical", p, 0);
+            canvas.TextBoxHighlightPrefab = Sprite("TextBoxHighlight", p, 8);
+            canvas.SelectionPolygonMaterial = new Material((Shader)null);
+            var objects = Add<MapCanvasGameObjectManager>("MapCanvasGameObjectManager");
+            objects.SpritePlaceablePrefab = Sprite("SpritePlaceable", p, 8);
+            objects.TextPlaceablePrefab = Label("TextPlaceable", p);
+            objects.TextPlaceablePrefab.gameObject.AddComponent<BoxCollider2D>();
+            objects.TextPlaceablePrefab.gameObject.layer = 8;
+            objects.TemplatesParentTransform = new GameObject("Templates").transform;
+            objects.PlaceablesParentTransform = new GameObject("Placeables").transform;
+            var visibility = Add<MapCanvasVisibilityManager>("MapCanvasVisibilityManager");
+            visibility.SightBlockerPrefab = Sprite("SightBlocker", p, 10);
+            visibility.SightBlockerPrefabWhite = Sprite("SightBlockerWhite", p, 10);
+            visibility.SightBlockerParent = new GameObject("SightBlockers").transform;
+            Add<ImageExportManager>("ImageExportManager");
+            var texture = new GameObject("MapTexture");
+            texture.AddComponent<SpriteRenderer>();
+            texture.AddComponent<BlendModes.BlendModeEffect>();
+            texture.AddComponent<MapTextureHandler>();
+        }
+
+        static Transform Sprite(string name, Transform parent, int layer)
+        {
+            var renderer = Add<SpriteRenderer>(name, parent);
+            renderer.gameObject.layer = layer;
+            return renderer.transform;
+        }
+
+        static void AddView<T>(Transform root) where T : MarkLight.View
+        {
+            if (!EngineLoop.Behaviours.OfType<T>().Any())
+                Add<T>(typeof(T).Name, root);
+        }
+    }
+}
