@@ -188,8 +188,9 @@ namespace Host
 
         static string Tree(string name)
         {
-            var root = EngineLoop.Behaviours.Select(b => b.transform.root).Distinct()
-                .SelectMany(t => t.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.name == name);
+            var scenes = new[] { SceneManager.GetActiveScene(), SceneManager.GetSceneByName("SplashScreen"), SceneManager.GetSceneByName("DungeonBuilder") };
+            var root = scenes.Where(s => s.isLoaded).SelectMany(s => s.GetRootGameObjects())
+                .SelectMany(g => g.GetComponentsInChildren<Transform>(true)).FirstOrDefault(t => t.name == name);
             if (root == null)
                 throw new ArgumentException("no GameObject " + name);
             var output = new System.Text.StringBuilder();

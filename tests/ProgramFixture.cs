@@ -40,3 +40,21 @@ namespace Tests
         }
     }
 }
+
+namespace Tests
+{
+    /// <summary>Runs the account server stand-in in this process on a free loopback port.</summary>
+    public static class AccountServer
+    {
+        public static string Start(string latestVersion)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            new System.Threading.Thread(() => global::Program.Main(new[] { port.ToString(), latestVersion })) { IsBackground = true }.Start();
+            System.Threading.Thread.Sleep(300);
+            return $"http://127.0.0.1:{port}/api";
+        }
+    }
+}
