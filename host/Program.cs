@@ -41,6 +41,21 @@ namespace Host
                 EngineLoop.RunFrame();
         }
 
+        /// <summary>Runs frames for the given seconds at the engine's pace, so that the code's
+        /// wall-clock timers (DateTime.Now) see the same time pass as Time.time.</summary>
+        public static void Wait(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            var count = (int)Math.Ceiling(seconds * 30);
+            for (var i = 1; i <= count && !EngineLoop.QuitRequested; i++)
+            {
+                EngineLoop.RunFrame();
+                var ahead = i * 1000 / 30 - (int)clock.ElapsedMilliseconds;
+                if (ahead > 0)
+                    System.Threading.Thread.Sleep(ahead);
+            }
+        }
+
         /// <summary>Runs one command and returns what it printed.</summary>
         public static string Run(string line)
         {
@@ -68,7 +83,7 @@ namespace Host
             switch (command)
             {
                 case "frames": Frames(int.Parse(args[0])); return null;
-                case "wait": Frames((int)Math.Ceiling(float.Parse(args[0]) * 30)); return null;
+                case "wait": Wait(float.Parse(args[0])); return null;
                 case "mouse": Input.SetMousePosition(new Vector3(float.Parse(args[0]), float.Parse(args[1]), 0)); Frames(1); return null;
                 case "down": Input.SetMouseButton(int.Parse(args[0]), true); Frames(1); return null;
                 case "up": Input.SetMouseButton(int.Parse(args[0]), false); Frames(1); return null;

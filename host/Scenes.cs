@@ -97,6 +97,26 @@ namespace Host
             texture.AddComponent<SpriteRenderer>();
             texture.AddComponent<BlendModes.BlendModeEffect>();
             texture.AddComponent<MapTextureHandler>();
+            Add<MenuBindings>("MenuBindings");
+        }
+
+        /// <summary>
+        /// What the tools menu's layout binds, once the views are created: each placeable menu's
+        /// category box and placeable list show its lists, and choosing a row calls its handler.
+        /// </summary>
+        class MenuBindings : MonoBehaviour
+        {
+            void Awake()
+            {
+                var tools = EngineLoop.Behaviours.OfType<ToolsMenu>().First();
+                foreach (PlaceableMenu menu in new PlaceableMenu[] { tools.BuildTab, tools.DecorateTab, tools.SummonTab })
+                {
+                    menu.CategoriesComboBox.ComboBoxList.Items.Value = menu.Categories;
+                    menu.PlaceableList.Items.Value = menu.FilteredPlaceables;
+                    menu.CategoriesComboBox.SelectedItem.ValueSet += (s, e) => menu.CategorySelectionChanged();
+                    menu.PlaceableList.SelectedItem.ValueSet += (s, e) => menu.PlaceableSelectionChanged();
+                }
+            }
         }
 
         static Transform Sprite(string name, Transform parent, int layer)

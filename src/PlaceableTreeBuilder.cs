@@ -104,6 +104,7 @@ public static class PlaceableTreeBuilder {
             list = (from template in list
                     orderby template.Category + template.SortingName
                     select template).ToList<Model.Domain.PlaceableTemplate>();
+            templateCache[definitionsPath] = list;
         }
         return list;
     }
