@@ -25,6 +25,7 @@ namespace Host
                 Run(line);
             if (!EngineLoop.QuitRequested)
                 Run("quit");
+            EngineLoop.Quit();
             return 0;
         }
 
@@ -68,7 +69,7 @@ namespace Host
             switch (command)
             {
                 case "frames": Frames(int.Parse(args[0])); return null;
-                case "wait": Frames((int)Math.Ceiling(float.Parse(args[0]) * 30)); return null;
+                case "wait": Wait(float.Parse(args[0])); return null;
                 case "mouse": Input.SetMousePosition(new Vector3(float.Parse(args[0]), float.Parse(args[1]), 0)); Frames(1); return null;
                 case "down": Input.SetMouseButton(int.Parse(args[0]), true); Frames(1); return null;
                 case "up": Input.SetMouseButton(int.Parse(args[0]), false); Frames(1); return null;
@@ -85,8 +86,35 @@ namespace Host
                 case "set": return Set(args[0], line.Substring(line.IndexOf(args[0], 4) + args[0].Length).Trim());
                 case "select": return Select(args[0], int.Parse(args[1]));
                 case "show": return Describe(Member(args[0]));
+                case "view": return CreateView(args[0]);
                 default: return "error: unknown command " + command;
             }
+        }
+
+        /// <summary>Frames at the engine's pace: wall-clock timers (DateTime.Now) see the time pass too.</summary>
+        static void Wait(float seconds)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            for (var i = 1; i <= Math.Ceiling(seconds * 30) && !EngineLoop.QuitRequested; i++)
+            {
+                EngineLoop.RunFrame();
+                var ahead = i * 1000 / 30 - (int)clock.ElapsedMilliseconds;
+                if (ahead > 0)
+                    System.Threading.Thread.Sleep(ahead);
+            }
+        }
+
+        /// <summary>Creates a view of the type named so under the root view, as a layout holding it would.</summary>
+        static string CreateView(string typeName)
+        {
+            var type = typeof(MarkLight.View).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(MarkLight.View).IsAssignableFrom(t));
+            if (type == null)
+                throw new ArgumentException("no view type " + typeName);
+            var view = new GameObject(typeName);
+            view.transform.SetParent(Find("DungeonBuilderMainView").transform, false);
+            view.AddComponent(type);
+            Frames(1);
+            return null;
         }
 
         static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
@@ -132,7 +160,17 @@ namespace Host
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(Color) || type == typeof(Color?)) return MarkLight.ValueConverters.ColorValueConverter.HexToColor(text);
+            if (type == typeof(MarkLight.Views.UI.ItemSelectionActionData)) return ClickedRow(text);
             return TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text);
+        }
+
+        /// <summary>What a List hands its ItemSelected action when the row showing this text is clicked.</summary>
+        static MarkLight.Views.UI.ItemSelectionActionData ClickedRow(string text)
+        {
+            var row = new GameObject("ListItem").AddComponent<MarkLight.Views.UI.ListItem>();
+            row.Item.Value = text;
+            row.Text.Value = text;
+            return new MarkLight.Views.UI.ItemSelectionActionData { ItemView = row, Item = text };
         }
 
         static string Call(string path, string[] args)

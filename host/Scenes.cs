@@ -63,6 +63,7 @@ namespace Host
             AddView<StatusBar>(root);
             AddView<MainMenu>(root);
             AddView<ToolTip>(root);
+            EngineLoop.Behaviours.OfType<ToolTip>().First().Alpha.DirectValue = 0f; // hidden until shown, as its layout has it
             AddView<About>(root);
             AddView<InstallationNotice>(root);
             AddView<MapSettings>(root);

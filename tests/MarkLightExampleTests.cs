@@ -1,0 +1,52 @@
+using System.Linq;
+using MarkLight.Examples.Data;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class MarkLightExampleTests
+    {
+        static string Run(string line) => Host.Program.Run(line);
+
+        [Fact]
+        public void ExampleViewsCountClicksShowTheSelectedItemAndToggleTheirWindow()
+        {
+            TestApp.Start();
+            try
+            {
+                Run("view ButtonsExample");
+                Run("call ButtonsExample.ButtonClick");
+                Run("call ButtonsExample.ButtonClick");
+                Assert.Equal("2", Run("show ButtonsExample.ButtonClickCount"));
+
+                Run("view ListExample");
+                Run("call ListExample.ListItemSelected Banana");
+                Assert.Equal("Banana", Run("show ListExample.SelectedItemLabel.Text"));
+
+                Run("view WindowExample");
+                Assert.Equal("True", Run("show WindowExample.Window.IsOpen"));
+                Run("call WindowExample.ToggleWindow");
+                Assert.Equal("False", Run("show WindowExample.Window.IsOpen"));
+                Assert.Equal("False", Run("show WindowExample.Window.IsActive"));
+                Run("call WindowExample.ToggleWindow");
+                Assert.Equal("True", Run("show WindowExample.Window.IsOpen"));
+            }
+            finally
+            {
+                foreach (var example in EngineLoop.Behaviours.Where(b => b.GetType().Namespace == "MarkLight.Examples.UI.Basic"))
+                    Object.Destroy(example.gameObject);
+                Run("frames 1");
+            }
+        }
+
+        [Fact]
+        public void CardsAndLevelsNameTheirTemplates()
+        {
+            Assert.Equal("Card0", new Card { CardRank = 10 }.GetTemplateId());
+            Assert.Equal("Card4", new Card { CardRank = 14 }.GetTemplateId());
+            Assert.Equal("LockedLevel", new Level { IsLocked = true, Stars = 3 }.GetTemplateId());
+            Assert.Equal("Stars3", new Level { Stars = 3 }.GetTemplateId());
+        }
+    }
+}
