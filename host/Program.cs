@@ -25,6 +25,7 @@ namespace Host
                 Run(line);
             if (!EngineLoop.QuitRequested)
                 Run("quit");
+            EngineLoop.Quit();
             return 0;
         }
 
@@ -100,8 +101,24 @@ namespace Host
                 case "set": return Set(args[0], line.Substring(line.IndexOf(args[0], 4) + args[0].Length).Trim());
                 case "select": return Select(args[0], int.Parse(args[1]));
                 case "show": return Describe(Member(args[0]));
+                case "view": return CreateView(args[0]);
                 default: return "error: unknown command " + command;
             }
+        }
+
+        /// <summary>Frames at the engine's pace: wall-clock timers (DateTime.Now) see the time pass too.</summary>
+
+        /// <summary>Creates a view of the type named so under the root view, as a layout holding it would.</summary>
+        static string CreateView(string typeName)
+        {
+            var type = typeof(MarkLight.View).Assembly.GetTypes().FirstOrDefault(t => t.Name == typeName && typeof(MarkLight.View).IsAssignableFrom(t));
+            if (type == null)
+                throw new ArgumentException("no view type " + typeName);
+            var view = new GameObject(typeName);
+            view.transform.SetParent(Find("DungeonBuilderMainView").transform, false);
+            view.AddComponent(type);
+            Frames(1);
+            return null;
         }
 
         static KeyCode Key(string name) => (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
@@ -147,7 +164,17 @@ namespace Host
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(Color) || type == typeof(Color?)) return MarkLight.ValueConverters.ColorValueConverter.HexToColor(text);
+            if (type == typeof(MarkLight.Views.UI.ItemSelectionActionData)) return ClickedRow(text);
             return TypeDescriptor.GetConverter(type).ConvertFromInvariantString(text);
+        }
+
+        /// <summary>What a List hands its ItemSelected action when the row showing this text is clicked.</summary>
+        static MarkLight.Views.UI.ItemSelectionActionData ClickedRow(string text)
+        {
+            var row = new GameObject("ListItem").AddComponent<MarkLight.Views.UI.ListItem>();
+            row.Item.Value = text;
+            row.Text.Value = text;
+            return new MarkLight.Views.UI.ItemSelectionActionData { ItemView = row, Item = text };
         }
 
         static string Call(string path, string[] args)
