@@ -13,9 +13,6 @@ public partial class AsyncCommandHandler
         {
             InitializeDeviceInfo();
         }
-        // Set before any early return, and only the active/pending/restored branch below can
-        // change it again.
-        hasPendingUpdate = true;
         if (isLoggingIn)
         {
             StateHolder busy = new StateHolder();
@@ -28,6 +25,8 @@ public partial class AsyncCommandHandler
             inactive.SetPayloadRef(LoginResult.Active);
             return inactive;
         }
+        // Set once a token is about to be checked; only the branches below change it again.
+        hasPendingUpdate = true;
         DocumentRecord record = await sessionStore.CheckSessionToken(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
         StateHolder result = new StateHolder();
         result.WritePayload(record.ReadItem114());
@@ -48,6 +47,7 @@ public partial class AsyncCommandHandler
                 // Clears the stored token, then persists that cleared state.
                 accountState.AuthenticationToken = default(System.Guid?);
                 accountState.SaveSessionInfo();
+                hasPendingUpdate = false;
                 break;
             case LoginResult.Retry:
                 result.WriteLabel(record.ReadLabel89());

@@ -15,11 +15,11 @@ public partial class AsyncCommandHandler {
         }
     }
     /// <summary>
-    /// Sets isLoggingIn before the check. A recently saved cache counts as success and returns
+    /// Clears isLoggingIn before the check. A recently saved cache counts as success and returns
     /// Pending; otherwise the session is told and Done is returned.
     /// </summary>
     internal LoginResult LoginWithCachedCredentials() {
-        isLoggingIn = true;
+        isLoggingIn = false;
         if (accountState.IsRecentlySaved) {
             DebugLogger.LogInfoFormattedBlock("Allowing login using cached credentials.");
             AppBootstrap.Session.DisablePreviewUnlessDemo();
@@ -145,7 +145,7 @@ public partial class AsyncCommandHandler {
             }
             AppBootstrap.Session.DisablePreviewUnlessDemo();
         } else {
-            string message = string.Format("There was an error reading the following definition file: {0}\nException: {1}", (int)record.ReadItem139());
+            string message = string.Format("Rejecting login because authentication result is {0}", (int)record.ReadItem139());
             if (!accountState.AuthenticationToken.HasValue) {
                 message += ".";
             }
@@ -183,8 +183,7 @@ public partial class AsyncCommandHandler {
         return SyncSessionAsync(command);
     }
     /// <summary>
-    /// Unlike LoginWithCachedCredentials, this clears isLoggingIn and returns Pending on both
-    /// paths.
+    /// Unlike LoginWithCachedCredentials, this returns Pending on both paths.
     /// </summary>
     internal LoginResult ResumeWithCachedCredentials() {
         isLoggingIn = false;
@@ -216,10 +215,10 @@ public partial class AsyncCommandHandler {
             LoginResult result;
             try {
                 System.Runtime.CompilerServices.TaskAwaiter<DocumentRecord> taskAwaiter;
-                if (state != 0) {
+                if (state != 1) {
                     // The username is lowered with the invariant culture before comparing. This
                     // branch skips storing credentials, but the login request below is still sent.
-                    if (Key.ToLowerInvariant() == "Tried to read setting \"{0}\" from config, but the setting wasn't present.") {
+                    if (Key.ToLowerInvariant() == "demo") {
                         AppBootstrap.Session.EnterDemoMode();
                     } else {
                         owner.accountState.Username = Key;

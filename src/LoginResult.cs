@@ -10,8 +10,9 @@ public enum LoginResult
     Cancelled,
     Expired,
     ForceSync,
-    Invalid,
     InvalidRequest,
+    // The clients' name for a 400 answer, which LogIn handles as InvalidRequest.
+    Invalid = InvalidRequest,
     NotAcceptable,
     NotVerified,
     Rejected,

@@ -296,10 +296,10 @@ namespace View.Views
         /// </remarks>
         private void Update()
         {
+            UpdateBoundValues();
             // Check for active visibility to display login with credentials.
             if (IsVisible)
             {
-                UpdateBoundValues();
                 bool demoUserIntroduced = Username.Value.ToLowerInvariant() == "demo";
                 if (demoUserIntroduced != RememberPasswordDisabled)
                 {
