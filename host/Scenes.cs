@@ -97,6 +97,24 @@ namespace Host
             texture.AddComponent<SpriteRenderer>();
             texture.AddComponent<BlendModes.BlendModeEffect>();
             texture.AddComponent<MapTextureHandler>();
+            BindMapSizeInputs();
+        }
+
+        // The layout's width and height inputs show MapSettings.MapWidth/MapHeight and call
+        // MapSizeCustomValueChanged when their text changes (typed or set by a preset).
+        static void BindMapSizeInputs()
+        {
+            var view = EngineLoop.Behaviours.OfType<MapSettings>().Single();
+            foreach (var field in new[] { view.MapWidth, view.MapHeight })
+            {
+                var shown = field.Value;
+                field.ValueSet += (s, e) =>
+                {
+                    if (field.Value == shown) return;
+                    shown = field.Value;
+                    view.MapSizeCustomValueChanged();
+                };
+            }
         }
 
         static Transform Sprite(string name, Transform parent, int layer)

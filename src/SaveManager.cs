@@ -43,8 +43,8 @@ public class SaveManager
         _mapSettings = mapSettings;
         _mapSettings.SavePathChanged += OnSavePathChanged;
         _defaultSaveDirectory = $"{StoragePaths.DungeonBuilderDataPath}/My Maps";
-        // The default folder is created only when the custom one is unusable.
-        if (!IsCustomSavePathUsable() && !Directory.Exists(_defaultSaveDirectory))
+        // The default folder is always there to fall back to when the custom one becomes unusable.
+        if (!Directory.Exists(_defaultSaveDirectory))
         {
             Directory.CreateDirectory(_defaultSaveDirectory);
         }

@@ -25,6 +25,9 @@ namespace Tests
                 File.Copy(file, target);
             }
             Directory.CreateDirectory(Path.Combine(Folder, "config"));
+            // Maps are saved in the test folder: the user settings name it as the save folder.
+            Directory.CreateDirectory(Path.Combine(Folder, "saves"));
+            File.WriteAllText(Path.Combine(Folder, "dungeonbuilder.cfg"), $"CustomSavePath: {Path.Combine(Folder, "saves")}\n");
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Folder, "config"));
             Directory.SetCurrentDirectory(Folder);
         }

@@ -316,7 +316,7 @@ namespace View.Views
                     new ListItem<int> { Value = 5, Text = $"{LanguageCatalog.Translate("PaperSizeUSRoyal")} {LanguageCatalog.Translate("PaperSizeNotInDemo")}" },
                     new ListItem<int> { Value = 5, Text = $"{LanguageCatalog.Translate("PaperSizeCustom")} {LanguageCatalog.Translate("PaperSizeNotInDemo")}" },
                 });
-                MapSizes.SelectedItem = MapSizes[Math.Min(1, selectedIndex)];
+                MapSizes.SelectedItem = MapSizes[Math.Max(0, Math.Min(1, selectedIndex))];
             }
             else
             {
@@ -339,7 +339,7 @@ namespace View.Views
                 });
                 // Indices here line up with SetDropdownsBasedOnMapSize, which selects by position
                 // and not by value.
-                MapSizes.SelectedItem = MapSizes[selectedIndex];
+                MapSizes.SelectedItem = MapSizes[Math.Max(0, selectedIndex)];
             }
         }
     
@@ -389,7 +389,7 @@ namespace View.Views
             }
             // These pairs must match the ones in UpdateCustomValuesFromPaperSelection; otherwise a
             // map created from a preset will not be recognised when the dialog reopens. A size
-            // with no match selects index 5.
+            // with no match selects Custom.
             if (longDimension == 2480 && shortDimension == 1748)
                 MapSizes.SelectedIndex = 0;
             else if (longDimension == 3508 && shortDimension == 2480) 
@@ -413,7 +413,7 @@ namespace View.Views
             else if (longDimension == 7500 && shortDimension == 6000)
                 MapSizes.SelectedIndex = 10;
             else
-                MapSizes.SelectedIndex = 5;
+                MapSizes.SelectedIndex = 11;
             // Re-applies the lock state, and for a matched preset writes the same width and height
             // back.
             MapSizeSelectionChanged();

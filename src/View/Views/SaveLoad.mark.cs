@@ -44,7 +44,7 @@ namespace View.Views
 
         private CountdownTimer _autoSaveTimer = CountdownTimer.CreateLinked();
         /// <summary>
-        /// This default is replaced in Initialize by the session's autosave interval, in minutes.
+        /// This default is replaced in Initialize by a positive session autosave interval, in minutes.
         /// </summary>
         private int _autoSaveTimeBetweenSaves = 5;
 
@@ -58,7 +58,8 @@ namespace View.Views
             // When the window opens, UpdateLabels replaces this with the translated header.
             HeaderText.Value = SaveMode ? "Save Map" : "Load Map";
 
-            _autoSaveTimeBetweenSaves = AppBootstrap.Session.MinutesBetweenAutoSaves;
+            if (AppBootstrap.Session.MinutesBetweenAutoSaves > 0)
+                _autoSaveTimeBetweenSaves = AppBootstrap.Session.MinutesBetweenAutoSaves;
 
             AppBootstrap.Loader.SaveListChanged += SavesChanged;
             // Called once by hand so the list is filled before any change event arrives. This also
