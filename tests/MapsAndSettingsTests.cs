@@ -33,7 +33,9 @@ namespace Tests
         // at one point, a release at the other.
         static void Place(PlaceableBrowserBase menu, ToolsSubMenu tab, string name, float x, float y, float toX, float toY)
         {
-            ViewModelMaster.ToolsMenuViewModel.SelectedSubMenu = tab;
+            var tools = ViewModelMaster.ToolsMenuViewModel;
+            var openTab = tools.SelectedSubMenu;
+            tools.SelectedSubMenu = tab;
             menu.SelectedPlaceable = menu.FilteredPlaceables.First(t => t.Name == name);
             Map.IsPreviewBlocked = false;
             Map.SetPointerPosition(x, y);
@@ -41,6 +43,7 @@ namespace Tests
             Map.SetPointerPosition(toX, toY);
             Map.CommitPendingIfAllowed();
             menu.SelectedPlaceable = null;
+            tools.SelectedSubMenu = openTab;
         }
 
         /// <summary>A floor, a table, a character and a text, the table and character grouped.</summary>
@@ -67,9 +70,11 @@ namespace Tests
         static List<string> MapTree() =>
             Run("tree Placeables").Split('\n').Skip(1).Select(l => l.Trim()).OrderBy(l => l).ToList();
 
+        // Saves are written on a thread, so this waits on the clock as well as on frames.
         static void FramesUntil(Func<bool> done)
         {
-            for (var i = 0; i < 300 && !done(); i++)
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!done() && clock.Elapsed.TotalSeconds < 10)
                 Host.Program.Frames(1);
             Assert.True(done());
         }
