@@ -532,6 +532,39 @@ namespace Tests
         }
 
         [Fact]
+        public void LoadingGivesTextsWithoutImageOrColourTheirDefaultsAndAZeroScaleOne()
+        {
+            var floor = new Placeable(PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == "Stone Floor"));
+            var label = new PlaceableText(PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == "Text")) { Position = new Vector3(50, 60, 1) };
+            var routine = Loader.StartSaveRoutine("Old map", new List<Placeable> { floor, label }, new List<PlaceableGroup>(), Session.BuildMapSettings(), false);
+            while (routine.MoveNext()) { }
+            var text = File.ReadAllText(SavePath("Old map"));
+            var textStart = text.IndexOf("<TextPlaceables>");
+            var textPart = text.Substring(textStart);
+            textPart = textPart.Remove(textPart.IndexOf("<ImagePath>"), textPart.IndexOf("</ImagePath>") + "</ImagePath>".Length - textPart.IndexOf("<ImagePath>"));
+            textPart = textPart.Replace("<Color>#404040</Color>", "");
+            File.WriteAllText(SavePath("Old map"), text.Substring(0, textStart).Replace("<CustomScale>1</CustomScale>", "<CustomScale>0</CustomScale>") + textPart);
+            try
+            {
+                Run("call MainMenu.LoadClick");
+                Host.Program.Frames(1);
+                Select(Loader.Saves.First(s => s.SaveName == "Old map"));
+                Run("call SaveLoad.LoadClicked");
+                Host.Program.Frames(10);
+
+                Assert.Equal(1f, Map.PlaceablesOnMap().Single(p => p.Id == floor.Id).CustomScale);
+                var loaded = (PlaceableText)Map.PlaceablesOnMap().Single(p => p.Id == label.Id);
+                Assert.Equal(("Art/Decorate/Text", "#444444"), (loaded.ImagePath, loaded.Color));
+                Assert.Contains("Placeable: Text at (50.00, -60.00, -1.00) text \"Custom Text\"", Run("tree Placeables"));
+            }
+            finally
+            {
+                ClearMap();
+                Loader.DeleteSaveInfo(Loader.Saves.First(s => s.SaveName == "Old map"));
+            }
+        }
+
+        [Fact]
         public void TheSettingsFileKeepsWhatIsSetAndAStartReadsOnlyUsableValues()
         {
             var config = Path.Combine(TestApp.Folder, "dungeonbuilder.cfg");
