@@ -99,6 +99,24 @@ namespace Host
             texture.AddComponent<BlendModes.BlendModeEffect>();
             texture.AddComponent<MapTextureHandler>();
             Add<MenuBindings>("MenuBindings");
+            BindMapSizeInputs();
+        }
+
+        // The layout's width and height inputs show MapSettings.MapWidth/MapHeight and call
+        // MapSizeCustomValueChanged when their text changes (typed or set by a preset).
+        static void BindMapSizeInputs()
+        {
+            var view = EngineLoop.Behaviours.OfType<MapSettings>().Single();
+            foreach (var field in new[] { view.MapWidth, view.MapHeight })
+            {
+                var shown = field.Value;
+                field.ValueSet += (s, e) =>
+                {
+                    if (field.Value == shown) return;
+                    shown = field.Value;
+                    view.MapSizeCustomValueChanged();
+                };
+            }
         }
 
         /// <summary>
