@@ -41,6 +41,23 @@ namespace Host
                 EngineLoop.RunFrame();
         }
 
+        /// <summary>
+        /// Lets the seconds pass as they do for a person: frames at 1/30 s, each run when its time
+        /// has come on the clock the program reads (DateTime.Now: timers, button holds, undo grouping).
+        /// </summary>
+        public static void Wait(float seconds)
+        {
+            var start = DateTime.Now;
+            var count = (int)Math.Ceiling(seconds * 30);
+            for (var i = 1; i <= count && !EngineLoop.QuitRequested; i++)
+            {
+                var due = start.AddSeconds(i / 30.0) - DateTime.Now;
+                if (due > TimeSpan.Zero)
+                    System.Threading.Thread.Sleep(due);
+                EngineLoop.RunFrame();
+            }
+        }
+
         /// <summary>Runs one command and returns what it printed.</summary>
         public static string Run(string line)
         {
@@ -68,7 +85,7 @@ namespace Host
             switch (command)
             {
                 case "frames": Frames(int.Parse(args[0])); return null;
-                case "wait": Frames((int)Math.Ceiling(float.Parse(args[0]) * 30)); return null;
+                case "wait": Wait(float.Parse(args[0])); return null;
                 case "mouse": Input.SetMousePosition(new Vector3(float.Parse(args[0]), float.Parse(args[1]), 0)); Frames(1); return null;
                 case "down": Input.SetMouseButton(int.Parse(args[0]), true); Frames(1); return null;
                 case "up": Input.SetMouseButton(int.Parse(args[0]), false); Frames(1); return null;
@@ -108,6 +125,13 @@ namespace Host
             MemberInfo member = null;
             for (var i = 1; i < names.Length; i++)
             {
+                if (int.TryParse(names[i], out var index))
+                {
+                    // A number picks that item of a list.
+                    owner = Item(member != null ? Value(owner, member) : owner, index);
+                    member = null;
+                    continue;
+                }
                 if (member != null)
                     owner = Value(owner, member);
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
@@ -124,11 +148,21 @@ namespace Host
         static object Member(string path)
         {
             var (owner, member) = Resolve(path);
-            return Value(owner, member);
+            return member == null ? owner : Value(owner, member);
+        }
+
+        // Item index of a list (or of a view field holding one).
+        static object Item(object list, int index)
+        {
+            if (list?.GetType().Name.StartsWith("_") == true)
+                list = list.GetType().GetProperty("Value").GetValue(list);
+            return ((IEnumerable)list).Cast<object>().ElementAt(index);
         }
 
         static object Convert(string text, Type type)
         {
+            // "@View.Field..." is the value found at that path, e.g. an item of a view's list.
+            if (text.StartsWith("@")) return Member(text.Substring(1));
             if (type == typeof(string)) return text;
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(Color) || type == typeof(Color?)) return MarkLight.ValueConverters.ColorValueConverter.HexToColor(text);

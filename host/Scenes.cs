@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using MarkLight;
+using MarkLight.Views.UI;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -70,7 +71,7 @@ namespace Host
             AddView<SaveLoad>(root);
             AddView<ExportImage>(root);
             AddView<InstallImageMagickPrompt>(root);
-            AddView<MapCanvasScrollView>(root);
+            CanvasLayout(root);
 
             // The map canvas behaviours and the prefabs and parents they reference.
             var prefabs = new GameObject("Prefabs");
@@ -97,6 +98,32 @@ namespace Host
             texture.AddComponent<SpriteRenderer>();
             texture.AddComponent<BlendModes.BlendModeEffect>();
             texture.AddComponent<MapTextureHandler>();
+        }
+
+        /// <summary>
+        /// The map canvas's place in the layout: right of the tools menu, under the menu and tool
+        /// bars, above the status bar, with 20-pixel scrollbars on its right and bottom. The
+        /// canvas camera's viewport follows the drawing area (MapCanvasScrollView.Update).
+        /// </summary>
+        static void CanvasLayout(Transform root)
+        {
+            var area = Add<Region>("MapCanvasArea", root);
+            area.Margin.Value = new ElementMargin(360, 60, 0, 30);
+            var scrollView = Add<MapCanvasScrollView>("MapCanvasScrollView", area.transform);
+            var t = scrollView.transform;
+            scrollView.DrawingArea = Add<Region>("DrawingArea", t);
+            scrollView.DrawingArea.Margin.Value = new ElementMargin(0, 0, 20, 20);
+            scrollView.BottomRegion = Add<Region>("BottomRegion", t);
+            scrollView.BottomRegion.Height.Value = new ElementSize(20);
+            scrollView.BottomRegion.Offset.Value = new ElementMargin(0, (990 - 20) / 2f, 0, 0);
+            scrollView.HorizontalScrollbar = Add<Scrollbar>("HorizontalScrollbar", t);
+            scrollView.HorizontalScrollbar.Height.Value = new ElementSize(20);
+            scrollView.HorizontalScrollbar.Margin.Value = new ElementMargin(0, 0, 20, 0);
+            scrollView.HorizontalScrollbar.Offset.Value = new ElementMargin(0, (990 - 20) / 2f, 0, 0);
+            scrollView.VerticalScrollbar = Add<Scrollbar>("VerticalScrollbar", t);
+            scrollView.VerticalScrollbar.Width.Value = new ElementSize(20);
+            scrollView.VerticalScrollbar.Margin.Value = new ElementMargin(0, 0, 0, 20);
+            scrollView.VerticalScrollbar.Offset.Value = new ElementMargin((1560 - 20) / 2f, 0, 0, 0);
         }
 
         static Transform Sprite(string name, Transform parent, int layer)

@@ -367,8 +367,6 @@ public class MapSettingsController : NotifyingModel {
             pendingReset = false;
         }
 
-        public bool RespectGroups { get; set; }
-
         /// <summary>
         /// True while the selected UI object is a text input, so typing is not taken as shortcuts.
         /// </summary>

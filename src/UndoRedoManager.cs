@@ -37,7 +37,7 @@ public class UndoRedoManager
             undoSteps.Add(new List<UndoRedoEntry> { entry });
         }
         lastRecorded = entry.Timestamp;
-        while (undoSteps.Count > Math.Max(1, MapSettingsController.UndoHistoryLength))
+        while (undoSteps.Count > MapSettingsController.UndoHistoryLength)
         {
             undoSteps.RemoveAt(0);
         }

@@ -97,9 +97,9 @@ namespace UnityEngine
                     for (int i = 0; i < s.Length; i++)
                         best = Math.Min(best, RaySegment(origin, dir, s[i], s[(i + 1) % s.Length]));
                 }
-                if (best <= distance) hits.Add(new RaycastHit2D { collider = c, point = origin + dir * best, distance = best });
+                if (best <= distance && !float.IsPositiveInfinity(best)) hits.Add(new RaycastHit2D { collider = c, point = origin + dir * best, distance = best });
             }
-            return hits.OrderBy(h => h.distance).ToArray();
+            return Sorted(hits);
         }
 
         public static RaycastHit2D[] BoxCastAll(Vector2 origin, Vector2 size, float angle, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
@@ -120,8 +120,12 @@ namespace UnityEngine
                     hits.Add(new RaycastHit2D { collider = c, point = point, distance = d });
                     break;
                 }
-            return hits.OrderBy(h => h.distance).ToArray();
+            return Sorted(hits);
         }
+
+        // By distance; hits at the same distance front to back (ascending z, nearest the camera first).
+        static RaycastHit2D[] Sorted(List<RaycastHit2D> hits) =>
+            hits.OrderBy(h => h.distance).ThenBy(h => h.collider.transform.position.z).ToArray();
 
         static List<Collider2D> Candidates(int layerMask)
         {

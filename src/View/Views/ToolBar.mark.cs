@@ -49,7 +49,7 @@ namespace View.Views
 
         private void RespectGroupsChanged(object sender, EventArgs e)
         {
-            AppBootstrap.Session.RespectGroups = RespectGroups.Value;
+            AppBootstrap.Session.CanEditMap = RespectGroups.Value;
             // Active icons use alpha 0.8 and inactive ones 0.6, the same as the selection icons.
             IconRespectGroups.Alpha.Value = (RespectGroups.Value ? 0.8f : 0.6f);
             ResetMouseOver();
