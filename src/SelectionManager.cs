@@ -158,7 +158,7 @@ public class SelectionManager : NotifyingModel
             Selection = duplicates;
             // Clones are centred on the origin, so edgeMove places their centre; y is inverted and
             // the move is snapped.
-            MoveSelectionRelative(new Vector3(edgeMove.x, -edgeMove.y), true, false);
+            MoveSelectionRelative(new Vector3(edgeMove.x, -edgeMove.y), true, true);
             if (DragSelectionGroup != null)
             {
                 PlaceableGroup potentiallyNewUnnamedGroup = CreateGroupUndoable(true);

@@ -1546,11 +1546,11 @@ namespace View.Views {
             // by the snap distance, and only when snapMoveAlowed is set (multiplier exactly 1).
             if (_adjustMenuViewModel.Selection.All(x => x.Template.SnapType == SnapType.None)) {
 
-				_adjustMenuViewModel.MoveSelectionRelative(nonSnapMoveDirection, false, false);
+				_adjustMenuViewModel.MoveSelectionRelative(nonSnapMoveDirection, false, true);
 
             } else if (snapMoveAlowed) {
 
-				_adjustMenuViewModel.MoveSelectionRelative(snapMoveDistance, true, false);
+				_adjustMenuViewModel.MoveSelectionRelative(snapMoveDistance, true, true);
             }
         }
     }
