@@ -179,6 +179,22 @@ namespace Tests
             Run("release LeftAlt");
             Assert.Equal(new[] { table }, Adjust.Selection);
 
+            // With Respect Groups on (the tool bar's D toggles it) a click takes a whole group.
+            Run("hold LeftControl");
+            Click(D);
+            Run("key G");
+            Run("release LeftControl");
+            var group = PlaceableGroup.GetAll(table).Single();
+            Click(A + new Vector2(0, 400));
+            Click(A);
+            Assert.Equal(2, Adjust.Selection.Count);
+            Run("key D");
+            Click(A + new Vector2(0, 400));
+            Click(A);
+            Assert.Equal(new[] { table }, Adjust.Selection);
+            Run("key D");
+            group.Delete();
+
             // A box along the row through A and D takes A, D and the table; the rhombus over the
             // same corners also takes B and C.
             Drag(A + new Vector2(-100, -5), D + new Vector2(100, 5));
@@ -297,11 +313,14 @@ namespace Tests
         {
             var toolBar = EngineLoop.Behaviours.OfType<ToolBar>().First();
             Assert.True(toolBar.UndoDisabled.Value);
-            Place("Build", "Stone Floor", D);
+            var floorAt = D + new Vector2(278, 0);
+            Place("Build", "Stone Floor", floorAt);
             Place("Decorate", "Wooden Table", A);
             var table = Named("Wooden Table").Single();
             Run("call ToolsMenu.AdjustClicked");
             Click(A);
+            Run("wait 0.15");
+            Run("call AdjustMenu.MoveRightClicked");
             Run("wait 0.15");
             Run("call AdjustMenu.MoveRightClicked");
             Run("wait 0.15");
@@ -333,6 +352,8 @@ namespace Tests
             Run("call ToolBar.UndoClicked");
             Assert.False(table.Mirror);
             Run("call ToolBar.UndoClicked");
+            Near(D, table.Position);
+            Run("call ToolBar.UndoClicked");
             Near(A, table.Position);
             // Selecting the table set the Adjust menu's scale field, which records a move by zero.
             Run("call ToolBar.UndoClicked");
@@ -343,9 +364,9 @@ namespace Tests
             Assert.Empty(Canvas.PlaceablesOnMap());
             Assert.True(toolBar.UndoDisabled.Value);
 
-            for (var i = 0; i < 4; i++)
+            for (var i = 0; i < 5; i++)
                 Run("call ToolBar.RedoClicked");
-            Near(D, table.Position);
+            Near(floorAt, table.Position);
             Run("hold LeftControl");
             Run("key Y");
             Run("key Y");
