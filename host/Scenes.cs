@@ -71,6 +71,7 @@ namespace Host
             AddView<SaveLoad>(root);
             AddView<ExportImage>(root);
             AddView<InstallImageMagickPrompt>(root);
+            EngineLoop.Behaviours.OfType<InstallImageMagickPrompt>().First().Deactivate(); // hidden until shown, as its layout has it
             AddView<MapCanvasScrollView>(root);
 
             // The map canvas behaviours and the prefabs and parents they reference.

@@ -262,8 +262,8 @@ namespace View.Views
             // The map is saved under the export name with a suffix before the image is written.
             var name = $"{NewFileName.Value} (Export Autosave)";
 
-            AppBootstrap.Loader.StartSaveRoutine(name, MapCanvasViewModel.GetPlaceablesListNoAutoSize(),
-                PlaceableGroup.GetAll(), AppBootstrap.Session.BuildMapSettingsForExport(), false);
+            StartCoroutine(AppBootstrap.Loader.StartSaveRoutine(name, MapCanvasViewModel.GetPlaceablesListNoAutoSize(),
+                PlaceableGroup.GetAll(), AppBootstrap.Session.BuildMapSettingsForExport(), false));
             
             // Close this window
             ShowExportView = false;

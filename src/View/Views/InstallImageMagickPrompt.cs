@@ -26,8 +26,6 @@ namespace View.Views
         private string _latestVersion;
         private bool _valuesChanged = false;
 
-        private string _defaultExportPath;
-
         #endregion
 
 
@@ -49,9 +47,6 @@ namespace View.Views
             LabelViewSplitExports.Value = LanguageCatalog.Translate("ViewSplitExports");
 
             LabelOK.Value = LanguageCatalog.Translate("OK");
-            
-            // Relative to the data path. OpenSplitExports makes it absolute at click time.
-            _defaultExportPath = $"{StoragePaths.DungeonBuilderDataPath}/My Map Images/split exports";
 
             // If more than one prompt initializes, the last one is what
             // ShowInstallImageMagickPrompt and OkClicked act on.
@@ -69,7 +64,7 @@ namespace View.Views
 
         public void OpenSplitExports()
         {
-            Process.Start(Path.GetFullPath(_defaultExportPath));
+            Process.Start(Path.GetFullPath($"{ExportImage.Instance.ExportDirectory}/split exports"));
         }
 
         public void OpenImageMagick()

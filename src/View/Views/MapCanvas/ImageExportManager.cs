@@ -82,6 +82,7 @@ namespace View.Views.MapCanvas
       catch (System.Exception ex)
       {
         DebugLogger.LogExceptionReport(ex);
+        this.ResetAfterExport();
       }
     }
 
