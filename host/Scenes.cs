@@ -72,6 +72,7 @@ namespace Host
             AddView<SaveLoad>(root);
             AddView<ExportImage>(root);
             AddView<InstallImageMagickPrompt>(root);
+            EngineLoop.Behaviours.OfType<InstallImageMagickPrompt>().First().Deactivate(); // hidden until shown, as its layout has it
             CanvasLayout(root);
 
             // The map canvas behaviours and the prefabs and parents they reference.
