@@ -142,6 +142,12 @@ namespace Host
             {
                 if (member != null)
                     owner = Value(owner, member);
+                if (int.TryParse(names[i], out var row)) // a row of a list, as in List.0.Checked
+                {
+                    owner = ((IEnumerable)owner).Cast<object>().ElementAt(row);
+                    member = null;
+                    continue;
+                }
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
                 member = owner.GetType().GetField(names[i], flags) ?? (MemberInfo)owner.GetType().GetProperty(names[i], flags);
                 if (member == null)
@@ -161,7 +167,8 @@ namespace Host
 
         static object Convert(string text, Type type)
         {
-            if (type == typeof(string)) return text;
+            if (type == typeof(string) || type == typeof(object)) return text;
+            if (type == typeof(EventArgs)) return EventArgs.Empty;
             if (type.IsEnum) return Enum.Parse(type, text, true);
             if (type == typeof(Color) || type == typeof(Color?)) return MarkLight.ValueConverters.ColorValueConverter.HexToColor(text);
             if (type == typeof(MarkLight.Views.UI.ItemSelectionActionData)) return ClickedRow(text);
@@ -242,13 +249,19 @@ namespace Host
 
         static void Print(Transform transform, int depth, System.Text.StringBuilder output)
         {
-            var sprite = transform.GetComponent<SpriteRenderer>()?.sprite;
-            var text = transform.GetComponent<TMPro.TMP_Text>()?.text;
+            var renderer = transform.GetComponent<SpriteRenderer>();
+            var sprite = renderer?.sprite;
+            var tmp = transform.GetComponent<TMPro.TMP_Text>();
+            var text = tmp?.text;
+            var alpha = renderer != null ? renderer.color.a : tmp != null ? tmp.color.a : 1f;
             output.Append(new string(' ', depth * 2)).Append(transform.name)
                 .Append(transform.gameObject.activeSelf ? "" : " (inactive)")
                 .Append(" at ").Append(transform.position)
                 .Append(sprite != null ? " sprite " + sprite.name : "")
-                .Append(text != null ? " text \"" + text + "\"" : "").AppendLine();
+                .Append(text != null ? $" text \"{text}\" font {tmp.font?.name} size {tmp.fontSize} {tmp.alignment} color {ColorHelper.ColorToRgbHex(tmp.color)}" : "")
+                .Append(alpha < 1f ? $" alpha {alpha:0.00}" : "")
+                .Append(transform.localScale != Vector3.one ? " scale " + transform.localScale : "")
+                .Append(transform.rotation.eulerAngles != Vector3.zero ? " rotation " + transform.rotation.eulerAngles : "").AppendLine();
             for (var i = 0; i < transform.childCount; i++)
                 Print(transform.GetChild(i), depth + 1, output);
         }

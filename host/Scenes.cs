@@ -101,6 +101,7 @@ namespace Host
             texture.AddComponent<MapTextureHandler>();
             Add<MenuBindings>("MenuBindings");
             BindMapSizeInputs();
+            Add<AdjustMenuLayout>("AdjustMenuLayout");
         }
 
         // The layout's width and height inputs show MapSettings.MapWidth/MapHeight and call
@@ -117,6 +118,45 @@ namespace Host
                     shown = field.Value;
                     view.MapSizeCustomValueChanged();
                 };
+            }
+        }
+
+        /// <summary>
+        /// Where the Adjust menu's layout puts the controls its code finds under the mouse, in the
+        /// tools menu on the left: a row of colour swatches (the character's or the text's, shown
+        /// while such an item is selected) and below it the five text orientation buttons.
+        /// </summary>
+        class AdjustMenuLayout : MonoBehaviour
+        {
+            void Awake()
+            {
+                var adjust = EngineLoop.Behaviours.OfType<AdjustMenu>().First();
+                var character = new[] { adjust.ColorButton0, adjust.ColorButton1, adjust.ColorButton2, adjust.ColorButton3, adjust.ColorButton4, adjust.ColorButton5, adjust.ColorButton6 };
+                var text = new[] { adjust.ColorButtonText0, adjust.ColorButtonText1, adjust.ColorButtonText2, adjust.ColorButtonText3, adjust.ColorButtonText4, adjust.ColorButtonText5, adjust.ColorButtonText6 };
+                // Swatches centred at screen x 40, 80, ... and y 380; orientation buttons at x 60, 120, ... and y 440.
+                Row(character, 40, 30, 700);
+                Row(text, 40, 30, 700);
+                Row(new[] { adjust.ButtonTextOrientationIsoDownWall, adjust.ButtonTextOrientationIsoDownFloor, adjust.ButtonTextOrientationNormal, adjust.ButtonTextOrientationIsoUpWall, adjust.ButtonTextOrientationIsoUpFloor }, 60, 50, 640);
+                Show(character, adjust.CharacterSelected);
+                Show(text, adjust.TextSelected);
+                adjust.CharacterSelected.ValueSet += (s, e) => Show(character, adjust.CharacterSelected);
+                adjust.TextSelected.ValueSet += (s, e) => Show(text, adjust.TextSelected);
+            }
+
+            static void Row(Button[] buttons, float step, float width, float fromTop)
+            {
+                for (var i = 0; i < buttons.Length; i++)
+                {
+                    buttons[i].Width.Value = new ElementSize(width);
+                    buttons[i].Height.Value = new ElementSize(30);
+                    buttons[i].Offset.Value = new ElementMargin(step * (i + 1) - Screen.width / 2f, fromTop - Screen.height / 2f, 0, 0);
+                }
+            }
+
+            static void Show(Button[] buttons, _bool selected)
+            {
+                foreach (var button in buttons)
+                    button.IsActive.Value = selected.Value;
             }
         }
 

@@ -162,9 +162,9 @@ public class SelectionManager : NotifyingModel
             if (DragSelectionGroup != null)
             {
                 PlaceableGroup potentiallyNewUnnamedGroup = CreateGroupUndoable(true);
-                // A name not of the form "Group #n" with a single '#' is replaced by an unused
-                // name derived from the source group.
-                if (!potentiallyNewUnnamedGroup.Name.StartsWith("Group #") || potentiallyNewUnnamedGroup.Name.Split('#').Count() != 2)
+                // A source group named other than "Group #n" with a single '#' gives the copy an
+                // unused name derived from it.
+                if (!DragSelectionGroup.Name.StartsWith("Group #") || DragSelectionGroup.Name.Split('#').Count() != 2)
                 {
                     potentiallyNewUnnamedGroup.Name = PlaceableGroup.GetUnusedName(DragSelectionGroup.Name);
                 }

@@ -186,6 +186,8 @@ namespace Model.Domain
                 Height = other.Height;
                 AutoSize = other.AutoSize;
                 WrapText = other.WrapText;
+                TextAlignment = other.TextAlignment;
+                Orientation = other.Orientation;
             }
             else
             {
