@@ -13,102 +13,10 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// The map canvas jobs, driven as a person does through host/ (mouse, keys, handlers) on the
-    /// scene host/ builds. Each test starts on an empty, unfrozen canvas and leaves it as found.
+    /// The map canvas jobs, driven as a person does through host/ (mouse, keys, handlers).
     /// </summary>
-    public sealed class CanvasTests : IDisposable
+    public sealed class CanvasTests : CanvasTestBase
     {
-        static readonly FieldInfo Freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
-        // Cells of the isometric grid (map coordinates, y down): B, C and D are A's neighbours
-        // down-right, up-right and right.
-        static readonly Vector2 A = new Vector2(1737.5f, 1424.5f), B = A + new Vector2(139, 77), C = A + new Vector2(139, -77), D = A + new Vector2(278, 0);
-
-        readonly bool wasFrozen;
-        readonly object oldFreezer;
-        readonly Camera camera;
-
-        static PlacementController Canvas => ViewModelMaster.MapCanvasViewModel;
-        static SelectionManager Adjust => ViewModelMaster.AdjustMenuViewModel;
-        static AdjustMenu AdjustView => EngineLoop.Behaviours.OfType<AdjustMenu>().First();
-        static List<Placeable> Named(string name) => Canvas.PlaceablesOnMap().Where(p => p.Name == name).ToList();
-
-        public CanvasTests()
-        {
-            TestApp.Start();
-            wasFrozen = CanvasManager.Frozen;
-            oldFreezer = Freezer.GetValue(null);
-            CanvasManager.Freeze(this);
-            CanvasManager.UnFreeze(this);
-            Run("frames 4");
-            camera = Camera.allCameras.First(c => c.name == "CanvasCamera");
-        }
-
-        public void Dispose()
-        {
-            foreach (var key in new[] { "LeftControl", "LeftAlt", "LeftShift" })
-                Run("release " + key);
-            Run("mouse 5 5");
-            Run("call ToolBar.ToggleNormalSelectionClicked");
-            Run("call ToolsMenu.BuildClicked");
-            ViewModelMaster.BuildMenuViewModel.SelectedPlaceable = null;
-            ViewModelMaster.DecorateMenuViewModel.SelectedPlaceable = null;
-            Adjust.Selection = null;
-            Canvas.DeleteAllPlaceablesSilently();
-            MapCanvasScrollView.Instance.ZoomAllTheWayOut();
-            if (wasFrozen)
-                CanvasManager.Freeze(oldFreezer);
-            Run("frames 4");
-        }
-
-        static void Run(string line) => Host.Program.Run(line);
-
-        static PlaceableTemplate Template(string name) => PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == name);
-
-        /// <summary>Chooses a placeable in the Build or Decorate menu, as a click on its row does.</summary>
-        static void Choose(string tab, string name)
-        {
-            Run("mouse 5 5");
-            Run($"call ToolsMenu.{tab}Clicked");
-            var menu = tab == "Build" ? (PlaceableBrowserBase)ViewModelMaster.BuildMenuViewModel : ViewModelMaster.DecorateMenuViewModel;
-            menu.SelectedPlaceable = Template(name);
-        }
-
-        void MouseAt(Vector2 map)
-        {
-            var screen = camera.WorldToScreenPoint(new Vector3(map.x, -map.y, 0));
-            Run($"mouse {screen.x.ToString("R", CultureInfo.InvariantCulture)} {screen.y.ToString("R", CultureInfo.InvariantCulture)}");
-        }
-
-        void Click(Vector2 map)
-        {
-            MouseAt(map);
-            Run("down 0");
-            Run("up 0");
-        }
-
-        void Drag(Vector2 from, Vector2 to, int button = 0)
-        {
-            MouseAt(from);
-            Run($"down {button}");
-            MouseAt((from + to) / 2);
-            MouseAt(to);
-            Run($"up {button}");
-        }
-
-        /// <summary>Places with a click, then lets time pass so the next edit is its own undo step.</summary>
-        void Place(string tab, string name, Vector2 at)
-        {
-            Choose(tab, name);
-            Click(at);
-            Run("wait 0.15");
-        }
-
-        static void Near(Vector2 expected, Vector3 actual)
-        {
-            Assert.Equal(expected.x, actual.x, 1);
-            Assert.Equal(expected.y, actual.y, 1);
-        }
-
         [Fact]
         public void PlacesWithASnappedPreviewByClickLineAndRectangleAndCancelsADragOnRightClick()
         {
