@@ -142,6 +142,13 @@ namespace Host
             {
                 if (member != null)
                     owner = Value(owner, member);
+                // A number picks that row of a list, as a click on the row's control would.
+                if (owner is IEnumerable rows && !(owner is string) && int.TryParse(names[i], out var row))
+                {
+                    owner = rows.Cast<object>().ElementAt(row);
+                    member = null;
+                    continue;
+                }
                 const BindingFlags flags = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
                 member = owner.GetType().GetField(names[i], flags) ?? (MemberInfo)owner.GetType().GetProperty(names[i], flags);
                 if (member == null)
@@ -242,12 +249,14 @@ namespace Host
 
         static void Print(Transform transform, int depth, System.Text.StringBuilder output)
         {
-            var sprite = transform.GetComponent<SpriteRenderer>()?.sprite;
+            var renderer = transform.GetComponent<SpriteRenderer>();
+            var sprite = renderer?.sprite;
             var text = transform.GetComponent<TMPro.TMP_Text>()?.text;
             output.Append(new string(' ', depth * 2)).Append(transform.name)
                 .Append(transform.gameObject.activeSelf ? "" : " (inactive)")
                 .Append(" at ").Append(transform.position)
                 .Append(sprite != null ? " sprite " + sprite.name : "")
+                .Append(renderer != null && renderer.color.a < 1 ? " alpha " + renderer.color.a.ToString("0.##") : "")
                 .Append(text != null ? " text \"" + text + "\"" : "").AppendLine();
             for (var i = 0; i < transform.childCount; i++)
                 Print(transform.GetChild(i), depth + 1, output);

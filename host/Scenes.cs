@@ -94,6 +94,11 @@ namespace Host
             visibility.SightBlockerPrefab = Sprite("SightBlocker", p, 10);
             visibility.SightBlockerPrefabWhite = Sprite("SightBlockerWhite", p, 10);
             visibility.SightBlockerParent = new GameObject("SightBlockers").transform;
+            // A fog tile is a diamond reaching TileWidth and TileHeight from its centre, so the
+            // tiles GenerateSightBlockers lays out cover the map without gaps.
+            float w = IsoPlacementMath.TileWidth, h = IsoPlacementMath.TileHeight;
+            foreach (var fog in new[] { visibility.SightBlockerPrefab, visibility.SightBlockerPrefabWhite })
+                fog.gameObject.AddComponent<PolygonCollider2D>().points = new[] { new Vector2(-w, 0), new Vector2(0, h), new Vector2(w, 0), new Vector2(0, -h) };
             Add<ImageExportManager>("ImageExportManager");
             var texture = new GameObject("MapTexture");
             texture.AddComponent<SpriteRenderer>();

@@ -405,8 +405,8 @@ namespace View.Views.MapCanvas
                 {
                     TriggerSettings triggerSettings = triggeredPlaceable.TriggerSettings;
                     Vector3 originalPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(triggeredPlaceable);
-                    // The template name must exist in ExistingMasters, or the indexer throws.
-                    PlaceableTemplate template = PlaceableTemplate.ExistingMasters[triggeredPlaceable.Template.TogglesInPlayModeToPlaceableName];
+                    // A master of that name must exist, or First throws.
+                    PlaceableTemplate template = PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == triggeredPlaceable.Template.TogglesInPlayModeToPlaceableName);
                     Placeable newPlaceable = ViewModelMaster.MapCanvasViewModel.CreatePreviewPlaceable(originalPosition.x, originalPosition.y, template, null, triggeredPlaceable.Mirror);
                     // The replacement carries the original trigger settings, so it can be
                     // triggered in turn. It keeps the original z, and it is removed when play mode
@@ -449,7 +449,7 @@ namespace View.Views.MapCanvas
                 }
                 else if (!fadeOut && newAlpha >= MapCanvasGameObjectManager.GetGameObjectPlaceable(fader).Template.Opacity)
                 {
-                    ChangeAlpha(fader, newAlpha - MapCanvasGameObjectManager.GetGameObjectPlaceable(fader).Template.Opacity, out float _);
+                    ChangeAlpha(fader, MapCanvasGameObjectManager.GetGameObjectPlaceable(fader).Template.Opacity - newAlpha, out float _);
                     Transform correspondingAlt = MapCanvasGameObjectManager.GetGameObjectAlt(fader);
                     // Once the full sprite is back, its lower alternative is switched off.
                     if (correspondingAlt != null && correspondingAlt.gameObject.activeSelf)
