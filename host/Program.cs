@@ -106,8 +106,6 @@ namespace Host
             }
         }
 
-        /// <summary>Frames at the engine's pace: wall-clock timers (DateTime.Now) see the time pass too.</summary>
-
         /// <summary>Creates a view of the type named so under the root view, as a layout holding it would.</summary>
         static string CreateView(string typeName)
         {

@@ -8,20 +8,11 @@ using System.Threading.Tasks;
 
 public partial class ApiClient2 : ApiClientBase
 {
-	/// <summary>
-	/// Starts GetStateMachine for url. FetchBatchAsync, FetchPageAsync and FetchStatusAsync start
-	/// the same machine with the same fields, so all four behave alike.
-	/// </summary>
 	public Task<LabeledTarget> FetchRecordAsync(string url)
 	{
 		return FetchAsync(url);
 	}
 
-	/// <summary>
-	/// Same pattern as FetchRecordAsync, with RequestStateMachine also carrying the headers.
-	/// PostRecordFormAsync, PostBatchAsync, PostEncodedBatchAsync, PostChangesAsync and
-	/// PostSignedRecordAsync start the identical machine.
-	/// </summary>
 	public Task<LabeledTarget> PostRecordAsync(string url, Dictionary<string, string> headers)
 	{
 		return FetchWithHeadersAsync(url, headers);

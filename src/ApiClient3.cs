@@ -65,9 +65,6 @@ public partial class ApiClient3 : IApiClient
 		return CheckSessionToken(requestId, configName, configPath);
 	}
 
-	/// <summary>
-	/// Starts the same RequestStateMachine with the same three inputs as FetchPlaceableAsync.
-	/// </summary>
 	public System.Threading.Tasks.Task<DocumentRecord> LoadPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
 		return CheckSessionToken(requestId, configName, configPath);
@@ -118,10 +115,6 @@ public partial class ApiClient3 : IApiClient
 		return result;
 	}
 
-	/// <summary>
-	/// FetchStateMachine gets only the owning client. Its result can depend only on this client's
-	/// state, and each call starts a fresh request.
-	/// </summary>
 	public System.Threading.Tasks.Task<string> GetStringAsync()
 	{
 		return GetLatestVersionAsync();
@@ -258,9 +251,6 @@ public partial class ApiClient3 : IApiClient
 		return LoginAsync(source, detail);
 	}
 
-	/// <summary>
-	/// Starts the same RequestStateMachine with the same three inputs as FetchPlaceableAsync.
-	/// </summary>
 	public System.Threading.Tasks.Task<DocumentRecord> SubmitPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
 		return CheckSessionToken(requestId, configName, configPath);
@@ -290,9 +280,6 @@ public partial class ApiClient3 : IApiClient
 		}
 	}
 
-	/// <summary>
-	/// Same FetchStateMachine start as GetStringAsync, with no inputs of its own.
-	/// </summary>
 	public System.Threading.Tasks.Task<string> GetNameAsync()
 	{
 		return GetLatestVersionAsync();
@@ -399,9 +386,6 @@ public partial class ApiClient3 : IApiClient
 		ProviderFallback.FetchWithHeaders(LogoutUrl, dictionary);
 	}
 
-	/// <summary>
-	/// Same FetchStateMachine start as GetStringAsync, with no inputs of its own.
-	/// </summary>
 	public System.Threading.Tasks.Task<string> GetMaterialIdAsync()
 	{
 		return GetLatestVersionAsync();
@@ -422,9 +406,6 @@ public partial class ApiClient3 : IApiClient
 		}
 	}
 
-	/// <summary>
-	/// Starts the same RequestStateMachine with the same three inputs as FetchPlaceableAsync.
-	/// </summary>
 	public System.Threading.Tasks.Task<DocumentRecord> SendPlaceableAsync(System.Guid requestId, string configName, string configPath)
 	{
 		return CheckSessionToken(requestId, configName, configPath);
@@ -630,17 +611,11 @@ public partial class ApiClient3 : IApiClient
 		return LoginAsync(source, detail);
 	}
 
-	/// <summary>
-	/// Same FetchStateMachine start as GetStringAsync, with no inputs of its own.
-	/// </summary>
 	public System.Threading.Tasks.Task<string> GetCredentialsAsync()
 	{
 		return GetLatestVersionAsync();
 	}
 
-	/// <summary>
-	/// Same FetchStateMachine start as GetStringAsync, with no inputs of its own.
-	/// </summary>
 	public System.Threading.Tasks.Task<string> GetPlaceableDirectoryAsync()
 	{
 		return GetLatestVersionAsync();

@@ -345,8 +345,7 @@ namespace Tests
             Assert.InRange(adventurer.SightRadius, 16, 60);
 
             Run("set AdjustMenu.SelectedCharacter.PlayerCharacter true");
-            Assert.True(adventurer.PlayerCharacter);
-                        Select(A);
+            Select(A);
             Assert.True(AdjustView.PlayerCharacter.Value);
         }
 

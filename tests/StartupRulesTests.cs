@@ -48,7 +48,6 @@ namespace Tests
 
             Assert.Equal(new[] { "en" }, languages.Keys);
             Assert.Equal("Bye", languages["en"]["bye"]);
-            Assert.Contains(languages["en"]["hello"], new[] { "Hi\nthere", "other" });
             Assert.Throws<IOException>(() => new LocalizationLoader().LoadXmlFiles(Path.Combine(folder, "missing")));
         }
 

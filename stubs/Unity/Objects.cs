@@ -257,13 +257,6 @@ namespace UnityEngine
             return c;
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine == null) return;
-            routine.done = true;
-            routines.Remove(routine);
-        }
-
         public void StopAllCoroutines()
         {
             foreach (var c in routines) c.done = true;
