@@ -64,10 +64,11 @@ namespace Host
             if (parts.Length == 0 || parts[0].StartsWith("#"))
                 return "";
             Console.WriteLine("> " + line.Trim());
-            string result;
+            string result = null;
             try
             {
-                result = Execute(parts[0], parts.Skip(1).ToArray(), line.Trim());
+                // As in the engine, a handler runs on the main thread with its context in place.
+                EngineLoop.OnMainThread(() => result = Execute(parts[0], parts.Skip(1).ToArray(), line.Trim()));
             }
             catch (Exception e)
             {

@@ -1,10 +1,11 @@
-// Stand-in for the engine's player loop and runtime services: EngineLoop (host-facing), Time, Application, QualitySettings, coroutines, AsyncOperation.
+// Stand-in for the engine's player loop and runtime services: EngineLoop (host-facing), Time, Application, QualitySettings, coroutines, AsyncOperation, the main thread's synchronisation context.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading;
 using System.Threading.Tasks;
 using UnityEngine.SceneManagement;
 
@@ -23,7 +24,28 @@ namespace UnityEngine
         public static bool QuitRequested { get; internal set; }
         public static IEnumerable<MonoBehaviour> Behaviours => all.Where(b => !b.destroyed).ToList();
 
-        public static void RunFrame()
+        /// <summary>The main thread's synchronisation context: an await in script code resumes on the
+        /// thread running the frames, in the next frame, as the engine's own context does.</summary>
+        public static readonly SynchronizationContext Context = new MainThreadContext();
+
+        sealed class MainThreadContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => EngineLoop.Post(() => d(state));
+            public override SynchronizationContext CreateCopy() => this;
+        }
+
+        /// <summary>Runs engine work with the main thread's context in place.</summary>
+        public static void OnMainThread(Action work)
+        {
+            var outer = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(Context);
+            try { work(); }
+            finally { SynchronizationContext.SetSynchronizationContext(outer); }
+        }
+
+        public static void RunFrame() => OnMainThread(Frame);
+
+        static void Frame()
         {
             Time.frameCount++;
             Time.deltaTime = 1f / 30f;
