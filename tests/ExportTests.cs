@@ -47,6 +47,9 @@ namespace Tests
             var freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
             var previousFreezer = freezer.GetValue(null);
             var wasFrozen = CanvasManager.Frozen;
+            // The export and the small map move and zoom the canvas camera: it is put back too.
+            var camera = Camera.allCameras.First(c => c.name == "CanvasCamera");
+            var (size, position) = (camera.orthographicSize, camera.transform.position);
             if (Directory.Exists(Folder))
                 Directory.Delete(Folder, true);
             Directory.CreateDirectory(Folder);
@@ -69,6 +72,9 @@ namespace Tests
                     AppBootstrap.Loader.DeleteSaveInfo(save);
                 Session.ApplyMapSettings(map);
                 Host.Program.Frames(3);
+                camera.orthographicSize = size;
+                camera.transform.position = position;
+                Host.Program.Frames(1);
                 File.WriteAllText(config, savedConfig);
                 if (wasFrozen)
                     CanvasManager.Freeze(previousFreezer);

@@ -56,7 +56,9 @@ namespace Tests
             var port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
             new System.Threading.Thread(() => global::Program.Main(new[] { port.ToString(), latestVersion })) { IsBackground = true }.Start();
-            System.Threading.Thread.Sleep(300);
+            // Ready once the port takes connections.
+            for (var until = DateTime.Now.AddSeconds(10); DateTime.Now < until; System.Threading.Thread.Sleep(20))
+                try { new System.Net.Sockets.TcpClient("127.0.0.1", port).Close(); break; } catch (System.Net.Sockets.SocketException) { }
             return $"http://127.0.0.1:{port}/api";
         }
     }
