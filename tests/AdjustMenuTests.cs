@@ -9,6 +9,7 @@ using UnityEngine;
 using View.Views;
 using View.Views.MapCanvas;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {

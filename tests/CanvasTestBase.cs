@@ -2,12 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Model.Domain;
 using UnityEngine;
 using View.Views;
 using View.Views.MapCanvas;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
@@ -17,13 +17,11 @@ namespace Tests
     /// </summary>
     public abstract class CanvasTestBase : IDisposable
     {
-        static readonly FieldInfo Freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
         // Cells of the isometric grid (map coordinates, y down): B, C and D are A's neighbours
         // down-right, up-right and right.
         protected static readonly Vector2 A = new Vector2(1737.5f, 1424.5f), B = A + new Vector2(139, 77), C = A + new Vector2(139, -77), D = A + new Vector2(278, 0);
 
-        readonly bool wasFrozen;
-        readonly object oldFreezer;
+        readonly CanvasFreeze freeze;
         protected readonly Camera camera;
 
         protected static PlacementController Canvas => ViewModelMaster.MapCanvasViewModel;
@@ -34,10 +32,8 @@ namespace Tests
         protected CanvasTestBase()
         {
             TestApp.Start();
-            wasFrozen = CanvasManager.Frozen;
-            oldFreezer = Freezer.GetValue(null);
-            CanvasManager.Freeze(this);
-            CanvasManager.UnFreeze(this);
+            freeze = new CanvasFreeze();
+            freeze.Unfreeze();
             Run("frames 4");
             camera = Camera.allCameras.First(c => c.name == "CanvasCamera");
         }
@@ -54,12 +50,10 @@ namespace Tests
             Adjust.Selection = null;
             Canvas.DeleteAllPlaceablesSilently();
             MapCanvasScrollView.Instance.ZoomAllTheWayOut();
-            if (wasFrozen)
-                CanvasManager.Freeze(oldFreezer);
+            freeze.Dispose();
             Run("frames 4");
         }
 
-        protected static string Run(string line) => Host.Program.Run(line);
 
         protected static PlaceableTemplate Template(string name) => PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == name);
 

@@ -3,12 +3,12 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using View.Views;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
     public class DiceTests
     {
-        static string Run(string line) => Host.Program.Run(line);
 
         /// <summary>Opens the Roll tab in play mode (F5, then the tab), and leaves both as they were.</summary>
         static void InRollTab(Action test)

@@ -9,6 +9,7 @@ using View.Views;
 using View.Views.MapCanvas;
 using View.Views.MapCanvas.MagickWrappers;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
@@ -22,7 +23,6 @@ namespace Tests
         static MapSettingsController Session => AppBootstrap.Session;
         static ExportImage Dialog => EngineLoop.Behaviours.OfType<ExportImage>().First();
         static InstallImageMagickPrompt Prompt => EngineLoop.Behaviours.OfType<InstallImageMagickPrompt>().First();
-        static string Run(string command) => Host.Program.Run(command);
         static readonly string Stubs = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs"));
         static readonly string Folder = Path.Combine(TestApp.Folder, "map images");
 
@@ -44,9 +44,7 @@ namespace Tests
             var divisor = Session.MaxExportSizeDivisor;
             var map = Session.BuildMapSettings();
             var path = Environment.GetEnvironmentVariable("PATH");
-            var freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
-            var previousFreezer = freezer.GetValue(null);
-            var wasFrozen = CanvasManager.Frozen;
+            var freeze = new CanvasFreeze();
             // The export and the small map move and zoom the canvas camera: it is put back too.
             var camera = Camera.allCameras.First(c => c.name == "CanvasCamera");
             var (size, position) = (camera.orthographicSize, camera.transform.position);
@@ -76,8 +74,7 @@ namespace Tests
                 camera.transform.position = position;
                 Host.Program.Frames(1);
                 File.WriteAllText(config, savedConfig);
-                if (wasFrozen)
-                    CanvasManager.Freeze(previousFreezer);
+                freeze.Dispose();
             }
         }
 

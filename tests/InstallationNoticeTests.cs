@@ -3,12 +3,12 @@ using System.Linq;
 using UnityEngine;
 using View.Views;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
     public class InstallationNoticeTests
     {
-        static string Run(string line) => Host.Program.Run(line);
 
         static InstallationNotice Notice => EngineLoop.Behaviours.OfType<InstallationNotice>().Single();
 

@@ -2,12 +2,12 @@ using System.Linq;
 using UnityEngine;
 using View.Views;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
     public class MainMenuTests
     {
-        static string Run(string line) => Host.Program.Run(line);
 
         [Fact]
         public void MenuButtonAndF1SlideTheMenuItsItemsOpenTheirViewsAndExitQuits()

@@ -8,6 +8,7 @@ using Model.Enums;
 using UnityEngine;
 using View.Views;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
@@ -21,7 +22,6 @@ namespace Tests
         static SaveManager Loader => AppBootstrap.Loader;
         static PlacementController Map => ViewModelMaster.MapCanvasViewModel;
         static T View<T>() where T : MonoBehaviour => EngineLoop.Behaviours.OfType<T>().First();
-        static string Run(string command) => Host.Program.Run(command);
         static string SavePath(string name) => Path.Combine(Loader.SaveDirectory, name + ".xml");
 
         public MapsAndSettingsTests()

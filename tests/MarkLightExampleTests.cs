@@ -2,12 +2,12 @@ using System.Linq;
 using MarkLight.Examples.Data;
 using UnityEngine;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
     public class MarkLightExampleTests
     {
-        static string Run(string line) => Host.Program.Run(line);
 
         [Fact]
         public void ExampleViewsCountClicksShowTheSelectedItemAndToggleTheirWindow()

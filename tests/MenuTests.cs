@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Model.Domain;
 using Model.Enums;
 using UnityEngine;
@@ -15,7 +14,7 @@ namespace Tests
     {
         static string Run(string line)
         {
-            var result = Host.Program.Run(line);
+            var result = TestApp.Run(line);
             Assert.False(result?.StartsWith("error") == true, line + ": " + result);
             return result;
         }
@@ -118,12 +117,8 @@ namespace Tests
         {
             TestApp.Start();
             var menu = View<BuildMenu>();
-            var freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
-            var previousFreezer = freezer.GetValue(null);
-            var wasFrozen = CanvasManager.Frozen;
-            // As after logging in: the canvas and the menu shortcuts take input.
-            CanvasManager.Freeze(this);
-            CanvasManager.UnFreeze(this);
+            var freeze = new CanvasFreeze();
+            freeze.Unfreeze();
             try
             {
                 Run("call BuildMenu.RotateClicked");
@@ -140,8 +135,7 @@ namespace Tests
             {
                 if (View<BuildMenu>().MirrorPlaceables.Value)
                     Run("call BuildMenu.RotateClicked");
-                if (wasFrozen)
-                    CanvasManager.Freeze(previousFreezer);
+                freeze.Dispose();
             }
             Assert.All(PlaceableTreeBuilder.BuildRoot.Value, t => Assert.False(t.Mirror));
         }

@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -9,6 +7,7 @@ using UnityEngine;
 using View.Views;
 using View.Views.MapCanvas;
 using Xunit;
+using static Tests.TestApp;
 
 namespace Tests
 {
@@ -17,57 +16,35 @@ namespace Tests
     /// fog and character sight, triggers. Each test starts in edit mode on an empty canvas with
     /// the play-mode option "Sight only" and puts back what it changed.
     /// </summary>
-    public sealed class PlayModeTests : IDisposable
+    public sealed class PlayModeTests : CanvasTestBase
     {
-        static readonly FieldInfo Freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
         static readonly FieldInfo[] CloneCaches = new[] { "_cloneableGameObjects", "_cloneablePlaceableTemplates" }
             .Select(n => typeof(MapCanvasGameObjectManager).GetField(n, BindingFlags.NonPublic | BindingFlags.Instance)).ToArray();
-        // Cells of the map grid (map coordinates, y down): B, C and D are A's neighbours down-right,
-        // up-right and right; E is up-left.
-        static readonly Vector2 A = new Vector2(1737.5f, 1424.5f), B = A + new Vector2(139, 77), C = A + new Vector2(139, -77), D = A + new Vector2(278, 0), E = A + new Vector2(-139, -77);
+        // A's neighbour up-left (B, C and D are in CanvasTestBase).
+        static readonly Vector2 E = A + new Vector2(-139, -77);
 
-        readonly bool wasFrozen;
-        readonly object oldFreezer;
-        readonly Camera camera;
         readonly List<PlaceableGroup> oldGroups = PlaceableGroup.GetAll();
         readonly int oldPlayModeOption;
 
-        static PlacementController Canvas => ViewModelMaster.MapCanvasViewModel;
-        static AdjustMenu AdjustView => EngineLoop.Behaviours.OfType<AdjustMenu>().First();
         static ToolsMenu Tools => EngineLoop.Behaviours.OfType<ToolsMenu>().First();
-        static List<Placeable> Named(string name) => Canvas.PlaceablesOnMap().Where(p => p.Name == name).ToList();
 
         public PlayModeTests()
         {
-            TestApp.Start();
-            wasFrozen = CanvasManager.Frozen;
-            oldFreezer = Freezer.GetValue(null);
-            CanvasManager.Freeze(this);
-            CanvasManager.UnFreeze(this);
-            camera = Camera.allCameras.First(c => c.name == "CanvasCamera");
             oldPlayModeOption = ChoosePlayModeOption(2);
             ForgetClones();
             Run("frames 4");
         }
 
-        public void Dispose()
+        public override void Dispose()
         {
             LeavePlayMode();
-            Run("mouse 5 5");
-            Run("call ToolsMenu.BuildClicked");
-            ViewModelMaster.BuildMenuViewModel.SelectedPlaceable = null;
-            ViewModelMaster.DecorateMenuViewModel.SelectedPlaceable = null;
-            ViewModelMaster.AdjustMenuViewModel.Selection = null;
-            Canvas.DeleteAllPlaceablesSilently();
-            PlaceableGroup.InitializeGroups(oldGroups);
+            // Preferences freezes and unfreezes the canvas: done before the base puts the freeze back.
             ChoosePlayModeOption(oldPlayModeOption);
+            base.Dispose();
+            PlaceableGroup.InitializeGroups(oldGroups);
             ForgetClones();
-            if (wasFrozen)
-                CanvasManager.Freeze(oldFreezer);
             Run("frames 4");
         }
-
-        static string Run(string line) => Host.Program.Run(line);
 
         /// <summary>Back to edit mode if a test stopped in play mode, letting the fades finish
         /// before anything is deleted.</summary>
@@ -105,30 +82,15 @@ namespace Tests
             }
         }
 
-        void MouseAt(Vector2 map)
+        void Add(string tab, string name, Vector2 at)
         {
-            var screen = camera.WorldToScreenPoint(new Vector3(map.x, -map.y, 0));
-            Run($"mouse {screen.x.ToString("R", CultureInfo.InvariantCulture)} {screen.y.ToString("R", CultureInfo.InvariantCulture)}");
-        }
-
-        void Click(Vector2 map)
-        {
-            MouseAt(map);
-            Run("down 0");
-            Run("up 0");
-        }
-
-        void Place(PlaceableBrowserBase menu, string tab, string name, Vector2 at)
-        {
-            Run("mouse 5 5");
-            Run($"call ToolsMenu.{tab}Clicked");
-            menu.SelectedPlaceable = PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == name);
+            Choose(tab, name);
             Click(at);
             Run("frames 2");
         }
 
-        void Build(string name, Vector2 at) => Place(ViewModelMaster.BuildMenuViewModel, "Build", name, at);
-        void Decorate(string name, Vector2 at) => Place(ViewModelMaster.DecorateMenuViewModel, "Decorate", name, at);
+        void Build(string name, Vector2 at) => Add("Build", name, at);
+        void Decorate(string name, Vector2 at) => Add("Decorate", name, at);
 
         /// <summary>Selects with a click on the Adjust tab.</summary>
         void Select(Vector2 at)
@@ -277,7 +239,7 @@ namespace Tests
                 AppBootstrap.Requester.LoadTemplatesFromCustomDirectory("[CustomDir]/play definitions/");
                 Build("Test Glass", B);
                 Build("Stone Floor", D);
-                Place(ViewModelMaster.BuildMenuViewModel, "Build", "Test Door", A);
+                Build("Test Door", A);
                 var glass = Named("Test Glass").Single();
                 var floor = Named("Stone Floor").Single();
                 var door = Named("Test Door").Single();

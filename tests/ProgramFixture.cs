@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using View.Views;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -40,6 +42,29 @@ namespace Tests
             started = true;
             Host.Program.Start();
             Host.Program.Frames(120);
+        }
+
+        public static string Run(string line) => Host.Program.Run(line);
+    }
+
+    /// <summary>Notes who froze the canvas input; Dispose freezes it again for them if it was frozen.</summary>
+    public sealed class CanvasFreeze : IDisposable
+    {
+        static readonly FieldInfo Freezer = typeof(CanvasManager).GetField("_freezer", BindingFlags.NonPublic | BindingFlags.Static);
+        readonly bool wasFrozen = CanvasManager.Frozen;
+        readonly object freezer = Freezer.GetValue(null);
+
+        /// <summary>As after logging in: the canvas and the menu shortcuts take input.</summary>
+        public void Unfreeze()
+        {
+            CanvasManager.Freeze(this);
+            CanvasManager.UnFreeze(this);
+        }
+
+        public void Dispose()
+        {
+            if (wasFrozen)
+                CanvasManager.Freeze(freezer);
         }
     }
 }
