@@ -32,7 +32,7 @@ namespace Tests
                 app.Send("set LogIn.Username alice", "set LogIn.Password secret", "frames 2");
                 Assert.Equal("True", app.Show("LogIn.LogInAllowed"));
                 app.Send("call LogIn.LogInClicked");
-                Assert.Equal("This account does not own Dungeon Builder.", app.Until("LogIn.Message", Shown));
+                Assert.Equal("This account does not own the product.", app.Until("LogIn.Message", Shown));
                 Assert.Single(server.Requests("/api/login"));
 
                 app.Send("set LogIn.Username", "frames 2");
@@ -323,7 +323,7 @@ namespace Tests
             process = Process.Start(start);
             process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (lines) lines.Add(e.Data); };
             process.BeginOutputReadLine();
-            Until("LogIn.LabelWelcome", v => v == "Welcome to Dungeon Builder");
+            Until("LogIn.LabelWelcome", v => v == "Welcome");
         }
 
         public void Send(params string[] commands)

@@ -20,7 +20,7 @@ namespace Tests
             Assert.False(ToolsMenu.IsBusy);
             // The login window is initialised in English, offline (no account server runs).
             var logIn = EngineLoop.Behaviours.OfType<LogIn>().Single();
-            Assert.Equal("Welcome to Dungeon Builder", logIn.LabelWelcome.Value);
+            Assert.Equal("Welcome", logIn.LabelWelcome.Value);
             Assert.True(logIn.ShowOfflineMode.Value);
             Assert.Equal("Try the Demo", logIn.LabelLogIn.Value);
         }
