@@ -167,13 +167,15 @@ namespace Host
         }
 
         /// <summary>
-        /// What the tools menu's layout binds, once the views are created: each placeable menu's
-        /// category box and placeable list show its lists, and choosing a row calls its handler.
+        /// What the menus' layouts set, once the views are created: each placeable menu's
+        /// category box and placeable list show its lists, and choosing a row calls its handler;
+        /// the main menu's background is 215 px wide.
         /// </summary>
         class MenuBindings : MonoBehaviour
         {
             void Awake()
             {
+                EngineLoop.Behaviours.OfType<MainMenu>().First().BackgroundTexture.Width.Value = new ElementSize(215);
                 var tools = EngineLoop.Behaviours.OfType<ToolsMenu>().First();
                 foreach (PlaceableMenu menu in new PlaceableMenu[] { tools.BuildTab, tools.DecorateTab, tools.SummonTab })
                 {

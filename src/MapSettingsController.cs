@@ -1145,7 +1145,7 @@ public class MapSettingsController : NotifyingModel {
             {
                 MapSizeX = MapSizeX.Value,
                 MapSizeY = MapSizeY.Value,
-                MapColor = ColorHelper.ColorToArgbHex(MapColor.Value),
+                MapColor = ColorHelper.ColorToRgbHex(MapColor.Value),
                 MapTexture = MapTexture.Value
             };
         }

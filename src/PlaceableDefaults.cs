@@ -1,8 +1,11 @@
 using System.Linq;
 using Model.Domain;
+using Model.Enums;
+using UnityEngine;
 
 /// <summary>
-/// Debug markers shown with the ShowPlaceableDebugInfo setting. Saves leave them out by name.
+/// Debug markers shown with the ShowPlaceableDebugInfo setting. Saves leave them out by name and
+/// by their "Debug" category.
 /// </summary>
 public static class PlaceableDefaults
 {
@@ -13,12 +16,15 @@ public static class PlaceableDefaults
     public static Placeable CreateCornerPositionDebug() => CreateMarker("[Corner Position]");
 
     /// <summary>
-    /// Copies a registered template of that name when the catalogue has one; otherwise the marker
-    /// shows the built-in blank image under the Default template.
+    /// Copies the registered template of that name; the first marker of a name registers a
+    /// built-in one with the blank image in the "Debug" category.
     /// </summary>
     private static Placeable CreateMarker(string name)
     {
-        PlaceableTemplate template = PlaceableTemplate.ExistingMasters.Values.FirstOrDefault(t => t.Name == name);
-        return template != null ? new Placeable(template) : new Placeable { Name = name, ImagePath = "Blank" };
+        PlaceableTemplate template = PlaceableTemplate.ExistingMasters.Values.FirstOrDefault(t => t.Name == name)
+            ?? PlaceableTemplate.Create(name, name, "Blank", "Debug", null, null, Vector3.zero, Vector2.zero, Vector2.zero,
+                PlacementType.Single, SnapType.Center, null, null, true, PlaceableType.Default, false, Vector2.one,
+                Vector2.one, false, false, false, null, null, null, 1f);
+        return new Placeable(template);
     }
 }

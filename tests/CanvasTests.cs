@@ -60,6 +60,29 @@ namespace Tests
         }
 
         [Fact]
+        public void WithPlaceableDebugInfoOnThePreviewShowsThreeDebugMarkersAndAClickPlacesOnePiece()
+        {
+            var debugInfo = typeof(MapSettingsController).GetProperty("ShowPlaceableDebugInfo");
+            debugInfo.SetValue(AppBootstrap.Session, true);
+            try
+            {
+                Choose("Build", "Stone Floor");
+                MouseAt(A);
+                Run("frames 1");
+                Assert.Equal(new[] { "[Corner Position]", "[Debug Position]", "[Snap Position]" },
+                    MapCanvasGameObjectManager.GetPreviews().Where(p => p.Template.Category == "Debug").Select(p => p.Name).OrderBy(n => n));
+                Click(A);
+                Run("wait 0.15");
+                Near(A, Canvas.PlaceablesOnMap().Single().Position);
+                Assert.Null(Run("call ToolsMenu.BuildClicked"));
+            }
+            finally
+            {
+                debugInfo.SetValue(AppBootstrap.Session, false);
+            }
+        }
+
+        [Fact]
         public void SelectsByClickRectangleAndRhombusWithCtrlAddingAltSubtractingAndCtrlASelectingAll()
         {
             Choose("Build", "Stone Floor");

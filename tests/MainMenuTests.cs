@@ -56,6 +56,30 @@ namespace Tests
         }
 
         [Fact]
+        public void AClickLeftOfTheOpenMainMenuClosesItAndOneOnItDoesNot()
+        {
+            TestApp.Start();
+            try
+            {
+                Run("call ToolBar.MenuClicked");
+                Run("call ToolBar.ResetMouseOver");
+                Run("frames 1");
+                foreach (var (x, open) in new[] { (1800, true), (800, false) })
+                {
+                    Run($"mouse {x} 500");
+                    Run("down 0");
+                    Run("up 0");
+                    Assert.Equal(open, MainMenu.ShowMainMenu);
+                }
+            }
+            finally
+            {
+                MainMenu.ShowMainMenu = false;
+                Run("frames 2");
+            }
+        }
+
+        [Fact]
         public void AboutShowsTheCreditsAndVersionAndEscapeClosesIt()
         {
             TestApp.Start();

@@ -281,6 +281,7 @@ namespace Tests
                 Run("call MainMenu.MapSettingsClick");
                 Host.Program.Frames(1);
                 Assert.Equal("Custom", view.MapSizes.SelectedItem.Text);
+                Assert.Equal((3000, 2000), (view.MapWidth.Value, view.MapHeight.Value));
                 Assert.Equal(3000, Session.MapSizeX.Value);
                 Run("select MapSettings.MapSizes 1");
                 Run("call MapSettings.MapSizeSelectionChanged");
@@ -294,6 +295,20 @@ namespace Tests
             finally
             {
                 ClearMap();
+            }
+        }
+
+        [Fact]
+        public void ReopeningMapSettingsInDemoModeShowsTheMapSizeAndOkKeepsIt()
+        {
+            using (var app = new HostRun(StandIn.FreePort()))
+            {
+                app.Send("call LogIn.LogInClicked");
+                app.Until("LogIn.IsVisible", v => v == "False");
+                app.Send("wait 3", "key Escape", "call MainMenu.MapSettingsClick", "frames 2", "key Escape", "frames 2");
+                app.Send("call MainMenu.MapSettingsClick", "frames 2", "call MapSettings.Save", "frames 2", "call MainMenu.MapSettingsClick", "frames 2");
+                Assert.Equal("Custom (not in the demo)", app.Show("MapSettings.MapSizes.SelectedItem.Text"));
+                Assert.Equal(("3496", "2480"), (app.Show("MapSettings.MapWidth"), app.Show("MapSettings.MapHeight")));
             }
         }
 

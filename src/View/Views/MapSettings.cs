@@ -242,9 +242,9 @@ namespace View.Views
                 _currentTextureIndex = _textures.IndexOf(_textures.First(x => x.Key == _oldSettings.MapTexture));
                 SetColor(_oldSettings.MapColor);
                 CanvasManager.Freeze(this);
-                SetDropdownsBasedOnMapSize();
                 UpdateLabels();
                 UpdateDropDowns();
+                SetDropdownsBasedOnMapSize();
                 UpdateTexture();
             }
             IsVisible.Value = _showMapSettings;
@@ -374,6 +374,7 @@ namespace View.Views
         void SetDropdownsBasedOnMapSize()
         {
             int longDimension, shortDimension;
+            int mapWidth = Session.MapSizeX, mapHeight = Session.MapSizeY;
             // A square map falls into the portrait branch.
             if (Session.MapSizeX > Session.MapSizeY)
             {
@@ -415,8 +416,11 @@ namespace View.Views
             else
                 MapSizes.SelectedIndex = 11;
             // Re-applies the lock state, and for a matched preset writes the same width and height
-            // back.
+            // back. The fields then show the map's own size, which the demo list's custom entry
+            // (an A5 value) must not change.
             MapSizeSelectionChanged();
+            MapWidth.Value = mapWidth;
+            MapHeight.Value = mapHeight;
         }
     
         void UpdateCustomValuesFromPaperSelection()
