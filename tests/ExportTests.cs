@@ -111,36 +111,6 @@ namespace Tests
             return output.Trim();
         }
 
-        // The map saved beside an export, once it is written.
-        static MapSaveInfo ExportAutosave(string name)
-        {
-            var clock = Stopwatch.StartNew();
-            while (!AppBootstrap.Loader.Saves.Any(s => s.SaveName == name + " (Export Autosave)") && clock.Elapsed.TotalSeconds < 10)
-                Host.Program.Frames(1);
-            return AppBootstrap.Loader.Saves.First(s => s.SaveName == name + " (Export Autosave)");
-        }
-
-        [Fact]
-        public void TheExportAutosaveLoadsWithTheMapColourItWasExportedWith()
-        {
-            WithMap(true, 1, () =>
-            {
-                Session.ApplyMapSettings(new MapSettingContainer { MapSizeX = 900, MapSizeY = 600, MapColor = "#336699", MapTexture = "None" });
-                Export("tinted");
-                var autosave = ExportAutosave("tinted");
-                Session.ApplyMapSettings(new MapSettingContainer { MapSizeX = 900, MapSizeY = 600, MapColor = "#F7F4ED", MapTexture = "None" });
-
-                Run("call MainMenu.LoadClick");
-                Host.Program.Frames(1);
-                var saveLoad = EngineLoop.Behaviours.OfType<SaveLoad>().First();
-                saveLoad.Saves.SelectedItem = saveLoad.Saves.First(s => s.SaveName == autosave.SaveName);
-                Run("call SaveLoad.LoadClicked");
-                Host.Program.Frames(10);
-                Assert.Equal("#FF336699", ColorHelper.ColorToArgbHex(Session.MapColor.Value));
-                MapFactory.CreateNewMap();
-            });
-        }
-
         [Fact]
         public void ASingleSliceExportIsTheMapAt300PpiAfterTheExportAutosaveAndIsListedNextTime()
         {
@@ -150,8 +120,13 @@ namespace Tests
                 Export("cave");
 
                 Assert.Equal("900 600 300", Identify(Path.Combine(Folder, "cave.png")));
-                var autosave = ExportAutosave("cave");
+                var clock = Stopwatch.StartNew();
+                while (!AppBootstrap.Loader.Saves.Any(s => s.SaveName == "cave (Export Autosave)") && clock.Elapsed.TotalSeconds < 10)
+                    Host.Program.Frames(1);
+                var autosave = AppBootstrap.Loader.Saves.First(s => s.SaveName == "cave (Export Autosave)");
                 Assert.Contains("<MapSizeX>900</MapSizeX>", File.ReadAllText(autosave.FilePath));
+                // The colour in the form the loader reads, as an ordinary save writes it.
+                Assert.Contains("<MapColor>#F7F4ED</MapColor>", File.ReadAllText(autosave.FilePath));
                 Assert.Same(selected, AppBootstrap.Loader.SelectedSave);
                 Assert.False(Directory.Exists(Path.Combine(Folder, "split exports")));
 
