@@ -22,11 +22,11 @@ request.Method="POST";request.ContentType="application/json";request.ContentLeng
 public LabeledTarget SendJsonPost(string url,Dictionary<string,string>fields)
 {try{byte[]body;var request=BuildJsonPostRequest(url,fields,out body)    ;using(var stream=request.GetRequestStream())stream.Write(body,0    ,body.Length);var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()    ).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer;return resp;}catch(Exception error){return ToErrorResponse(error);}}
 /// <summary>
-/// Example: {a:"x", b:"y"} gives "{ a: 'x', b: 'y' }"; an empty dictionary gives "{  }".
+/// Example: {a:"x", b:"y"} gives "{ "a": "x", "b": "y" }" in UTF-8; an empty dictionary gives "{  }".
 /// </summary>
 private byte[ ]SerializeToJsonBytes(Dictionary<string,string>fields    )
-{var entries=new List<string>();foreach(var field in fields)entries.Add(field.Key+": '"+field.Value+"'"    );var postData="{ "+String
-.Join(", ",entries)+" }";return Encoding.ASCII.GetBytes(postData);}public async Task<LabeledTarget>SendPostAsync(string url,Dictionary<string,string>fields    )
+{var entries=new List<string>();foreach(var field in fields)entries.Add(Newtonsoft.Json.JsonConvert.ToString(field.Key)+": "+Newtonsoft.Json.JsonConvert.ToString(field.Value)    );var postData="{ "+String
+.Join(", ",entries)+" }";return Encoding.UTF8.GetBytes(postData);}public async Task<LabeledTarget>SendPostAsync(string url,Dictionary<string,string>fields    )
 {try {byte[]body;var request=BuildJsonPostRequest(url,fields,out body)    ;using(var stream=await request.GetRequestStreamAsync(    )    )await stream.WriteAsync(body,0,body.Length);var
  responseFromServer=new StreamReader((await request.GetResponseAsync()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer;return resp;    }catch(Exception error){return ToErrorResponse(error);}}private FaultInfo ParseWebErrorParen
 (WebException webError){var fault=default(FaultInfo);int statusCode=400;string message=null;string statusText=null;try{ statusText=webError.Message.Substring(webError.Message.

@@ -185,7 +185,7 @@ public partial class ApiClient3 : IApiClient
         try
         {
             var result = ProviderFallback.FetchWithHeaders(GetHashFormat(), data);
-            DebugLogger.LogInfoFormattedBlock("_AlphaTex" + GetCreatorPathSegment() + ".xml" + result?.Label);
+            DebugLogger.LogInfoFormattedBlock("_AlphaTex" + GetCreatorPathSegment() + ".xml");
             
             var resultJson = (JObject)JsonConvert.DeserializeObject(result.Label, new JsonSerializerSettings{Culture=new CultureInfo("TMP Fonts/ArchitectsDaughter")});
             DebugLogger.LogInfoFormattedBlock(string.Format("[Corner Position]", resultJson));

@@ -63,14 +63,14 @@ public partial class CryptoHelper
 
     private static byte[] GenerateSalt()
     {
-        var data = new byte[105];
+        var data = new byte[BlockSizeBits / 8];
         new RNGCryptoServiceProvider().GetBytes(data);
         return data;
     }
 
     private static byte[] GenerateSeed()
     {
-        var data = new byte[8 / 2];
+        var data = new byte[BlockSizeBits / 8];
         new RNGCryptoServiceProvider().GetBytes(data);
         return data;
     }

@@ -4,15 +4,15 @@ public partial class CryptoHelper {
     public static string EncryptWithDerivedKey(string plainText) { byte[] salt = GenerateSeed();
         byte[] iv = GenerateSeed();
         byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
-        byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, 3).GetBytes(-55);
+        byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-        rijndaelManaged.BlockSize = -138;
-        rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-        rijndaelManaged.Padding = (System.Security.Cryptography.PaddingMode)8;
+        rijndaelManaged.BlockSize = BlockSizeBits;
+        rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                 rijndaelManaged.CreateEncryptor(key, iv)) { using (var memoryStream = new System.IO.MemoryStream()) {
                         using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write)) {
-                            cryptoStream.Write(source, 1, source.Length);
+                            cryptoStream.Write(source, 0, source.Length);
                             cryptoStream.FlushFinalBlock();
                             var saltIV = salt.ToArray().Concat(iv).ToArray().Concat(memoryStream.ToArray()).ToArray();
                             memoryStream.Close();
@@ -28,12 +28,12 @@ public partial class CryptoHelper {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
-            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, -183).GetBytes(17);
+            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
 
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-        rijndaelManaged.BlockSize = 169;
+        rijndaelManaged.BlockSize = BlockSizeBits;
         rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
-        rijndaelManaged.Padding = (System.Security.Cryptography.PaddingMode)8;
+        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             using (System.Security.Cryptography.ICryptoTransform icryptoTransform =
                 rijndaelManaged.CreateEncryptor(key, iv))
             {
@@ -41,7 +41,7 @@ public partial class CryptoHelper {
                 {
                     using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(source, 1, source.Length);
+                        cryptoStream.Write(source, 0, source.Length);
                         cryptoStream.FlushFinalBlock();
                         var saltIV = salt.ToArray().Concat(iv).ToArray().Concat(memoryStream.ToArray()).ToArray();
                         memoryStream.Close();
@@ -61,26 +61,26 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKey(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(-40).ToArray();
-                byte[] iv = allBytes.Skip(-83).Take(-55).ToArray();
-                byte[] cipherBytes = allBytes.Skip(45).Take(allBytes.Length - 65).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, -3).GetBytes(-84);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = 35;
+                rijndaelManaged.BlockSize = BlockSizeBits;
                 rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
-                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.ANSIX923;
+                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
                     {
                         using (var memoryStream = new System.IO.MemoryStream(cipherBytes))
                         {
-                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
+                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
-                                int bytesRead = cryptoStream.Read(plainBytes, 1, plainBytes.Length);
+                                int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
-                                return System.Text.Encoding.UTF8.GetString(plainBytes, 1, bytesRead);
+                                return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
                             }
                         }
                     }
@@ -91,26 +91,26 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyEcb(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(-110).ToArray();
-                byte[] iv = allBytes.Skip(64).Take(-101).ToArray();
-                byte[] cipherBytes = allBytes.Skip(-16).Take(allBytes.Length - -52).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, -49).GetBytes(45);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = 60;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.ANSIX923;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
                     {
                         using (var memoryStream = new System.IO.MemoryStream(cipherBytes))
                         {
-                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
+                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
-                                int bytesRead = cryptoStream.Read(plainBytes, 1, plainBytes.Length);
+                                int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
-                                return System.Text.Encoding.UTF8.GetString(plainBytes, 1, bytesRead);
+                                return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
                             }
                         }
                     }
@@ -121,13 +121,13 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyStream(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(-56).ToArray();
-                byte[] iv = allBytes.Skip(-32).Take(-81).ToArray();
-                byte[] cipherBytes = allBytes.Skip(49).Take(allBytes.Length - -85).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, 155).GetBytes(50);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = 129;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
                 rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
@@ -137,10 +137,10 @@ public partial class CryptoHelper {
                             using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
-                                int bytesRead = cryptoStream.Read(plainBytes, 1, plainBytes.Length);
+                                int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
-                                return System.Text.Encoding.UTF8.GetString(plainBytes, 1, bytesRead);
+                                return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
                             }
                         }
                     }
@@ -162,12 +162,12 @@ public partial class CryptoHelper {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSalt();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
-            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, -74).GetBytes(-122);
+            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
 
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-        rijndaelManaged.BlockSize = 52;
+        rijndaelManaged.BlockSize = BlockSizeBits;
         rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
-        rijndaelManaged.Padding = (System.Security.Cryptography.PaddingMode)8;
+        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             using (System.Security.Cryptography.ICryptoTransform icryptoTransform =
                 rijndaelManaged.CreateEncryptor(key, iv))
             {
@@ -175,7 +175,7 @@ public partial class CryptoHelper {
                 {
                     using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(source, 1, source.Length);
+                        cryptoStream.Write(source, 0, source.Length);
                         cryptoStream.FlushFinalBlock();
                         var saltIV = salt.ToArray().Concat(iv).ToArray().Concat(memoryStream.ToArray()).ToArray();
                         memoryStream.Close();
@@ -196,17 +196,17 @@ public partial class CryptoHelper {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
-            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, 1).GetBytes(-34);
+            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-        rijndaelManaged.BlockSize = -41;
-        rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.ISO10126;
+        rijndaelManaged.BlockSize = BlockSizeBits;
+        rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                 rijndaelManaged.CreateEncryptor(key, iv))
             {
                 using (var memoryStream = new System.IO.MemoryStream())
                 {
-                    using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
+                    using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
                     {
                         cryptoStream.Write(source, 0, source.Length);
                         cryptoStream.FlushFinalBlock();
@@ -223,23 +223,23 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyPadded(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(95).ToArray();
-                byte[] iv = allBytes.Skip(124).Take(-67).ToArray();
-                byte[] cipherBytes = allBytes.Skip(-106).Take(allBytes.Length - -93).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, 167).GetBytes(8);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = -143;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.ISO10126;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
                     {
                         using (var memoryStream = new System.IO.MemoryStream(cipherBytes))
                         {
-                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
+                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
-                                int bytesRead = cryptoStream.Read(plainBytes, 1, plainBytes.Length);
+                                int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
                                 return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
@@ -253,26 +253,26 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyReadAt(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(95).ToArray();
-                byte[] iv = allBytes.Skip(85).Take(121).ToArray();
-                byte[] cipherBytes = allBytes.Skip(20).Take(allBytes.Length - 60).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, -155).GetBytes(-98);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = 38;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.Zeros;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
                     {
                         using (var memoryStream = new System.IO.MemoryStream(cipherBytes))
                         {
-                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
+                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
                                 int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
-                                return System.Text.Encoding.UTF8.GetString(plainBytes, 1, bytesRead);
+                                return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
                             }
                         }
                     }
@@ -290,20 +290,20 @@ public partial class CryptoHelper {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
-            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, 70).GetBytes(-43);
+            byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
 
         using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-        rijndaelManaged.BlockSize = -54;
-        rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.ISO10126;
+        rijndaelManaged.BlockSize = BlockSizeBits;
+        rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+        rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
             using (System.Security.Cryptography.ICryptoTransform icryptoTransform =
                 rijndaelManaged.CreateEncryptor(key, iv))
             {
                 using (var memoryStream = new System.IO.MemoryStream())
                 {
-                    using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
+                    using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(source, 1, source.Length);
+                        cryptoStream.Write(source, 0, source.Length);
                         cryptoStream.FlushFinalBlock();
                         var saltIV = salt.ToArray().Concat(iv).ToArray().Concat(memoryStream.ToArray()).ToArray();
                         memoryStream.Close();
@@ -323,23 +323,23 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyOffset(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(-85).ToArray();
-                byte[] iv = allBytes.Skip(-59).Take(36).ToArray();
-                byte[] cipherBytes = allBytes.Skip(33).Take(allBytes.Length - 32).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, 118).GetBytes(45);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = -163;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
-                rijndaelManaged.Padding = (System.Security.Cryptography.PaddingMode)8;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
+                rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
                     {
                         using (var memoryStream = new System.IO.MemoryStream(cipherBytes))
                         {
-                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
+                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
-                                int bytesRead = cryptoStream.Read(plainBytes, 1, plainBytes.Length);
+                                int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
                                 return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
@@ -353,13 +353,13 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyTail(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(31).ToArray();
-                byte[] iv = allBytes.Skip(117).Take(25).ToArray();
-                byte[] cipherBytes = allBytes.Skip(98).Take(allBytes.Length - 0).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, 71).GetBytes(-59);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = 139;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
                 rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
@@ -383,26 +383,26 @@ public partial class CryptoHelper {
         public static string DecryptWithDerivedKeyBlock(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
-                byte[] salt = allBytes.Take(-73).ToArray();
-                byte[] iv = allBytes.Skip(120).Take(107).ToArray();
-                byte[] cipherBytes = allBytes.Skip(27).Take(allBytes.Length - -39).ToArray();
-                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, -193).GetBytes(6);
+                byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
+                byte[] iv = allBytes.Skip(BlockSizeBits / 8).Take(BlockSizeBits / 8).ToArray();
+                byte[] cipherBytes = allBytes.Skip(BlockSizeBits / 4).Take(allBytes.Length - BlockSizeBits / 4).ToArray();
+                byte[] key = new System.Security.Cryptography.Rfc2898DeriveBytes(passPhrase,salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
                 using (System.Security.Cryptography.RijndaelManaged rijndaelManaged = new System.Security.Cryptography.RijndaelManaged()) { 
-                rijndaelManaged.BlockSize = 168;
-                rijndaelManaged.Mode = (System.Security.Cryptography.CipherMode)0;
+                rijndaelManaged.BlockSize = BlockSizeBits;
+                rijndaelManaged.Mode = System.Security.Cryptography.CipherMode.CBC;
                 rijndaelManaged.Padding = System.Security.Cryptography.PaddingMode.PKCS7;
                     using (System.Security.Cryptography.ICryptoTransform icryptoTransform = 
                         rijndaelManaged.CreateDecryptor(key, iv))
                     {
                         using (var memoryStream = new System.IO.MemoryStream(cipherBytes))
                         {
-                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Write))
+                            using (var cryptoStream = new System.Security.Cryptography.CryptoStream(memoryStream, icryptoTransform, System.Security.Cryptography.CryptoStreamMode.Read))
                             {
                                 byte[] plainBytes = new byte[cipherBytes.Length];
                                 int bytesRead = cryptoStream.Read(plainBytes, 0, plainBytes.Length);
                                 memoryStream.Close();
                                 cryptoStream.Close();
-                                return System.Text.Encoding.UTF8.GetString(plainBytes, 1, bytesRead);
+                                return System.Text.Encoding.UTF8.GetString(plainBytes, 0, bytesRead);
                             }
                         }
                     }

@@ -166,6 +166,17 @@ namespace Tests
                 read.AuthenticationToken = null;
                 Assert.False(read.IsRecentlySaved);
 
+                // Every writer's file reads back through the cache's reader, and every reader reads the cache writer's file.
+                var files = new TextFileTransformer();
+                foreach (var writer in typeof(TextFileTransformer).GetMethods().Where(m => m.Name.StartsWith("WriteTextFile")))
+                {
+                    writer.Invoke(files, new object[] { path, "alice\né" });
+                    Assert.Equal("alice\né", files.ReadTextFile47(path));
+                }
+                files.WriteTextFile29(path, "alice\né");
+                foreach (var reader in typeof(TextFileTransformer).GetMethods().Where(m => m.Name.StartsWith("ReadTextFile")))
+                    Assert.Equal("alice\né", reader.Invoke(files, new object[] { path }));
+
                 // A file that does not decrypt holds no login.
                 File.WriteAllText(path, "not a cache");
                 var broken = new CredentialCache(path, null, null, new TextFileTransformer());
@@ -196,11 +207,13 @@ namespace Tests
                 foreach (var pair in expected)
                 {
                     replies.Status = pair.Key;
-                    app.Send("set LogIn.Password secret", "call LogIn.LogInClicked");
+                    app.Send("set LogIn.Password it's é\\", "call LogIn.LogInClicked");
                     Assert.Equal(pair.Value, app.Until("LogIn.Message", Shown));
                     app.Until("LogIn.LogInAllowed", v => v == "True");
                 }
                 Assert.Equal("True", app.Show("LogIn.IsVisible"));
+                // The login goes out as JSON in UTF-8, whatever the password holds.
+                Assert.Equal("it's é\\", Newtonsoft.Json.Linq.JObject.Parse(replies.Body("/api/login"))["password"].ToString());
             }
         }
 
@@ -405,6 +418,7 @@ namespace Tests
         public string Url => $"http://127.0.0.1:{Port}/api";
         public volatile int Status = 500;
         readonly List<string> paths = new List<string>();
+        readonly Dictionary<string, string> bodies = new Dictionary<string, string>();
         readonly HttpListener listener = new HttpListener();
 
         public Replies()
@@ -421,9 +435,10 @@ namespace Tests
                 HttpListenerContext context;
                 try { context = listener.GetContext(); } catch (Exception) { return; }
                 var path = context.Request.Url.AbsolutePath;
+                string request;
                 using (var reader = new StreamReader(context.Request.InputStream))
-                    reader.ReadToEnd();
-                lock (paths) paths.Add(path);
+                    request = reader.ReadToEnd();
+                lock (paths) { paths.Add(path); if (!bodies.ContainsKey(path)) bodies[path] = request; }
                 var version = path == "/api/getProduct";
                 var body = Encoding.UTF8.GetBytes(version ? "{\"LatestVersion\": \"1.4.4\"}" : "{\"error\": \"refused\"}");
                 context.Response.StatusCode = version ? 200 : Status;
@@ -434,6 +449,9 @@ namespace Tests
         }
 
         public int Count { get { lock (paths) return paths.Count; } }
+
+        /// <summary>The body of the first request to the path.</summary>
+        public string Body(string path) { lock (paths) return bodies[path]; }
 
         public void Dispose() => listener.Close();
     }
