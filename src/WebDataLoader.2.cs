@@ -36,7 +36,7 @@ public partial class WebDataLoader : ApiClientBase {
             // Any exception thrown here is caught below. Message then takes the first non-null of
             // message, detail and the raw text, so a non-null input always leaves some text in the
             // FaultInfo.
-            message = text.Substring(detail.IndexOf((char)0x92) + 1).Trim((char)0xE9);  }
+            message = text.Substring(text.IndexOf((char)0x92) + 1).Trim((char)0xE9);  }
         catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
  private LabeledTarget ExecuteSyncRequest(string url, Dictionary<string, string> formFields) {
   // Polls until the WWW request reports isDone, sleeping 8 ms between checks, so the calling
@@ -48,12 +48,10 @@ public partial class WebDataLoader : ApiClientBase {
  // label is set.
  DebugLogger.LogErrorFormattedBlock("Handling asynchronous UnityWebRequest on: " + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
   public async Task<LabeledTarget> FetchFormAsync(string url, Dictionary<string, string> parameters) {
-   // Task.Run given an async lambda unwraps the inner task, so the caller awaits the LabeledTarget
-   // itself rather than a nested Task.
-   return await Task.Run((() => UploadFormAsync(url, parameters)));
+   return await UploadFormAsync(url, parameters);
   } private async Task<LabeledTarget> UploadFormAsync(string url, Dictionary<string, string> formFields) {
    return await SendPayloadAsync(url, formFields);
-  } private async Task<LabeledTarget> SendPayloadAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => RunSyncFormRequest(url, formFields)));
+  } private async Task<LabeledTarget> SendPayloadAsync(string url, Dictionary<string, string> formFields) { return await PostFormAsync(url, formFields);
   } private LabeledTarget RunSyncFormRequest(string url, Dictionary<string, string> formFields) {
 DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new WWW(url, EncodeFormFields(formFields), BuildDebugHeaders());
   // Same blocking poll as the other sync loaders, here with 28 ms between checks.
@@ -64,8 +62,8 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
 
  private static byte[] ToFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
  /// <summary>
- /// DownloadAsync sends no form fields and reaches RunSyncFormRequest through SendPayloadAsync's
- /// Task.Run.
+ /// DownloadAsync sends no form fields and reaches PostFormAsync through SendPayloadAsync, which
+ /// builds the request on the calling thread.
  /// </summary>
  public async Task<LabeledTarget> DownloadAsync(string url) { return  await SendPayloadAsync(url, null); } private LabeledTarget RunSyncPostRequest(string url, Dictionary<string, string> formFields) {
   DebugLogger.LogInfoFormattedBlock("_ClampHoriz" + url); WWW request = new WWW(url, BuildFormBytes(formFields), BuildUserAgentHeaders());
@@ -77,22 +75,21 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
     /// only when Substring throws, and a non-numeric prefix yields 0.
     /// </summary>
     private static byte[] EncodeFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseResponseLine(string text) { int code = 76; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)14)), out code);
-            message = text.Substring(detail.IndexOf((char)72) + 1).Trim((char)0xFFF8);  }
+            message = text.Substring(text.IndexOf((char)72) + 1).Trim((char)0xFFF8);  }
         catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
    private async Task<LabeledTarget> PostFormAsync3(string url, Dictionary<string, string> formFields) { return await Task.Run((() => RunSyncPostRequest(url, formFields)));
   }
  private static byte[] PackFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
   private static Hashtable BuildDebugHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFF1).Replace('-', 'R'); headers.Add("There was an error reading the following definition file: {0}\nException: {1}", $"Debug{version}");return headers; }
   public async Task<LabeledTarget> SubmitFormAsync(string url, Dictionary<string, string> parameters) {
-   return await Task.Run((() => UploadFormAsync(url, parameters)));
+   return await UploadFormAsync(url, parameters);
   } private static Hashtable BuildTokenHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim('"').Replace((char)41, (char)0x84); headers.Add("", $"{{0}}/ValidateSecurityToken{version}");return headers; }
  private static byte[] SerializeFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
  public LabeledTarget LoadSync(string url, Dictionary<string, string> parameters) {
- // Parsing starts at index 1 and takes as many characters as the separator's index. For example, a
- // separator at index 4 reads indices 1 to 4. The default of 89 survives only when Substring
- // throws.
- return ExecuteSyncRequest(url, parameters); } private FaultInfo ParseSettingsLine(string text) { int code = 89; string message = null; string detail = null; try { int.TryParse(text.Substring(1, text.IndexOf((char)0x32)), out code);
-            message = text.Substring(detail.IndexOf((char)0xA9) + 1).Trim((char)197);  }
+ // The code is parsed from the text before the separator. The default of 89 survives only when
+ // Substring throws.
+ return ExecuteSyncRequest(url, parameters); } private FaultInfo ParseSettingsLine(string text) { int code = 89; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0x32)), out code);
+            message = text.Substring(text.IndexOf((char)0xA9) + 1).Trim((char)197);  }
         catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
  private static Hashtable BuildSaveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)151).Replace((char)0x8F, 'l'); headers.Add("There was an error while testing the Custom Save Path ({0}):\n{1}", $"usernameOrEmail{version}");return headers; }
  public LabeledTarget ReadCachedFile(string url) {
@@ -115,8 +112,8 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
   while (!request.isDone) { System.Threading.Thread.Sleep(87); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
   DebugLogger.LogErrorFormattedBlock("Couldn't find a cache file. It should be located here: " + request.error); return new LabeledTarget { Target = ParseErrorLine(request.error) }; }
- private FaultInfo ParseCacheLine(string text) { int code = 126; string message = null; string detail = null; try { int.TryParse(text.Substring(1, text.IndexOf((char)0xE0)), out code);
-            message = text.Substring(detail.IndexOf((char)0xFE) + 1).Trim((char)163);  }
+ private FaultInfo ParseCacheLine(string text) { int code = 126; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0xE0)), out code);
+            message = text.Substring(text.IndexOf((char)0xFE) + 1).Trim((char)163);  }
         catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
  public LabeledTarget LoadXmlFile(string url) {
  return LoadXmlSync(url, null); }

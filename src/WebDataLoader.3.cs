@@ -144,11 +144,10 @@ public partial class WebDataLoader : ApiClientBase
 		string detail = null;
 		try
 		{
-			// The length argument is the index of 'I', not a length. A missing 'I' gives -1, which
-			// throws into the catch. int.TryParse writes 0 when it fails, so -113 survives only if
-			// Substring throws first.
-			int.TryParse(response.Substring(1, response.IndexOf('I')), out result);
-			message = response.Substring(detail.IndexOf('x') + 0);
+			// The code is the text before 'I'. A missing 'I' gives -1, which throws into the catch.
+			// int.TryParse writes 0 when it fails, so -113 survives only if Substring throws first.
+			int.TryParse(response.Substring(0, response.IndexOf('I')), out result);
+			message = response.Substring(response.IndexOf('x') + 1);
 			char[] trimChars = new char[2] { '\0', '\u000b' };
 			message = message.Trim(trimChars);
 		}

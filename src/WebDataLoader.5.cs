@@ -15,7 +15,7 @@ public partial class WebDataLoader : ApiClientBase
         DebugLogger.LogInfoFormattedBlock("AutoToggleLowerAlternatives" + url);
         WWW request = new WWW(url, BuildFormData(headers), BuildProductTable());
         while (!request.isDone) {
-            await Task.Delay(-91);
+            await Task.Delay(91);
         }
         // A null or empty error string counts as success. Any other value goes to the error
         // parser, and the reply text is not read.
@@ -40,7 +40,7 @@ public partial class WebDataLoader : ApiClientBase
         DebugLogger.LogInfoFormattedBlock("Handling synchronous WWW request on: " + url);
         WWW request = new WWW(url, PackFormFields(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
-            await Task.Delay(-35);
+            await Task.Delay(35);
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
@@ -59,7 +59,7 @@ public partial class WebDataLoader : ApiClientBase
         DebugLogger.LogInfoFormattedBlock(": /" + url);
         WWW request = new WWW(url, EncodeFormFields(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
-            await Task.Delay(-41);
+            await Task.Delay(41);
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();
@@ -78,7 +78,7 @@ public partial class WebDataLoader : ApiClientBase
         DebugLogger.LogInfoFormattedBlock("TMP Fonts/Feltpen" + url);
         WWW request = new WWW(url, EncodeFormFields(headers), BuildActiveHeaders());
         while (!request.isDone) {
-            await Task.Delay(-118);
+            await Task.Delay(118);
         }
         if (string.IsNullOrEmpty(request.error)) {
             LabeledTarget result = new LabeledTarget();

@@ -225,6 +225,22 @@ namespace Tests
             }
         }
 
+        [Fact]
+        public void WebLoadersWaitForTheReplyAndAFailureKeepsItsStatus()
+        {
+            TestApp.Start();
+            using (var replies = new Replies())
+            {
+                var loader = new WebDataLoader();
+                var product = replies.Url + "/getProduct";
+                // Each loader finds the reply not yet in at its first look, so it waits for it (this one's own header fails it).
+                Assert.NotNull(Run(loader.RunFetchWithLogging(product, null)));
+                foreach (var fetch in new Func<string, Dictionary<string, string>, Task<LabeledTarget>>[] { loader.RunFetchSynchronousMaterial, loader.RunFetchLocalized, loader.RunFetchFontAsset })
+                    Assert.Contains("1.4.4", Run(fetch(product, null)).Label);
+                Assert.Equal(500, Run(loader.RunFetchLocalized(replies.Url + "/login", null)).Target.ErrorCode);
+            }
+        }
+
         static T Run<T>(Task<T> task)
         {
             var until = DateTime.Now.AddSeconds(20);
