@@ -22,7 +22,7 @@ public static Color? TryGetCachedHexColor(string hex){
 public static Color GetCachedColorOrGray(string hex){
  hex = hex ?? "#404040";
  if (!ColorCache.ContainsKey(hex)){
- ColorCache[hex] = ColorValueConverter.HexToColor(hex).Value;
+ ColorCache[hex] = (ColorValueConverter.HexToColor(hex) ?? ColorValueConverter.HexToColor("#404040")).Value;
  }
  return ColorCache[hex];
 }

@@ -37,7 +37,7 @@ public class DebugLogger {
         if(strMessage != null)
             UnityEngine.Debug.LogError($"¤ ERROR:\n{strMessage}\n\n");
 
-        MarkLight.Utils.SuppressLogging = false;
+        MarkLight.Utils.SuppressLogging = true;
     }
 
     public static void LogInfoFormattedBlock(string strMessage) {

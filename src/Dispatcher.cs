@@ -48,7 +48,11 @@ public class Dispatcher : MonoBehaviour {
             // next frame, so one batch can't keep growing. Adding to a list being walked with
             // foreach would throw.
             foreach (Action queuedAction in actionsToRun) {
-                queuedAction.Invoke();
+                try {
+                    queuedAction.Invoke();
+                } catch (Exception ex) {
+                    DebugLogger.LogExceptionReport(ex);
+                }
             }
         }
 
@@ -114,7 +118,8 @@ public class Dispatcher : MonoBehaviour {
 
         /// <summary>
         /// This can be called from any thread. Actions run on the main thread in the order they
-        /// were added. A null action is stored as given and throws when its turn comes.
+        /// were added. A null action is stored as given; when its turn comes it throws, which is
+        /// logged like any other action's exception, and the actions after it still run.
         /// </summary>
         public void EnqueueAction(Action action) {
             lock (pendingActions) {

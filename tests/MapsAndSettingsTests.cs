@@ -547,11 +547,13 @@ namespace Tests
         }
 
         [Fact]
-        public void LoadingGivesTextsWithoutImageOrColourTheirDefaultsAndAZeroScaleOne()
+        public void LoadingGivesTextsWithoutImageOrColourTheirDefaultsAZeroScaleOneAndAnEmptyMapColourGray()
         {
             var floor = new Placeable(PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == "Stone Floor"));
             var label = new PlaceableText(PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == "Text")) { Position = new Vector3(50, 60, 1) };
-            var routine = Loader.StartSaveRoutine("Old map", new List<Placeable> { floor, label }, new List<PlaceableGroup>(), Session.BuildMapSettings(), false);
+            var settings = Session.BuildMapSettings();
+            settings.MapColor = "";
+            var routine = Loader.StartSaveRoutine("Old map", new List<Placeable> { floor, label }, new List<PlaceableGroup>(), settings, false);
             while (routine.MoveNext()) { }
             var text = File.ReadAllText(SavePath("Old map"));
             var textStart = text.IndexOf("<TextPlaceables>");
@@ -571,6 +573,7 @@ namespace Tests
                 var loaded = (PlaceableText)Map.PlaceablesOnMap().Single(p => p.Id == label.Id);
                 Assert.Equal(("Art/Decorate/Text", "#444444"), (loaded.ImagePath, loaded.Color));
                 Assert.Contains("Placeable: Text at (50.00, -60.00, -1.00) text \"Custom Text\"", Run("tree Placeables"));
+                Assert.Equal("#404040", ColorHelper.ColorToRgbHex(Session.MapColor.Value));
             }
             finally
             {

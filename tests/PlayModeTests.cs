@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -107,6 +108,32 @@ namespace Tests
             Select(at);
             Run($"set AdjustMenu.SightRange {sight}");
             return (PlaceableCharacter)Named("Adventurer").Single();
+        }
+
+        /// <summary>
+        /// Loads placeables from the user's own catalogue folder (images copied from the table's);
+        /// the call returned leaves play mode, clears the map and takes them away again.
+        /// </summary>
+        static Action Define(string[] images, string entries)
+        {
+            var folder = Path.Combine(TestApp.Folder, "custom", "play definitions");
+            var art = Path.Combine(TestApp.Folder, "custom", "art", "play");
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(art);
+            foreach (var image in images)
+                File.Copy(Path.Combine(TestApp.Folder, "custom", "art", "decorate", "wooden_table.png"), Path.Combine(art, image), true);
+            File.WriteAllText(Path.Combine(folder, "own.xml"), "<Placeables><SharedSettings><Setting Key=\"Category\" Value=\"Own\" /></SharedSettings>" + entries + "</Placeables>");
+            var registered = new HashSet<string>(PlaceableTemplate.ExistingMasters.Keys);
+            AppBootstrap.Requester.LoadTemplatesFromCustomDirectory("[CustomDir]/play definitions/");
+            return () =>
+            {
+                LeavePlayMode();
+                Canvas.DeleteAllPlaceablesSilently();
+                foreach (var key in PlaceableTemplate.ExistingMasters.Keys.Where(k => !registered.Contains(k)).ToList())
+                    PlaceableTemplate.ExistingMasters.Remove(key);
+                Directory.Delete(folder, true);
+                Directory.Delete(art, true);
+            };
         }
 
         static float Alpha(Placeable placeable) => MapCanvasGameObjectManager.GetPlaceableGameObject(placeable).GetComponent<SpriteRenderer>().color.a;
@@ -223,20 +250,12 @@ namespace Tests
         {
             // A door that opens in play mode and a half-transparent pane, from the user's own
             // catalogue folder.
-            var folder = Path.Combine(TestApp.Folder, "custom", "play definitions");
-            var art = Path.Combine(TestApp.Folder, "custom", "art", "play");
-            Directory.CreateDirectory(folder);
-            Directory.CreateDirectory(art);
-            foreach (var image in new[] { "door.png", "open door.png", "glass.png" })
-                File.Copy(Path.Combine(TestApp.Folder, "custom", "art", "decorate", "wooden_table.png"), Path.Combine(art, image), true);
-            File.WriteAllText(Path.Combine(folder, "doors.xml"), "<Placeables><SharedSettings><Setting Key=\"Category\" Value=\"Doors\" /></SharedSettings>" +
+            var removeDefinitions = Define(new[] { "door.png", "open door.png", "glass.png" },
                 "<Placeable Name=\"Test Door\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Door.png\" /><Setting Key=\"TogglesTo\" Value=\"Test Open Door\" /></Placeable>" +
                 "<Placeable Name=\"Test Open Door\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Open Door.png\" /></Placeable>" +
-                "<Placeable Name=\"Test Glass\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Glass.png\" /><Setting Key=\"Opacity\" Value=\"0.5\" /></Placeable></Placeables>");
-            var registered = new HashSet<string>(PlaceableTemplate.ExistingMasters.Keys);
+                "<Placeable Name=\"Test Glass\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Glass.png\" /><Setting Key=\"Opacity\" Value=\"0.5\" /></Placeable>");
             try
             {
-                AppBootstrap.Requester.LoadTemplatesFromCustomDirectory("[CustomDir]/play definitions/");
                 Build("Test Glass", B);
                 Build("Stone Floor", D);
                 Build("Test Door", A);
@@ -290,12 +309,52 @@ namespace Tests
             }
             finally
             {
-                LeavePlayMode();
-                Canvas.DeleteAllPlaceablesSilently();
-                foreach (var key in PlaceableTemplate.ExistingMasters.Keys.Where(k => !registered.Contains(k)).ToList())
-                    PlaceableTemplate.ExistingMasters.Remove(key);
-                Directory.Delete(folder, true);
-                Directory.Delete(art, true);
+                removeDefinitions();
+            }
+        }
+
+        [Fact]
+        public void AUserCharacterThatBlocksSightHidesWhatIsBehindIt()
+        {
+            var removeDefinitions = Define(new[] { "golem.png" },
+                "<Placeable Name=\"Test Golem\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Golem.png\" /><Setting Key=\"Type\" Value=\"Character\" /><Setting Key=\"BlocksSight\" Value=\"True\" /></Placeable>");
+            try
+            {
+                PlaceAdventurer(A, 3);
+                Decorate("Test Golem", D);
+                Decorate("Wooden Table", D + new Vector2(278, 0));
+                Run("call ToolsMenu.AdjustClicked");
+                Run("mouse 5 5");
+
+                Run("key F5");
+                Run("frames 10");
+                Assert.Equal(1f, Alpha(Named("Test Golem").Single()));
+                Assert.Equal(0f, Alpha(Named("Wooden Table").Single()));
+            }
+            finally
+            {
+                removeDefinitions();
+            }
+        }
+
+        [Fact]
+        public void WithFullPlayModeAPieceGetsItsLowerAlternativeNamedInCapitals()
+        {
+            var removeDefinitions = Define(new[] { "tall.png", "low.png" },
+                "<Placeable Name=\"Test Tall Crate\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Tall.png\" /><Setting Key=\"LowerAlternativeName\" Value=\"Test Low Crate\" /></Placeable>" +
+                "<Placeable Name=\"Test Low Crate\"><Setting Key=\"ImagePath\" Value=\"Art/Play/Low.png\" /></Placeable>");
+            try
+            {
+                ChoosePlayModeOption(0);
+                ForgetClones();
+                Decorate("Test Tall Crate", A);
+
+                var alternative = MapCanvasGameObjectManager.GetGameObjectAlt(MapCanvasGameObjectManager.GetPlaceableGameObject(Named("Test Tall Crate").Single()));
+                Assert.Equal(Template("Test Low Crate").ImagePath, alternative.GetComponent<SpriteRenderer>().sprite.name);
+            }
+            finally
+            {
+                removeDefinitions();
             }
         }
     }

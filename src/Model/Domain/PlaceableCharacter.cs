@@ -71,6 +71,7 @@ namespace Model.Domain
             DeltaZ = placeableToImitate.DeltaZ;
             Mirror = placeableToImitate.Mirror;
             IsBuiltIn = placeableToImitate.IsBuiltIn;
+            BlocksLineOfSight = placeableToImitate.BlocksLineOfSight;
             CustomScale = placeableToImitate.CustomScale;
             Notes = placeableToImitate.Notes;
             VisibilityColliderStackingOffset = placeableToImitate.VisibilityColliderStackingOffset;

@@ -90,12 +90,11 @@ namespace Model.Domain
             get
             {
                 // Resolved lazily and cached once found. The match is the first key in enumeration
-                // order that starts with NameOfLowerAlternative, compared case-sensitively against
-                // lower-cased keys. With no match, null is returned and the search repeats on the
-                // next read.
+                // order that starts with NameOfLowerAlternative, lower-cased as the keys are. With
+                // no match, null is returned and the search repeats on the next read.
                 if (_lowerAlternativeTempalte == null && NameOfLowerAlternative != null)
                 {
-                    var matchingKey = ExistingMasters.Keys.FirstOrDefault(x => x.StartsWith(NameOfLowerAlternative));
+                    var matchingKey = ExistingMasters.Keys.FirstOrDefault(x => x.StartsWith(NameOfLowerAlternative.ToLowerInvariant()));
                     if (matchingKey != null)
                     {
                         _lowerAlternativeTempalte = ExistingMasters[matchingKey];

@@ -333,17 +333,17 @@ public class CountdownTimer : IDisposable
 
 	public void Stop()
 	{
-		ReleaseAndDetach (false);
+		ReleaseAndDetach (true);
 	}
 
 	public void Halt()
 	{
-		ReleaseTimer (false);
+		ReleaseTimer (true);
 	}
 
 	public void Cancel()
 	{
-		ReleaseFromMaster (false);
+		ReleaseFromMaster (true);
 	}
 
 	public void ReleaseNow()
