@@ -77,9 +77,10 @@ public static class GuiDrawHelper {
 
 	public static void DrawLine(Vector2 pointA, Vector2 pointB, Color color, int lineWidth) {
 		// Only one texture is cached, for the last color. Alternating colors builds a new texture
-		// on every call.
+		// on every call, and the one it replaces is destroyed.
 		if (_LineTex == null || c_lastSavedDrawingColor != color) {
 			c_lastSavedDrawingColor = color;
+			if (_LineTex != null) Object.Destroy(_LineTex);
 			_LineTex = new Texture2D(1, 1);
 			_LineTex.SetPixel(0, 0, c_lastSavedDrawingColor);
 			_LineTex.wrapMode = TextureWrapMode.Repeat;
@@ -110,6 +111,7 @@ public static class GuiDrawHelper {
 	}
 
 	public static void DrawLine(Vector2 pointA, Vector2 pointB, Texture2D lineTexture, int lineWidth) {
+		if (pointA == pointB) return;
 		Vector2  difference =  pointB  - pointA;
 		float angle = 180 / Mathf.PI * Mathf.Atan(difference.y / difference.x);
 		if (difference.x < 0f) angle += 180f;

@@ -114,10 +114,11 @@ public static class IsoPlacementMath {
 
 	/// <summary>
 	/// Inputs are truncated to int. Because 139 and 77 are odd, a snapped edge k*139 has the same
-	/// parity as k, so these checks compare tile-index parity. Y is made non-negative because C# %
-	/// keeps the dividend's sign (-3 % 2 is -1).
+	/// parity as k, so these checks compare tile-index parity. X and Y are made non-negative because
+	/// C# % keeps the dividend's sign (-3 % 2 is -1).
 	/// </summary>
 	private static bool _IsMisaligned(int cartesianX, int cartesianY, PlaceableTemplate size, bool? mirrorOverride = null, SnapType? snap = null) {
+		cartesianX = Mathf.Abs(cartesianX);
 		cartesianY = Mathf.Abs(cartesianY);
 		var result = false;
 		var mirror = mirrorOverride ?? size.Mirror;
@@ -178,7 +179,7 @@ public static class IsoPlacementMath {
 		if (considerStacking && position != null && size.StackingInfo != null) {
 			stackingOffset = _HandleStacking((Vector2) position, size, snapStacking, out displacedPosition);
 		}
-		float x = mirror ? cartesianX - size.CornerOffset.x : cartesianX - size.CornerOffset.x;
+		float x = mirror ? cartesianX + size.CornerOffset.x : cartesianX - size.CornerOffset.x;
 		float y = cartesianY + size.CornerOffset.y;
 		var off = ToIsometric(x, y);
 		// For a zero offset, (0, 77) gives (77 + 139) / 100 = 2.16 and (139, 0) gives (77 - 139) /

@@ -64,7 +64,7 @@ public class PlaceableUndoRedoAction : UndoRedoEntry
         {
             if (additionalActionPlaceableValues == null)
             {
-                throw new ArgumentNullException("The argument \"additionalActionPlaceableValues\" cannot be null when \"type\" is UndoRedoActionType.Move");
+                throw new ArgumentNullException(nameof(additionalActionPlaceableValues), "The argument \"additionalActionPlaceableValues\" cannot be null when \"type\" is UndoRedoActionType.Move");
             }
             if (!additionalActionPlaceableValues.Any())
             {

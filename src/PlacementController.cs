@@ -941,7 +941,8 @@ public class PlacementController : NotifyingModel
     
     /// <summary>
     /// Order: register each candidate in the indexes, record undo, raise Finalized, delete replaced
-    /// pieces, then clear the candidates and the drag state.
+    /// pieces, then clear the candidates and the drag state (also when a step fails; the failure
+    /// is logged).
     /// </summary>
     private void CommitUserCreatedPlaceables(bool recordUndo = true, bool allowStacking = false)
     {
@@ -1008,18 +1009,22 @@ public class PlacementController : NotifyingModel
             {
                 this.undoRedo.RecordMove(new PlaceableUndoRedoAction(Model.Enums.UndoRedoActionType.Delete, Enumerable.ToList<Model.Domain.Placeable>(this.userCreatedPlaceables)));
             }
-            this.Finalized(this, new System.EventArgs());
+            this.Finalized?.Invoke(this, new System.EventArgs());
             // Runs after the index writes above and after the undo entry. The replaced pieces get
             // their own undo step, and the identity check in DeletePlaceables leaves the new
             // entries in place.
             this.DeletePlaceables(list, true);
-            this.userCreatedPlaceables.Clear();
-            this.ResetDrag();
-            View.Views.ToolTip.RemoveToolTip(this);
         }
         catch (System.Exception ex)
         {
-            string message = ex.Message;
+            DebugLogger.LogExceptionReport(ex);
+        }
+        finally
+        {
+            // Also after a failure, so its candidates are not committed again with the next ones.
+            this.userCreatedPlaceables.Clear();
+            this.ResetDrag();
+            View.Views.ToolTip.RemoveToolTip(this);
         }
     }
 }

@@ -158,8 +158,9 @@ public class PolygonCollisionUtility
                 List<Vector2> worldPoints = new List<Vector2>();
                 foreach (Vector2 localPoint in polygonCollider.points)
                 {
-                    // Collider points are local, and the overlap test needs world coordinates.
-                    worldPoints.Add(hit.collider.transform.TransformPoint(localPoint));
+                    // Collider points are local and shifted by the collider's offset, and the
+                    // overlap test needs world coordinates.
+                    worldPoints.Add(hit.collider.transform.TransformPoint(localPoint + polygonCollider.offset));
                 }
                 bool treatAsConvex = true;
                 if (treatAsConvex && PolygonsOverlapClosedEdges(points, worldPoints) || !treatAsConvex && AnyConvexPartOverlaps(points, worldPoints))

@@ -208,7 +208,7 @@ public class SelectionManager : NotifyingModel
     /// </summary>
     public void MoveSelectionRelative(Vector3 delta, bool isEndOfOneTimeMove, bool runBySoftware = false)
     {
-        if (_Selection == null)
+        if (_Selection == null || _Selection.Count == 0)
         {
             return;
         }

@@ -29,11 +29,16 @@ public static class ShellHelper
             CreateNoWindow = isCreateNoWindow,
         }))
         {
-            while (!process.StandardOutput.EndOfStream)
+            // Standard output is read on another thread while standard error is read here, so a
+            // command that fills one pipe while the other is waited on cannot block.
+            var outputReading = System.Threading.Tasks.Task.Run(() =>
             {
-                var line = process.StandardOutput.ReadLine();
-                output.AppendLine(line);
-            }
+                while (!process.StandardOutput.EndOfStream)
+                {
+                    var line = process.StandardOutput.ReadLine();
+                    output.AppendLine(line);
+                }
+            });
 
             while (!process.StandardError.EndOfStream)
             {
@@ -41,6 +46,7 @@ public static class ShellHelper
                 error.AppendLine(line);
             }
 
+            outputReading.Wait();
             process.WaitForExit();
         }
 

@@ -267,8 +267,9 @@ public static class WallJointBuilder
     }
 
     /// <summary>
-    /// Adds the joint unless a piece already at that spot outranks it (see IsTJointToRemove). This
-    /// can remove entries from the caller's linePlaceables.
+    /// Adds the joint unless the level already holds the same joint (image and mirror flag) at
+    /// that spot or a piece there outranks it (see IsTJointToRemove). This can remove entries from
+    /// the caller's linePlaceables.
     /// </summary>
     private static void HandleIfExistingPlaceableFoundOrAddIfNotFound(
         ref List<Placeable> generatedPlaceables
@@ -277,12 +278,17 @@ public static class WallJointBuilder
         , Placeable generatedPlaceable
         , Dictionary<Vector2, Placeable> currentLevelPlaceables
     ) {
+        if (currentLevelPlaceables.TryGetValue(generatedPlaceable.SnappedPosition, out var samePlaceable)
+            && samePlaceable.ImagePath == generatedPlaceable.ImagePath && samePlaceable.Mirror == generatedPlaceable.Mirror)
+        {
+            return;
+        }
+
         if (linePlaceables != null)
         {
-            // The line lookup compares only the x coordinate and takes the first line piece with
-            // the same x.
+            // The line lookup takes the first line piece at the same snapped position.
             var existingLinePlaceable = linePlaceables.FirstOrDefault(
-                t => t.SnappedPosition.x == generatedPlaceable.SnappedPosition.x
+                t => t.SnappedPosition == generatedPlaceable.SnappedPosition
             );
             if (existingLinePlaceable != null)
             {

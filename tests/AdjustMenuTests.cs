@@ -378,6 +378,10 @@ namespace Tests
                 Assert.Equal("150", AdjustView.AssetScale.Value);
                 Assert.Equal(y - 20, statue.Position.y, 2);
                 Assert.Equal(new Vector2(1.5f, 1.5f), (Vector2)OnMap(statue).localScale);
+                // Mirrored, it keeps its scale.
+                Run("key M");
+                Assert.Equal(new Vector2(-1.5f, 1.5f), (Vector2)OnMap(statue).localScale);
+                Run("key M");
                 Run("set AdjustMenu.AssetScale 5");
                 Assert.Equal(0.1f, statue.CustomScale);
                 Assert.Equal(y + 36, statue.Position.y, 2);

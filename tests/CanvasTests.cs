@@ -145,6 +145,14 @@ namespace Tests
             Run("key A");
             Run("release LeftControl");
             Assert.Equal(5, Adjust.Selection.Count);
+
+            // The outline's line texture of a new colour replaces the last one, which is destroyed.
+            var lineTexture = typeof(GuiDrawHelper).GetField("_LineTex", BindingFlags.NonPublic | BindingFlags.Static);
+            GuiDrawHelper.DrawLine(Vector2.zero, Vector2.one, Color.white);
+            var white = (Texture2D)lineTexture.GetValue(null);
+            GuiDrawHelper.DrawLine(Vector2.zero, Vector2.one, Color.black);
+            Run("frames 1");
+            Assert.True(white == null);
         }
 
         [Fact]
@@ -187,6 +195,11 @@ namespace Tests
             Run("up 0");
             Run("release LeftShift");
             Near(at + new Vector2(40, 20), table.Position);
+
+            // A click on empty ground leaves an empty selection: a move button then moves nothing.
+            Click(at + new Vector2(0, 400));
+            Assert.Empty(Adjust.Selection);
+            Assert.Null(Run("call AdjustMenu.MoveRightClicked"));
         }
 
         [Fact]
@@ -376,6 +389,8 @@ namespace Tests
             Assert.Equal(new Vector2(0, 77), IsoPlacementMath.SnapToGrid(100, 50, wall, false));
             Assert.Equal(new Vector2(139, 77), IsoPlacementMath.SnapToGrid(100, 50, wall, true));
             Assert.Equal(new Vector2(100.5f, 51), IsoPlacementMath.SnapToGrid(100.3f, 50.8f, text));
+            // Left of the origin a cell's parity is judged as right of it (208.5, 115.5 for x 100).
+            Assert.Equal(new Vector2(-208.5f, 115.5f), IsoPlacementMath.SnapToGrid(-100, 100, floor));
 
             Assert.Equal(new Vector2(1, -1), IsoPlacementMath.ToIsometric(139, 0));
             var back = IsoPlacementMath.FromIsometric(IsoPlacementMath.ToIsometric(A.x, A.y).x, IsoPlacementMath.ToIsometric(A.x, A.y).y);
@@ -384,6 +399,18 @@ namespace Tests
 
             Assert.Equal(2.16f, IsoPlacementMath.CalculateDepth(0, 77, null, floor, out _), 3);
             Assert.Equal(-0.62f, IsoPlacementMath.CalculateDepth(139, 0, null, floor, out _), 3);
+            // A mirrored piece's corner offset is mirrored too: its depth is taken at x + offset.
+            var depth = IsoPlacementMath.CalculateDepth(159, 0, null, floor, out _);
+            var cornerOffset = typeof(PlaceableTemplate).GetProperty("CornerOffset");
+            try
+            {
+                cornerOffset.SetValue(floor, new Vector2(20, 0));
+                Assert.Equal(depth, IsoPlacementMath.CalculateDepth(139, 0, null, floor, out _, mirrorOverride: true), 3);
+            }
+            finally
+            {
+                cornerOffset.SetValue(floor, Vector2.zero);
+            }
             Assert.True(IsoPlacementMath.ComputeDrawPosition(B.x, B.y, floor, out _, out _).z > IsoPlacementMath.ComputeDrawPosition(A.x, A.y, floor, out _, out _).z);
             Assert.True(IsoPlacementMath.ComputeDrawPosition(C.x, C.y, floor, out _, out _).z < IsoPlacementMath.ComputeDrawPosition(A.x, A.y, floor, out _, out _).z);
         }
@@ -422,6 +449,40 @@ namespace Tests
             Assert.Equal("bottom_angle.png", UpperJoint(upRight));
             Assert.Equal("top_heavy_t.png", UpperJoint(collinear, upRight));
             Assert.Equal("cross.png", UpperJoint(collinear, upRight, downLeft));
+
+            // A line piece at the joint's x but another y stays in the line.
+            var apart = Piece(A + new Vector2(69.5f, 300), false);
+            var line = new List<Placeable> { collinear, apart };
+            Assert.Single(WallJointBuilder.BuildWallJoints(Piece(A, false), wall, line, new Dictionary<Vector2, Placeable>()));
+            Assert.Contains(apart, line);
+            // A mirrored piece adds no joint the level already holds, as an unmirrored one does.
+            var level = new[] { Piece(A + new Vector2(139, -77), true) }.ToDictionary(p => p.SnappedPosition, p => p);
+            var joint = WallJointBuilder.BuildWallJoints(Piece(A, true), wall, null, level).Single();
+            level[joint.SnappedPosition] = joint;
+            Assert.Null(WallJointBuilder.BuildWallJoints(Piece(A, true), wall, null, level));
+        }
+
+        [Fact]
+        public void AJointFirstDrawnOfItsKindTakesItsTemplatesImageScale()
+        {
+            var joint = Template("Stone Wall Joint");
+            try
+            {
+                joint.ImageScale = new Vector2(2, 2);
+                Choose("Build", "Stone Wall");
+                Drag(A, A + new Vector2(278, 154));
+                // As after a restart, nothing is cloned yet when undo and redo draw the line again.
+                PlayModeTests.ForgetClones();
+                Run("call ToolBar.UndoClicked");
+                Run("call ToolBar.RedoClicked");
+                Assert.NotEmpty(Named("Stone Wall Joint"));
+                Assert.All(Named("Stone Wall Joint"), j => Assert.Equal(2f, MapCanvasGameObjectManager.GetPlaceableGameObject(j).localScale.y));
+            }
+            finally
+            {
+                joint.ImageScale = Vector2.one;
+                PlayModeTests.ForgetClones();
+            }
         }
 
         [Fact]
@@ -440,6 +501,19 @@ namespace Tests
             Assert.True(PolygonCollisionUtility.IsPointInsideOrOnEdge(rhombus.ToArray(), new Vector2(0, 1)));
             Assert.True(PolygonCollisionUtility.IsPointInsideOrOnEdge(rhombus.ToArray(), new Vector2(0.2f, 0.2f)));
             Assert.False(PolygonCollisionUtility.IsPointInsideOrOnEdge(rhombus.ToArray(), new Vector2(0.6f, 0.6f)));
+
+            // A collider's offset moves its shape for the exact test as for the cast.
+            var shifted = new GameObject("Shifted collider").AddComponent<PolygonCollider2D>();
+            shifted.points = Box(0, 0, 1, 1).ToArray();
+            shifted.offset = new Vector2(-5000, -5000);
+            try
+            {
+                Assert.Contains(PolygonCollisionUtility.CastPolygonOverlapsUnbounded(Box(-5000, -5000, -4999.5f, -4999.5f)), h => h.collider == shifted);
+            }
+            finally
+            {
+                UnityEngine.Object.Destroy(shifted.gameObject);
+            }
         }
 
         [Fact]

@@ -201,6 +201,15 @@ namespace Tests
         }
 
         [Fact]
+        public void AShellCommandEndsThoughItFillsTheErrorPipeBeforeItsOutputEnds()
+        {
+            // 70000 bytes to standard error, more than a pipe holds, then a line to standard output.
+            var run = System.Threading.Tasks.Task.Run(() => ShellHelper.RunCommand("printf '%070000d' 0 >&2; echo done"));
+            Assert.True(run.Wait(20000));
+            Assert.Equal("done", run.Result.Trim());
+        }
+
+        [Fact]
         public void WithoutImageMagickASplitExportKeepsTheSlicesAndShowsTheInstallPromptOnce()
         {
             WithMap(false, 50, () =>

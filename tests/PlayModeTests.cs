@@ -72,7 +72,7 @@ namespace Tests
         /// cloned from the first one made of their kind, with or without sight colliders as the
         /// option was then. A restart starts with no clones; so do the tests.
         /// </summary>
-        static void ForgetClones()
+        internal static void ForgetClones()
         {
             foreach (var cache in CloneCaches.Select(f => (System.Collections.IDictionary)f.GetValue(MapCanvasGameObjectManager.Instance)))
             {

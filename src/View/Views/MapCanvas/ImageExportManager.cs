@@ -232,21 +232,20 @@ namespace View.Views.MapCanvas
       int readHeight = scaledHeight - scaledBorderZ - scaledOverflowZ;
       byte[] imageBytes = (byte[]) null;
       bool renderFailed = false;
+      RenderTexture renderTexture = (RenderTexture) null;
+      Texture2D texture2D = (Texture2D) null;
       try
       {
-        RenderTexture renderTexture = new RenderTexture(scaledWidth, scaledHeight, 24);
+        renderTexture = new RenderTexture(scaledWidth, scaledHeight, 24);
         MapCanvasScrollView.Instance.PrepareForImageExport(this._exportSlicesPerEdge, x, y);
         this._canvasCamera.targetTexture = renderTexture;
-        Texture2D texture2D = new Texture2D(readWidth, readHeight, TextureFormat.RGB24, false);
+        texture2D = new Texture2D(readWidth, readHeight, TextureFormat.RGB24, false);
         this._canvasCamera.RenderDontRestore();
         // ReadPixels copies from RenderTexture.active, so the target must be made active after
         // rendering.
         RenderTexture.active = renderTexture;
         texture2D.ReadPixels(new Rect((float) scaledBorderX, (float) scaledBorderZ, (float) readWidth, (float) readHeight), 0, 0, true);
         texture2D.Apply();
-        this._canvasCamera.targetTexture = (RenderTexture) null;
-        RenderTexture.active = (RenderTexture) null;
-        Object.Destroy((Object) renderTexture);
         imageBytes = texture2D.EncodeToPNG();
       }
       catch
@@ -255,6 +254,12 @@ namespace View.Views.MapCanvas
       }
       finally
       {
+        // The camera goes back to the screen and both textures are released, also after a
+        // failed render.
+        this._canvasCamera.targetTexture = (RenderTexture) null;
+        RenderTexture.active = (RenderTexture) null;
+        Object.Destroy((Object) renderTexture);
+        Object.Destroy((Object) texture2D);
         // A failed render halves the future size cap and abandons the export. Another export then
         // uses smaller slices or more of them.
         if (renderFailed)

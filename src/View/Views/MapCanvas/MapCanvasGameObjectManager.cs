@@ -317,7 +317,7 @@ namespace View.Views.MapCanvas
                     placeableGameObject = Instantiate(SpritePlaceablePrefab, PlaceablesParentTransform);
 
                     var mirrorFactor = newPlaceable.Mirror ? -1 : 1;
-                    placeableGameObject.localScale = GetLocalScale(newPlaceable.Template, newPlaceable.CustomScale, mirrorFactor);
+                    placeableGameObject.localScale = GetLocalScale(newPlaceable, newPlaceable.CustomScale, mirrorFactor);
 
                     var actualSprite = Conversion.PlaceableToSprite(newPlaceable);
 
@@ -470,8 +470,7 @@ namespace View.Views.MapCanvas
                     UpdateWallDecorationParent(ownerPlaceable);
                     break;
                 case "Mirror":
-                    _mapPlaceablesToGameObjects[ownerPlaceable].localScale =
-                        new Vector3(mirrorFactor * ownerPlaceable.Template.ImageScale.x, ownerPlaceable.Template.ImageScale.y, 1);
+                    _mapPlaceablesToGameObjects[ownerPlaceable].localScale = GetLocalScale(ownerPlaceable, ownerPlaceable.CustomScale, mirrorFactor);
                     UpdateWallDecorationParent(ownerPlaceable);
                     break;
                 case "CustomScale":

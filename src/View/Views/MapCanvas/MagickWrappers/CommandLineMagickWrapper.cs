@@ -14,8 +14,8 @@ namespace View.Views.MapCanvas.MagickWrappers
 
         /// <summary>
         /// On macOS the lookup runs only while the cached field is null. A failed lookup leaves it
-        /// null, so the next access tries again. Other platforms rely on "magick" being on the
-        /// PATH.
+        /// null, so the next access tries again, and meanwhile the usual install location is used.
+        /// Other platforms rely on "magick" being on the PATH.
         /// </summary>
         private static string _magickCommand
         {
@@ -37,14 +37,14 @@ namespace View.Views.MapCanvas.MagickWrappers
                         }
                     }
 
-                    return _macMagickCommand;
+                    return _macMagickCommand ?? "/usr/local/bin/magick";
                 }
 
                 return "magick";
             }
         }
 
-        private static string _macMagickCommand = "/usr/local/bin/magick";
+        private static string _macMagickCommand;
 
         /// <summary>
         /// Success is cached for this instance; failure is not, so each later call retries. It
@@ -171,7 +171,7 @@ namespace View.Views.MapCanvas.MagickWrappers
                 outputFromConsoleCheck = ShellHelper.RunCommand(arguments, true);
                 // Expected output: "magick is /usr/local/Cellar/imagemagick/6.9.7-1/bin/magick"
 
-                return outputFromConsoleCheck.StartsWith("magick is ") ? outputFromConsoleCheck.Substring("magick is ".Length) : null;
+                return outputFromConsoleCheck.StartsWith("magick is ") ? outputFromConsoleCheck.Substring("magick is ".Length).TrimEnd() : null;
             }
             catch (Exception e)
             {
