@@ -1318,7 +1318,7 @@ public class MapSettingsController : NotifyingModel {
 
         public bool ReadCanEditMapAlt()
         {
-            return (bool)IsLocked || canEditMap;
+            return !(bool)IsLocked && canEditMap;
         }
 
         public bool ReadCanEditMapOverride()
@@ -1605,6 +1605,6 @@ public class MapSettingsController : NotifyingModel {
 
         public bool ReadLockedOrEditable()
         {
-            return (bool)IsLocked || canEditMap;
+            return !(bool)IsLocked && canEditMap;
         }
 }

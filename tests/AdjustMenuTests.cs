@@ -106,6 +106,21 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoingTheGroupOfASingleItemTakesItOffTheMenu()
+        {
+            Place("Decorate", "Wooden Table", A);
+            Run("call ToolsMenu.AdjustClicked");
+            Click(A);
+            Keys("LeftControl", "G");
+            Assert.True(AdjustView.GroupCheckBoxChecked.Value);
+            Run("wait 0.15");
+            // The undo deletes the group while the item stays selected.
+            Keys("LeftControl", "Z");
+            Assert.Null(AdjustView.CurrentGroup);
+            Assert.False(AdjustView.GroupCheckBoxChecked.Value);
+        }
+
+        [Fact]
         public void GroupNamesStayUniqueAndDeletingAGroupedSelectionUndoesWithItsGroup()
         {
             var first = new PlaceableGroup();

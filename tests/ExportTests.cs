@@ -142,6 +142,21 @@ namespace Tests
         }
 
         [Fact]
+        public void AnExportFolderThatCannotBeCreatedLeavesTheDialogOnTheDefaultFolder()
+        {
+            WithMap(true, 1, () =>
+            {
+                File.WriteAllText(Path.Combine(Folder, "a file"), "");
+                SetInternal("ExportPath", Path.Combine(Folder, "a file", "maps"));
+                Run("call MainMenu.ExportImageClick");
+                Host.Program.Frames(1);
+                Assert.True(Dialog.IsVisible.Value);
+                Assert.EndsWith("/My Map Images", Dialog.ExportDirectory);
+                Run("key Escape");
+            });
+        }
+
+        [Fact]
         public void AMapLargerThanTheTextureLimitIsExportedInSlicesStitchedAndCroppedToTheScaledMap()
         {
             // The export renders the full 16:9 view: a zoom area of 1422 x 800 for the map and its

@@ -28,6 +28,12 @@ namespace Tests
                 Assert.Equal(0, MapCanvasScrollView.RightMargin);
                 Run("key F1");
                 Assert.True(MainMenu.ShowMainMenu);
+                // F5 slides the menu out and plays, once: not again as the menu slides out.
+                Run("key F5");
+                Assert.False(MainMenu.ShowMainMenu);
+                Assert.True(AppBootstrap.Session.IsLocked.Value);
+                Run("key F5");
+                Run("key F1");
 
                 foreach (var (item, view) in new[] { ("NewClick", "MapSettings"), ("MapSettingsClick", "MapSettings"), ("SaveAsClick", "SaveLoad"),
                     ("LoadClick", "SaveLoad"), ("ExportImageClick", "ExportImage"), ("PreferencesClick", "Preferences"), ("AboutClick", "About") })
@@ -49,6 +55,7 @@ namespace Tests
             finally
             {
                 typeof(EngineLoop).GetProperty("QuitRequested").SetValue(null, false);
+                AppBootstrap.Session.IsLocked.Value = false;
                 MainMenu.ShowMainMenu = false;
                 ViewModelMaster.ToolsMenuViewModel.SelectedSubMenu = tab;
                 Run("frames 2");

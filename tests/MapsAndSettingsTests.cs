@@ -153,11 +153,14 @@ namespace Tests
 
                 ClearMap();
                 Place(ViewModelMaster.DecorateMenuViewModel, ToolsSubMenu.DecorateOrRoll, "Wooden Table", 100, 100, 100, 100);
+                SaveThroughDialog("Other");
                 Session.IsLocked.Value = true;
                 Run("call MainMenu.LoadClick");
                 Host.Program.Frames(1);
                 Select(saved);
                 Run("call SaveLoad.LoadClicked");
+                // The save list changes before the load reads its save, as a finished autosave does.
+                Loader.DeleteSaveInfo(Loader.SelectedSave);
                 Host.Program.Frames(10);
 
                 Assert.Equal(before, MapTree());

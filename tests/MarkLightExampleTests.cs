@@ -41,6 +41,31 @@ namespace Tests
         }
 
         [Fact]
+        public void AMultiLineInputStaysAtTheTopWhileEmptyAndSizesItsHandleToTheTextItGrowsTo()
+        {
+            TestApp.Start();
+            Run("view InputFieldMultiLine");
+            var input = EngineLoop.Behaviours.OfType<View.Views.InputFieldMultiLine>().Single();
+            try
+            {
+                Run("frames 3");
+                Assert.Equal("1", Run("show InputFieldMultiLine.TextInputPanel.VerticalNormalizedPosition"));
+                // A text taller than the input: the input grows to it, as its layout sizes it.
+                input.HeightHackLabel.AdjustToText.Value = MarkLight.AdjustToText.Height;
+                input.HeightHackLabel.Text.Value = new string('a', 3000);
+                Run("frames 1");
+                input.TextInput.Height.Value = input.TextInputHeight.Value;
+                Run("frames 3");
+                Assert.Equal(input.TextInputPanel.ActualHeight / input.TextInputHeight.Value.Pixels, input.TextInputPanel.VerticalScrollbarHandleSize.Value);
+            }
+            finally
+            {
+                Object.Destroy(input.gameObject);
+                Run("frames 1");
+            }
+        }
+
+        [Fact]
         public void CardsAndLevelsNameTheirTemplates()
         {
             Assert.Equal("Card0", new Card { CardRank = 10 }.GetTemplateId());

@@ -294,8 +294,9 @@ namespace View.Views {
 
 		void GroupsUpdated(object sender, EventArgs e) {
 
-			// Group changes are refreshed only when several items are selected.
-			if (MultipleItemsSelected) {
+			// Group changes are refreshed whenever something is selected, a single grouped item
+			// included.
+			if (SomethingSelected) {
                 _viewModelSelectionChanged = true;
             }
 			

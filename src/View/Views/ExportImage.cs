@@ -86,7 +86,7 @@ namespace View.Views
 
         /// <summary>
         /// True only if ExportPath is set and a test file can be created there. A missing directory
-        /// is created outside the try, so a failure there reaches the caller.
+        /// is created first; a folder that cannot be created counts as not safe.
         /// </summary>
         private bool CustomExportPathIsSafe()
         {
@@ -96,13 +96,13 @@ namespace View.Views
             {
                 var testFilePath = $"{_settingsService.ExportPath}/test.txt";
                 
-                if (!Directory.Exists(_settingsService.ExportPath))
-                {
-                    Directory.CreateDirectory(_settingsService.ExportPath);
-                }
-
                 try
                 {
+                    if (!Directory.Exists(_settingsService.ExportPath))
+                    {
+                        Directory.CreateDirectory(_settingsService.ExportPath);
+                    }
+
                     // Try to write to it
                     if (File.Exists(testFilePath))
                     {

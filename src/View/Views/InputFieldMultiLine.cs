@@ -177,10 +177,10 @@ namespace View.Views
             }
             else
             {
-                // Only shrinks the handle, by more than 0.001. Panel 200 over input 800 gives a
-                // handle of 0.25.
+                // Set when it differs by more than 0.001, so a handle zeroed during a height
+                // change grows back. Panel 200 over input 800 gives a handle of 0.25.
                 var visiblePercentage = TextInputPanel.VerticalScrollbarHandleSize.Value - TextInputPanel.ActualHeight / TextInputHeight.Value.Pixels;
-                if (visiblePercentage > 0.001f)
+                if (Mathf.Abs(visiblePercentage) > 0.001f)
                 {
                     SetValue(() => TextInputPanel.VerticalScrollbarHandleSize, TextInputPanel.ActualHeight / TextInputHeight.Value.Pixels);
                 }
@@ -201,8 +201,8 @@ namespace View.Views
                 textAfterCursor = textAfterCursor.Replace("\n", _newLineFiller);
 
                 // Share of characters after the caret: at the start it is 1 (top), at the end 0
-                // (bottom). 30 before and 10 after gives 0.25.
-                _textInputScrollPositionToSet = (float)textAfterCursor.Length / (textBeforeCursor.Length + textAfterCursor.Length);
+                // (bottom). 30 before and 10 after gives 0.25. Empty text is at the top.
+                _textInputScrollPositionToSet = textBeforeCursor.Length + textAfterCursor.Length == 0 ? 1f : (float)textAfterCursor.Length / (textBeforeCursor.Length + textAfterCursor.Length);
             }
         }
 

@@ -33,6 +33,7 @@ namespace View.Views
 
         public static bool ShowMainMenu = false;
         private bool _lastShowMenu;
+        private bool _hidingMainMenu;
 
         /// <summary>
         /// Built once, from the working path at the time this view is created.
@@ -104,8 +105,9 @@ namespace View.Views
             }
 
             // GetKeyUp fires once on release, so holding the keys saves only once. Holding either
-            // Shift key makes the shortcut Save As.
-            if(Input.GetKeyUp(KeyCode.S) && ModifierKeyInput.IsCtrlOrCommandHeld())
+            // Shift key makes the shortcut Save As. The keys are skipped while HideMainMenu runs
+            // this Update again, so a shortcut that hides the menu acts once.
+            if(!_hidingMainMenu && Input.GetKeyUp(KeyCode.S) && ModifierKeyInput.IsCtrlOrCommandHeld())
             {
                 if (Input.GetKey(KeyCode.LeftShift) || Input.GetKey(KeyCode.RightShift))
                 {
@@ -118,7 +120,7 @@ namespace View.Views
             }
             
             // F5 and F10 work whether or not the menu is shown.
-            if(Input.GetKeyUp(KeyCode.F5))
+            if(!_hidingMainMenu && Input.GetKeyUp(KeyCode.F5))
             {
                 TogglePlayModeClick();
             }
@@ -359,7 +361,9 @@ namespace View.Views
             ShowMainMenu = false;
             // Runs the show/hide transition right away instead of waiting for the next frame, so
             // the menu is already slid out when the caller opens the next view.
+            _hidingMainMenu = true;
             Update();
+            _hidingMainMenu = false;
         }
 
         private void PlayModeChanged(object sender, EventArgs e)

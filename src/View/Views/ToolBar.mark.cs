@@ -102,7 +102,10 @@ namespace View.Views
         {
             if (Input.GetKeyUp(KeyCode.F1))
             {
+                // The key leaves the pointer flag as it was; MenuClicked sets it for a click.
+                var mouseIsOverMenuButton = _mouseIsOverMenuButton;
                 MenuClicked();
+                _mouseIsOverMenuButton = mouseIsOverMenuButton;
             }
             // Ctrl or Command with Z undoes, and with Y redoes. Because of the else-if, only one
             // of them runs per frame. F1, these keys and reveal work even while typing or while

@@ -26,7 +26,15 @@ namespace View.Views
 
         #endregion
 
-        public static event EventHandler<EventArgs> Ready;
+        /// <summary>
+        /// Adding a handler runs the static constructor first, so the handler is called as it is
+        /// added, once every view model has been created.
+        /// </summary>
+        public static event EventHandler<EventArgs> Ready
+        {
+            add { if (MapCanvasViewModel != null) value(null, new EventArgs()); }
+            remove { }
+        }
         
         /// <summary>
         /// The static constructor runs once, on first access to any member. If any step throws, the
@@ -53,8 +61,6 @@ namespace View.Views
                 AdjustMenuViewModel = new SelectionManager();
                 UndoRedoViewModel = new UndoRedoManager();
                 MapCanvasViewModel = new PlacementController();
-                // Raised only after every view model has been created.
-                Ready?.Invoke(null, new EventArgs());
             }
             catch (Exception e)
             {
