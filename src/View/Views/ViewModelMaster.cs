@@ -26,15 +26,7 @@ namespace View.Views
 
         #endregion
 
-        /// <summary>
-        /// Adding a handler runs the static constructor first, so the handler is called as it is
-        /// added, once every view model has been created.
-        /// </summary>
-        public static event EventHandler<EventArgs> Ready
-        {
-            add { if (MapCanvasViewModel != null) value(null, new EventArgs()); }
-            remove { }
-        }
+        public static event EventHandler<EventArgs> Ready;
         
         /// <summary>
         /// The static constructor runs once, on first access to any member. If any step throws, the
@@ -61,6 +53,8 @@ namespace View.Views
                 AdjustMenuViewModel = new SelectionManager();
                 UndoRedoViewModel = new UndoRedoManager();
                 MapCanvasViewModel = new PlacementController();
+                // Raised only after every view model has been created.
+                Ready?.Invoke(null, new EventArgs());
             }
             catch (Exception e)
             {
