@@ -218,21 +218,13 @@ public static class WallJointBuilder
             );
             if (generatedPlaceable != null)
             {
-                // A joint whose position already holds a level piece with the same image and the
-                // same mirror flag is skipped, so the same joint is not created twice.
-                if (!currentLevelPlaceables.ContainsKey(generatedPlaceable.SnappedPosition)
-                    || currentLevelPlaceables[generatedPlaceable.SnappedPosition].ImagePath != generatedPlaceable.ImagePath
-                    || currentLevelPlaceables[generatedPlaceable.SnappedPosition].Mirror != generatedPlaceable.Mirror
-                )
-                {
-                    HandleIfExistingPlaceableFoundOrAddIfNotFound(
-                        ref generatedPlaceables
-                        , template
-                        , linePlaceables
-                        , generatedPlaceable
-                        , currentLevelPlaceables
-                    );
-                }
+                HandleIfExistingPlaceableFoundOrAddIfNotFound(
+                    ref generatedPlaceables
+                    , template
+                    , linePlaceables
+                    , generatedPlaceable
+                    , currentLevelPlaceables
+                );
             }
 
 
@@ -247,19 +239,13 @@ public static class WallJointBuilder
             );
             if (generatedPlaceable != null)
             {
-                if (!currentLevelPlaceables.ContainsKey(generatedPlaceable.SnappedPosition)
-                    || currentLevelPlaceables[generatedPlaceable.SnappedPosition].ImagePath != generatedPlaceable.ImagePath
-                    || currentLevelPlaceables[generatedPlaceable.SnappedPosition].Mirror != generatedPlaceable.Mirror
-                )
-                {
-                    HandleIfExistingPlaceableFoundOrAddIfNotFound(
-                        ref generatedPlaceables
-                        , template
-                        , linePlaceables
-                        , generatedPlaceable
-                        , currentLevelPlaceables
-                    );
-                }
+                HandleIfExistingPlaceableFoundOrAddIfNotFound(
+                    ref generatedPlaceables
+                    , template
+                    , linePlaceables
+                    , generatedPlaceable
+                    , currentLevelPlaceables
+                );
             }
         }
 
@@ -278,6 +264,8 @@ public static class WallJointBuilder
         , Placeable generatedPlaceable
         , Dictionary<Vector2, Placeable> currentLevelPlaceables
     ) {
+        // A joint whose position already holds a level piece with the same image and the same
+        // mirror flag is skipped, so the same joint is not created twice.
         if (currentLevelPlaceables.TryGetValue(generatedPlaceable.SnappedPosition, out var samePlaceable)
             && samePlaceable.ImagePath == generatedPlaceable.ImagePath && samePlaceable.Mirror == generatedPlaceable.Mirror)
         {
