@@ -226,7 +226,7 @@ namespace View.Views
                 var newRect = TextInputPanel.ScrollRect.gameObject.AddComponent<NoDragScrollRect>();
                 // The new NoDragScrollRect keeps the settings captured from the destroyed
                 // component.
-                newRect.ApplySnapshot22(_oldScrollRectInfo.Value);
+                newRect.ApplySnapshot(_oldScrollRectInfo.Value);
                 TextInputPanel.ScrollRect.ScrollRectComponent = newRect;
                 _oldScrollRectInfo = null;
                 // Lets the next height check show the input and size the scrollbar without

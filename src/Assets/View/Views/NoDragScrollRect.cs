@@ -666,7 +666,7 @@ namespace Assets.View.Views
 		/// <summary>
 		/// Same steps and null rules as ApplySnapshot01.
 		/// </summary>
-		public void ApplySnapshot22(ScrollRectSnapshot snapshot)
+		public void ApplySnapshot(ScrollRectSnapshot snapshot)
 		{
 			content = snapshot.Content;
 			horizontal = snapshot.Horizontal;
