@@ -45,8 +45,8 @@ namespace View.Views.MapCanvas
     private void Start()
     {
       this._settingsViewModel = AppBootstrap.Session;
-      this._canvasCamera = Camera.allCameras.First<Camera>(camera => camera.name == "CanvasCamera");
-      this._magick = (IMagickWrapper) new CommandLineMagickWrapper();
+      this._canvasCamera = Camera.allCameras.First(camera => camera.name == "CanvasCamera");
+      this._magick = new CommandLineMagickWrapper();
       ImageExportManager.Instance = this;
     }
 
@@ -108,19 +108,16 @@ namespace View.Views.MapCanvas
       }
       else
       {
-        bool exportShouldBeScaled = this._exportShouldBeScaled;
-        bool scaleAutomatically = this._exportShouldBeScaledAutomatically;
-        float? exportDesiredScale = this._exportDesiredScale;
-        float scale = exportDesiredScale.HasValue ? exportDesiredScale.GetValueOrDefault() : 1f;
-        if (scaleAutomatically)
+        float scale = this._exportDesiredScale ?? 1f;
+        if (this._exportShouldBeScaledAutomatically)
           scale = this._maxTextureSize / Mathf.Max(this._settingsViewModel.ZoomWidth.Value, this._settingsViewModel.ZoomHeight.Value);
         // Scale is forced to 1 when scaling is off and never exceeds 1, so an export never
         // upscales.
-        if (!exportShouldBeScaled || (double) scale > 1.0)
+        if (!this._exportShouldBeScaled || (double) scale > 1.0)
           scale = 1f;
         // For example, a zoom extent of 20000 at scale 1 with an 11585 cap gives ceil(1.73) = 2,
         // so the export uses a 2×2 grid.
-        this._exportSlicesPerEdge = (int) Mathf.Ceil(Mathf.Max(this._settingsViewModel.ZoomWidth.Value, this._settingsViewModel.ZoomHeight.Value) * scale / (float) this._maxTextureSize);
+        this._exportSlicesPerEdge = (int) Mathf.Ceil(Mathf.Max(this._settingsViewModel.ZoomWidth.Value, this._settingsViewModel.ZoomHeight.Value) * scale / this._maxTextureSize);
         this.StartSectionedImageExport(scale);
       }
     }
@@ -137,9 +134,9 @@ namespace View.Views.MapCanvas
         {
           // The stitched image is cropped at half the scaled padding, widened by 5 px on every
           // side. The size is the scaled map size plus 10 px.
-          int borderSizeXOZ = (int) ((float) (int) this._settingsViewModel.Padding * 0.5f * this._exportScale);
+          int borderSizeXOZ = (int) ((int) this._settingsViewModel.Padding * 0.5f * this._exportScale);
           int edgeMargin = 5;
-          this._magick.FinalizeAndSaveSlicedImage(this.GetFullExportPath(), borderSizeXOZ - edgeMargin, borderSizeXOZ - edgeMargin, (int) ((float) (int) this._settingsViewModel.MapSizeX * this._exportScale + (float) (2 * edgeMargin)), (int) ((float) (int) this._settingsViewModel.MapSizeY * this._exportScale + (float) (2 * edgeMargin)), this._exportedRows, this._exportedColumns);
+          this._magick.FinalizeAndSaveSlicedImage(this.GetFullExportPath(), borderSizeXOZ - edgeMargin, borderSizeXOZ - edgeMargin, (int) ((int) this._settingsViewModel.MapSizeX * this._exportScale + 2 * edgeMargin), (int) ((int) this._settingsViewModel.MapSizeY * this._exportScale + 2 * edgeMargin), this._exportedRows, this._exportedColumns);
         }
         catch (System.Exception ex)
         {
@@ -163,8 +160,8 @@ namespace View.Views.MapCanvas
       this._exportingImage = false;
       MapCanvasScrollView.Instance.FreezeCameraRect = false;
       this._stagedImageExportInProgress = false;
-      CanvasManager.UnFreeze((object) this);
-      this._exportFileNameWithoutExtension = (string) null;
+      CanvasManager.UnFreeze(this);
+      this._exportFileNameWithoutExtension = null;
     }
 
     private void StartSectionedImageExport(float scale)
@@ -172,7 +169,7 @@ namespace View.Views.MapCanvas
       // The Magick wrapper is cleared before the first slice. The canvas stays frozen until
       // ResetAfterExport unfreezes it.
       this._magick.Reset();
-      CanvasManager.Freeze((object) this);
+      CanvasManager.Freeze(this);
       this._exportSectionX = 0;
       this._exportSectionY = 0;
       this._exportScale = scale;
@@ -182,8 +179,8 @@ namespace View.Views.MapCanvas
     private void SaveImageSlice(int x, int y, float scale)
     {
       bool skipSlice = false;
-      int width = (int) ((float) this._settingsViewModel.ZoomWidth / (float) this._exportSlicesPerEdge);
-      int height = (int) ((float) this._settingsViewModel.ZoomHeight / (float) this._exportSlicesPerEdge);
+      int width = (int) ((float) this._settingsViewModel.ZoomWidth / this._exportSlicesPerEdge);
+      int height = (int) ((float) this._settingsViewModel.ZoomHeight / this._exportSlicesPerEdge);
       // Padding is trimmed only on the first row and column. Overflow is trimmed on the slice that
       // crosses the map edge plus half the padding. Slices lying wholly beyond that edge are
       // skipped.
@@ -230,10 +227,10 @@ namespace View.Views.MapCanvas
       int scaledOverflowZ = (int) ((double) overflowZ * (double) scale);
       int readWidth = scaledWidth - scaledBorderX - scaledOverflowX;
       int readHeight = scaledHeight - scaledBorderZ - scaledOverflowZ;
-      byte[] imageBytes = (byte[]) null;
+      byte[] imageBytes = null;
       bool renderFailed = false;
-      RenderTexture renderTexture = (RenderTexture) null;
-      Texture2D texture2D = (Texture2D) null;
+      RenderTexture renderTexture = null;
+      Texture2D texture2D = null;
       try
       {
         renderTexture = new RenderTexture(scaledWidth, scaledHeight, 24);
@@ -244,7 +241,7 @@ namespace View.Views.MapCanvas
         // ReadPixels copies from RenderTexture.active, so the target must be made active after
         // rendering.
         RenderTexture.active = renderTexture;
-        texture2D.ReadPixels(new Rect((float) scaledBorderX, (float) scaledBorderZ, (float) readWidth, (float) readHeight), 0, 0, true);
+        texture2D.ReadPixels(new Rect(scaledBorderX, scaledBorderZ, readWidth, readHeight), 0, 0, true);
         texture2D.Apply();
         imageBytes = texture2D.EncodeToPNG();
       }
@@ -256,10 +253,10 @@ namespace View.Views.MapCanvas
       {
         // The camera goes back to the screen and both textures are released, also after a
         // failed render.
-        this._canvasCamera.targetTexture = (RenderTexture) null;
-        RenderTexture.active = (RenderTexture) null;
-        Object.Destroy((Object) renderTexture);
-        Object.Destroy((Object) texture2D);
+        this._canvasCamera.targetTexture = null;
+        RenderTexture.active = null;
+        Object.Destroy(renderTexture);
+        Object.Destroy(texture2D);
         // A failed render halves the future size cap and abandons the export. Another export then
         // uses smaller slices or more of them.
         if (renderFailed)
