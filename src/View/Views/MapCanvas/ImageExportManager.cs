@@ -86,7 +86,7 @@ namespace View.Views.MapCanvas
       }
     }
 
-    public void SaveImage(string filename)
+    public void SetExportFileName(string filename)
     {
       this._exportFileNameWithoutExtension = filename;
     }
@@ -134,9 +134,9 @@ namespace View.Views.MapCanvas
         {
           // The stitched image is cropped at half the scaled padding, widened by 5 px on every
           // side. The size is the scaled map size plus 10 px.
-          int borderSizeXOZ = (int) ((int) this._settingsViewModel.Padding * 0.5f * this._exportScale);
+          int scaledBorderSize = (int) ((int) this._settingsViewModel.Padding * 0.5f * this._exportScale);
           int edgeMargin = 5;
-          this._magick.FinalizeAndSaveSlicedImage(this.GetFullExportPath(), borderSizeXOZ - edgeMargin, borderSizeXOZ - edgeMargin, (int) ((int) this._settingsViewModel.MapSizeX * this._exportScale + 2 * edgeMargin), (int) ((int) this._settingsViewModel.MapSizeY * this._exportScale + 2 * edgeMargin), this._exportedRows, this._exportedColumns);
+          this._magick.FinalizeAndSaveSlicedImage(this.GetFullExportPath(), scaledBorderSize - edgeMargin, scaledBorderSize - edgeMargin, (int) ((int) this._settingsViewModel.MapSizeX * this._exportScale + 2 * edgeMargin), (int) ((int) this._settingsViewModel.MapSizeY * this._exportScale + 2 * edgeMargin), this._exportedRows, this._exportedColumns);
         }
         catch (System.Exception ex)
         {
