@@ -334,7 +334,7 @@ namespace View.Views.MapCanvas
                     // p = 0.25, giving 30 * (0.5 - 0.0625) = 13.125, so DistanceThreshold = 18. An
                     // empty sprite gives 5, and anything of 2000x2000 or larger gives 35.
                     var pixelSize = Mathf.Clamp(actualSprite.rect.width * actualSprite.rect.height, 0, 4000000) / 4000000;
-                    var alphaTolerance = 30 * ((2 * pixelSize) - Math.Pow(pixelSize, 2));
+                    var extraDistanceThreshold = 30 * ((2 * pixelSize) - Math.Pow(pixelSize, 2));
 
                     Transform lowerAlternative = null;
                     // The alternative is copied before the polygon collider is added, so the copy
@@ -346,7 +346,7 @@ namespace View.Views.MapCanvas
                     // 25.
                     var polygonCollider = placeableGameObject.gameObject.AddComponent<AdvancedPolygonCollider2D>();
                     polygonCollider.AlphaTolerance = 25;
-                    polygonCollider.DistanceThreshold = 5 + (int)alphaTolerance;
+                    polygonCollider.DistanceThreshold = 5 + (int)extraDistanceThreshold;
                     polygonCollider.UseCache = true;
                     polygonCollider.RunOnceNextUpdate = true;
 
@@ -693,16 +693,16 @@ namespace View.Views.MapCanvas
             if (_lastKnownMapColour != (Color)_settingsViewModel.MapColor)
             {
                 _lastKnownMapColour = (Color)_settingsViewModel.MapColor;
-                foreach (var kvp in _mapPlaceablesToGameObjects.Values)
+                foreach (var placeableGameObject in _mapPlaceablesToGameObjects.Values)
                 {
                     // Everything but the container itself must have a sprite renderer.
-                    var spriteRenderer = kvp.GetComponent<SpriteRenderer>();
+                    var spriteRenderer = placeableGameObject.GetComponent<SpriteRenderer>();
                     if (spriteRenderer != null)
                     {
                         // The current alpha is kept rather than reapplying the template opacity.
                         // Text objects have no SpriteRenderer and are skipped.
                         var currentAlpha = spriteRenderer.color.a;
-                        var newBackground = GetTintedBackroundColour(_mapGameObjectsToPlaceables[kvp]);
+                        var newBackground = GetTintedBackroundColour(_mapGameObjectsToPlaceables[placeableGameObject]);
                         spriteRenderer.color = new Color(newBackground.r, newBackground.g, newBackground.b, currentAlpha);
                     }
                 }
