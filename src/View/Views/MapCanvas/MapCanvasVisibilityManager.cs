@@ -345,14 +345,14 @@ namespace View.Views.MapCanvas
         }
 
         /// <summary>
-        /// characterSightRangeInTiles receives the square side from GenerateSightBlockers, not the
+        /// squareLength receives the square side from GenerateSightBlockers, not the
         /// sight radius.
         /// </summary>
-        private void GenerateSightBlockerCheckers(int characterSightRangeInTiles, Vector2 startingPoint, int additionalSquares)
+        private void GenerateSightBlockerCheckers(int squareLength, Vector2 startingPoint, int additionalSquares)
         {
-            for (int i = 0; i <= characterSightRangeInTiles + additionalSquares; i++)
+            for (int i = 0; i <= squareLength + additionalSquares; i++)
             {
-                for (int j = 0; j <= characterSightRangeInTiles + additionalSquares; j++)
+                for (int j = 0; j <= squareLength + additionalSquares; j++)
                 {
                     Vector2 newPoint = startingPoint + new Vector2(i * IsoPlacementMath.TileWidth * 2, -j * IsoPlacementMath.TileHeight * 2);
                     // Tiles are made only once per position, and only within the map plus a
