@@ -193,9 +193,9 @@ namespace View.Views
             var rightMouseButtonUp = Input.GetMouseButtonUp(1);
             // True while mouse button 2 is held or more than one touch is down. The preview is
             // blocked meanwhile.
-            var rightMouseButtonHeld = Input.GetMouseButton(2) || Input.touchCount > 1;
+            var worldDragging = Input.GetMouseButton(2) || Input.touchCount > 1;
 
-            _mapCanvasViewModel.IsPreviewBlocked = rightMouseButtonHeld;
+            _mapCanvasViewModel.IsPreviewBlocked = worldDragging;
 
             var mouseWorldPosition = _canvasCamera.ScreenToWorldPoint(Input.mousePosition);
 
