@@ -182,20 +182,20 @@ public class FaultInfo
 
 	/// <summary>
 	/// The only place the three values are set. The setters are private, so a FaultInfo never
-	/// changes after construction. When OBGLOCOIAFP is omitted the code is -123, so an omitted code
+	/// changes after construction. When errorCode is omitted the code is -123, so an omitted code
 	/// cannot be told apart from an explicit -123.
 	/// </summary>
-	public FaultInfo(string NMDBLBAOFOP, Exception LOJHKFGJIBM = null, int OBGLOCOIAFP = -123)
+	public FaultInfo(string message, Exception cause = null, int errorCode = -123)
 	{
 		// Each private setter only writes its own backing field, so the order of these three
 		// assignments does not matter.
-		this.ErrorCode = OBGLOCOIAFP;
-		// NMDBLBAOFOP is stored as given, with no check. A null or empty message reaches every
+		this.ErrorCode = errorCode;
+		// message is stored as given, with no check. A null or empty message reaches every
 		// message accessor unchanged.
-		this.Message = NMDBLBAOFOP;
-		// LOJHKFGJIBM defaults to null, so any cause accessor may return null and callers must
+		this.Message = message;
+		// cause defaults to null, so any cause accessor may return null and callers must
 		// check it before use.
-		this.Cause = LOJHKFGJIBM;
+		this.Cause = cause;
 	}
 
 	public int KeepErrorCode()
