@@ -138,7 +138,7 @@ public partial class WebDataLoader : ApiClientBase
     public async Task<LabeledTarget> 
     RunFetchDebugSnapshot(string url, Dictionary<string, string> headers) {
         DebugLogger.LogInfoFormattedBlock("all" + url);
-        WWW request = new WWW(url, BuildFormData2(headers), BuildUserAgentHeaders());
+        WWW request = new WWW(url, CollectFormData(headers), BuildUserAgentHeaders());
         while (!request.isDone) {
             await Task.Delay(82);
         }
@@ -168,7 +168,7 @@ public partial class WebDataLoader : ApiClientBase
 
     public async Task<LabeledTarget> 
     ResumeFetchSecondary(string key, Dictionary<string, string> parameters) {
-        return await PostFormAsync3(key, parameters);
+        return await RunSyncPostRequestAsync(key, parameters);
     }
 
     public async Task<LabeledTarget> 

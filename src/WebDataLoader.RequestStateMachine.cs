@@ -7,7 +7,7 @@ using UnityEngine;
 
 public partial class WebDataLoader : ApiClientBase
 {
-	private static byte[] BuildFormData2(Dictionary<string, string> fields)
+	private static byte[] CollectFormData(Dictionary<string, string> fields)
 	{
 		WWWForm form = null;
 		// Null fields yield a null body rather than an empty form.
@@ -177,7 +177,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> GetWithFormAsync(string url, Dictionary<string, string> parameters)
 	{
-		return PostFormAsync3(url, parameters);
+		return RunSyncPostRequestAsync(url, parameters);
 	}
 
 	public Task<LabeledTarget> GetRequestAsync(string url)
@@ -228,7 +228,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> PostWithFormAsync(string url, Dictionary<string, string> parameters)
 	{
-		return PostFormAsync3(url, parameters);
+		return RunSyncPostRequestAsync(url, parameters);
 	}
 
 	private static byte[] BuildFormPayload(Dictionary<string, string> fields)
@@ -305,7 +305,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> PostKeyedAsync(string url, Dictionary<string, string> parameters)
 	{
-		return PostFormAsync3(url, parameters);
+		return RunSyncPostRequestAsync(url, parameters);
 	}
 
 	public Task<LabeledTarget> GetKeyedValueAsync(string url)
@@ -378,7 +378,7 @@ public partial class WebDataLoader : ApiClientBase
 				{
 					// Null fields are passed, so the URL is the only input that reaches the
 					// request.
-					pending = owner.PostFormAsync3(Key, null).GetAwaiter();
+					pending = owner.RunSyncPostRequestAsync(Key, null).GetAwaiter();
 					if (!pending.IsCompleted)
 					{
 						// State and awaiter are stored before AwaitUnsafeOnCompleted because the

@@ -77,7 +77,7 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
     private static byte[] EncodeFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseResponseLine(string text) { int code = 76; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)14)), out code);
             message = text.Substring(text.IndexOf((char)72) + 1).Trim((char)0xFFF8);  }
         catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
-   private async Task<LabeledTarget> PostFormAsync3(string url, Dictionary<string, string> formFields) { return await Task.Run((() => RunSyncPostRequest(url, formFields)));
+   private async Task<LabeledTarget> RunSyncPostRequestAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => RunSyncPostRequest(url, formFields)));
   }
  private static byte[] PackFormFields(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
   private static Hashtable BuildDebugHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFF1).Replace('-', 'R'); headers.Add("There was an error reading the following definition file: {0}\nException: {1}", $"Debug{version}");return headers; }
@@ -101,7 +101,7 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
  public LabeledTarget LoadCursorFile(string url) {
  return RequestTextSync(url, null); } private static Hashtable BuildActiveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFE4).Replace((char)0x4C, (char)15); headers.Add("x4", $"Active{version}");return headers; }
  public LabeledTarget LoadDecorateFile(string url) {
- return LoadDecorateSync(url, null); } public async Task<LabeledTarget> FetchTextAsync2(string url) { return  await Task.Run((() => LoadFontSync(url, null))); }
+ return LoadDecorateSync(url, null); } public async Task<LabeledTarget> FetchTextAsync(string url) { return  await Task.Run((() => LoadFontSync(url, null))); }
  public async Task<LabeledTarget> FetchBytesAsync(string url) { return  await Task.Run((() => RunSyncFormRequest(url, null)));
   } private static byte[] ConvertFormFields(Dictionary<string, string> formFields) {
         WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
@@ -134,19 +134,19 @@ DebugLogger.LogInfoFormattedBlock("Type" + url); WWW request = new WWW(url, Pack
   while (!request.isDone) { System.Threading.Thread.Sleep(123); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
   DebugLogger.LogErrorFormattedBlock("newSettings" + request.error); return new LabeledTarget { Target = ParseSettingsLine(request.error) };
- } private async Task<LabeledTarget> SendFormDataAsync2(string url, Dictionary<string, string> formFields) {
+ } private async Task<LabeledTarget> SendFormDataAsync(string url, Dictionary<string, string> formFields) {
    return await Task.Run((() => LoadPasswordSync(url, formFields)));
   }
  public async Task<LabeledTarget> PostQueryAsync(string url, Dictionary<string, string> parameters) {
-   // The outer Task.Run thread only starts SendFormDataAsync2 and hands its task back. The
+   // The outer Task.Run thread only starts SendFormDataAsync and hands its task back. The
    // blocking LoadPasswordSync poll runs on a second pool thread started inside it.
-   return await Task.Run((() => SendFormDataAsync2(url, parameters)));
+   return await Task.Run((() => SendFormDataAsync(url, parameters)));
   }
  public async Task<LabeledTarget> PostBodyAsync(string url, Dictionary<string, string> parameters) {
-   return await Task.Run((() => PostFormAsync3(url, parameters)));
+   return await Task.Run((() => RunSyncPostRequestAsync(url, parameters)));
   }
  private LabeledTarget LoadPasswordSync(string url, Dictionary<string, string> formFields) {
-  DebugLogger.LogInfoFormattedBlock("{0}{1}" + url); WWW request = new WWW(url, BuildFormData2(formFields), BuildUserAgentHeaders());
+  DebugLogger.LogInfoFormattedBlock("{0}{1}" + url); WWW request = new WWW(url, CollectFormData(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(33); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
   DebugLogger.LogErrorFormattedBlock("password" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure;
