@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 public partial class WebDataLoader : ApiClientBase{
 	/// <summary>
-	/// Same request as PostFormTaskAsync, with null passed for parameters.
+	/// Same request as FetchWithHeadersAsync, with null passed for parameters.
 	/// </summary>
 	public async Task<LabeledTarget> RequestAsync(string key)
 	{ return await RequestFormAsync(key, null);
