@@ -21,7 +21,7 @@ public class ApiClient : ApiClientBase
         DebugLogger.LogInfoFormattedBlock("Handling asynchronous UnityWebRequest on: " + request.url);
         ConfigureRequest(request);
         var operation = request.SendWebRequest();
-        // Failures never fault the task. Both outcomes complete it, with error details in Target.
+        // Failures never fault the task. Both outcomes complete it, with error details in Fault.
         operation.completed += asyncOperation =>
         {
             if (string.IsNullOrEmpty(request.error))
@@ -31,7 +31,7 @@ public class ApiClient : ApiClientBase
             else
             {
                 DebugLogger.LogErrorFormattedBlock("UnityWebRequest Error: " + request.error);
-                completion.SetResult(new LabeledTarget() { Target = ParseError(request) });
+                completion.SetResult(new LabeledTarget() { Fault = ParseError(request) });
             }
         };
 
@@ -81,7 +81,7 @@ public class ApiClient : ApiClientBase
         else
         {
             DebugLogger.LogErrorFormattedBlock("UnityWebRequest Error: " + request.error);
-            return new LabeledTarget() { Target = ParseError(request) };
+            return new LabeledTarget() { Fault = ParseError(request) };
         }
     }
 

@@ -141,13 +141,13 @@ public partial class ApiClient2 : ApiClientBase
 		if (ex != null)
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.Target = this.ParseWebErrorParen(ex);
+			labeledTarget.Fault = this.ParseWebErrorParen(ex);
 			result = labeledTarget;
 		}
 		else
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.Target = new FaultInfo(exception.Message, exception, 71);
+			labeledTarget.Fault = new FaultInfo(exception.Message, exception, 71);
 			result = labeledTarget;
 		}
 		return result;
@@ -242,13 +242,13 @@ public partial class ApiClient2 : ApiClientBase
 		if (ex != null)
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.Target = this.ParseWebErrorParen(ex);
+			labeledTarget.Fault = this.ParseWebErrorParen(ex);
 			result = labeledTarget;
 		}
 		else
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.Target = new FaultInfo(exception.Message, exception, -84);
+			labeledTarget.Fault = new FaultInfo(exception.Message, exception, -84);
 			result = labeledTarget;
 		}
 		return result;
@@ -633,14 +633,14 @@ public partial class ApiClient2 : ApiClientBase
 		if (ex != null)
 		{
 			LabeledTarget labeledTarget = new LabeledTarget();
-			labeledTarget.Target = this.ParseWebErrorParen(ex);
+			labeledTarget.Fault = this.ParseWebErrorParen(ex);
 			result = labeledTarget;
 		}
 		else
 		{
 			result = new LabeledTarget
 			{
-				Target = new FaultInfo(exception.Message, exception, -79)
+				Fault = new FaultInfo(exception.Message, exception, -79)
 			};
 		}
 		return result;

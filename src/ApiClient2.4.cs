@@ -151,11 +151,11 @@ public partial class ApiClient2 : ApiClientBase
     {
       return new LabeledTarget()
       {
-        Target = ParseWebErrorParen((WebException)e)
+        Fault = ParseWebErrorParen((WebException)e)
       };
     }
     LabeledTarget result = new LabeledTarget();
-    result.Target = new FaultInfo(e.Message, e, -97);
+    result.Fault = new FaultInfo(e.Message, e, -97);
     return result;
   }
 

@@ -97,9 +97,9 @@ public partial class ApiClient2 : ApiClientBase
     {
         DebugLogger.LogExceptionReport(ex);
         if (ex is WebException webEx)
-            return new LabeledTarget { Target = ParseWebErrorParen(webEx) };
+            return new LabeledTarget { Fault = ParseWebErrorParen(webEx) };
         else
-            return new LabeledTarget { Target = new FaultInfo(ex.Message, ex, -123) };
+            return new LabeledTarget { Fault = new FaultInfo(ex.Message, ex, -123) };
     }
 
     #region Certificate Callbacks

@@ -29,7 +29,7 @@ public partial class ApiClient3 : IApiClient
         }
 
         var loginResponse = await ProviderFallback.FetchWithHeadersAsync(LoginUrl, parameters);
-        if (loginResponse.HasNoTarget)
+        if (loginResponse.HasNoFault)
         {
             var hammer = (JObject)JsonConvert.DeserializeObject(
                 loginResponse.Label,
@@ -57,7 +57,7 @@ public partial class ApiClient3 : IApiClient
             return new DocumentRecord(enum2);
         }
 
-        FaultInfo error = loginResponse.Target;
+        FaultInfo error = loginResponse.Fault;
         ApiClient3.LogError(error);
         // Status codes not listed below leave the outcome as Active.
         LoginResult enum3 = LoginResult.Active;

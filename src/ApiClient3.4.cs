@@ -16,9 +16,9 @@ public partial class ApiClient3 : IApiClient {
 			{ "deviceId", ConfigName },
 			{ "deviceName", ConfigPath }
 		});
-		// With no fault, Label holds the reply body; otherwise Target carries the failed request's
+		// With no fault, Label holds the reply body; otherwise Fault carries the failed request's
 		// fault.
-		if (labeledTarget.HasNoTarget)
+		if (labeledTarget.HasNoFault)
 		{
 			// A fixed culture keeps date and number parsing independent of the device's locale.
 			JObject jObject = (JObject)JsonConvert.DeserializeObject(labeledTarget.Label, new JsonSerializerSettings
@@ -36,7 +36,7 @@ public partial class ApiClient3 : IApiClient {
 			// A reply that parses to null also ends here.
 			return new DocumentRecord(LoginResult.Pending);
 		}
-		FaultInfo fault = labeledTarget.Target;
+		FaultInfo fault = labeledTarget.Fault;
 		ApiClient3.LogError(fault);
 		LoginResult type = LoginResult.Active;
 		// Any other status code, such as 500, leaves the result Active.

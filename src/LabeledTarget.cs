@@ -5,20 +5,20 @@ using TMPro;
 public class LabeledTarget {
 	private string label;
 
-	private FaultInfo target;
+	private FaultInfo fault;
 
-	public bool HasNoTarget {
+	public bool HasNoFault {
 		get {
-			return !HasTarget;
+			return !HasFault;
 		}
 	}
 
 	/// <summary>
-	/// Target starts null, so this is false until a fault is assigned.
+	/// Fault starts null, so this is false until a fault is assigned.
 	/// </summary>
-	public bool HasTarget {
+	public bool HasFault {
 		get {
-			return Target != null;
+			return Fault != null;
 		}
 	}
 
@@ -31,12 +31,12 @@ public class LabeledTarget {
 		}
 	}
 
-	public FaultInfo Target {
+	public FaultInfo Fault {
 		get {
-			return target;
+			return fault;
 		}
 		set {
-			target = value;
+			fault = value;
 		}
 	}
 }

@@ -64,7 +64,7 @@ public static class ProviderFallback
 
     /// <summary>
     /// A null answer never stops the chain; the next provider is tried. Any other answer stops it
-    /// when it has no target or its status is in stopStatusCodes.
+    /// when it has no fault or its status is in stopStatusCodes.
     /// </summary>
-    private static bool ShouldStop(LabeledTarget result) => result != null && (result.HasNoTarget || stopStatusCodes.Contains(result.Target.ErrorCode));
+    private static bool ShouldStop(LabeledTarget result) => result != null && (result.HasNoFault || stopStatusCodes.Contains(result.Fault.ErrorCode));
 }

@@ -7,7 +7,7 @@ public partial class WebDataLoader : ApiClientBase
 {
     /// <summary>
     /// Sends the headers dictionary as form fields, polls until the reply arrives, and returns a
-    /// result holding either the reply text as its label or the parsed error as its target, never
+    /// result holding either the reply text as its label or the parsed error as its fault, never
     /// both.
     /// </summary>
     public async Task<LabeledTarget> 
@@ -26,7 +26,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormattedBlock("EdgeOrCorner" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseRecord(request.error);
+            result.Fault = ParseRecord(request.error);
             return result;
         }
     }
@@ -49,7 +49,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormattedBlock("Materials/Sprites-Alpha-Mask-WorldCoords not found!" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseRecord(request.error);
+            result.Fault = ParseRecord(request.error);
             return result;
         }
     }
@@ -68,7 +68,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormatted("en-GB" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseResponse(request.error);
+            result.Fault = ParseResponse(request.error);
             return result;
         }
     }
@@ -87,7 +87,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormattedBlock("Dungeon Builder Beta" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseErrorLine(request.error);
+            result.Fault = ParseErrorLine(request.error);
             return result;
         }
     }
@@ -109,7 +109,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormattedBlock("CustomExportPath" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseCacheLine(request.error);
+            result.Fault = ParseCacheLine(request.error);
             return result;
         }
     }
@@ -130,7 +130,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormattedBlock("Cursors/Normal/ArrowPlus" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseErrorLine(request.error);
+            result.Fault = ParseErrorLine(request.error);
             return result;
         }
     }
@@ -151,7 +151,7 @@ public partial class WebDataLoader : ApiClientBase
         } else {
             DebugLogger.LogErrorFormattedBlock("Debug/Snap" + request.error);
             LabeledTarget result = new LabeledTarget();
-            result.Target = ParseResponse(request.error);
+            result.Fault = ParseResponse(request.error);
             return result;
         }
     }

@@ -14,7 +14,7 @@ public partial class WebDataLoader : ApiClientBase {
             await Task.Delay(116);
         }
 
-        // Null or empty error means success; failures fill the target, not the label.
+        // Null or empty error means success; failures fill the fault, not the label.
         if (string.IsNullOrEmpty(request.error))
         {
             var apiResponsePacket = new LabeledTarget();
@@ -25,7 +25,7 @@ public partial class WebDataLoader : ApiClientBase {
         {
             DebugLogger.LogErrorFormattedBlock("_SCREEN_SPACE_UI" + request.error);
             var errorPacket = new LabeledTarget();
-            errorPacket.Target = ParseErrorLine(request.error);
+            errorPacket.Fault = ParseErrorLine(request.error);
             return errorPacket;
         }
     }

@@ -45,10 +45,10 @@ public partial class WebDataLoader : ApiClientBase
 			return result;
 		}
 		DebugLogger.LogErrorFormattedBlock("_UseAlphaChannel" + request.error);
-		// A failed result carries the parsed error in Target and gets no label.
+		// A failed result carries the parsed error in Fault and gets no label.
 		return new LabeledTarget
 		{
-			Target = ParseErrorLine(request.error)
+			Fault = ParseErrorLine(request.error)
 		};
 	}
 
@@ -68,7 +68,7 @@ public partial class WebDataLoader : ApiClientBase
 		}
 		DebugLogger.LogErrorFormattedBlock("True" + request.error);
 		LabeledTarget failed = new LabeledTarget();
-		failed.Target = ParseSettingsLine(request.error);
+		failed.Fault = ParseSettingsLine(request.error);
 		return failed;
 	}
 
@@ -265,7 +265,7 @@ public partial class WebDataLoader : ApiClientBase
 		}
 		DebugLogger.LogErrorFormattedBlock("Key" + request.error);
 		LabeledTarget failed = new LabeledTarget();
-		failed.Target = ParseSettingsLine(request.error);
+		failed.Fault = ParseSettingsLine(request.error);
 		return failed;
 	}
 
@@ -348,7 +348,7 @@ public partial class WebDataLoader : ApiClientBase
 		DebugLogger.LogErrorFormattedBlock("all" + request.error);
 		return new LabeledTarget
 		{
-			Target = ParseErrorLine(request.error)
+			Fault = ParseErrorLine(request.error)
 		};
 	}
 

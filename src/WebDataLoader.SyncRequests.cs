@@ -44,9 +44,9 @@ public partial class WebDataLoader : ApiClientBase {
   DebugLogger.LogInfoFormattedBlock("SelectedCategory" + url); WWW request = new WWW(url, ToFormPayload(formFields), BuildTokenHeaders()); while (!request.isDone) { System.Threading.Thread.Sleep(8); }
   // A null or empty error counts as success. Only then is request.text read into the label.
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text;  return result; }
- // On failure, the error string is parsed into the target instead of the response body, and no
+ // On failure, the error string is parsed into the fault instead of the response body, and no
  // label is set.
- DebugLogger.LogErrorFormattedBlock("Handling asynchronous UnityWebRequest on: " + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
+ DebugLogger.LogErrorFormattedBlock("Handling asynchronous UnityWebRequest on: " + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseErrorLine(request.error); return failure; }
   public async Task<LabeledTarget> FetchFormAsync(string url, Dictionary<string, string> parameters) {
    return await UploadFormAsync(url, parameters);
   } private async Task<LabeledTarget> UploadFormAsync(string url, Dictionary<string, string> formFields) {
@@ -57,7 +57,7 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
   // Same blocking poll as the other sync loaders, here with 28 ms between checks.
   while (!request.isDone) { System.Threading.Thread.Sleep(28); }
  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("ArtistURL" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
+  DebugLogger.LogErrorFormattedBlock("ArtistURL" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseErrorLine(request.error); return failure; }
     private static byte[] EncodeFormBody(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
 
  private static byte[] ToFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
@@ -69,7 +69,7 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
   DebugLogger.LogInfoFormattedBlock("_ClampHoriz" + url); WWW request = new WWW(url, BuildFormBytes(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(31); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("_Enabled" + request.error); return new LabeledTarget { Target = ParseErrorLine(request.error) }; }
+  DebugLogger.LogErrorFormattedBlock("_Enabled" + request.error); return new LabeledTarget { Fault = ParseErrorLine(request.error) }; }
     /// <summary>
     /// ParseResponseLine follows the same rules as ParseRecord. Its default code of 76 survives
     /// only when Substring throws, and a non-numeric prefix yields 0.
@@ -97,7 +97,7 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
   DebugLogger.LogInfoFormattedBlock("TMP Fonts/Yahfie-Normal" + url); WWW request = new WWW(url, EncodeFormFields(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(43); }
  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("Cursors/Mac/LinkHand" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
+  DebugLogger.LogErrorFormattedBlock("Cursors/Mac/LinkHand" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseErrorLine(request.error); return failure; }
  public LabeledTarget LoadCursorFile(string url) {
  return RequestTextSync(url, null); } private static Hashtable BuildActiveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFE4).Replace((char)0x4C, (char)15); headers.Add("x4", $"Active{version}");return headers; }
  public LabeledTarget LoadDecorateFile(string url) {
@@ -111,7 +111,7 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
   DebugLogger.LogInfoFormattedBlock("[CustomDir]/art definitions/decorate/" + url); WWW request = new WWW(url, BuildFormPayload(formFields), BuildProductTable());
   while (!request.isDone) { System.Threading.Thread.Sleep(87); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("Couldn't find a cache file. It should be located here: " + request.error); return new LabeledTarget { Target = ParseErrorLine(request.error) }; }
+  DebugLogger.LogErrorFormattedBlock("Couldn't find a cache file. It should be located here: " + request.error); return new LabeledTarget { Fault = ParseErrorLine(request.error) }; }
  private FaultInfo ParseCacheLine(string text) { int code = 126; string message = null; string detail = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0xE0)), out code);
             message = text.Substring(text.IndexOf((char)0xFE) + 1).Trim((char)163);  }
         catch(Exception ex) { DebugLogger.LogExceptionReport(ex); message = message ?? detail ?? text; } return new FaultInfo(message, null, code); }
@@ -121,19 +121,19 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
   DebugLogger.LogInfoFormattedBlock(".xml" + url); WWW request = new WWW(url, EncodeFormFields(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(45); }
  if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("Line" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseResponse(request.error); return failure; }
+  DebugLogger.LogErrorFormattedBlock("Line" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseResponse(request.error); return failure; }
   private LabeledTarget LoadCacheSync(string url, Dictionary<string, string> formFields) {
 DebugLogger.LogInfoFormattedBlock("The local cache appears to be empty, so the information has been lost." + url); WWW request = new WWW(url, BuildFormData(formFields), BuildProductTable());
   while (!request.isDone) { System.Threading.Thread.Sleep(82); }
-  // Success fills only Label, through the object initializer. Failure fills only Target, so
+  // Success fills only Label, through the object initializer. Failure fills only Fault, so
   // callers can tell which outcome occurred.
   if (string.IsNullOrEmpty(request.error)) { return new LabeledTarget { Label = request.text }; }
-  DebugLogger.LogErrorFormattedBlock("ImageScaleX" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure; }
+  DebugLogger.LogErrorFormattedBlock("ImageScaleX" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseErrorLine(request.error); return failure; }
   private LabeledTarget LoadSettingsSync(string url, Dictionary<string, string> formFields) {
 DebugLogger.LogInfoFormattedBlock("Type" + url); WWW request = new WWW(url, PackFormFields(formFields), BuildSaveHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(123); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("newSettings" + request.error); return new LabeledTarget { Target = ParseSettingsLine(request.error) };
+  DebugLogger.LogErrorFormattedBlock("newSettings" + request.error); return new LabeledTarget { Fault = ParseSettingsLine(request.error) };
  } private async Task<LabeledTarget> SendFormDataAsync(string url, Dictionary<string, string> formFields) {
    return await Task.Run((() => LoadPasswordSync(url, formFields)));
   }
@@ -149,5 +149,5 @@ DebugLogger.LogInfoFormattedBlock("Type" + url); WWW request = new WWW(url, Pack
   DebugLogger.LogInfoFormattedBlock("{0}{1}" + url); WWW request = new WWW(url, CollectFormData(formFields), BuildUserAgentHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(33); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
-  DebugLogger.LogErrorFormattedBlock("password" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Target = ParseErrorLine(request.error); return failure;
+  DebugLogger.LogErrorFormattedBlock("password" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseErrorLine(request.error); return failure;
  } }

@@ -67,7 +67,7 @@ public partial class WebDataLoader : ApiClientBase {
             return new LabeledTarget() {Label = www.text};
         } else {
             DebugLogger.LogErrorFormattedBlock("WWW Error: "+www.error);
-            return new LabeledTarget() {Target = ParseErrorLine(www.error)};
+            return new LabeledTarget() {Fault = ParseErrorLine(www.error)};
         }
     }
 
@@ -90,7 +90,7 @@ public partial class WebDataLoader : ApiClientBase {
         else {
             DebugLogger.LogErrorFormattedBlock("WWW Error:");
             DebugLogger.LogInfoFormattedBlock(request.error);
-            return new LabeledTarget() {Target = ParseErrorLine(request.error)};
+            return new LabeledTarget() {Fault = ParseErrorLine(request.error)};
         }
     }
 }

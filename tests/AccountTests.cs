@@ -250,7 +250,7 @@ namespace Tests
                 Assert.NotNull(Run(loader.RunFetchWithLogging(product, null)));
                 foreach (var fetch in new Func<string, Dictionary<string, string>, Task<LabeledTarget>>[] { loader.RunFetchSynchronousMaterial, loader.RunFetchLocalized, loader.RunFetchFontAsset })
                     Assert.Contains("1.4.4", Run(fetch(product, null)).Label);
-                Assert.Equal(500, Run(loader.RunFetchLocalized(replies.Url + "/login", null)).Target.ErrorCode);
+                Assert.Equal(500, Run(loader.RunFetchLocalized(replies.Url + "/login", null)).Fault.ErrorCode);
             }
         }
 

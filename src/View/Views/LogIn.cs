@@ -252,9 +252,9 @@ namespace View.Views
                         DebugLogger.LogWarningFormattedBlock(message);
                     }
                     // Show a message depending on the results of the connection checks.
-                    if (checkPostmanEchoResult.HasNoTarget)
+                    if (checkPostmanEchoResult.HasNoFault)
                     {
-                        if (checkDortetraResult.HasNoTarget)
+                        if (checkDortetraResult.HasNoFault)
                         {
                             LabelLoginBelow.Value = "We can't send data to Dortetra's servers";
                         }
@@ -263,7 +263,7 @@ namespace View.Views
                             LabelLoginBelow.Value = "We can't reach Dortetra's servers";
                         }
                     }
-                    else if (checkDortetraResult.HasNoTarget)
+                    else if (checkDortetraResult.HasNoFault)
                     {
                         LabelLoginBelow.Value = "We can't send data at all";
                     }
