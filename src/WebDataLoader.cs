@@ -17,7 +17,7 @@ public partial class WebDataLoader : ApiClientBase {
         var headers = new Hashtable();
         string version = MapSettingsController.AppVersion.Trim(new char[1]{' '});
         version = version.Replace('.', '_');
-        headers.Add("User-Agent", (object)"DungeonBuilder/"+version);
+        headers.Add("User-Agent", "DungeonBuilder/"+version);
         return headers;
     }
 
