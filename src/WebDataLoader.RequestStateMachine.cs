@@ -141,7 +141,6 @@ public partial class WebDataLoader : ApiClientBase
 	{
 		int result = -113;
 		string message = null;
-		string detail = null;
 		try
 		{
 			// The code is the text before 'I'. A missing 'I' gives -1, which throws into the catch.
@@ -155,7 +154,7 @@ public partial class WebDataLoader : ApiClientBase
 		{
 			DebugLogger.LogExceptionReport(e);
 			// The message falls back to the raw response when nothing was extracted.
-			message = message ?? detail ?? response;
+			message = message ?? response;
 		}
 		return new FaultInfo(message, null, result);
 	}

@@ -33,7 +33,6 @@ public partial class WebDataLoader : ApiClientBase {
     private FaultInfo ParseErrorLine(string errorText) {
         int code = -1337;
         string message = null;
-        string body = null;
         try {
             // A non-numeric first word leaves code at 0, since TryParse sets it on failure.
             Int32.TryParse(errorText.Substring(0, errorText.IndexOf(' ')), out code);
@@ -41,7 +40,7 @@ public partial class WebDataLoader : ApiClientBase {
         }
         catch(System.Exception exception) {
             DebugLogger.LogExceptionReport(exception);
-            message = message ?? body ?? errorText;
+            message = message ?? errorText;
         }
         return new FaultInfo(message, null, code);
     }
