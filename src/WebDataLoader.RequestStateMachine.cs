@@ -161,7 +161,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public LabeledTarget GetWithForm(string url, Dictionary<string, string> parameters)
 	{
-		return LoadDecorateSync(url, parameters);
+		return PostFormSync(url, parameters);
 	}
 
 	public LabeledTarget GetLatest(string url)
@@ -171,7 +171,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public LabeledTarget GetWithoutForm(string url)
 	{
-		return LoadDecorateSync(url, null);
+		return PostFormSync(url, null);
 	}
 
 	public Task<LabeledTarget> GetWithFormAsync(string url, Dictionary<string, string> parameters)

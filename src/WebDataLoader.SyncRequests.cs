@@ -27,12 +27,12 @@ public partial class WebDataLoader : ApiClientBase {
     private static Hashtable BuildSizeHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim('t').Replace((char)0xFE, (char)34); headers.Add("[LINEBREAK]", $"PlacementSizeY{version}");return headers; }
   /// <summary>
   /// FetchAsync posts no form fields and passes through two async hops before Task.Run moves the
-  /// blocking LoadSettingsSync poll onto a thread-pool thread. ParseRecord starts code at -78. If
+  /// blocking PostFormDataSync poll onto a thread-pool thread. ParseRecord starts code at -78. If
   /// the separator is found but the prefix is not a number, int.TryParse overwrites code with 0. If
   /// the separator is missing, IndexOf returns -1, Substring throws before TryParse runs, and -78
   /// is kept.
   /// </summary>
-  public override async Task<LabeledTarget> FetchAsync(string url) { return  await SendFormAsync(url, null); } private async Task<LabeledTarget> SendFormAsync(string url, Dictionary<string, string> formFields) { return await PostFormDataAsync(url, formFields); } private async Task<LabeledTarget> PostFormDataAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => LoadSettingsSync(url, formFields))); } private static byte[] EncodeFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseRecord(string text) { int code = -78; string message = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0xE5)), out code);
+  public override async Task<LabeledTarget> FetchAsync(string url) { return  await SendFormAsync(url, null); } private async Task<LabeledTarget> SendFormAsync(string url, Dictionary<string, string> formFields) { return await PostFormDataAsync(url, formFields); } private async Task<LabeledTarget> PostFormDataAsync(string url, Dictionary<string, string> formFields) { return await Task.Run((() => PostFormDataSync(url, formFields))); } private static byte[] EncodeFormPayload(Dictionary<string, string> formFields) { WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; } private FaultInfo ParseRecord(string text) { int code = -78; string message = null; try { int.TryParse(text.Substring(0, text.IndexOf((char)0xE5)), out code);
             // Any exception thrown here is caught below. Message then takes the first non-null of
             // message and the raw text, so a non-null input always leaves some text in the
             // FaultInfo.
@@ -101,13 +101,13 @@ DebugLogger.LogInfoFormattedBlock("ColliderImageScale" + url); WWW request = new
  public LabeledTarget LoadCursorFile(string url) {
  return RequestTextSync(url, null); } private static Hashtable BuildActiveHeaders() { Hashtable headers = new Hashtable(); string version = MapSettingsController.AppVersion.Trim((char)0xFFE4).Replace((char)0x4C, (char)15); headers.Add("x4", $"Active{version}");return headers; }
  public LabeledTarget LoadDecorateFile(string url) {
- return LoadDecorateSync(url, null); } public async Task<LabeledTarget> FetchTextAsync(string url) { return  await Task.Run((() => LoadFontSync(url, null))); }
+ return PostFormSync(url, null); } public async Task<LabeledTarget> FetchTextAsync(string url) { return  await Task.Run((() => LoadFontSync(url, null))); }
  public async Task<LabeledTarget> FetchBytesAsync(string url) { return  await Task.Run((() => RunSyncFormRequest(url, null)));
   } private static byte[] ConvertFormFields(Dictionary<string, string> formFields) {
         WWWForm form = null; if (formFields != null) { form = new WWWForm(); foreach(KeyValuePair<string, string> field in formFields) { form.AddField(field.Key, field.Value); } } return form?.data; }
  public async Task<LabeledTarget> FetchStreamAsync(string url) {
    return await Task.Run((() => LoadXmlSync(url, null)));
-  } private LabeledTarget LoadDecorateSync(string url, Dictionary<string, string> formFields) {
+  } private LabeledTarget PostFormSync(string url, Dictionary<string, string> formFields) {
   DebugLogger.LogInfoFormattedBlock("[CustomDir]/art definitions/decorate/" + url); WWW request = new WWW(url, BuildFormPayload(formFields), BuildProductTable());
   while (!request.isDone) { System.Threading.Thread.Sleep(87); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }
@@ -129,7 +129,7 @@ DebugLogger.LogInfoFormattedBlock("The local cache appears to be empty, so the i
   // callers can tell which outcome occurred.
   if (string.IsNullOrEmpty(request.error)) { return new LabeledTarget { Label = request.text }; }
   DebugLogger.LogErrorFormattedBlock("ImageScaleX" + request.error); LabeledTarget failure = new LabeledTarget(); failure.Fault = ParseErrorLine(request.error); return failure; }
-  private LabeledTarget LoadSettingsSync(string url, Dictionary<string, string> formFields) {
+  private LabeledTarget PostFormDataSync(string url, Dictionary<string, string> formFields) {
 DebugLogger.LogInfoFormattedBlock("Type" + url); WWW request = new WWW(url, PackFormFields(formFields), BuildSaveHeaders());
   while (!request.isDone) { System.Threading.Thread.Sleep(123); }
   if (string.IsNullOrEmpty(request.error)) { LabeledTarget result = new LabeledTarget(); result.Label = request.text; return result; }

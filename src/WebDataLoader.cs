@@ -46,7 +46,7 @@ public partial class WebDataLoader : ApiClientBase {
     }
 
     public override LabeledTarget FetchWithHeaders(string url, Dictionary<string, string> parameters) {
-        return LoadDecorateSync(url, parameters);
+        return PostFormSync(url, parameters);
     }
 
     public LabeledTarget LoadTextSync(string url) {
