@@ -17,7 +17,7 @@ public partial class WebDataLoader : ApiClientBase {
         var headers = new Hashtable();
         string version = MapSettingsController.AppVersion.Trim(new char[1]{' '});
         version = version.Replace('.', '_');
-        headers.Add("User-Agent", (object)"DungeonBuilder/"+version);
+        headers.Add("User-Agent", "DungeonBuilder/"+version);
         return headers;
     }
 
@@ -33,7 +33,6 @@ public partial class WebDataLoader : ApiClientBase {
     private FaultInfo ParseErrorLine(string errorText) {
         int code = -1337;
         string message = null;
-        string body = null;
         try {
             // A non-numeric first word leaves code at 0, since TryParse sets it on failure.
             Int32.TryParse(errorText.Substring(0, errorText.IndexOf(' ')), out code);
@@ -41,13 +40,13 @@ public partial class WebDataLoader : ApiClientBase {
         }
         catch(System.Exception exception) {
             DebugLogger.LogExceptionReport(exception);
-            message = message ?? body ?? errorText;
+            message = message ?? errorText;
         }
         return new FaultInfo(message, null, code);
     }
 
     public override LabeledTarget FetchWithHeaders(string url, Dictionary<string, string> parameters) {
-        return LoadDecorateSync(url, parameters);
+        return PostFormSync(url, parameters);
     }
 
     public LabeledTarget LoadTextSync(string url) {
@@ -67,7 +66,7 @@ public partial class WebDataLoader : ApiClientBase {
             return new LabeledTarget() {Label = www.text};
         } else {
             DebugLogger.LogErrorFormattedBlock("WWW Error: "+www.error);
-            return new LabeledTarget() {Target = ParseErrorLine(www.error)};
+            return new LabeledTarget() {Fault = ParseErrorLine(www.error)};
         }
     }
 
@@ -90,7 +89,7 @@ public partial class WebDataLoader : ApiClientBase {
         else {
             DebugLogger.LogErrorFormattedBlock("WWW Error:");
             DebugLogger.LogInfoFormattedBlock(request.error);
-            return new LabeledTarget() {Target = ParseErrorLine(request.error)};
+            return new LabeledTarget() {Fault = ParseErrorLine(request.error)};
         }
     }
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public partial class WebDataLoader : ApiClientBase
 {
-	private static byte[] BuildFormData2(Dictionary<string, string> fields)
+	private static byte[] CollectFormData(Dictionary<string, string> fields)
 	{
 		WWWForm form = null;
 		// Null fields yield a null body rather than an empty form.
@@ -45,10 +45,10 @@ public partial class WebDataLoader : ApiClientBase
 			return result;
 		}
 		DebugLogger.LogErrorFormattedBlock("_UseAlphaChannel" + request.error);
-		// A failed result carries the parsed error in Target and gets no label.
+		// A failed result carries the parsed error in Fault and gets no label.
 		return new LabeledTarget
 		{
-			Target = ParseErrorLine(request.error)
+			Fault = ParseErrorLine(request.error)
 		};
 	}
 
@@ -68,7 +68,7 @@ public partial class WebDataLoader : ApiClientBase
 		}
 		DebugLogger.LogErrorFormattedBlock("True" + request.error);
 		LabeledTarget failed = new LabeledTarget();
-		failed.Target = ParseSettingsLine(request.error);
+		failed.Fault = ParseSettingsLine(request.error);
 		return failed;
 	}
 
@@ -141,7 +141,6 @@ public partial class WebDataLoader : ApiClientBase
 	{
 		int result = -113;
 		string message = null;
-		string detail = null;
 		try
 		{
 			// The code is the text before 'I'. A missing 'I' gives -1, which throws into the catch.
@@ -155,14 +154,14 @@ public partial class WebDataLoader : ApiClientBase
 		{
 			DebugLogger.LogExceptionReport(e);
 			// The message falls back to the raw response when nothing was extracted.
-			message = message ?? detail ?? response;
+			message = message ?? response;
 		}
 		return new FaultInfo(message, null, result);
 	}
 
 	public LabeledTarget GetWithForm(string url, Dictionary<string, string> parameters)
 	{
-		return LoadDecorateSync(url, parameters);
+		return PostFormSync(url, parameters);
 	}
 
 	public LabeledTarget GetLatest(string url)
@@ -172,12 +171,12 @@ public partial class WebDataLoader : ApiClientBase
 
 	public LabeledTarget GetWithoutForm(string url)
 	{
-		return LoadDecorateSync(url, null);
+		return PostFormSync(url, null);
 	}
 
 	public Task<LabeledTarget> GetWithFormAsync(string url, Dictionary<string, string> parameters)
 	{
-		return PostFormAsync3(url, parameters);
+		return RunSyncPostRequestAsync(url, parameters);
 	}
 
 	public Task<LabeledTarget> GetRequestAsync(string url)
@@ -228,7 +227,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> PostWithFormAsync(string url, Dictionary<string, string> parameters)
 	{
-		return PostFormAsync3(url, parameters);
+		return RunSyncPostRequestAsync(url, parameters);
 	}
 
 	private static byte[] BuildFormPayload(Dictionary<string, string> fields)
@@ -265,7 +264,7 @@ public partial class WebDataLoader : ApiClientBase
 		}
 		DebugLogger.LogErrorFormattedBlock("Key" + request.error);
 		LabeledTarget failed = new LabeledTarget();
-		failed.Target = ParseSettingsLine(request.error);
+		failed.Fault = ParseSettingsLine(request.error);
 		return failed;
 	}
 
@@ -305,7 +304,7 @@ public partial class WebDataLoader : ApiClientBase
 
 	public Task<LabeledTarget> PostKeyedAsync(string url, Dictionary<string, string> parameters)
 	{
-		return PostFormAsync3(url, parameters);
+		return RunSyncPostRequestAsync(url, parameters);
 	}
 
 	public Task<LabeledTarget> GetKeyedValueAsync(string url)
@@ -348,7 +347,7 @@ public partial class WebDataLoader : ApiClientBase
 		DebugLogger.LogErrorFormattedBlock("all" + request.error);
 		return new LabeledTarget
 		{
-			Target = ParseErrorLine(request.error)
+			Fault = ParseErrorLine(request.error)
 		};
 	}
 
@@ -378,7 +377,7 @@ public partial class WebDataLoader : ApiClientBase
 				{
 					// Null fields are passed, so the URL is the only input that reaches the
 					// request.
-					pending = owner.PostFormAsync3(Key, null).GetAwaiter();
+					pending = owner.RunSyncPostRequestAsync(Key, null).GetAwaiter();
 					if (!pending.IsCompleted)
 					{
 						// State and awaiter are stored before AwaitUnsafeOnCompleted because the
