@@ -9,7 +9,7 @@ public class PlacementController : NotifyingModel
 {
     private Vector2 pointerPosition;
     
-    private ToolsMenuViewModel2 toolsMenu;
+    private ToolsMenuViewModel toolsMenu;
     
     private PlaceableTreeBrowser buildMenu;
     

@@ -40,7 +40,7 @@ namespace View.Views
 
         private PlacementController _mapCanvasViewModel;
         private MapSettingsController _settingsViewModel;
-        private ToolsMenuViewModel2 _toolsMenuViewModel;
+        private ToolsMenuViewModel _toolsMenuViewModel;
         private SelectionManager _adjustMenuViewModel;
 
         private MapCanvasVisibilityManager _visibilityManager => MapCanvasVisibilityManager.Instance;

@@ -26,7 +26,7 @@ namespace View.Views
     public Button DecorateTabButton;
     public Button AdjustTabButton;
     private static ToolsMenu instance;
-    private ToolsMenuViewModel2 _toolsMenuViewModel;
+    private ToolsMenuViewModel _toolsMenuViewModel;
     public _string LabelBuild = new _string();
     public _string LabelDecorate = new _string();
     public _string LabelAdjust = new _string();

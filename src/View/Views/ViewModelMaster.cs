@@ -9,7 +9,7 @@ namespace View.Views
         public static PlaceableListBrowser DecorateMenuViewModel { get; private set; }
         public static PlaceableTreeBrowser BuildMenuViewModel { get; private set; }
         public static PlaceableFilterBrowser SummonMenuViewModel { get; private set; }
-        public static ToolsMenuViewModel2 ToolsMenuViewModel { get; private set; }
+        public static ToolsMenuViewModel ToolsMenuViewModel { get; private set; }
         public static SelectionManager AdjustMenuViewModel { get; private set; }
 
         #endregion
@@ -38,7 +38,7 @@ namespace View.Views
             try
             {
                 var unused = AppBootstrap.Requester;
-                ToolsMenuViewModel = new ToolsMenuViewModel2();
+                ToolsMenuViewModel = new ToolsMenuViewModel();
 
                 // SplashScreen may already have initialised the trees, and the browsers below need
                 // their roots.

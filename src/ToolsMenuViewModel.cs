@@ -1,7 +1,7 @@
 using System;
 using Model.Enums;
 
-public class ToolsMenuViewModel2 : NotifyingModel
+public class ToolsMenuViewModel : NotifyingModel
 {
 	private ToolsSubMenu selectedSubMenu;
 
