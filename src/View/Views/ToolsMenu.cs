@@ -58,17 +58,17 @@ namespace View.Views
     public override void Initialize()
     {
       base.Initialize();
-      AppBootstrap.Session.IsLocked.ValueSet += new EventHandler(this.PlayModeChanged);
-      MapSettingsController.LanguageSetting.ValueSet += new EventHandler(this.LanguageSet);
+      AppBootstrap.Session.IsLocked.ValueSet += this.PlayModeChanged;
+      MapSettingsController.LanguageSetting.ValueSet += this.LanguageSet;
       this._toolsMenuViewModel = ViewModelMaster.ToolsMenuViewModel;
-      this._toolsMenuViewModel.Changed += new EventHandler(this.SelectedMenuChanged);
+      this._toolsMenuViewModel.Changed += this.SelectedMenuChanged;
       this.PlayModeTint.Value = Color.white;
       this.UpdateLabels();
     }
 
     private void PlayModeChanged(object sender, EventArgs e)
     {
-      this.PlayModeTint.Value = AppBootstrap.Session.IsLocked.Value ? this.PlayModeColour : (Color) Color.white;
+      this.PlayModeTint.Value = AppBootstrap.Session.IsLocked.Value ? this.PlayModeColour : Color.white;
       // The summon tab's bindings are built on the first play-mode change only. SummonMenuLoaded
       // keeps later toggles from rebuilding them.
       if (!ToolsMenu.SummonMenuLoaded)
@@ -84,9 +84,9 @@ namespace View.Views
 
     private void UpdateLabels()
     {
-      this.SetValue<_string>((System.Linq.Expressions.Expression<Func<_string>>) (() => this.LabelBuild), (object) (AppBootstrap.Session.IsLocked.Value ? LanguageCatalog.Translate("Summon") : LanguageCatalog.Translate("Build")));
-      this.SetValue<_string>((System.Linq.Expressions.Expression<Func<_string>>) (() => this.LabelDecorate), (object) (AppBootstrap.Session.IsLocked.Value ? LanguageCatalog.Translate("Roll") : LanguageCatalog.Translate("Decorate")));
-      this.SetValue<_string>((System.Linq.Expressions.Expression<Func<_string>>) (() => this.LabelAdjust), (object) LanguageCatalog.Translate("Adjust"));
+      this.SetValue(() => this.LabelBuild, AppBootstrap.Session.IsLocked.Value ? LanguageCatalog.Translate("Summon") : LanguageCatalog.Translate("Build"));
+      this.SetValue(() => this.LabelDecorate, AppBootstrap.Session.IsLocked.Value ? LanguageCatalog.Translate("Roll") : LanguageCatalog.Translate("Decorate"));
+      this.SetValue(() => this.LabelAdjust, LanguageCatalog.Translate("Adjust"));
     }
 
     public void Update()
@@ -129,12 +129,12 @@ namespace View.Views
     private void FixBackgroundColours()
     {
       if (this.BuildTabButton.BackgroundColor.Value != this.PlayModeTint.Value)
-        this.BuildTabButton.BackgroundColor.Value = (Color) this.PlayModeTint.Value;
+        this.BuildTabButton.BackgroundColor.Value = this.PlayModeTint.Value;
       if (this.DecorateTabButton.BackgroundColor.Value != this.PlayModeTint.Value)
-        this.DecorateTabButton.BackgroundColor.Value = (Color) this.PlayModeTint.Value;
+        this.DecorateTabButton.BackgroundColor.Value = this.PlayModeTint.Value;
       if (!(this.AdjustTabButton.BackgroundColor.Value != this.PlayModeTint.Value))
         return;
-      this.AdjustTabButton.BackgroundColor.Value = (Color) this.PlayModeTint.Value;
+      this.AdjustTabButton.BackgroundColor.Value = this.PlayModeTint.Value;
     }
 
     /// <summary>
@@ -189,31 +189,31 @@ namespace View.Views
 
     public void BuildMouseEnter()
     {
-      if ((bool) AppBootstrap.Session.IsLocked)
-        ToolTip.ShowToolTip("Summon creatures and characters", "Shortcut: F1", (object) this);
+      if (AppBootstrap.Session.IsLocked)
+        ToolTip.ShowToolTip("Summon creatures and characters", "Shortcut: F1", this);
       else
-        ToolTip.ShowToolTip(LanguageCatalog.Translate("BuildYourDungeon"), LanguageCatalog.Translate("BuildYourDungeonTip"), (object) this);
+        ToolTip.ShowToolTip(LanguageCatalog.Translate("BuildYourDungeon"), LanguageCatalog.Translate("BuildYourDungeonTip"), this);
     }
 
     public void DecorateMouseEnter()
     {
-      if ((bool) AppBootstrap.Session.IsLocked)
-        ToolTip.ShowToolTip("Roll dice and play your game", "Shortcut: F2", (object) this);
+      if (AppBootstrap.Session.IsLocked)
+        ToolTip.ShowToolTip("Roll dice and play your game", "Shortcut: F2", this);
       else
-        ToolTip.ShowToolTip(LanguageCatalog.Translate("DecorateYourDungeon"), LanguageCatalog.Translate("DecorateYourDungeonTip"), (object) this);
+        ToolTip.ShowToolTip(LanguageCatalog.Translate("DecorateYourDungeon"), LanguageCatalog.Translate("DecorateYourDungeonTip"), this);
     }
 
     public void AdjustMouseEnter()
     {
-      if ((bool) AppBootstrap.Session.IsLocked)
-        ToolTip.ShowToolTip("Move your creatures and characters", "Shortcut: F3", (object) this);
+      if (AppBootstrap.Session.IsLocked)
+        ToolTip.ShowToolTip("Move your creatures and characters", "Shortcut: F3", this);
       else
-        ToolTip.ShowToolTip(LanguageCatalog.Translate("AdjustYourDungeon"), LanguageCatalog.Translate("AdjustYourDungeonTip"), (object) this);
+        ToolTip.ShowToolTip(LanguageCatalog.Translate("AdjustYourDungeon"), LanguageCatalog.Translate("AdjustYourDungeonTip"), this);
     }
 
     public void ResetToolTip()
     {
-      ToolTip.RemoveToolTip((object) this);
+      ToolTip.RemoveToolTip(this);
     }
 
     private void SelectedMenuChanged(object sender, EventArgs e)
@@ -227,7 +227,7 @@ namespace View.Views
     /// </summary>
     public static void SetActiveTab(ToolsSubMenu subMenu)
     {
-      ToolsMenu.instance.ActionQueue.Add((System.Action) (() => ToolsMenu.instance._toolsMenuViewModel.SelectedSubMenu = subMenu));
+      ToolsMenu.instance.ActionQueue.Add(() => ToolsMenu.instance._toolsMenuViewModel.SelectedSubMenu = subMenu);
     }
 
     /// <summary>
@@ -236,17 +236,17 @@ namespace View.Views
     /// </summary>
     private void UpdateActiveMenu()
     {
-      ToolsMenu.instance.ActionQueue.Add((System.Action) (() =>
+      ToolsMenu.instance.ActionQueue.Add(() =>
       {
         this.BuildTabButton.ToggleValue.Value = this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.BuildOrSummon;
         this.DecorateTabButton.ToggleValue.Value = this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.DecorateOrRoll;
         this.AdjustTabButton.ToggleValue.Value = this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.Adjust;
-        this.BuildTab.IsActive.Value = !(bool) AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.BuildOrSummon;
-        this.DecorateTab.IsActive.Value = !(bool) AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.DecorateOrRoll;
+        this.BuildTab.IsActive.Value = !AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.BuildOrSummon;
+        this.DecorateTab.IsActive.Value = !AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.DecorateOrRoll;
         this.AdjustTab.IsActive.Value = this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.Adjust;
-        this.SummonTab.IsActive.Value = (bool) AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.BuildOrSummon;
-        this.RollTab.IsActive.Value = (bool) AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.DecorateOrRoll;
-      }));
+        this.SummonTab.IsActive.Value = AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.BuildOrSummon;
+        this.RollTab.IsActive.Value = AppBootstrap.Session.IsLocked && this._toolsMenuViewModel.SelectedSubMenu == ToolsSubMenu.DecorateOrRoll;
+      });
     }
 
     /// <summary>
@@ -255,21 +255,21 @@ namespace View.Views
     /// </summary>
     public static void LoadBuildMenu()
     {
-      ToolsMenu.instance.ActionQueue.Add((System.Action) (() => { }));
+      ToolsMenu.instance.ActionQueue.Add(() => { });
       ToolsMenu.instance.BuildTab.InitializeBindings();
       ToolsMenu.instance.BuildTab.PropagateBindings();
     }
 
     public static void LoadDecorateMenu()
     {
-      ToolsMenu.instance.ActionQueue.Add((System.Action) (() => { }));
+      ToolsMenu.instance.ActionQueue.Add(() => { });
       ToolsMenu.instance.DecorateTab.InitializeBindings();
       ToolsMenu.instance.DecorateTab.PropagateBindings();
     }
 
     public static void LoadSummonMenu()
     {
-      ToolsMenu.instance.ActionQueue.Add((System.Action) (() => { }));
+      ToolsMenu.instance.ActionQueue.Add(() => { });
       ToolsMenu.instance.SummonTab.InitializeBindings();
       ToolsMenu.instance.SummonTab.PropagateBindings();
       // Set only after the bindings are built, so PlayModeChanged won't trigger a second load.
