@@ -35,8 +35,8 @@ namespace View.Views
       ToolTip._instance.ShowText.Value = !string.IsNullOrEmpty(tooltipText);
       // The tooltip appears after a 0.5 s hover unless shown immediately. Each new call restarts
       // the countdown.
-      TimeSpan since = showImmediately ? TimeSpan.FromSeconds(0.0) : TimeSpan.FromSeconds(0.5);
-      ToolTip._showToolTipTimer.StartIn(since);
+      TimeSpan delay = showImmediately ? TimeSpan.FromSeconds(0.0) : TimeSpan.FromSeconds(0.5);
+      ToolTip._showToolTipTimer.StartIn(delay);
     }
 
     public static void RemoveToolTip(object sender)
@@ -53,13 +53,13 @@ namespace View.Views
     {
       ToolTip._instance = this;
       this.MapColor.Value = AppBootstrap.Session.MapColor.Value;
-      ToolTip._showToolTipTimer.Elapsed += new EventHandler(this.ShowToolTip);
+      ToolTip._showToolTipTimer.Elapsed += this.ShowToolTip;
       base.Initialize();
     }
 
     private void ShowToolTip(object sender, EventArgs e)
     {
-      this.MapColor.Value = (Color) AppBootstrap.Session.MapColor;
+      this.MapColor.Value = AppBootstrap.Session.MapColor;
       this.UpdateMargin();
       ToolTip._instance.Alpha.Value = 1f;
     }
@@ -67,7 +67,7 @@ namespace View.Views
     private void Update()
     {
       // Repositions every frame while fully visible, so the tooltip follows the mouse.
-      if ((double) this.Alpha == 1.0)
+      if (this.Alpha == 1.0)
         this.UpdateMargin();
       ToolTip._instance.TextFrame.Height.Value = ToolTip._instance.TextGroup.Height.Value;
       ToolTip._instance.TextFrame.Width.Value = ToolTip._instance.TextGroup.Width.Value;
@@ -79,9 +79,9 @@ namespace View.Views
       // on screen. For example, with a 1920 px screen, scale 1 and a 300 px frame, the limit is
       // 1600. A cursor at 1800 gives 1815, which clamps to 1600. Unity's mouse y counts from the
       // bottom, so it is flipped into a top margin.
-      float num1 = Mathf.Min(Screen.width / DpiScaling.ScaleFactor - this.TextFrame.ActualWidth - 20f, Input.mousePosition.x / DpiScaling.ScaleFactor + 15f);
-      float num2 = Mathf.Min(Screen.height / DpiScaling.ScaleFactor - this.TextFrame.ActualHeight - 20f, (Screen.height - Input.mousePosition.y) / DpiScaling.ScaleFactor + 20f);
-      this.Margin.Value = new ElementMargin((ElementSize) num1, (ElementSize) num2, (ElementSize) 0.0f, (ElementSize) 0.0f);
+      float left = Mathf.Min(Screen.width / DpiScaling.ScaleFactor - this.TextFrame.ActualWidth - 20f, Input.mousePosition.x / DpiScaling.ScaleFactor + 15f);
+      float top = Mathf.Min(Screen.height / DpiScaling.ScaleFactor - this.TextFrame.ActualHeight - 20f, (Screen.height - Input.mousePosition.y) / DpiScaling.ScaleFactor + 20f);
+      this.Margin.Value = new ElementMargin(left, top, 0.0f, 0.0f);
     }
 
     public ToolTip()
