@@ -267,7 +267,7 @@ namespace View.Views {
 			if (TextSelected) {
 				ColorButtonText0.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton0ColorText);
 				ColorButtonText1.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton1ColorText);
-				ColorButtonText2.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray("#565656");
+				ColorButtonText2.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton2ColorText);
 				ColorButtonText3.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton3ColorText);
 				ColorButtonText4.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton4ColorText);
 				ColorButtonText5.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton5ColorText);
@@ -276,7 +276,7 @@ namespace View.Views {
 				// Character button 0 always shows the map colour, and picking it stores a null
 				// tint.
 				ColorButton0.BackgroundColor.Value = _settingsViewModel.MapColor.Value;
-				ColorButton1.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray("#565656");
+				ColorButton1.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton1ColorCharacter);
 				ColorButton2.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton2ColorCharacter);
 				ColorButton3.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton3ColorCharacter);
 				ColorButton4.BackgroundColor.Value = ColorHelper.GetCachedColorOrGray(_colorButton4ColorCharacter);
@@ -408,15 +408,15 @@ namespace View.Views {
 
         void HandleAcceleratingButtonsMouseDown()
         {
-            // Whole seconds since the button went down. Each frame's step grows with this time
+            // Seconds since the button went down. Each frame's step grows with this time
             // until it reaches the cap on the next line.
-            var halfSecondsElapsed = (float)(DateTime.Now - _mouseDownOnButtonTime.Value).TotalSeconds;
+            var secondsElapsed = (float)(DateTime.Now - _mouseDownOnButtonTime.Value).TotalSeconds;
             var secondsToHitMaximum = CharacterSelected.Value ? 1 : 10;
             // Per-frame step is 100 × min(seconds held, cap) × frame time. At 60 fps (about 0.0167
             // s per frame), 0.5 s held gives 0.83 and 3 s gives 5. The integer properties below
             // truncate this, so they stay unchanged until the step reaches 1. With a character
             // selected the cap is 1 s, so the step never exceeds about 1.67 at 60 fps.
-            var increment = 100 * Mathf.Min(halfSecondsElapsed, secondsToHitMaximum) * Time.deltaTime;
+            var increment = 100 * Mathf.Min(secondsElapsed, secondsToHitMaximum) * Time.deltaTime;
             
 
             // If any selected item snaps, moves are stepped per half second. MoveSelection only
@@ -425,7 +425,7 @@ namespace View.Views {
             if (_adjustMenuViewModel.Selection.Any(x => x.Template.SnapType != SnapType.None))
             {
                 // Number of whole half-seconds held, e.g. 1.3 s gives 2.
-                var halfSecondIntervalsElapsed = (int)(halfSecondsElapsed * 2);
+                var halfSecondIntervalsElapsed = (int)(secondsElapsed * 2);
                 if (halfSecondIntervalsElapsed > _mouseDownHalfSecondsExpired)
                 {
                     // Increment once when a new half second passes while holding down buttons which move
@@ -1202,13 +1202,13 @@ namespace View.Views {
                 // "0" is skipped, but the text is still normalised below.
                 if (AssetScale != "0") // ignore zero values
                 {
-                    double assetScaleString;
+                    double assetScaleValue;
                     // The clamp keeps 10–500 and truncates to an integer percent before dividing.
                     // "150.7" gives 1.5 and "5" gives 0.1.
-                    if (double.TryParse(AssetScale, out assetScaleString))
+                    if (double.TryParse(AssetScale, out assetScaleValue))
                     {
                         // A scale of 0% leaves the default image with an empty graphic, so the scale range is limited to 10%-500%
-                        float newScale = (int)Mathf.Clamp((float)assetScaleString, 10, 500) / 100f;
+                        float newScale = (int)Mathf.Clamp((float)assetScaleValue, 10, 500) / 100f;
                         if (SelectedPlaceable.CustomScale != newScale)
                         {                            
                             SelectedPlaceable.CustomScale = newScale;
