@@ -250,18 +250,18 @@ public abstract class PlaceableBrowserBase : NotifyingModel
 
 	private ListItem<List<PlaceableTemplate>> CreateCategoryItem(TreeItem<List<PlaceableTemplate>> node, int indentations)
 	{
-		string text = "c " + node.Text;
-		string text2 = LanguageCatalog.Translate(text);
+		string key = "c " + node.Text;
+		string translatedText = LanguageCatalog.Translate(key);
 		// If translating the prefixed key gives back the key unchanged, the plain node text is
 		// shown instead.
-		if (text2 == text)
+		if (translatedText == key)
 		{
-			text2 = node.Text;
+			translatedText = node.Text;
 		}
 		return new ListItem<List<PlaceableTemplate>>
 		{
 			Indentations = indentations,
-			Text = text2,
+			Text = translatedText,
 			Value = node.Value
 		};
 	}
