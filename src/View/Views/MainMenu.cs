@@ -188,7 +188,7 @@ namespace View.Views
                 HideMainMenu();
             }
 
-            // A non-null CurrentMap means the map already has a save name, so it is saved again
+            // A non-null SelectedSave means the map already has a save name, so it is saved again
             // silently under that name.
             if(AppBootstrap.Loader.SelectedSave != null)
             {

@@ -12,7 +12,7 @@ using View.Converters;
 namespace View.Views
 {
     /// <summary>
-    /// Settings dialog for the map. Edits are written to AppState as they happen so the map
+    /// Settings dialog for the map. Edits are written to Session as they happen so the map
     /// previews them; the snapshot taken on opening is what Cancel restores and what Save records
     /// as the undo step's previous state.
     /// </summary>
@@ -124,7 +124,7 @@ namespace View.Views
     
         public override void Initialize()
         {
-            // First throws if AppState.MapTexture is not one of the keys in _textures, so the
+            // First throws if Session.MapTexture is not one of the keys in _textures, so the
             // stored texture must be "None", "Paper 1" or "Paper 2".
             _currentTextureIndex = _textures.IndexOf(_textures.First(x => x.Key == Session.MapTexture.Value));
             _colorButtons = new List<MarkLight.Views.UI.Button>
@@ -188,7 +188,7 @@ namespace View.Views
             // Caps each side at 50000 but sets no lower bound.
             MapWidth.Value = Math.Min(50000, MapWidth.Value);
             MapHeight.Value = Math.Min(50000, MapHeight.Value);
-            // Writes to AppState only when the value differs, so an unchanged size is not set
+            // Writes to Session only when the value differs, so an unchanged size is not set
             // again.
             if (Session.MapSizeX.Value != MapWidth.Value)
                 Session.MapSizeX.Value = MapWidth.Value;
@@ -233,7 +233,7 @@ namespace View.Views
         void Update()
         {
             // Runs once, on the frame the dialog turns visible. _oldSettings must be captured
-            // before SetColor and UpdateTexture, because both write straight into AppState and
+            // before SetColor and UpdateTexture, because both write straight into Session and
             // would overwrite the state being saved.
             if (!IsVisible.Value && _showMapSettings)
             {

@@ -6,7 +6,7 @@ using MarkLight.Views.UI;
 namespace View.Views
 {
     /// <summary>
-    /// Menu bar whose texture tint follows AppState.
+    /// Menu bar whose texture tint follows Session.MapTint.
     /// </summary>
     public class MenuBar : UIView
     {
@@ -14,7 +14,7 @@ namespace View.Views
     
         public override void Initialize()
         {
-            // The tint is applied once here and again on every set of PlayMode.
+            // The tint is applied once here and again on every set of Session.IsLocked.
             Session.IsLocked.ValueSet += PlayModeChanged;
             SetValue("TextureTint", Session.MapTint);
             base.Initialize();
