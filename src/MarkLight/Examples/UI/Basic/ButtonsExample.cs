@@ -3,7 +3,7 @@ using MarkLight.Views.UI;
 namespace MarkLight.Examples.UI.Basic
 {
 	/// <summary>
-	/// Declares no members; all behaviour comes from UIView.
+	/// Counts the button's clicks in ButtonClickCount.
 	/// </summary>
 	[HideInPresenter]
 	public class ButtonsExample : UIView
