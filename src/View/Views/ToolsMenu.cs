@@ -44,7 +44,7 @@ namespace View.Views
       {
         // This is true while any deferred action, including the empty placeholders from the Load*
         // methods, is still waiting to run.
-        return instance.ActionQueue.Any<System.Action>();
+        return instance.ActionQueue.Any();
       }
     }
 
@@ -97,7 +97,7 @@ namespace View.Views
         this.firstUpdate = false;
         this.UpdateActiveMenu();
       }
-      if (this.ActionQueue.Any<System.Action>())
+      if (this.ActionQueue.Any())
       {
         // The action runs before it is removed, so IsBusy stays true while it executes. Anything
         // it queues lands behind the existing entries.
