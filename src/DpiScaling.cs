@@ -9,10 +9,10 @@ public class DpiScaling
     {
         get
         {
-            float? eNKNFHGH = AppBootstrap.Session.UIScaleOverride;
+            float? scaleOverride = AppBootstrap.Session.UIScaleOverride;
             // A positive session value overrides detection; null, zero or negative falls through
             // to the checks below.
-            if (eNKNFHGH.HasValue && eNKNFHGH.GetValueOrDefault() > 0 && eNKNFHGH.HasValue)
+            if (scaleOverride.HasValue && scaleOverride.GetValueOrDefault() > 0 && scaleOverride.HasValue)
             {
                 return AppBootstrap.Session.UIScaleOverride.Value;
             }

@@ -5,18 +5,18 @@ using System.Text.RegularExpressions;
 
 public class StringTransforms {
 
-	public static string ReplaceUnicodeEscapeSequences(string POJFMICKBHI) {
-		return Regex.Replace(POJFMICKBHI, "\\\\u(?<Value>[0-9a-fA-F]{4})", StringTransforms.MatchDecoder.SharedEvaluator ?? (StringTransforms.MatchDecoder.SharedEvaluator = new MatchEvaluator(StringTransforms.MatchDecoder.Instance.DecodeValueWideMatch)));
+	public static string ReplaceUnicodeEscapeSequences(string text) {
+		return Regex.Replace(text, "\\\\u(?<Value>[0-9a-fA-F]{4})", StringTransforms.MatchDecoder.SharedEvaluator ?? (StringTransforms.MatchDecoder.SharedEvaluator = new MatchEvaluator(StringTransforms.MatchDecoder.Instance.DecodeValueWideMatch)));
 	}
 
-	public static string EscapeNonAsciiChars(string POJFMICKBHI) {
+	public static string EscapeNonAsciiChars(string text) {
 		StringBuilder stringBuilder = new StringBuilder();
-		foreach (char customTransmogItems in POJFMICKBHI) {
-			if (customTransmogItems > '\u007f') {
-				stringBuilder.Append("\\u" + ((int)customTransmogItems).ToString("x4"));
+		foreach (char character in text) {
+			if (character > '\u007f') {
+				stringBuilder.Append("\\u" + ((int)character).ToString("x4"));
 			}
 			else {
-				stringBuilder.Append(customTransmogItems);
+				stringBuilder.Append(character);
 			}
 		}
 		return stringBuilder.ToString();
@@ -29,9 +29,9 @@ public class StringTransforms {
 
 		public static MatchEvaluator SharedEvaluator;
 
-		internal string DecodeValueWideMatch(Match GCHDGNAMHDO) {
+		internal string DecodeValueWideMatch(Match match) {
 			// Four hex digits never exceed 0xFFFF, so the char cast cannot truncate.
-			return ((char)int.Parse(GCHDGNAMHDO.Groups["Value"].Value, NumberStyles.HexNumber)).ToString();
+			return ((char)int.Parse(match.Groups["Value"].Value, NumberStyles.HexNumber)).ToString();
 		}
 	}
 }
