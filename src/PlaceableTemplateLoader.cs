@@ -32,7 +32,7 @@ public class PlaceableTemplateLoader
 
     private Model.Enums.PlaceableType GetPlaceableType(Dictionary<string, string> values)
     {
-        PlaceableType pl_type = Model.Enums.PlaceableType.Default;
+        PlaceableType placeableType = Model.Enums.PlaceableType.Default;
         if (values.ContainsKey(PropertyNames.Type))
         {
             // Unknown or missing types map to Default silently, unlike placement and snap types,
@@ -40,24 +40,24 @@ public class PlaceableTemplateLoader
             switch (values[PropertyNames.Type])
             {
                 case "Wall":
-                    pl_type = Model.Enums.PlaceableType.Wall;
+                    placeableType = Model.Enums.PlaceableType.Wall;
                     break;
                 case "Decoration":
-                    pl_type = Model.Enums.PlaceableType.Decoration;
+                    placeableType = Model.Enums.PlaceableType.Decoration;
                     break;
                 case "WallDecorationBothSides":
-                    pl_type = Model.Enums.PlaceableType.WallDecorationBothSides;
+                    placeableType = Model.Enums.PlaceableType.WallDecorationBothSides;
                     break;
                 case "Character":
-                    pl_type = Model.Enums.PlaceableType.Character;
+                    placeableType = Model.Enums.PlaceableType.Character;
                     break;
                 case "Text":
-                    pl_type = Model.Enums.PlaceableType.Text;
+                    placeableType = Model.Enums.PlaceableType.Text;
                     break;
             }
         }
 
-        return pl_type;
+        return placeableType;
     }
 
     private WallJointInfo GetWallJoints(Dictionary<string, string> values)
@@ -146,28 +146,28 @@ public class PlaceableTemplateLoader
 
     private PlaceableCredits GetCredits(Dictionary<string, string> values)
     {
-        string CULTURE_NAME = GetString(values, PropertyNames.Artist);
-        string ARTIST_NAME = GetString(values, PropertyNames.ArtistURL);
-        string ARTIST_CONTACT = GetString(values, PropertyNames.Creator);
-        string DESIGN_NAME = GetString(values, PropertyNames.CreatorURL);
-        string DESIGN_CONTACT = GetString(values, PropertyNames.ConceptCreator);
-        string ADDITIONAL_NAME = GetString(values, PropertyNames.ConceptCreatorURL);
-        string ADDITIONAL_CONTACT = GetString(values, PropertyNames.ModName);
+        string artist = GetString(values, PropertyNames.Artist);
+        string artistUrl = GetString(values, PropertyNames.ArtistURL);
+        string creator = GetString(values, PropertyNames.Creator);
+        string creatorUrl = GetString(values, PropertyNames.CreatorURL);
+        string conceptCreator = GetString(values, PropertyNames.ConceptCreator);
+        string conceptCreatorUrl = GetString(values, PropertyNames.ConceptCreatorURL);
+        string modName = GetString(values, PropertyNames.ModName);
 
         // Null only when none of the seven credit keys is present. A present but empty value still
         // counts.
-        if (CULTURE_NAME != null ||
-            ARTIST_NAME != null ||
-            ARTIST_CONTACT != null ||
-            DESIGN_NAME != null ||
-            DESIGN_CONTACT != null ||
-            ADDITIONAL_NAME != null ||
-            ADDITIONAL_CONTACT != null)
+        if (artist != null ||
+            artistUrl != null ||
+            creator != null ||
+            creatorUrl != null ||
+            conceptCreator != null ||
+            conceptCreatorUrl != null ||
+            modName != null)
         {
             // Values are passed in the order read: Artist, ArtistURL, Creator, CreatorURL,
             // ConceptCreator, ConceptCreatorURL, ModName.
-            return new PlaceableCredits(CULTURE_NAME, ARTIST_NAME, ARTIST_CONTACT, DESIGN_NAME, DESIGN_CONTACT,
-                ADDITIONAL_NAME, ADDITIONAL_CONTACT);
+            return new PlaceableCredits(artist, artistUrl, creator, creatorUrl, conceptCreator,
+                conceptCreatorUrl, modName);
         }
 
         return null;
@@ -175,17 +175,17 @@ public class PlaceableTemplateLoader
 
     private Vector2 GetImageScale(Dictionary<string, string> values)
     {
-        Vector2 vector2 = new Vector2(GetFloat(values, PropertyNames.ImageScaleX, 1),
+        Vector2 scale = new Vector2(GetFloat(values, PropertyNames.ImageScaleX, 1),
             GetFloat(values, PropertyNames.ImageScaleY, 1));
         // The uniform ImageScale is used only when both axes came out as 1, whether absent or
         // written as 1. ImageScaleX=2 alone gives (2,1), and ImageScale=3 alone gives (3,3).
-        if (vector2 == Vector2.one)
+        if (scale == Vector2.one)
         {
-            vector2 = new Vector2(GetFloat(values, PropertyNames.ImageScale, 1),
+            scale = new Vector2(GetFloat(values, PropertyNames.ImageScale, 1),
                 GetFloat(values, PropertyNames.ImageScale, 1));
         }
 
-        return vector2;
+        return scale;
     }
 
     private string GetString(Dictionary<string, string> values, string key, string defaultValue = null)
@@ -516,17 +516,17 @@ public class PlaceableTemplateLoader
 
     private Vector2 GetColliderImageScale(Dictionary<string, string> values)
     {
-        Vector2 vector2 = new Vector2(GetFloat(values, PropertyNames.ColliderImageScaleX, 1),
+        Vector2 scale = new Vector2(GetFloat(values, PropertyNames.ColliderImageScaleX, 1),
             GetFloat(values, PropertyNames.ColliderImageScaleY, 1));
         // Per-axis collider scales win unless both are 1; in that case ColliderImageScale applies
         // to both axes.
-        if (vector2 == Vector2.one)
+        if (scale == Vector2.one)
         {
-            vector2 = new Vector2(GetFloat(values, PropertyNames.ColliderImageScale, 1),
+            scale = new Vector2(GetFloat(values, PropertyNames.ColliderImageScale, 1),
                 GetFloat(values, PropertyNames.ColliderImageScale, 1));
         }
 
-        return vector2;
+        return scale;
     }
 
     private float GetFloat(Dictionary<string, string> values, string key, float defaultValue = 1)
