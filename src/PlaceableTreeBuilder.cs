@@ -45,45 +45,43 @@ public static class PlaceableTreeBuilder {
 
     private static TreeItem<List<Model.Domain.PlaceableTemplate>> BuildTree(string definitionsPath, bool playModeOnly = false) {
         DebugLogger.LogInfoFormattedBlock($"Building tree: {definitionsPath}.");
-        TreeItem<List<Model.Domain.PlaceableTemplate>> treeItem = new TreeItem<List<Model.Domain.PlaceableTemplate>>();
-        treeItem.Text = LanguageCatalog.Translate("c All");
-        treeItem.Children = new List<TreeItem<List<Model.Domain.PlaceableTemplate>>>();
-        treeItem.Value = new List<Model.Domain.PlaceableTemplate>();
+        TreeItem<List<Model.Domain.PlaceableTemplate>> root = new TreeItem<List<Model.Domain.PlaceableTemplate>>();
+        root.Text = LanguageCatalog.Translate("c All");
+        root.Children = new List<TreeItem<List<Model.Domain.PlaceableTemplate>>>();
+        root.Value = new List<Model.Domain.PlaceableTemplate>();
         foreach (Model.Domain.PlaceableTemplate current in LoadTemplates(definitionsPath)) {
             if (!playModeOnly || current.PlayModeAsset) {
                 // "Walls/Stone" yields nodes Walls > Stone. The template is added to the root and
                 // to every node on that path. A null Category throws here.
-                string[] array = current.Category.Split(new char[] {
+                string[] categories = current.Category.Split(new char[] {
                     '/'
                 });
-                treeItem.Value.Add(current);
-                TreeItem<List<Model.Domain.PlaceableTemplate>> treeItem2 = treeItem;
-                string[] array2 = array;
-                for (int i = 0; i < array2.Length; i++) {
-                    string category = array2[i];
-                    if (!treeItem2.Children.Any((TreeItem<List<Model.Domain.PlaceableTemplate>> node) => node.Text == category)) {
-                        TreeItem<List<Model.Domain.PlaceableTemplate>> treeItem3 = new TreeItem<List<Model.Domain.PlaceableTemplate>>();
-                        treeItem3.Text = category;
-                        treeItem3.Children = new List<TreeItem<List<Model.Domain.PlaceableTemplate>>>();
-                        treeItem3.Value = new List<Model.Domain.PlaceableTemplate>();
-                        TreeItem<List<Model.Domain.PlaceableTemplate>> item = treeItem3;
-                        treeItem2.Children.Add(item);
-                        // Re-sorting after each insert keeps siblings ordered by Text, while item
+                root.Value.Add(current);
+                TreeItem<List<Model.Domain.PlaceableTemplate>> currentNode = root;
+                for (int i = 0; i < categories.Length; i++) {
+                    string category = categories[i];
+                    if (!currentNode.Children.Any((TreeItem<List<Model.Domain.PlaceableTemplate>> node) => node.Text == category)) {
+                        TreeItem<List<Model.Domain.PlaceableTemplate>> newNode = new TreeItem<List<Model.Domain.PlaceableTemplate>>();
+                        newNode.Text = category;
+                        newNode.Children = new List<TreeItem<List<Model.Domain.PlaceableTemplate>>>();
+                        newNode.Value = new List<Model.Domain.PlaceableTemplate>();
+                        currentNode.Children.Add(newNode);
+                        // Re-sorting after each insert keeps siblings ordered by Text, while newNode
                         // still refers to the new node.
-                        treeItem2.Children = (from node in treeItem2.Children
-                                              orderby node.Text
-                                              select node).ToList<TreeItem<List<Model.Domain.PlaceableTemplate>>>();
-                        treeItem2 = item;
+                        currentNode.Children = (from node in currentNode.Children
+                                                orderby node.Text
+                                                select node).ToList<TreeItem<List<Model.Domain.PlaceableTemplate>>>();
+                        currentNode = newNode;
                     } else {
                         // Any just matched, so this finds a node.
-                        treeItem2 = treeItem2.Children.FirstOrDefault((TreeItem<List<Model.Domain.PlaceableTemplate>> node) => node.Text == category);
+                        currentNode = currentNode.Children.FirstOrDefault((TreeItem<List<Model.Domain.PlaceableTemplate>> node) => node.Text == category);
                     }
-                    treeItem2.Value.Add(current);
+                    currentNode.Value.Add(current);
                 }
             }
         }
-        DebugLogger.LogInfoFormattedBlock($"Great success. Root has {treeItem.Children.Count} children.");
-        return treeItem;
+        DebugLogger.LogInfoFormattedBlock($"Great success. Root has {root.Children.Count} children.");
+        return root;
     }
 
     private static List<Model.Domain.PlaceableTemplate> LoadTemplates(string definitionsPath) {
