@@ -131,25 +131,25 @@ public class CountdownTimer : IDisposable
 		// after 12:00:05.
 		timerEndTime = DateTime.Now + newTime;
 		// Clearing the flag re-arms a timer that already fired or was paused.
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void StartIn(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void RestartIn(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void ResetIn(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	/// <summary>
@@ -161,19 +161,19 @@ public class CountdownTimer : IDisposable
 		timerEndTime = DateTime.Now + newTime;
 		// The flag stays set, so the timer does not fire until Resume or a similar call clears it,
 		// even if the end time passes first. It then fires on the next check.
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void ScheduleFrozen(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void StartSuspended(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	//--- Halting and resuming
@@ -182,37 +182,37 @@ public class CountdownTimer : IDisposable
 	{
 		// The end time is not moved, so paused time counts toward the countdown. A timer already
 		// past its end fires on the next frame.
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Unpause()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Restart()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Activate()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Unfreeze()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Continue()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Play()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	/// <summary>
@@ -220,27 +220,27 @@ public class CountdownTimer : IDisposable
 	/// </summary>
 	public void Pause()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void Suspend()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void PauseTimer()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void Freeze()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void Hold()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	//--- Firing, called from the master loop
@@ -252,10 +252,10 @@ public class CountdownTimer : IDisposable
 	{
 		// Strict < means a timer whose end time equals now waits one more check. A zero or
 		// negative span fires on the next frame.
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
 			// The flag is set before raising, so a handler that calls StartIn re-arms the timer
 			// and is not overwritten. An exception in a handler leaves the timer halted.
-			TriggerOnceOnly = true;
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -263,8 +263,8 @@ public class CountdownTimer : IDisposable
 
 	internal void TriggerIfDue()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -272,8 +272,8 @@ public class CountdownTimer : IDisposable
 
 	internal void FireIfDueNow()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -281,8 +281,8 @@ public class CountdownTimer : IDisposable
 
 	internal void RaiseIfDue()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -290,8 +290,8 @@ public class CountdownTimer : IDisposable
 
 	internal void FireDueHandlers()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -303,8 +303,8 @@ public class CountdownTimer : IDisposable
 	internal void CheckDueClearPaused()
 	{
 		// The flag stays false, so this raises Elapsed on every check until the timer is paused.
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) {
-			TriggerOnceOnly = false;
+		if (!halted && timerEndTime < DateTime.Now) {
+			halted = false;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -312,8 +312,8 @@ public class CountdownTimer : IDisposable
 
 	internal void CheckDueNotPaused()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) {
-			TriggerOnceOnly = false;
+		if (!halted && timerEndTime < DateTime.Now) {
+			halted = false;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -323,7 +323,7 @@ public class CountdownTimer : IDisposable
 
 	public void Dispose()
 	{
-		Dispose2 (true);
+		Dispose (true);
 	}
 
 	public void Release()
@@ -356,7 +356,7 @@ public class CountdownTimer : IDisposable
 		ReleaseFromMaster (true);
 	}
 
-	protected virtual void Dispose2(bool ForceDestroy)
+	protected virtual void Dispose(bool ForceDestroy)
 	{
 		// The disposed flag makes a second call do nothing.
 		if (disposed == false) {
@@ -499,7 +499,7 @@ public class CountdownTimer : IDisposable
 	/// <summary>
 	/// True means halted, so a new timer does not fire until started.
 	/// </summary>
-	private bool TriggerOnceOnly = true;
+	private bool halted = true;
 	private DateTime timerEndTime;
 	private bool disposed;
 }
