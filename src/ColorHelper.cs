@@ -39,18 +39,18 @@ public static Color? TryGetCachedHexColorOrNull(string hex){
 public static string ColorToArgbHex(UnityEngine.Color color){
  // The cast truncates, so 0.5 gives 127.5, written as 7F. Channels outside 0..1 do not give two
  // digits.
- string a = ((int)(color.a * 255f)).ToString("X2");
- string b = ((int)(color.r * 255f)).ToString("X2");
- string c = ((int)(color.g * 255f)).ToString("X2");
- string e = ((int)(color.b * 255f)).ToString("X2");
- return string.Format("#{0}{1}{2}{3}",a, b, c, e);
+ string alpha = ((int)(color.a * 255f)).ToString("X2");
+ string red = ((int)(color.r * 255f)).ToString("X2");
+ string green = ((int)(color.g * 255f)).ToString("X2");
+ string blue = ((int)(color.b * 255f)).ToString("X2");
+ return string.Format("#{0}{1}{2}{3}",alpha, red, green, blue);
 }
 
 public static string ColorToRgbHex(UnityEngine.Color color){
- string a = ((int)(color.r * 255f)).ToString("X2");
- string b = ((int)(color.g * 255f)).ToString("X2");
- string c = ((int)(color.b * 255f)).ToString("X2");
- return string.Format("#{0}{1}{2}",a, b, c);
+ string red = ((int)(color.r * 255f)).ToString("X2");
+ string green = ((int)(color.g * 255f)).ToString("X2");
+ string blue = ((int)(color.b * 255f)).ToString("X2");
+ return string.Format("#{0}{1}{2}",red, green, blue);
 }
 
 public static Color? TryGetCachedHexColorNullable(string hex){
@@ -72,10 +72,10 @@ public static Color? TryGetCachedHexColorAsNullable(string hex){
 }
 
 public static Color BlendTowardGrayColorWeighted(UnityEngine.Color baseColor, string hex, float weight){
- Color a = GetCachedColorOrGray(hex);
+ Color cached = GetCachedColorOrGray(hex);
  // Averages all four channels, alpha included. Weight 1 gives the midpoint, weight 3 gives (base +
  // 3*cached)/4, and weight 0 returns baseColor.
- return (baseColor + a * weight) / (1f + weight);
+ return (baseColor + cached * weight) / (1f + weight);
 }
 
 }

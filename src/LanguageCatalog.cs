@@ -19,14 +19,14 @@ public static class LanguageCatalog {
     }
 
     public static string Translate(this string key) {
-        string a = key;
+        string translation = key;
         // Table keys must be lowercase to match, because the lookup lowercases the key; a miss
         // returns the caller's original casing.
         key = key.ToLowerInvariant();
         // The null path check means calls made before Initialize return the key untranslated.
         if (MapSettingsController.LanguageSetting != null && languagesPath != null && translations.ContainsKey(MapSettingsController.LanguageSetting) && translations[MapSettingsController.LanguageSetting].ContainsKey(key)) {
-            a = translationPrefix + translations[MapSettingsController.LanguageSetting][key];
+            translation = translationPrefix + translations[MapSettingsController.LanguageSetting][key];
         }
-        return a;
+        return translation;
     }
 }

@@ -208,7 +208,7 @@ namespace Model.Domain
         internal static string GetUnusedName(string nameBase)
         {
             string foundGroupName = null;
-            var randomNumberModifier = 2;
+            var suffixNumber = 2;
             if (AllGroups.Where(existingGroup => existingGroup.Name == nameBase).Any())
             {
                 while (foundGroupName == null)
@@ -221,12 +221,12 @@ namespace Model.Domain
                     {
                         nameBase = nameBase.Substring(0, nameBase.IndexOf(" #"));
                     }
-                    foundGroupName = nameBase + " #" + randomNumberModifier;
+                    foundGroupName = nameBase + " #" + suffixNumber;
                     if (AllGroups.Where(existingGroup => existingGroup.Name == foundGroupName).Any())
                     {
                         foundGroupName = null;
                     }
-                    randomNumberModifier++;
+                    suffixNumber++;
                 }
             }
             else
