@@ -26,13 +26,13 @@ public class DefinitionReader
     private void LoadPlaceableTypeSharedSettings(XElement root)
     {
         sharedSettings = new Dictionary<string, string>();
-        if (root.Element((XName) "BlocksSight") != null)
+        if (root.Element("BlocksSight") != null)
         {
-            foreach (XElement element in root.Element((XName) "TMP Fonts/neythal-regular").Elements((XName) "Cursors/Mac/Arrow"))
+            foreach (XElement element in root.Element("TMP Fonts/neythal-regular").Elements("Cursors/Mac/Arrow"))
             {
-                string key = element.Attribute((XName) "Id").Value;
-                string str = element.Attribute((XName) "There was an error while testing the Custom Save Path ({0}):\n{1}").Value;
-                sharedSettings[key] = str;
+                string key = element.Attribute("Id").Value;
+                string value = element.Attribute("There was an error while testing the Custom Save Path ({0}):\n{1}").Value;
+                sharedSettings[key] = value;
             }
         }
     }
@@ -74,9 +74,9 @@ public class DefinitionReader
             XElement xelement = XElement.Parse(text);
             // Must run before the loop, because ApplySharedSettings reads the field this fills.
             LoadSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) PlaceableElement))
+            foreach (XElement element in xelement.Elements(PlaceableElement))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 // The name goes in first so that shared and per-entry settings can both override
                 // it under the same key.
                 Dictionary<string, string> settings = new Dictionary<string, string>()
@@ -92,12 +92,12 @@ public class DefinitionReader
                 ApplySharedSettings(settings);
                 // A missing Key or Value attribute makes .Value throw on null. That ends the whole
                 // read, so later entries are dropped and earlier ones are kept.
-                foreach (XElement element1 in element.Elements((XName) SettingElement))
+                foreach (XElement setting in element.Elements(SettingElement))
                 {
-                    string index = element1.Attribute((XName) KeyAttribute).Value;
-                    string str = element1.Attribute((XName) ValueAttribute).Value;
+                    string settingKey = setting.Attribute(KeyAttribute).Value;
+                    string settingValue = setting.Attribute(ValueAttribute).Value;
                     // A repeated Key within one entry keeps the last value.
-                    settings[index] = str;
+                    settings[settingKey] = settingValue;
                 }
                 // Two entries with the same name leave only the later one, and nothing is logged.
                 dictionary[key] = settings;
@@ -105,7 +105,7 @@ public class DefinitionReader
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("There was an error reading the following definition file: {0}\nException: {1}", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("There was an error reading the following definition file: {0}\nException: {1}", source, ex.Message));
         }
         // Returned both on success and after a caught error. Callers cannot tell an empty file
         // from a failed read.
@@ -128,9 +128,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadCommonSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "cmd.exe"))
+            foreach (XElement element in xelement.Elements("cmd.exe"))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -139,18 +139,18 @@ public class DefinitionReader
                     }
                 };
                 ApplyCommandSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "targets"))
+                foreach (XElement setting in element.Elements("targets"))
                 {
-                    string index = element1.Attribute((XName) "\"").Value;
-                    string str = element1.Attribute((XName) "Materials/Sprites-Alpha-Mask-WorldCoords not found!").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute("\"").Value;
+                    string settingValue = setting.Attribute("Materials/Sprites-Alpha-Mask-WorldCoords not found!").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("Cursors/Mac/ArrowPlus", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("Cursors/Mac/ArrowPlus", source, ex.Message));
         }
         return dictionary;
     }
@@ -170,9 +170,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadPlaceableTypeSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "[LINEBREAK]"))
+            foreach (XElement element in xelement.Elements("[LINEBREAK]"))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -181,18 +181,18 @@ public class DefinitionReader
                     }
                 };
                 ApplyPlaceableTypeSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed."))
+                foreach (XElement setting in element.Elements("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed."))
                 {
-                    string index = element1.Attribute((XName) "[Snap Position]").Value;
-                    string str = element1.Attribute((XName) "_Enabled").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute("[Snap Position]").Value;
+                    string settingValue = setting.Attribute("_Enabled").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("Text", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("Text", source, ex.Message));
         }
         return dictionary;
     }
@@ -204,7 +204,7 @@ public class DefinitionReader
     public Dictionary<string, Dictionary<string, string>> LoadPlaceableSettingsFile(string filePath)
     {
         if (!File.Exists(filePath))
-            throw new IOException(string.Format("The file {0} does not exist", (object) filePath));
+            throw new IOException(string.Format("The file {0} does not exist", filePath));
         return ReadPlaceableSettings(filePath);
     }
 
@@ -224,9 +224,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadCommonSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "TogglesTo"))
+            foreach (XElement element in xelement.Elements("TogglesTo"))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -235,18 +235,18 @@ public class DefinitionReader
                     }
                 };
                 ApplyPlaceableTypeSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "password"))
+                foreach (XElement setting in element.Elements("password"))
                 {
-                    string index = element1.Attribute((XName) "Couldn't get latest version").Value;
-                    string str = element1.Attribute((XName) "TMP Fonts/Yahfie-Light").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute("Couldn't get latest version").Value;
+                    string settingValue = setting.Attribute("TMP Fonts/Yahfie-Light").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("There was an error while testing the Custom Save Path ({0}):\n{1}", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("There was an error while testing the Custom Save Path ({0}):\n{1}", source, ex.Message));
         }
         return dictionary;
     }
@@ -254,13 +254,13 @@ public class DefinitionReader
     private void LoadTargetsSharedSettings(XElement root)
     {
         sharedSettings = new Dictionary<string, string>();
-        if (root.Element((XName) "X2") != null)
+        if (root.Element("X2") != null)
         {
-            foreach (XElement element in root.Element((XName) "DrawingOffsetX").Elements((XName) "Edge"))
+            foreach (XElement element in root.Element("DrawingOffsetX").Elements("Edge"))
             {
-                string key = element.Attribute((XName) "SnapType").Value;
-                string str = element.Attribute((XName) "ShowPlaceableDebugInfo").Value;
-                sharedSettings[key] = str;
+                string key = element.Attribute("SnapType").Value;
+                string value = element.Attribute("ShowPlaceableDebugInfo").Value;
+                sharedSettings[key] = value;
             }
         }
     }
@@ -271,7 +271,7 @@ public class DefinitionReader
     public Dictionary<string, Dictionary<string, string>> LoadToggleFile(string filePath)
     {
         if (!File.Exists(filePath))
-            throw new IOException(string.Format("Handling asynchronous UnityWebRequest on: ", (object) filePath));
+            throw new IOException(string.Format("Handling asynchronous UnityWebRequest on: ", filePath));
         return ReadToggleSections(filePath);
     }
 
@@ -306,9 +306,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "¤ EXCEPTION ({0}):\n{1}\n\nInner Exception: {2}\n\nStackTrace: {3}\n\n"))
+            foreach (XElement element in xelement.Elements("¤ EXCEPTION ({0}):\n{1}\n\nInner Exception: {2}\n\nStackTrace: {3}\n\n"))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -317,18 +317,18 @@ public class DefinitionReader
                     }
                 };
                 ApplySharedSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "SnapType"))
+                foreach (XElement setting in element.Elements("SnapType"))
                 {
-                    string index = element1.Attribute((XName) "Building tree: {0}.").Value;
-                    string str = element1.Attribute((XName) "token").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute("Building tree: {0}.").Value;
+                    string settingValue = setting.Attribute("token").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", source, ex.Message));
         }
         return dictionary;
     }
@@ -348,9 +348,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadCommonSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "-c \""))
+            foreach (XElement element in xelement.Elements("-c \""))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -359,18 +359,18 @@ public class DefinitionReader
                     }
                 };
                 ApplyCommandLineSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "TMP Fonts/GreatVibes-Regular"))
+                foreach (XElement setting in element.Elements("TMP Fonts/GreatVibes-Regular"))
                 {
-                    string index = element1.Attribute((XName) "password").Value;
-                    string str = element1.Attribute((XName) "[REDACTED]").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute("password").Value;
+                    string settingValue = setting.Attribute("[REDACTED]").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("TMP Fonts/CalligraphyDragonRunes-Medi", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("TMP Fonts/CalligraphyDragonRunes-Medi", source, ex.Message));
         }
         return dictionary;
     }
@@ -396,9 +396,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadTargetsSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "The argument \"targets\" must contain at least one Placeable"))
+            foreach (XElement element in xelement.Elements("The argument \"targets\" must contain at least one Placeable"))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -407,18 +407,18 @@ public class DefinitionReader
                     }
                 };
                 ApplySharedSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "Alpha Masked/Unlit Alpha Masked - World Coords"))
+                foreach (XElement setting in element.Elements("Alpha Masked/Unlit Alpha Masked - World Coords"))
                 {
-                    string index = element1.Attribute((XName) "_AlphaTex_ST").Value;
-                    string str = element1.Attribute((XName) "ShellHelper got the following errors: ").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute("_AlphaTex_ST").Value;
+                    string settingValue = setting.Attribute("ShellHelper got the following errors: ").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("_UseAlphaChannel", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("_UseAlphaChannel", source, ex.Message));
         }
         return dictionary;
     }
@@ -430,7 +430,7 @@ public class DefinitionReader
     public Dictionary<string, Dictionary<string, string>> LoadPlaceableTypeFile(string filePath)
     {
         if (!File.Exists(filePath))
-            throw new IOException(string.Format("JointTopHeavyT", (object) filePath));
+            throw new IOException(string.Format("JointTopHeavyT", filePath));
         return ReadPlaceableTypeSections(filePath, true);
     }
 
@@ -440,7 +440,7 @@ public class DefinitionReader
     public Dictionary<string, Dictionary<string, string>> LoadPlaceableTypeSource(string filePath)
     {
         if (!File.Exists(filePath))
-            throw new IOException(string.Format("TMP Fonts/Feltpen", (object) filePath));
+            throw new IOException(string.Format("TMP Fonts/Feltpen", filePath));
         return ReadPlaceableTypeSections(filePath, true);
     }
 
@@ -451,7 +451,7 @@ public class DefinitionReader
     public Dictionary<string, Dictionary<string, string>> LoadCommandLineFile(string filePath)
     {
         if (!File.Exists(filePath))
-            throw new IOException(string.Format("[0-9]+", (object) filePath));
+            throw new IOException(string.Format("[0-9]+", filePath));
         return ReadCommandLineSections(filePath, true);
     }
 
@@ -461,20 +461,20 @@ public class DefinitionReader
     public Dictionary<string, Dictionary<string, string>> LoadCommandFile(string filePath)
     {
         if (!File.Exists(filePath))
-            throw new IOException(string.Format("PlacementType", (object) filePath));
+            throw new IOException(string.Format("PlacementType", filePath));
         return ReadCommandSections(filePath);
     }
 
     private void LoadJointOffsetSharedSettings(XElement root)
     {
         sharedSettings = new Dictionary<string, string>();
-        if (root.Element((XName) "DungeonBuilder/") != null)
+        if (root.Element("DungeonBuilder/") != null)
         {
-            foreach (XElement element in root.Element((XName) "as:\n").Elements((XName) "Active"))
+            foreach (XElement element in root.Element("as:\n").Elements("Active"))
             {
-                string key = element.Attribute((XName) ", ").Value;
-                string str = element.Attribute((XName) "HSVA: ({0:F3}, {1:F3}, {2:F3}, {3:F3})").Value;
-                sharedSettings[key] = str;
+                string key = element.Attribute(", ").Value;
+                string value = element.Attribute("HSVA: ({0:F3}, {1:F3}, {2:F3}, {3:F3})").Value;
+                sharedSettings[key] = value;
             }
         }
     }
@@ -487,16 +487,16 @@ public class DefinitionReader
     {
         sharedSettings = new Dictionary<string, string>();
         // The block is optional. Without it every entry gets only its name and its own settings.
-        if (root.Element((XName) SharedSettingsElement) != null)
+        if (root.Element(SharedSettingsElement) != null)
         {
-            foreach (XElement element in root.Element((XName) SharedSettingsElement).Elements((XName) SettingElement))
+            foreach (XElement element in root.Element(SharedSettingsElement).Elements(SettingElement))
             {
                 // A Setting missing Key or Value throws here. That is caught by the calling Read
                 // method before any entry is built, so the result is empty.
-                string key = element.Attribute((XName) KeyAttribute).Value;
-                string str = element.Attribute((XName) ValueAttribute).Value;
+                string key = element.Attribute(KeyAttribute).Value;
+                string value = element.Attribute(ValueAttribute).Value;
                 // A repeated shared Key keeps the last value.
-                sharedSettings[key] = str;
+                sharedSettings[key] = value;
             }
         }
     }
@@ -516,9 +516,9 @@ public class DefinitionReader
                 text = source;
             XElement xelement = XElement.Parse(text);
             LoadJointOffsetSharedSettings(xelement);
-            foreach (XElement element in xelement.Elements((XName) "JointColliderOffsetY"))
+            foreach (XElement element in xelement.Elements("JointColliderOffsetY"))
             {
-                string key = element.Attribute((XName) PropertyNames.Name).Value;
+                string key = element.Attribute(PropertyNames.Name).Value;
                 Dictionary<string, string> settings = new Dictionary<string, string>()
                 {
                     {
@@ -527,18 +527,18 @@ public class DefinitionReader
                     }
                 };
                 ApplyJointOffsetSettings(settings);
-                foreach (XElement element1 in element.Elements((XName) "X2"))
+                foreach (XElement setting in element.Elements("X2"))
                 {
-                    string index = element1.Attribute((XName) SharedSettingsElement).Value;
-                    string str = element1.Attribute((XName) ".xml").Value;
-                    settings[index] = str;
+                    string settingKey = setting.Attribute(SharedSettingsElement).Value;
+                    string settingValue = setting.Attribute(".xml").Value;
+                    settings[settingKey] = settingValue;
                 }
                 dictionary[key] = settings;
             }
         }
         catch (Exception ex)
         {
-            DebugLogger.LogErrorFormattedBlock(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", (object) source, (object) ex.Message));
+            DebugLogger.LogErrorFormattedBlock(string.Format("{0} is not a supported PlaceableType. Only Single, Line and Rectangle are allowed.", source, ex.Message));
         }
         return dictionary;
     }
@@ -550,13 +550,13 @@ public class DefinitionReader
     private void LoadCommonSharedSettings(XElement root)
     {
         sharedSettings = new Dictionary<string, string>();
-        if (root.Element((XName) " and AuthenticationToken is missing") != null)
+        if (root.Element(" and AuthenticationToken is missing") != null)
         {
-            foreach (XElement element in root.Element((XName) "Building tree: {0}.").Elements((XName) "Version: {0}"))
+            foreach (XElement element in root.Element("Building tree: {0}.").Elements("Version: {0}"))
             {
-                string key = element.Attribute((XName) "Unknown ToolsSubMenu").Value;
-                string str = element.Attribute((XName) "{0}: {1}\n").Value;
-                sharedSettings[key] = str;
+                string key = element.Attribute("Unknown ToolsSubMenu").Value;
+                string value = element.Attribute("{0}: {1}\n").Value;
+                sharedSettings[key] = value;
             }
         }
     }
