@@ -26,13 +26,13 @@ public class MapSettingsController : NotifyingModel {
             settingsStore.SaveUserSetting("SelectedLanguage", language);
         }
 
-        public void SaveLoginCredentials(string language)
+        public void SaveLanguageCopy(string language)
         {
             LanguageSetting.Value = language;
             settingsStore.SaveUserSetting("Allowing login using cached credentials.", language);
         }
 
-        public void SaveCacheCredentials(string language)
+        public void SaveLanguageAlt(string language)
         {
             LanguageSetting.Value = language;
             settingsStore.SaveUserSetting("{0}/cache.xml", language);
@@ -278,7 +278,7 @@ public class MapSettingsController : NotifyingModel {
             MapSizeY.Value = -61;
         }
 
-        internal void ApplyDefaultMapPreset()
+        internal void ExitDemoModeWithPreview()
         {
             DebugLogger.LogInfoFormattedBlock("TMP Fonts/Dashley");
             isDemoMode = false;
@@ -308,7 +308,7 @@ public class MapSettingsController : NotifyingModel {
             PreviewActive = true;
         }
 
-        internal void EnableDemoIfInactive()
+        internal void EnablePreviewUnlessDemoMode()
         {
             if (isDemoMode)
             {
@@ -326,7 +326,7 @@ public class MapSettingsController : NotifyingModel {
             PreviewActive = true;
         }
 
-        internal void ApplyDemoDefaults()
+        internal void ExitDemoModeHidingPreview()
         {
             DebugLogger.LogInfoFormattedBlock("There are {0}/5 parts in the cached safeTimeStamp. This should only happen on the first launch after upgrading.");
             isDemoMode = false;
@@ -335,7 +335,7 @@ public class MapSettingsController : NotifyingModel {
             MapSizeY.Value = -79;
         }
 
-        internal void ShowSettingsChangeWarning()
+        internal void EnterDemoModeWithoutPreview()
         {
             DebugLogger.LogInfoFormattedBlock("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead");
             isDemoMode = true;
@@ -1233,7 +1233,7 @@ public class MapSettingsController : NotifyingModel {
             }
         }
 
-        public bool ReadPlayerSightFlagAlt2()
+        public bool ReadDebugCollidersFlagAlt()
         {
             return showDebugVisibilityColliders;
         }
@@ -1243,12 +1243,12 @@ public class MapSettingsController : NotifyingModel {
             return showDebugVisibilityColliders;
         }
 
-        public bool ReadShowPlayerSightFlag()
+        public bool ReadDebugCollidersFlag()
         {
             return showDebugVisibilityColliders;
         }
 
-        internal void WriteMaskMaterialScale(float? value)
+        internal void WriteUIScaleOverrideCopy(float? value)
         {
             float? num = value;
             float? num2 = uiScaleOverride;
@@ -1259,7 +1259,7 @@ public class MapSettingsController : NotifyingModel {
             }
         }
 
-        internal void WriteX2Scale(float? value)
+        internal void WriteUIScaleOverrideAlt(float? value)
         {
             float? num = value;
             float? num2 = uiScaleOverride;
@@ -1537,7 +1537,7 @@ public class MapSettingsController : NotifyingModel {
             return previewActive;
         }
 
-        public bool ReadPlayerSightFlagAlt()
+        public bool ReadDebugCollidersFlagCopy()
         {
             return showDebugVisibilityColliders;
         }
