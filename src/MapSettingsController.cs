@@ -1603,7 +1603,7 @@ public class MapSettingsController : NotifyingModel {
             }
         }
 
-        public bool ReadLockedOrEditable()
+        public bool ReadUnlockedAndEditable()
         {
             return !(bool)IsLocked && canEditMap;
         }

@@ -517,12 +517,12 @@ internal class PlaceableGroupExpander
 	}
 
 	/// <summary>
-	/// Gated by ReadLockedOrEditable rather than a CanEditMap read. When it is false, the list is
+	/// Gated by ReadUnlockedAndEditable rather than a CanEditMap read. When it is false, the list is
 	/// returned untouched.
 	/// </summary>
 	public static List<Model.Domain.Placeable> ExpandPlaceableListWithGroupElements(List<Model.Domain.Placeable> placeables)
 	{
-		if (!mapSettings.ReadLockedOrEditable())
+		if (!mapSettings.ReadUnlockedAndEditable())
 		{
 			return placeables;
 		}
@@ -912,11 +912,11 @@ internal class PlaceableGroupExpander
 	}
 
 	/// <summary>
-	/// Gated by ReadLockedOrEditable. Members are resolved by id.
+	/// Gated by ReadUnlockedAndEditable. Members are resolved by id.
 	/// </summary>
 	public static List<Model.Domain.Placeable> ExpandPlaceableListWithGroupMemberSet(List<Model.Domain.Placeable> placeables)
 	{
-		if (!mapSettings.ReadLockedOrEditable())
+		if (!mapSettings.ReadUnlockedAndEditable())
 		{
 			return placeables;
 		}

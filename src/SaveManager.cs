@@ -132,7 +132,7 @@ public class SaveManager
         SelectedSave = null;
     }
 
-    public void ClearDecorationSelection()
+    public void ClearSaveSelection()
     {
         SelectedSave = null;
     }
