@@ -7,9 +7,9 @@ public struct HsvaColor
     public float Value;
     public float Alpha;
 
-    public static bool IsNotEqualHsvaB(HsvaColor left, HsvaColor right)
+    public static bool AreNotEqual(HsvaColor left, HsvaColor right)
     {
-        return !IsEqualHsvaCore(left, right);
+        return !AreEqual(left, right);
     }
 
     public HsvaColor(float Hue, float Saturation, float Value, float Alpha)
@@ -20,16 +20,16 @@ public struct HsvaColor
         this.Alpha = Alpha;
     }
 
-    public static Color32 ToColor32Clear(HsvaColor color) => color.ToRgbClear();
+    public static Color32 ToColor32(HsvaColor color) => color.ToRgb();
 
     /// <summary>
     /// Hashes the RGB form, so blacks and greys that compare equal share one hash.
     /// </summary>
-    public override int GetHashCode() => ConvertToRgbClear(this).GetHashCode();
+    public override int GetHashCode() => ToColor(this).GetHashCode();
 
-    public static HsvaColor FromColor32Clear(Color32 color32) => ColorExtensions.ToHsv(color32);
+    public static HsvaColor FromColor32(Color32 color32) => ColorExtensions.ToHsv(color32);
 
-    public static bool IsEqualHsvaCore(HsvaColor left, HsvaColor right)
+    public static bool AreEqual(HsvaColor left, HsvaColor right)
     {
         // Alpha must match even for blacks and greys.
         if (left.Alpha != right.Alpha)
@@ -57,23 +57,23 @@ public struct HsvaColor
         if (other is HsvaColor otherHsva)
             hsva = otherHsva;
         else if (other is Color color)
-            hsva = FromColorClear(color);
+            hsva = FromColor(color);
         else if (other is Color32 color32)
-            hsva = FromColor32Clear(color32);
+            hsva = FromColor32(color32);
         else
             return false;
 
-        return IsEqualHsvaCore(this, hsva);
+        return AreEqual(this, hsva);
     }
 
-    public static Color ConvertToRgbClear(HsvaColor color) => color.ToRgbClear();
+    public static Color ToColor(HsvaColor color) => color.ToRgb();
 
     public override string ToString()
     {
         return string.Format("HSVA: ({0:F3}, {1:F3}, {2:F3}, {3:F3})", new object[] { Hue, Saturation, Value, Alpha });
     }
 
-    public Color ToRgbClear()
+    public Color ToRgb()
     {
         // Blends from white toward the pure hue by saturation. Hue 0 at saturation 0.5 gives
         // (1,0.5,0.5) before scaling by value.
@@ -96,5 +96,5 @@ public struct HsvaColor
             Mathf.Clamp01(blue));
     }
 
-    public static HsvaColor FromColorClear(Color color) => ColorExtensions.ToHsv(color);
+    public static HsvaColor FromColor(Color color) => ColorExtensions.ToHsv(color);
 }
