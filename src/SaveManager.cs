@@ -257,7 +257,7 @@ public class SaveManager
             }
 
             // Storing the placeholder instead of the absolute working path keeps saves valid if
-            // the install folder moves; LoadDefaultSave reverses this.
+            // the install folder moves; LoadSave reverses this.
             text = text.Replace(StoragePaths.CurrentWorkingPath, InstallDirectoryPlaceholder);
             File.WriteAllText(filePath, text);
         });
@@ -293,7 +293,7 @@ public class SaveManager
         SaveListChanged?.Invoke(this, new EventArgs());
     }
 
-    public Model.Domain.MapSave LoadDefaultSave(MapSaveInfo saveInfo)
+    public Model.Domain.MapSave LoadSave(MapSaveInfo saveInfo)
     {
         MapSave save;
         // The order of these replacements matters: older forms ("<ImagePath>Custom" and

@@ -92,7 +92,7 @@ public class TmpFontProvider
 	/// </summary>
 	private static Dictionary<Model.Enums.Font, TMP_FontAsset> fontCache = new Dictionary<Model.Enums.Font, TMP_FontAsset>();
 
-	public static TextAlignmentOptions ToAlignmentOptionsFlagged(Model.Enums.TextAlignment alignment)
+	public static TextAlignmentOptions ToAlignmentOptions(Model.Enums.TextAlignment alignment)
 	{
 		if (alignment == Model.Enums.TextAlignment.Left)
 		{

@@ -503,7 +503,7 @@ namespace Tests
 
                 // A registered group keeps its name to itself, so the saved one is let go first.
                 group.Delete();
-                var save = Loader.LoadDefaultSave(Loader.Saves.First(s => s.SaveName == "Round trip"));
+                var save = Loader.LoadSave(Loader.Saves.First(s => s.SaveName == "Round trip"));
 
                 var p = save.Placeables.Single(x => x.Id == placeable.Id);
                 Assert.Equal((placeable.Name, placeable.ImagePath, placeable.Position, placeable.SnappedPosition, true, 0.5f, "#112233", 1.5f, "note", 0.75f, true, true),
@@ -544,7 +544,7 @@ namespace Tests
             var first = text.IndexOf(saved);
             text = text.Substring(0, first) + "<ImagePath>Custom/art/build/stone_floor.png" + text.Substring(first + saved.Length);
             File.WriteAllText(file, text.Replace(saved, "<ImagePath>[UserDirectory]/custom/art/build/stone_floor.png"));
-            var save = Loader.LoadDefaultSave(Loader.Saves.First(s => s.SaveName == "Paths"));
+            var save = Loader.LoadSave(Loader.Saves.First(s => s.SaveName == "Paths"));
             Assert.All(save.Placeables, p => Assert.Equal(template.ImagePath, p.ImagePath));
             Loader.DeleteSaveInfo(Loader.Saves.First(s => s.SaveName == "Paths"));
         }

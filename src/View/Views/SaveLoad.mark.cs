@@ -160,7 +160,7 @@ namespace View.Views
             // blocking load.
             yield return null;
 
-            var mapSave = AppBootstrap.Loader.LoadDefaultSave(saveToLoad);
+            var mapSave = AppBootstrap.Loader.LoadSave(saveToLoad);
             ViewModelMaster.MapCanvasViewModel.CommitAllPlaceables();
             AppBootstrap.Session.ApplyMapSettings(mapSave.MapSettings);
             yield return null;

@@ -415,7 +415,7 @@ namespace View.Views.MapCanvas
                     : ColorHelper.GetCachedColorOrGray(asText.Color);
                 textComponent.enableWordWrapping = asText.WrapText;
                 textComponent.rectTransform.sizeDelta = new Vector2(asText.Width, asText.Height);
-                textComponent.alignment = TmpFontProvider.ToAlignmentOptionsFlagged(asText.TextAlignment);
+                textComponent.alignment = TmpFontProvider.ToAlignmentOptions(asText.TextAlignment);
                 textComponent.font = TmpFontProvider.GetFontAssetFromFolderAlt(asText.Font);
                 textComponent.enableAutoSizing = asText.AutoSize;
                 textComponent.fontSize = asText.FontSize;
@@ -509,7 +509,7 @@ namespace View.Views.MapCanvas
                     break;
                 case "TextAlignment":
                     if (asText == null) break;
-                    _mapPlaceablesToGameObjects[ownerPlaceable].GetComponent<TextMeshPro>().alignment = TmpFontProvider.ToAlignmentOptionsFlagged(asText.TextAlignment);
+                    _mapPlaceablesToGameObjects[ownerPlaceable].GetComponent<TextMeshPro>().alignment = TmpFontProvider.ToAlignmentOptions(asText.TextAlignment);
                     break;
                 case "VisibilityColliderStackingOffset":
                     var gameObject = _mapPlaceablesToGameObjects[ownerPlaceable];
