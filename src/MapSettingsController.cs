@@ -1250,9 +1250,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void WriteUIScaleOverrideCopy(float? value)
         {
-            float? num = value;
-            float? num2 = uiScaleOverride;
-            if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+            if (value != uiScaleOverride)
             {
                 uiScaleOverride = value;
                 settingsStore.SaveUserSetting("Materials/Mask-Material", value);
@@ -1261,9 +1259,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void WriteUIScaleOverrideAlt(float? value)
         {
-            float? num = value;
-            float? num2 = uiScaleOverride;
-            if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+            if (value != uiScaleOverride)
             {
                 uiScaleOverride = value;
                 settingsStore.SaveUserSetting("X2", value);
@@ -1282,12 +1278,10 @@ public class MapSettingsController : NotifyingModel {
             }
             internal set
             {
-                float? num = value;
-                float? num2 = uiScaleOverride;
                 // Treats two values as equal only when both are null or both hold the same number.
                 // Example: null and 0 differ because only one has a value, even though both
                 // default to 0.
-                if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+                if (value != uiScaleOverride)
                 {
                     uiScaleOverride = value;
                     settingsStore.SaveUserSetting("OverrideUIScale", value);
@@ -1297,9 +1291,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void WriteUIScaleOverride(float? value)
         {
-            float? num = value;
-            float? num2 = uiScaleOverride;
-            if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+            if (value != uiScaleOverride)
             {
                 uiScaleOverride = value;
                 settingsStore.SaveUserSetting("ShowPlaceableDebugInfo", value);
