@@ -76,11 +76,11 @@ namespace Model.Domain
         public string TogglesInPlayModeToPlaceableName { get; private set; }
 
         /// <summary>
-        ///     The actual lower alternative name, in case _lowerAlt has not been fully populated yet.
+        ///     The actual lower alternative name, in case _lowerAlternativeTemplate has not been fully populated yet.
         /// </summary>
         public string NameOfLowerAlternative { get; private set; }
 
-        public PlaceableTemplate _lowerAlternativeTempalte;
+        public PlaceableTemplate _lowerAlternativeTemplate;
 
         /// <summary>
         ///     The template of the lower alternative, looked up by name on first use.
@@ -92,16 +92,16 @@ namespace Model.Domain
                 // Resolved lazily and cached once found. The match is the first key in enumeration
                 // order that starts with NameOfLowerAlternative, lower-cased as the keys are. With
                 // no match, null is returned and the search repeats on the next read.
-                if (_lowerAlternativeTempalte == null && NameOfLowerAlternative != null)
+                if (_lowerAlternativeTemplate == null && NameOfLowerAlternative != null)
                 {
                     var matchingKey = ExistingMasters.Keys.FirstOrDefault(x => x.StartsWith(NameOfLowerAlternative.ToLowerInvariant()));
                     if (matchingKey != null)
                     {
-                        _lowerAlternativeTempalte = ExistingMasters[matchingKey];
+                        _lowerAlternativeTemplate = ExistingMasters[matchingKey];
                     }
                 }
 
-                return _lowerAlternativeTempalte;
+                return _lowerAlternativeTemplate;
             }
         }
 
