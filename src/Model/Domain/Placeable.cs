@@ -244,11 +244,11 @@ namespace Model.Domain
         public override bool Equals(object obj)
         {
             var result = false;
-            var copyOfOtherItem = obj as Placeable;
+            var otherPlaceable = obj as Placeable;
 
-            if (copyOfOtherItem != null)
+            if (otherPlaceable != null)
             {
-                result = this.Id == copyOfOtherItem.Id;
+                result = this.Id == otherPlaceable.Id;
             }
             return result;
         }
