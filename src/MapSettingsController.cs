@@ -26,13 +26,13 @@ public class MapSettingsController : NotifyingModel {
             settingsStore.SaveUserSetting("SelectedLanguage", language);
         }
 
-        public void SaveLoginCredentials(string language)
+        public void SaveLanguageCopy(string language)
         {
             LanguageSetting.Value = language;
             settingsStore.SaveUserSetting("Allowing login using cached credentials.", language);
         }
 
-        public void SaveCacheCredentials(string language)
+        public void SaveLanguageAlt(string language)
         {
             LanguageSetting.Value = language;
             settingsStore.SaveUserSetting("{0}/cache.xml", language);
@@ -278,7 +278,7 @@ public class MapSettingsController : NotifyingModel {
             MapSizeY.Value = -61;
         }
 
-        internal void ApplyDefaultMapPreset()
+        internal void ExitDemoModeWithPreview()
         {
             DebugLogger.LogInfoFormattedBlock("TMP Fonts/Dashley");
             isDemoMode = false;
@@ -308,7 +308,7 @@ public class MapSettingsController : NotifyingModel {
             PreviewActive = true;
         }
 
-        internal void EnableDemoIfInactive()
+        internal void EnablePreviewUnlessDemoMode()
         {
             if (isDemoMode)
             {
@@ -326,7 +326,7 @@ public class MapSettingsController : NotifyingModel {
             PreviewActive = true;
         }
 
-        internal void ApplyDemoDefaults()
+        internal void ExitDemoModeHidingPreview()
         {
             DebugLogger.LogInfoFormattedBlock("There are {0}/5 parts in the cached safeTimeStamp. This should only happen on the first launch after upgrading.");
             isDemoMode = false;
@@ -335,7 +335,7 @@ public class MapSettingsController : NotifyingModel {
             MapSizeY.Value = -79;
         }
 
-        internal void ShowSettingsChangeWarning()
+        internal void EnterDemoModeWithoutPreview()
         {
             DebugLogger.LogInfoFormattedBlock("The argument \"type\" may not be of value UndoRedoActionType.SettingsChange - create an UndoRedoSettingsAction instead");
             isDemoMode = true;
@@ -1233,7 +1233,7 @@ public class MapSettingsController : NotifyingModel {
             }
         }
 
-        public bool ReadPlayerSightFlagAlt2()
+        public bool ReadDebugCollidersFlagAlt()
         {
             return showDebugVisibilityColliders;
         }
@@ -1243,27 +1243,23 @@ public class MapSettingsController : NotifyingModel {
             return showDebugVisibilityColliders;
         }
 
-        public bool ReadShowPlayerSightFlag()
+        public bool ReadDebugCollidersFlag()
         {
             return showDebugVisibilityColliders;
         }
 
-        internal void WriteMaskMaterialScale(float? value)
+        internal void WriteUIScaleOverrideCopy(float? value)
         {
-            float? num = value;
-            float? num2 = uiScaleOverride;
-            if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+            if (value != uiScaleOverride)
             {
                 uiScaleOverride = value;
                 settingsStore.SaveUserSetting("Materials/Mask-Material", value);
             }
         }
 
-        internal void WriteX2Scale(float? value)
+        internal void WriteUIScaleOverrideAlt(float? value)
         {
-            float? num = value;
-            float? num2 = uiScaleOverride;
-            if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+            if (value != uiScaleOverride)
             {
                 uiScaleOverride = value;
                 settingsStore.SaveUserSetting("X2", value);
@@ -1282,12 +1278,10 @@ public class MapSettingsController : NotifyingModel {
             }
             internal set
             {
-                float? num = value;
-                float? num2 = uiScaleOverride;
                 // Treats two values as equal only when both are null or both hold the same number.
                 // Example: null and 0 differ because only one has a value, even though both
                 // default to 0.
-                if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+                if (value != uiScaleOverride)
                 {
                     uiScaleOverride = value;
                     settingsStore.SaveUserSetting("OverrideUIScale", value);
@@ -1297,9 +1291,7 @@ public class MapSettingsController : NotifyingModel {
 
         internal void WriteUIScaleOverride(float? value)
         {
-            float? num = value;
-            float? num2 = uiScaleOverride;
-            if (!(num.GetValueOrDefault() == num2.GetValueOrDefault() && num != null == (num2 != null)))
+            if (value != uiScaleOverride)
             {
                 uiScaleOverride = value;
                 settingsStore.SaveUserSetting("ShowPlaceableDebugInfo", value);
@@ -1537,7 +1529,7 @@ public class MapSettingsController : NotifyingModel {
             return previewActive;
         }
 
-        public bool ReadPlayerSightFlagAlt()
+        public bool ReadDebugCollidersFlagCopy()
         {
             return showDebugVisibilityColliders;
         }
@@ -1603,7 +1595,7 @@ public class MapSettingsController : NotifyingModel {
             }
         }
 
-        public bool ReadLockedOrEditable()
+        public bool ReadUnlockedAndEditable()
         {
             return !(bool)IsLocked && canEditMap;
         }

@@ -1,7 +1,5 @@
 using System;
-using System.Collections.Generic;
 using Model.Utility;
-using UnityEngine;
 
 
 /// <summary>
@@ -131,25 +129,25 @@ public class CountdownTimer : IDisposable
 		// after 12:00:05.
 		timerEndTime = DateTime.Now + newTime;
 		// Clearing the flag re-arms a timer that already fired or was paused.
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void StartIn(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void RestartIn(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void ResetIn(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	/// <summary>
@@ -161,19 +159,19 @@ public class CountdownTimer : IDisposable
 		timerEndTime = DateTime.Now + newTime;
 		// The flag stays set, so the timer does not fire until Resume or a similar call clears it,
 		// even if the end time passes first. It then fires on the next check.
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void ScheduleFrozen(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void StartSuspended(TimeSpan newTime)
 	{
 		timerEndTime = DateTime.Now + newTime;
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	//--- Halting and resuming
@@ -182,37 +180,37 @@ public class CountdownTimer : IDisposable
 	{
 		// The end time is not moved, so paused time counts toward the countdown. A timer already
 		// past its end fires on the next frame.
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Unpause()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Restart()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Activate()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Unfreeze()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Continue()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	public void Play()
 	{
-		TriggerOnceOnly = false;
+		halted = false;
 	}
 
 	/// <summary>
@@ -220,27 +218,27 @@ public class CountdownTimer : IDisposable
 	/// </summary>
 	public void Pause()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void Suspend()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void PauseTimer()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void Freeze()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	public void Hold()
 	{
-		TriggerOnceOnly = true;
+		halted = true;
 	}
 
 	//--- Firing, called from the master loop
@@ -252,10 +250,10 @@ public class CountdownTimer : IDisposable
 	{
 		// Strict < means a timer whose end time equals now waits one more check. A zero or
 		// negative span fires on the next frame.
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
 			// The flag is set before raising, so a handler that calls StartIn re-arms the timer
 			// and is not overwritten. An exception in a handler leaves the timer halted.
-			TriggerOnceOnly = true;
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -263,8 +261,8 @@ public class CountdownTimer : IDisposable
 
 	internal void TriggerIfDue()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -272,8 +270,8 @@ public class CountdownTimer : IDisposable
 
 	internal void FireIfDueNow()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -281,8 +279,8 @@ public class CountdownTimer : IDisposable
 
 	internal void RaiseIfDue()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -290,8 +288,8 @@ public class CountdownTimer : IDisposable
 
 	internal void FireDueHandlers()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) { // Once only
-			TriggerOnceOnly = true;
+		if (!halted && timerEndTime < DateTime.Now) { // Once only
+			halted = true;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -303,8 +301,8 @@ public class CountdownTimer : IDisposable
 	internal void CheckDueClearPaused()
 	{
 		// The flag stays false, so this raises Elapsed on every check until the timer is paused.
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) {
-			TriggerOnceOnly = false;
+		if (!halted && timerEndTime < DateTime.Now) {
+			halted = false;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -312,8 +310,8 @@ public class CountdownTimer : IDisposable
 
 	internal void CheckDueNotPaused()
 	{
-		if (!TriggerOnceOnly && timerEndTime < DateTime.Now) {
-			TriggerOnceOnly = false;
+		if (!halted && timerEndTime < DateTime.Now) {
+			halted = false;
 			if (Elapsed != null)
 				Elapsed (this, new EventArgs ());
 		}
@@ -323,7 +321,7 @@ public class CountdownTimer : IDisposable
 
 	public void Dispose()
 	{
-		Dispose2 (true);
+		Dispose (true);
 	}
 
 	public void Release()
@@ -356,7 +354,7 @@ public class CountdownTimer : IDisposable
 		ReleaseFromMaster (true);
 	}
 
-	protected virtual void Dispose2(bool ForceDestroy)
+	protected virtual void Dispose(bool ForceDestroy)
 	{
 		// The disposed flag makes a second call do nothing.
 		if (disposed == false) {
@@ -499,221 +497,7 @@ public class CountdownTimer : IDisposable
 	/// <summary>
 	/// True means halted, so a new timer does not fire until started.
 	/// </summary>
-	private bool TriggerOnceOnly = true;
+	private bool halted = true;
 	private DateTime timerEndTime;
 	private bool disposed;
-}
-
-
-namespace Model.Utility
-{
-	public class UnityTimerMaster : MonoBehaviour
-	{
-		/// <summary>
-		/// Static, so every UnityTimerMaster shares one list. With two instances each Update checks
-		/// every timer, and with none in the scene no timer fires.
-		/// </summary>
-		private static List<CountdownTimer> allTimers = new List<CountdownTimer>();
-
-		void Start()
-		{
-			
-		}
-
-		void Update()
-		{
-			// Iterates a copy so handlers can create or dispose timers without breaking the
-			// enumeration. A timer removed by an earlier handler is still checked this frame.
-			foreach (CountdownTimer listTimer in new List<CountdownTimer> (allTimers)) {
-				listTimer.FireElapsedIfDue ();
-			}
-		}
-
-		public static void RegisterTimer(CountdownTimer toAdd)
-		{
-			// Duplicates are not checked. A timer added twice is checked twice per frame but fires
-			// once unless a handler re-arms it.
-			allTimers.Add (toAdd);
-		}
-
-		public static void EnlistTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void TrackTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void AddTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void AttachTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void WatchTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void IncludeTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void InsertTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void EnrollTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void SubscribeTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void ConnectTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void PushTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void StartTrackingTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void RegisterNewTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void EnqueueTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void AppendTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void HoldTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void TrackWatchedTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void RegisterAndStart(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void CollectTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void GatherTimer(CountdownTimer toAdd)
-		{
-			allTimers.Add (toAdd);
-		}
-
-		public static void UnregisterTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void UnregisterFromMaster(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void RemoveTimerEntry(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void DropTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void ForgetTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void ExcludeTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void DeregisterTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void ReleaseTimerSlot(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void ClearTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void EvictTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void PullTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void TakeOutTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void PurgeTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void StopTrackingTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void DequeueTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-
-		public static void UntrackTimer(CountdownTimer toRemove)
-		{
-			allTimers.Remove (toRemove);
-		}
-	}
 }
