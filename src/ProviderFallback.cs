@@ -12,7 +12,7 @@ public static class ProviderFallback
         // These statuses end the chain, so a later provider is never asked after, say, a 404.
         stopStatusCodes = new List<int>() { 401, 403, 404, 408 };
         // The order of adding is the order of trying.
-        providers.Add(new ApiClient2());
+        providers.Add(new HttpWebRequestClient());
         providers.Add(new ApiClient());
         providers.Add(new WebDataLoader());
     }

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 
-public partial class ApiClient2 : ApiClientBase
+public partial class HttpWebRequestClient : ApiClientBase
 {
     public override LabeledTarget Fetch(string url)
     {

@@ -7,7 +7,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
 using UnityEngine;
 
-public partial class ApiClient2 : ApiClientBase
+public partial class HttpWebRequestClient : ApiClientBase
 {
   public LabeledTarget PostSync(string url, Dictionary<string, string> parameters)
   {

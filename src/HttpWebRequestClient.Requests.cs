@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Text;
 using System.Threading.Tasks;
 
-public partial class ApiClient2 : ApiClientBase
+public partial class HttpWebRequestClient : ApiClientBase
 {
 	public Task<LabeledTarget> FetchRecordAsync(string url)
 	{

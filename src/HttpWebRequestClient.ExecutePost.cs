@@ -5,7 +5,7 @@ using System.Net;
 using System.Threading.Tasks;
 
 // ReSharper disable once CheckNamespace
-public partial class ApiClient2 : ApiClientBase {
+public partial class HttpWebRequestClient : ApiClientBase {
     /// <summary>
     /// Posts the body built for Url and Headers and wraps the reply text. The methods below follow
     /// the same steps and differ only in the request builder, how the text reaches the result, and

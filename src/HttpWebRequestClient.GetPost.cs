@@ -4,7 +4,7 @@ using System.Net;
 using System.Threading.Tasks;
 using System.Collections.Generic;
 
-public partial class ApiClient2 : ApiClientBase
+public partial class HttpWebRequestClient : ApiClientBase
 {
     /// <summary>
     /// Posts the body from BuildCustomRequest and stores the reply text with UpdateLabel. Any

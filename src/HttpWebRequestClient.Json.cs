@@ -6,7 +6,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
 using System.Collections.Generic;
-public partial class ApiClient2:ApiClientBase{
+public partial class HttpWebRequestClient:ApiClientBase{
 /// <summary>
 /// Builds a POST whose ContentLength is fixed to the returned body, so callers must write exactly
 /// body.Length bytes. The user agent is the trimmed AppVersion with dots turned into underscores,
@@ -31,7 +31,7 @@ private byte[ ]SerializeToJsonBytes(Dictionary<string,string>fields    )
  responseFromServer=new StreamReader((await request.GetResponseAsync()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer;return resp;    }catch(Exception error){return ToErrorResponse(error);}}private FaultInfo ParseWebErrorParen
 (WebException webError){var fault=default(FaultInfo);int statusCode=400;string message=null;string statusText=null;try{ statusText=webError.Message.Substring(webError.Message.
 IndexOf('('));statusCode=int.Parse(statusText.Substring(1,3));message=statusText.Substring(statusText.IndexOf(' ')+1).Trim('\r');}catch(Exception parseError){DebugLogger.LogExceptionReport(parseError
-);message=message??statusText??webError.Message;}finally{fault=new FaultInfo(message,webError,statusCode);}return fault;}static ApiClient2()
+);message=message??statusText??webError.Message;}finally{fault=new FaultInfo(message,webError,statusCode);}return fault;}static HttpWebRequestClient()
 {ServicePointManager.SecurityProtocol=SecurityProtocolType.Tls|SecurityProtocolType.Tls11|SecurityProtocolType.Tls12;
 // ServicePointManager settings are process-wide, so this static constructor changes protocol and
 // certificate handling for every HttpWebRequest in the app, not only this client's.
