@@ -94,7 +94,7 @@ public static class AppBootstrap {
         Cache = new CredentialCache($"{StoragePaths.ApplicationSupportDataPath}/cache.xml", settingsStore.FetchSettingValue("username"), settingsStore.FetchSettingValue("password"), Options);
 
         Requester = new PlaceableTemplateLoader(new DefinitionReader());
-        Api = new ApiClient3(settingsStore.FetchSettingValue("ApiUrl") ?? "https://service.example/api");
+        Api = new AccountServerClient(settingsStore.FetchSettingValue("ApiUrl") ?? "https://service.example/api");
         // This runs inside the static constructor, so the version lookup happens as part of
         // start-up.
         MapSettingsController.StatusMessage = Api.GetLatestVersion();

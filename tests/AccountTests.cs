@@ -105,7 +105,7 @@ namespace Tests
             var token = Guid.NewGuid();
             cache.AuthenticationToken = token;
             cache.UpdateSafeTimeStamp(DateTime.Now.AddDays(-20));
-            var handler = new AsyncCommandHandler(new ApiClient3($"http://127.0.0.1:{port}/api"), cache);
+            var handler = new AsyncCommandHandler(new AccountServerClient($"http://127.0.0.1:{port}/api"), cache);
 
             // The check cannot reach the server and the cache is too old to count: the session is left to log out on quit.
             Assert.Equal(LoginResult.Active, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
@@ -223,7 +223,7 @@ namespace Tests
             TestApp.Start();
             using (var replies = new Replies())
             {
-                var api = new ApiClient3(replies.Url);
+                var api = new AccountServerClient(replies.Url);
                 var expected = new Dictionary<int, LoginResult> { [404] = LoginResult.Expired, [408] = LoginResult.Cancelled, [500] = LoginResult.Active };
                 foreach (var pair in expected)
                 {

@@ -72,7 +72,7 @@ namespace Tests
         [Fact]
         public void ShowsTheLatestVersionTheServerAnswersUntilOk()
         {
-            var latest = new ApiClient3(AccountServer.Start("2.0.0")).GetLatestVersion();
+            var latest = new AccountServerClient(AccountServer.Start("2.0.0")).GetLatestVersion();
             WithLatestVersion(latest, () =>
             {
                 Assert.True(Notice.IsActive.Value);

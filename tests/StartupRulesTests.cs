@@ -63,8 +63,8 @@ namespace Tests
         public void VersionCheckAnswersFromTheServerAndIsNullWithoutOne()
         {
             var url = AccountServer.Start("9.8.7");
-            Assert.Equal("9.8.7", new ApiClient3(url).GetLatestVersion());
-            Assert.Null(new ApiClient3("http://127.0.0.1:1/api").GetLatestVersion());
+            Assert.Equal("9.8.7", new AccountServerClient(url).GetLatestVersion());
+            Assert.Null(new AccountServerClient("http://127.0.0.1:1/api").GetLatestVersion());
         }
     }
 }

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
-public partial class ApiClient3 : IApiClient
+public partial class AccountServerClient : IApiClient
 {
     /// <summary>
     /// The outcome comes from the reply body when the call succeeds and from the status code when
@@ -58,7 +58,7 @@ public partial class ApiClient3 : IApiClient
         }
 
         FaultInfo error = loginResponse.Target;
-        ApiClient3.LogError(error);
+        AccountServerClient.LogError(error);
         // Status codes not listed below leave the outcome as Active.
         LoginResult enum3 = LoginResult.Active;
         switch (error.ErrorCode)

@@ -8,7 +8,7 @@ using UnityEngine;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public partial class ApiClient3 : IApiClient
+public partial class AccountServerClient : IApiClient
 {
     /// <summary>
     /// Any exception, including a missing key or a non-object reply, is logged and swallowed, and
@@ -251,7 +251,7 @@ public partial class ApiClient3 : IApiClient
     /// </summary>
     private readonly int defaultCount = 1;
     
-    public ApiClient3(string baseAddress)
+    public AccountServerClient(string baseAddress)
     {
         // Trailing '/' and '\' are stripped so the "{0}/..." URLs never hold a doubled separator.
         // "base/" becomes "base", and LoginUrl is then "base/login". Every trailing separator

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class ApiClient3 : IApiClient
+public partial class AccountServerClient : IApiClient
 {
 	/// <summary>
 	/// The root for endpoint paths. Being readonly, it is fixed once construction ends.

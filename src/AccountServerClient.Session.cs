@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
-public partial class ApiClient3 : IApiClient {
+public partial class AccountServerClient : IApiClient {
 
 	public async Task<DocumentRecord> CheckSessionToken(Guid RequestId, string ConfigName, string ConfigPath)
 	{
@@ -37,7 +37,7 @@ public partial class ApiClient3 : IApiClient {
 			return new DocumentRecord(LoginResult.Pending);
 		}
 		FaultInfo fault = labeledTarget.Target;
-		ApiClient3.LogError(fault);
+		AccountServerClient.LogError(fault);
 		LoginResult type = LoginResult.Active;
 		// Any other status code, such as 500, leaves the result Active.
 		switch (fault.ErrorCode)
