@@ -140,7 +140,7 @@ public class CredentialCache
             if (File.Exists(localCachePath))
             {
                 certCheck.CheckAllFile(false, localCachePath);
-                var text = fileHandler.ReadTextFile47(localCachePath);
+                var text = fileHandler.ReadTextFile(localCachePath);
                 if (text != null)
                 {
                     var parts = text.Split(new[] {'\n'});
@@ -189,7 +189,7 @@ public class CredentialCache
         {
             certCheck.CheckAllFile(true, localCachePath);
             var textToSave = $"You shouldn't be reading this\nUsername:\n{Username}\nPassword:\n{Password}\n{GetFormattedDate(DateTime.Now)}\nOwnsDungeonBuilder:\nFalse\nOwnsBeta:\nFalse\nMachineGuid:\n{AuthenticationToken}\nYou cheeky bugger";
-            fileHandler.WriteTextFile29(localCachePath, textToSave);
+            fileHandler.WriteTextFile(localCachePath, textToSave);
         }
         catch (Exception e)
         {

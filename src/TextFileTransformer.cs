@@ -270,7 +270,7 @@ public class TextFileTransformer
         System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
 
-    public void WriteTextFile29(string path, string contents)
+    public void WriteTextFile(string path, string contents)
     {
         System.IO.File.WriteAllText(path, CryptoHelper.EncryptPayloadFixedIterations(contents));
     }
@@ -435,7 +435,7 @@ public class TextFileTransformer
         return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }
 
-    public string ReadTextFile47(string path)
+    public string ReadTextFile(string path)
     {
         return CryptoHelper.DecryptEnvelope(System.IO.File.ReadAllText(path));
     }

@@ -171,9 +171,9 @@ namespace Tests
                 foreach (var writer in typeof(TextFileTransformer).GetMethods().Where(m => m.Name.StartsWith("WriteTextFile")))
                 {
                     writer.Invoke(files, new object[] { path, "alice\né" });
-                    Assert.Equal("alice\né", files.ReadTextFile47(path));
+                    Assert.Equal("alice\né", files.ReadTextFile(path));
                 }
-                files.WriteTextFile29(path, "alice\né");
+                files.WriteTextFile(path, "alice\né");
                 foreach (var reader in typeof(TextFileTransformer).GetMethods().Where(m => m.Name.StartsWith("ReadTextFile")))
                     Assert.Equal("alice\né", reader.Invoke(files, new object[] { path }));
 
