@@ -8,8 +8,8 @@ public partial class CryptoHelper
 {
     public static string EncryptPayloadFixedIterations(string plainTextString)
     {
-        byte[] salt = GenerateRandomBytes322();
-        byte[] iv = GenerateRandomBytes322();
+        byte[] salt = GenerateRandom32Bytes();
+        byte[] iv = GenerateRandom32Bytes();
         var plainText = Encoding.UTF8.GetBytes(plainTextString);
         // Key length follows the block size: 256-bit blocks give a 32-byte key.
         var key = new Rfc2898DeriveBytes(passPhrase, salt, DerivationIterations).GetBytes(BlockSizeBits / 8);
@@ -54,7 +54,7 @@ public partial class CryptoHelper
             return reader.ReadToEnd();
     }
 
-    private static byte[] GenerateRandomBytes322()
+    private static byte[] GenerateRandom32Bytes()
     {
         var data = new byte[32];
         new RNGCryptoServiceProvider().GetBytes(data);
