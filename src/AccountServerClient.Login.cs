@@ -12,15 +12,15 @@ public partial class AccountServerClient : IApiClient
     /// The outcome comes from the reply body when the call succeeds and from the status code when
     /// it fails.
     /// </summary>
-    public async Task<DocumentRecord> LoginAsync(string source, string detail)
+    public async Task<DocumentRecord> LoginAsync(string username, string password)
     {
         var parameters = new System.Collections.Generic.Dictionary<string, string>();
-        parameters.Add("usernameOrEmail", source);
-        parameters.Add("password", detail);
-        parameters.Add("productId", defaultCount.ToString());
+        parameters.Add("usernameOrEmail", username);
+        parameters.Add("password", password);
+        parameters.Add("productId", productId.ToString());
         // Only the password length is logged, not the password.
         DebugLogger.LogInfoFormattedBlock(
-            $"Ready to log in. UsernameOrEmail is: {source} - Password is {detail?.Length} characters long - ProductId is: {defaultCount}"
+            $"Ready to log in. UsernameOrEmail is: {username} - Password is {password?.Length} characters long - ProductId is: {productId}"
         );
         // Offline sessions return Idle without contacting the service.
         if (MapSettingsController.StatusMessage == null)
@@ -31,11 +31,11 @@ public partial class AccountServerClient : IApiClient
         var loginResponse = await ProviderFallback.FetchWithHeadersAsync(LoginUrl, parameters);
         if (loginResponse.HasNoTarget)
         {
-            var hammer = (JObject)JsonConvert.DeserializeObject(
+            var reply = (JObject)JsonConvert.DeserializeObject(
                 loginResponse.Label,
                 new JsonSerializerSettings { Culture = new System.Globalization.CultureInfo("en-GB") }
             );
-            string securityToken = hammer["securityToken"]?.ToString();
+            string securityToken = reply["securityToken"]?.ToString();
             if (securityToken != null)
             {
                 // The token must be in a format System.Guid accepts, or the constructor throws.
@@ -44,62 +44,62 @@ public partial class AccountServerClient : IApiClient
 
             // A reply without a token counts as a refusal: "NOT_VERIFIED" maps to NotVerified, and
             // any other or missing error maps to Idle.
-            string authenticationFailureDescription = hammer["error"] == null
+            string authenticationFailureDescription = reply["error"] == null
                 ? null
-                : hammer["error"].ToString();
-            LoginResult enum2 = authenticationFailureDescription == "NOT_VERIFIED"
+                : reply["error"].ToString();
+            LoginResult refusal = authenticationFailureDescription == "NOT_VERIFIED"
                 ? LoginResult.NotVerified
                 : LoginResult.Idle;
 
             DebugLogger.LogErrorFormattedBlock(
                 "Login was correct, but the following error was received: " + authenticationFailureDescription
             );
-            return new DocumentRecord(enum2);
+            return new DocumentRecord(refusal);
         }
 
         FaultInfo error = loginResponse.Target;
         AccountServerClient.LogError(error);
         // Status codes not listed below leave the outcome as Active.
-        LoginResult enum3 = LoginResult.Active;
+        LoginResult outcome = LoginResult.Active;
         switch (error.ErrorCode)
         {
             case 401:
-                enum3 = LoginResult.Done;
+                outcome = LoginResult.Done;
                 break;
             case 403:
-                enum3 = LoginResult.Idle;
+                outcome = LoginResult.Idle;
                 break;
             case 400:
-                enum3 = LoginResult.Invalid;
+                outcome = LoginResult.Invalid;
                 break;
             case 406:
-                enum3 = LoginResult.NotVerified;
+                outcome = LoginResult.NotVerified;
                 break;
         }
 
-        return new DocumentRecord(enum3);
+        return new DocumentRecord(outcome);
     }
 
     // This method looks up what the latest released version of this game is
     public async Task<string> GetLatestVersionAsync()
     {
         // The product number goes under "Id" here, not "productId" as in login.
-        Dictionary<string, string> header = new Dictionary<string, string>() { { "Id", defaultCount.ToString() } };
-        LabeledTarget response = await ProviderFallback.FetchWithHeadersAsync(ProductUrl, header);
+        Dictionary<string, string> data = new Dictionary<string, string>() { { "Id", productId.ToString() } };
+        LabeledTarget response = await ProviderFallback.FetchWithHeadersAsync(ProductUrl, data);
         DebugLogger.LogInfoFormattedBlock($"The response from {ProductUrl} was:\n{response?.Label}");
         string returnValue = null;
         try
         {
-            var answerHammer = (JObject)JsonConvert.DeserializeObject(
+            var resultJson = (JObject)JsonConvert.DeserializeObject(
                 response.Label,
                 new JsonSerializerSettings { Culture = new CultureInfo("en-GB") }
             );
             DebugLogger.LogInfoFormattedBlock(
-                $"The latest version (parsed) resultJson was:\n{answerHammer}"
+                $"The latest version (parsed) resultJson was:\n{resultJson}"
             );
             // A missing "LatestVersion" key or a null response throws here and is caught, so
             // callers get null.
-            returnValue = answerHammer["LatestVersion"].ToString();
+            returnValue = resultJson["LatestVersion"].ToString();
         }
         catch (Exception e)
         {

@@ -16,7 +16,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public string ReadSystemConfig()
     {
-        var data = new Dictionary<string, string> { { "\n", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { "\n", productId.ToString() } };
         string returnval = null;
         try
         {
@@ -79,7 +79,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public string GetLatestVersion()
     {
-        var data = new Dictionary<string, string>{{"Id", defaultCount.ToString()}};
+        var data = new Dictionary<string, string>{{"Id", productId.ToString()}};
         string returnval = null;
         try
         {
@@ -141,7 +141,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public string GetDeviceId()
     {
-        var data = new Dictionary<string, string>{{"Login result code is: {0}.", defaultCount.ToString()}};
+        var data = new Dictionary<string, string>{{"Login result code is: {0}.", productId.ToString()}};
         string returnval = null;
         try
         {
@@ -180,7 +180,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public string GetStoredPassword()
     {
-        var data = new Dictionary<string, string> { { "ConceptCreator", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { "ConceptCreator", productId.ToString() } };
         string returnval = null;
         try
         {
@@ -212,7 +212,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public string GetDebugPosition()
     {
-        var data = new Dictionary<string, string>{{"NOT_VERIFIED", defaultCount.ToString()}};
+        var data = new Dictionary<string, string>{{"NOT_VERIFIED", productId.ToString()}};
         string returnval = null;
         try
         {
@@ -233,7 +233,7 @@ public partial class AccountServerClient : IApiClient
     
     public async Task<string> ReadCacheAsync()
     {
-        var data = new Dictionary<string, string> { { ".", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { ".", productId.ToString() } };
         // Task.Run moves the blocking fetch onto a thread-pool thread so the caller is not held
         // while it waits. Unlike the synchronous getters, failures are not caught here and surface
         // from the awaited task.
@@ -249,7 +249,7 @@ public partial class AccountServerClient : IApiClient
     /// <summary>
     /// Every read request sends this as a form value, so 1 goes out as the text "1".
     /// </summary>
-    private readonly int defaultCount = 1;
+    private readonly int productId = 1;
     
     public AccountServerClient(string baseAddress)
     {
@@ -265,7 +265,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public async Task<string> FetchCacheAsync()
     {
-        var data = new Dictionary<string, string> { { "Cursors/Normal/Arrow", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { "Cursors/Normal/Arrow", productId.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl + "Cursors/Mac/ArrowPlus", data));
         return result.Label;
     }
@@ -284,7 +284,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public string GetCursorPath()
     {
-        var data = new Dictionary<string, string> { { ".", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { ".", productId.ToString() } };
         string returnval = null;
         try
         {
@@ -365,7 +365,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public async Task<string> ReadTokenAsync()
     {
-        var data = new Dictionary<string, string> { { "data/cursor.png", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { "data/cursor.png", productId.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl + "settings.json", data));
         return result.Label;
     }
@@ -375,7 +375,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public async Task<string> ReadVersionAsync()
     {
-        var data = new Dictionary<string, string> { { "path", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { "path", productId.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl+"/indoorhandout/handout", data));
         return result.Label;
     }
@@ -437,7 +437,7 @@ public partial class AccountServerClient : IApiClient
     /// </summary>
     public async Task<string> ReadStatusAsync()
     {
-        var data = new Dictionary<string, string> { { "data/cursor.png", defaultCount.ToString() } };
+        var data = new Dictionary<string, string> { { "data/cursor.png", productId.ToString() } };
         var result = await Task.Run(() => ProviderFallback.FetchWithHeaders(ProductUrl + "/data/settings.json", data));
         return result.Label;
     }

@@ -7,14 +7,14 @@ using Newtonsoft.Json.Linq;
 
 public partial class AccountServerClient : IApiClient {
 
-	public async Task<DocumentRecord> CheckSessionToken(Guid RequestId, string ConfigName, string ConfigPath)
+	public async Task<DocumentRecord> CheckSessionToken(Guid token, string deviceId, string deviceName)
 	{
-		DebugLogger.LogInfoFormattedBlock(string.Format("Ready to check session in. DeviceId is {0} - DeviceName is: {1}", ConfigName, ConfigPath));
+		DebugLogger.LogInfoFormattedBlock(string.Format("Ready to check session in. DeviceId is {0} - DeviceName is: {1}", deviceId, deviceName));
 		LabeledTarget labeledTarget = await ProviderFallback.FetchWithHeadersAsync(TokenValidationUrl, new Dictionary<string, string>
 		{
-			{ "token", RequestId.ToString() },
-			{ "deviceId", ConfigName },
-			{ "deviceName", ConfigPath }
+			{ "token", token.ToString() },
+			{ "deviceId", deviceId },
+			{ "deviceName", deviceName }
 		});
 		// With no fault, Label holds the reply body; otherwise Target carries the failed request's
 		// fault.
@@ -25,12 +25,12 @@ public partial class AccountServerClient : IApiClient {
 			{
 				Culture = new CultureInfo("en-GB")
 			});
-			string text = ((jObject != null) ? ((JToken)jObject["error"]).ToString() : null);
-			string text2 = ((jObject != null) ? ((JToken)jObject["payload"]).ToString() : null);
-			if (text != null)
+			string error = ((jObject != null) ? jObject["error"].ToString() : null);
+			string payload = ((jObject != null) ? jObject["payload"].ToString() : null);
+			if (error != null)
 			{
 				DocumentRecord documentRecord = new DocumentRecord(LoginResult.Retry);
-				documentRecord.Label = text2;
+				documentRecord.Label = payload;
 				return documentRecord;
 			}
 			// A reply that parses to null also ends here.
@@ -38,20 +38,20 @@ public partial class AccountServerClient : IApiClient {
 		}
 		FaultInfo fault = labeledTarget.Target;
 		AccountServerClient.LogError(fault);
-		LoginResult type = LoginResult.Active;
+		LoginResult outcome = LoginResult.Active;
 		// Any other status code, such as 500, leaves the result Active.
 		switch (fault.ErrorCode)
 		{
 		case 404:
-			type = LoginResult.Expired;
+			outcome = LoginResult.Expired;
 			break;
 		case 400:
-			type = LoginResult.Invalid;
+			outcome = LoginResult.Invalid;
 			break;
 		case 408:
-			type = LoginResult.Cancelled;
+			outcome = LoginResult.Cancelled;
 			break;
 		}
-		return new DocumentRecord(type);
+		return new DocumentRecord(outcome);
 	}
 }

@@ -9,11 +9,11 @@ public partial class AccountServerClient : IApiClient
 
 	public string GetSnapErrorMessage()
 	{
-		// The request carries one entry whose value is defaultCount as text, formatted with the
+		// The request carries one entry whose value is productId as text, formatted with the
 		// current culture. Any failure in fetching, parsing or reading the field is logged and
 		// turns into a null return, so callers must check for null because nothing is thrown.
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("Debug/Snap", defaultCount.ToString());
+		dictionary.Add("Debug/Snap", productId.ToString());
 		string result = null;
 		try
 		{
@@ -60,14 +60,14 @@ public partial class AccountServerClient : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> FetchPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> FetchPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> LoadPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> LoadPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
 	/// <summary>
@@ -88,13 +88,13 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string FetchPlaceableResult()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("en-GB", defaultCount.ToString());
+		dictionary.Add("en-GB", productId.ToString());
 		string result = null;
 		try
 		{
@@ -150,19 +150,19 @@ public partial class AccountServerClient : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendRequestAsync(string source, string detail)
+	public System.Threading.Tasks.Task<DocumentRecord> SendRequestAsync(string username, string password)
 	{
-		return LoginAsync(source, detail);
+		return LoginAsync(username, password);
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetProductInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("\n", defaultCount.ToString());
+		dictionary.Add("\n", productId.ToString());
 		string result = null;
 		try
 		{
@@ -184,13 +184,13 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string FetchPlaceableDirectory()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("targets", defaultCount.ToString());
+		dictionary.Add("targets", productId.ToString());
 		string result = null;
 		try
 		{
@@ -246,14 +246,14 @@ public partial class AccountServerClient : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendRequestWithAuthAsync(string source, string detail)
+	public System.Threading.Tasks.Task<DocumentRecord> SendRequestWithAuthAsync(string username, string password)
 	{
-		return LoginAsync(source, detail);
+		return LoginAsync(username, password);
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SubmitPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> SubmitPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -289,11 +289,11 @@ public partial class AccountServerClient : IApiClient
 	/// The reply is discarded and nothing is caught here, so a failing fetch throws straight to the
 	/// caller.
 	/// </summary>
-	public void SendTokenUpdate(System.Guid requestId)
+	public void SendTokenUpdate(System.Guid token)
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
 		// Guid.ToString() gives the 36-character hyphenated form.
-		dictionary.Add("token", requestId.ToString());
+		dictionary.Add("token", token.ToString());
 		ProviderFallback.FetchWithHeaders(LogoutUrl, dictionary);
 	}
 
@@ -349,13 +349,13 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetSnapTypeInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("The response from ", defaultCount.ToString());
+		dictionary.Add("The response from ", productId.ToString());
 		string result = null;
 		try
 		{
@@ -406,9 +406,9 @@ public partial class AccountServerClient : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> SendPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -447,13 +447,13 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetColorTintInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("'", defaultCount.ToString());
+		dictionary.Add("'", productId.ToString());
 		string result = null;
 		try
 		{
@@ -475,13 +475,13 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetArtistInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("Cursors/Normal/ArrowPlus", defaultCount.ToString());
+		dictionary.Add("Cursors/Normal/ArrowPlus", productId.ToString());
 		string result = null;
 		try
 		{
@@ -606,9 +606,9 @@ public partial class AccountServerClient : IApiClient
 		return text.Trim(new char[] { '{' });
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendLoginAsync(string source, string detail)
+	public System.Threading.Tasks.Task<DocumentRecord> SendLoginAsync(string username, string password)
 	{
-		return LoginAsync(source, detail);
+		return LoginAsync(username, password);
 	}
 
 	public System.Threading.Tasks.Task<string> GetCredentialsAsync()
