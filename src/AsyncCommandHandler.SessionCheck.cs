@@ -27,7 +27,7 @@ public partial class AsyncCommandHandler
         }
         // Set once a token is about to be checked; only the branches below change it again.
         hasPendingUpdate = true;
-        DocumentRecord record = await sessionStore.CheckSessionToken(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
+        DocumentRecord record = await api.CheckSessionToken(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
         StateHolder result = new StateHolder();
         result.WritePayload(record.Item);
         switch (record.Item)

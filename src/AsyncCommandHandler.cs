@@ -1,5 +1,5 @@
 public partial class AsyncCommandHandler {
-    private readonly IApiClient sessionStore;
+    private readonly IApiClient api;
     private readonly CredentialCache accountState;
     private string deviceId;
     private string deviceLabel;
@@ -11,7 +11,7 @@ public partial class AsyncCommandHandler {
     /// </summary>
     public void PersistPendingUserId() {
         if (hasPendingUpdate) {
-            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     /// <summary>
@@ -50,7 +50,7 @@ public partial class AsyncCommandHandler {
     }
     public void PersistUserIdFromCache() {
         if (hasPendingUpdate) {
-            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     /// <summary>
@@ -61,25 +61,24 @@ public partial class AsyncCommandHandler {
         return SyncSessionAsync(command);
     }
     public System.Threading.Tasks.Task<LoginResult> LoginAsync(string username, string password, bool rememberPassword) {
-        // Key carries the username, Extra the password and HasExtra the remember flag.
-        InputProcessingStateMachine machine = new InputProcessingStateMachine { Owner = this, Key = username, Extra = password, HasExtra = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
+        LoginStateMachine machine = new LoginStateMachine { Owner = this, Username = username, Password = password, RememberPassword = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }
     public void PersistCachedUserId() {
         if (hasPendingUpdate) {
-            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<StateHolder> RunSessionAsync(LoginResult command = LoginResult.Pending) {
         return SyncSessionAsync(command);
     }
     public AsyncCommandHandler(IApiClient apiClient, CredentialCache credentialCache) {
-        sessionStore = apiClient;
+        api = apiClient;
         accountState = credentialCache;
     }
     public System.Threading.Tasks.Task<LoginResult> SignInAsync(string username, string password, bool rememberPassword) {
-        InputProcessingStateMachine machine = new InputProcessingStateMachine { Owner = this, Key = username, Extra = password, HasExtra = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
+        LoginStateMachine machine = new LoginStateMachine { Owner = this, Username = username, Password = password, RememberPassword = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }
@@ -103,11 +102,11 @@ public partial class AsyncCommandHandler {
     }
     public void PersistUserId() {
         if (hasPendingUpdate) {
-            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<LoginResult> LogInAsync(string username, string password, bool rememberPassword) {
-        InputProcessingStateMachine machine = new InputProcessingStateMachine { Owner = this, Key = username, Extra = password, HasExtra = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
+        LoginStateMachine machine = new LoginStateMachine { Owner = this, Username = username, Password = password, RememberPassword = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }
@@ -136,8 +135,7 @@ public partial class AsyncCommandHandler {
         }
     }
     private void HandleSessionResult(DocumentRecord record) {
-        // Follows the same accept rule as HandleAuthenticationResult, but reads through other
-        // accessors and reports success as OnSessionRestored.
+        // Follows the same accept rule as HandleAuthenticationResult; only the log texts differ.
         if ((int)record.Item == 0 || accountState.IsRecentlySaved) {
             if ((int)record.Item == 0) {
                 accountState.AuthenticationToken = record.Id;
@@ -166,16 +164,16 @@ public partial class AsyncCommandHandler {
     }
     public void PushPendingUserId() {
         if (hasPendingUpdate) {
-            sessionStore.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<LoginResult> SubmitLoginAsync(string username, string password, bool rememberPassword) {
-        InputProcessingStateMachine machine = new InputProcessingStateMachine { Owner = this, Key = username, Extra = password, HasExtra = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
+        LoginStateMachine machine = new LoginStateMachine { Owner = this, Username = username, Password = password, RememberPassword = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }
     public System.Threading.Tasks.Task<LoginResult> RequestLoginAsync(string username, string password, bool rememberPassword) {
-        InputProcessingStateMachine machine = new InputProcessingStateMachine { Owner = this, Key = username, Extra = password, HasExtra = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
+        LoginStateMachine machine = new LoginStateMachine { Owner = this, Username = username, Password = password, RememberPassword = rememberPassword, Builder = System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult>.Create(), State = -1 };
         machine.Builder.Start(ref machine);
         return machine.Builder.Task;
     }
@@ -197,17 +195,17 @@ public partial class AsyncCommandHandler {
         return LoginResult.Pending;
     }
     [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Auto)]
-    private partial struct InputProcessingStateMachine : System.Runtime.CompilerServices.IAsyncStateMachine {
+    private partial struct LoginStateMachine : System.Runtime.CompilerServices.IAsyncStateMachine {
         /// <summary>
         /// The shown code sets -1 before start, 1 while awaiting, -102 after a fault and 24 when
         /// finished.
         /// </summary>
         public int State;
         public System.Runtime.CompilerServices.AsyncTaskMethodBuilder<LoginResult> Builder;
-        public string Key;
+        public string Username;
         public AsyncCommandHandler Owner;
-        public bool HasExtra;
-        public string Extra;
+        public bool RememberPassword;
+        public string Password;
         private System.Runtime.CompilerServices.TaskAwaiter<DocumentRecord> awaiter;
         public void MoveNext() {
             int state = State;
@@ -218,18 +216,18 @@ public partial class AsyncCommandHandler {
                 if (state != 1) {
                     // The username is lowered with the invariant culture before comparing. This
                     // branch skips storing credentials, but the login request below is still sent.
-                    if (Key.ToLowerInvariant() == "demo") {
+                    if (Username.ToLowerInvariant() == "demo") {
                         AppBootstrap.Session.EnterDemoMode();
                     } else {
-                        owner.accountState.Username = Key;
+                        owner.accountState.Username = Username;
                         // The password is stored only when remember is true, and null clears it.
                         // The request always sends the password whatever the flag.
-                        owner.accountState.Password = HasExtra ? Extra : null;
+                        owner.accountState.Password = RememberPassword ? Password : null;
                         // The snapshot is saved before the request, so the username persists even
                         // if the request throws.
                         owner.accountState.SaveSessionInfo();
                     }
-                    taskAwaiter = owner.sessionStore.LoginAsync(Key, Extra).GetAwaiter();
+                    taskAwaiter = owner.api.LoginAsync(Username, Password).GetAwaiter();
                     // An already completed task continues synchronously without suspending.
                     if (!taskAwaiter.IsCompleted) {
                         int next = 1;
@@ -239,7 +237,7 @@ public partial class AsyncCommandHandler {
                         // Passing ref this hands the machine to the builder, which keeps its own
                         // copy. State and awaiter must therefore be set before this call, or the
                         // resumed copy loses them.
-                        Builder.AwaitUnsafeOnCompleted<System.Runtime.CompilerServices.TaskAwaiter<DocumentRecord>, InputProcessingStateMachine>(ref taskAwaiter, ref this);
+                        Builder.AwaitUnsafeOnCompleted<System.Runtime.CompilerServices.TaskAwaiter<DocumentRecord>, LoginStateMachine>(ref taskAwaiter, ref this);
                         return;
                     }
                 } else {
