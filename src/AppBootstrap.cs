@@ -1,15 +1,15 @@
 public static class AppBootstrap {
-    private static TextFileTransformer options;
+    private static TextFileTransformer fileTransformer;
     /// <summary>
     /// This must be set before Cache.LoadCachedInfo is called
     /// </summary>
-    public static TextFileTransformer Options {
+    public static TextFileTransformer FileTransformer {
         get {
-            return options;
+            return fileTransformer;
         }
 
         private set {
-            options = value;
+            fileTransformer = value;
         }
     }
     private static SettingsStore settingsStore;
@@ -67,14 +67,14 @@ public static class AppBootstrap {
             session = value;
         }
     }
-    private static AsyncCommandHandler repository;
-    public static AsyncCommandHandler Repository {
+    private static AsyncCommandHandler loginHandler;
+    public static AsyncCommandHandler LoginHandler {
         get {
-            return repository;
+            return loginHandler;
         }
 
         private set {
-            repository = value;
+            loginHandler = value;
         }
     }
 
@@ -83,15 +83,15 @@ public static class AppBootstrap {
     /// object is built after the objects it is given.
     /// </summary>
     static AppBootstrap () {
-        // Options is created first because the CredentialCache constructor below receives it.
-        Options = new TextFileTransformer();
+        // FileTransformer is created first because the CredentialCache constructor below receives it.
+        FileTransformer = new TextFileTransformer();
 
         settingsStore = new SettingsStore();
         Session = new MapSettingsController(settingsStore);
         LanguageCatalog.Initialize(new LocalizationLoader());
         // The stored username and password are read once, here. Changing them in the settings
         // store later does not reach this cache.
-        Cache = new CredentialCache($"{StoragePaths.ApplicationSupportDataPath}/cache.xml", settingsStore.FetchSettingValue("username"), settingsStore.FetchSettingValue("password"), Options);
+        Cache = new CredentialCache($"{StoragePaths.ApplicationSupportDataPath}/cache.xml", settingsStore.FetchSettingValue("username"), settingsStore.FetchSettingValue("password"), FileTransformer);
 
         Requester = new PlaceableTemplateLoader(new DefinitionReader());
         Api = new AccountServerClient(settingsStore.FetchSettingValue("ApiUrl") ?? "https://service.example/api");
@@ -100,7 +100,7 @@ public static class AppBootstrap {
         MapSettingsController.StatusMessage = Api.GetLatestVersion();
         // This must come after Api and Cache are assigned, because the handler captures both
         // values at construction.
-        Repository = CreateRepository();
+        LoginHandler = CreateLoginHandler();
         Loader = new SaveManager(Session);
     }
 
@@ -114,7 +114,7 @@ public static class AppBootstrap {
         DebugLogger.LogWarningFormattedBlock("SecureCache was null when the cached info was supposed to be loaded.");
     }
 
-    private static AsyncCommandHandler CreateRepository() {
+    private static AsyncCommandHandler CreateLoginHandler() {
         return new AsyncCommandHandler(Api, Cache);
     }
 }

@@ -74,7 +74,7 @@ namespace View.Views
 
         private void OnApplicationQuit()
         {
-            AppBootstrap.Repository.PersistUserId();
+            AppBootstrap.LoginHandler.PersistUserId();
         }
 
         private void Update()

@@ -171,7 +171,7 @@ namespace View.Views
                 _secureCache = AppBootstrap.Cache;
                 CanvasManager.Freeze(this);
                 // Assign CredentialsValidator to use for navigating session window.
-                _credentialsValidator = AppBootstrap.Repository;
+                _credentialsValidator = AppBootstrap.LoginHandler;
 
                 // Set the initial text of the username input field to the one on the player prefs.
                 Username.Value = _secureCache.Username ?? string.Empty;
