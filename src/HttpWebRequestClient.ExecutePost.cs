@@ -1,145 +1,238 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Threading.Tasks;
+using System.Collections.Generic;
 
-// ReSharper disable once CheckNamespace
-public partial class HttpWebRequestClient : ApiClientBase {
+public partial class HttpWebRequestClient : ApiClientBase
+{
     /// <summary>
-    /// Posts the body built for Url and Headers and wraps the reply text. The methods below follow
-    /// the same steps and differ only in the request builder, how the text reaches the result, and
-    /// the error mapper.
+    /// Posts the body from BuildCustomRequest and stores the reply text with UpdateLabel. Any
+    /// failure returns the result of ToFailedResponse instead of throwing.
     /// </summary>
-    public async Task<LabeledTarget> SendAndParseAsync(string Url, Dictionary<string, string> Headers) {
-        try {
-            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
-
-            // This writes the POST data
-            using (var requestStream = await request.GetRequestStreamAsync())
+    private async Task<LabeledTarget> ExecuteLbebhnPost(string url, Dictionary<string, string> headers)
+    {
+        // The try block also covers building the request, so bad url or header input ends in the
+        // failure result too.
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            // The using block closes the request stream before GetResponseAsync is called, because
+            // HttpWebRequest expects the whole body to be written first.
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                // Writes the whole body in one call. An empty array sends an empty body.
                 requestStream.Write(body, 0, body.Length);
+            }
 
-            // The using block has already closed the request stream, so the body is complete
-            // before the response is requested. A non-success HTTP status comes out of this call
-            // as a WebException and ends up in the catch.
-            var response = await request.GetResponseAsync() as HttpWebResponse;
-            // StreamReader reads UTF-8 unless the reply starts with a byte order mark, and
-            // ReadToEnd holds the whole body in one string.
-            var reader = new StreamReader(response.GetResponseStream());
-
-            // Get response, in this case we know result is text
-            var text = reader.ReadToEnd();
-            var result = new LabeledTarget();
-            result.Label = text; // Transform http response
-            return result;
+            // GetResponseAsync throws a WebException for error status codes, so an error reply
+            // goes to the catch block and never becomes a label. The text is decoded with
+            // StreamReader's default: UTF-8 unless a byte order mark says otherwise.
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
         }
-        catch (Exception ex) {
-            // Any failure, from building the request to reading the reply, is handed to
-            // ToErrorResult here instead of propagating from this method.
-            return ToErrorResult(ex);
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
         }
     }
 
-    public async Task<LabeledTarget> SendAndParseBodyAsync(string Url, Dictionary<string, string> Headers) {
-        try {
-            // Same steps as SendAndParseAsync; only the builder, StoreLabel and the error mapper
-            // differ.
-            var request = CreateChangesRequest(Url, Headers, out byte[] body);
-
-            // This writes the POST data
-            using (var requestStream = await request.GetRequestStreamAsync())
+    /// <summary>
+    /// Takes the same steps as ExecuteLbebhnPost. Only the label call and the failure converter
+    /// differ.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteLbebhnPostRetry(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
                 requestStream.Write(body, 0, body.Length);
+            }
 
-            var response = await request.GetResponseAsync() as HttpWebResponse;
-            var reader = new StreamReader(response.GetResponseStream());
-
-            // Get response, in this case we know result is text
-            var text = reader.ReadToEnd();
-            var result = new LabeledTarget();
-            result.Label = text; // Transform http response
-            return result;
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
         }
-        catch (Exception ex) {
-            return ToFailedResult(ex);
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
         }
     }
 
-    public async Task<LabeledTarget> SendWhenNotStartedAsync(string Url, Dictionary<string, string> Headers) {
-        try {
-            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
-
-            // This writes the POST data
-            using (var requestStream = await request.GetRequestStreamAsync())
+    /// <summary>
+    /// Takes the same steps as the other variants, but builds the request with
+    /// CreateTaggedPostRequest.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteKnlejjPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
                 requestStream.Write(body, 0, body.Length);
+            }
 
-            var response = await request.GetResponseAsync() as HttpWebResponse;
-            var reader = new StreamReader(response.GetResponseStream());
-            var text = reader.ReadToEnd();
-            var result = new LabeledTarget();
-            result.Label = text; // Transform http response
-            return result;
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
         }
-        catch (Exception ex) {
-            return ToFailedResponse(ex);
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
         }
     }
 
-    public async Task<LabeledTarget> SendAndMapResponseAsync(string Url, Dictionary<string, string> Headers) {
-        try {
-            var request = CreateCacheRequest(Url, Headers, out byte[] body);
-
-            // This writes the POST data
-            using (var requestStream = await request.GetRequestStreamAsync())
+    private async Task<LabeledTarget> ExecuteMencjmPostWrite0(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
                 requestStream.Write(body, 0, body.Length);
+            }
 
-            var response = await request.GetResponseAsync() as HttpWebResponse;
-            var reader = new StreamReader(response.GetResponseStream());
-
-            // Get response, in this case we know result is text
-            var text = reader.ReadToEnd();
-            // Here the text is assigned straight to Label with no label method applied.
-            return new LabeledTarget { Label = text }; // Transform http response
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
         }
-        catch (Exception ex) {
-            return ToFailedResponse(ex);
+        catch (Exception exception)
+        {
+            return ToErrorResponse(exception);
         }
     }
 
-    public async Task<LabeledTarget> SendAndMapBodyAsync(string Url, Dictionary<string, string> Headers) {
-        try {
-            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
-
-            // This writes the POST data
-            using (var requestStream = await request.GetRequestStreamAsync())
+    private async Task<LabeledTarget> ExecuteIiphmfdPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
                 requestStream.Write(body, 0, body.Length);
+            }
 
-            var response = await request.GetResponseAsync() as HttpWebResponse;
-            var reader = new StreamReader(response.GetResponseStream());
-
-            // Get response, in this case we know result is text
-            var text = reader.ReadToEnd();
-            return new LabeledTarget { Label = text }; // Transform http response
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
         }
-        catch (Exception ex) {
-            return ToFailedResponse(ex);
+        catch (Exception exception)
+        {
+            return ToFailedResult(exception);
         }
     }
 
-    public async Task<LabeledTarget> SendAndMapAsync(string Url, Dictionary<string, string> Headers) {
-        try {
-            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
-
-            // This writes the POST data
-            using (var requestStream = await request.GetRequestStreamAsync())
+    /// <summary>
+    /// Shares CreateChangesRequest with ExecuteNgpmfaaPostWrite0 but stores the reply with
+    /// RenameLabel.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteNgpmfaaPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = CreateChangesRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
                 requestStream.Write(body, 0, body.Length);
+            }
 
-            var response = await request.GetResponseAsync() as HttpWebResponse;
-            var reader = new StreamReader(response.GetResponseStream());
-            var text = reader.ReadToEnd();
-            return new LabeledTarget { Label = text }; // Transform http response
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync())
+                                .GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
         }
-        catch (Exception ex) {
-            return HandleError(ex);
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
+        }
+    }
+
+    private async Task<LabeledTarget> ExecuteClneheHapPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
+            // Unlike the other variants, this sets Label directly instead of calling a label
+            // method.
+            return new LabeledTarget { Label = responseText };
+        }
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
+        }
+    }
+
+    private async Task<LabeledTarget> ExecuteEgaapamPost(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = BuildJsonPostRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync())
+                                .GetResponseStream()).ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return ToFailedResponse(exception);
+        }
+    }
+
+    /// <summary>
+    /// Shares CreateChangesRequest with ExecuteNgpmfaaPost but stores the reply with SaveLabel and
+    /// maps errors with HandleError.
+    /// </summary>
+    private async Task<LabeledTarget> ExecuteNgpmfaaPostWrite0(string url, Dictionary<string, string> headers)
+    {
+        try
+        {
+            byte[] body;
+            var request = CreateChangesRequest(url, headers, out body);
+            using (Stream requestStream = await request.GetRequestStreamAsync())
+            {
+                requestStream.Write(body, 0, body.Length);
+            }
+
+            string responseText =
+                new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream())
+                .ReadToEnd();
+            var target = new LabeledTarget();
+            target.Label = responseText;
+            return target;
+        }
+        catch (Exception exception)
+        {
+            return HandleError(exception);
         }
     }
 }

@@ -2,263 +2,144 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
-using System.Net.Security;
-using System.Security.Cryptography.X509Certificates;
 using System.Threading.Tasks;
-using UnityEngine;
 
-public partial class HttpWebRequestClient : ApiClientBase
-{
-  public LabeledTarget PostSync(string url, Dictionary<string, string> parameters)
-  {
-    try
-    {
-      HttpWebRequest request;
-      byte[] formArray;
-      request = BuildJsonPostRequest(url, parameters, out formArray);
+// ReSharper disable once CheckNamespace
+public partial class HttpWebRequestClient : ApiClientBase {
+    /// <summary>
+    /// Posts the body built for Url and Headers and wraps the reply text. The methods below follow
+    /// the same steps and differ only in the request builder, how the text reaches the result, and
+    /// the error mapper.
+    /// </summary>
+    public async Task<LabeledTarget> SendAndParseAsync(string Url, Dictionary<string, string> Headers) {
+        try {
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
 
-      string responseString;
-      using (var stream = request.GetRequestStream())
-        stream.Write(formArray, 0, formArray.Length);
+            // This writes the POST data
+            using (var requestStream = await request.GetRequestStreamAsync())
+                requestStream.Write(body, 0, body.Length);
 
-      responseString = new StreamReader(((HttpWebResponse)request.GetResponse()).GetResponseStream()).ReadToEnd();
+            // The using block has already closed the request stream, so the body is complete
+            // before the response is requested. A non-success HTTP status comes out of this call
+            // as a WebException and ends up in the catch.
+            var response = await request.GetResponseAsync() as HttpWebResponse;
+            // StreamReader reads UTF-8 unless the reply starts with a byte order mark, and
+            // ReadToEnd holds the whole body in one string.
+            var reader = new StreamReader(response.GetResponseStream());
 
-      LabeledTarget result = new LabeledTarget();
-      result.Label = responseString;
-      return result;
-    }
-    catch (Exception ex)
-    {
-      return ToFailedResponse(ex);
-    }
-  }
-
-  public LabeledTarget GetSync(string url)
-  {
-    try
-    {
-      StreamReader reader = new StreamReader(((HttpWebRequest)WebRequest.Create(url)).GetResponse().GetResponseStream());
-      string text = reader.ReadToEnd();
-
-      LabeledTarget result = new LabeledTarget();
-      result.Label = text;
-      return result;
-    }
-    catch (Exception ex)
-    {
-      return ToFailedResult(ex);
-    }
-  }
-
-  async public Task<LabeledTarget> PostAsync(
-            string url, Dictionary<string, string> parameters)
-  {
-    try
-    {
-      HttpWebRequest request;
-      byte[] formArray;
-      request = BuildJsonPostRequest(url, parameters, out formArray);
-
-      using (var stream = await request.GetRequestStreamAsync())
-        stream.Write(formArray, 0, formArray.Length);
-
-      HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync();
-
-      string responseString;
-      using (var reader = new StreamReader(response.GetResponseStream()))
-        responseString = reader.ReadToEnd();
-
-      return new LabeledTarget { Label = responseString };
-    }
-    catch (Exception ex)
-    {
-      return HandleError(ex);
-    }
-  }
-
-  private static bool ValidateCertificate(object sender, System.Security.Cryptography.X509Certificates.X509Certificate certificate, System.Security.Cryptography.X509Certificates.X509Chain chain, System.Net.Security.SslPolicyErrors sslPolicyErrors)
-  {
-    bool isOk = true;
-
-    // If there are errors in the certificate chain, look at each error to
-    // determine the cause.
-    if (sslPolicyErrors != System.Net.Security.SslPolicyErrors.None)
-    {
-      for (int i = 0; i < chain.ChainStatus.Length; i++)
-      {
-        if (chain.ChainStatus[i].Status != (System.Security.Cryptography.X509Certificates.X509ChainStatusFlags.UntrustedRoot | System.Security.Cryptography.X509Certificates.X509ChainStatusFlags.NotValidForUsage | System.Security.Cryptography.X509Certificates.X509ChainStatusFlags.NotTimeValid))
-        {
-          chain.ChainPolicy.RevocationFlag = System.Security.Cryptography.X509Certificates.X509RevocationFlag.EndCertificateOnly;
-          chain.ChainPolicy.RevocationMode = System.Security.Cryptography.X509Certificates.X509RevocationMode.Online;
-          chain.ChainPolicy.UrlRetrievalTimeout = new TimeSpan(1, 1, 1);
-          chain.ChainPolicy.VerificationFlags = ~(System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreInvalidName | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreWrongUsage | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreInvalidBasicConstraints | System.Security.Cryptography.X509Certificates.X509VerificationFlags.IgnoreCtlNotTimeValid);
-
-          bool chainIsValid = chain.Build((X509Certificate2)certificate);
-          if (!chainIsValid)
-          {
-            isOk = false;
-          }
+            // Get response, in this case we know result is text
+            var text = reader.ReadToEnd();
+            var result = new LabeledTarget();
+            result.Label = text; // Transform http response
+            return result;
         }
-      }
+        catch (Exception ex) {
+            // Any failure, from building the request to reading the reply, is handed to
+            // ToErrorResult here instead of propagating from this method.
+            return ToErrorResult(ex);
+        }
     }
-    return isOk;
-  }
 
-  async public Task<LabeledTarget> GetAsync(string url)
-  {
-    try
-    {
-      HttpWebResponse response = (HttpWebResponse)await WebRequest.Create(url).GetResponseAsync();
+    public async Task<LabeledTarget> SendAndParseBodyAsync(string Url, Dictionary<string, string> Headers) {
+        try {
+            // Same steps as SendAndParseAsync; only the builder, StoreLabel and the error mapper
+            // differ.
+            var request = CreateChangesRequest(Url, Headers, out byte[] body);
 
-      string text = new StreamReader(response.GetResponseStream()).ReadToEnd();
-      return new LabeledTarget { Label = text };
+            // This writes the POST data
+            using (var requestStream = await request.GetRequestStreamAsync())
+                requestStream.Write(body, 0, body.Length);
+
+            var response = await request.GetResponseAsync() as HttpWebResponse;
+            var reader = new StreamReader(response.GetResponseStream());
+
+            // Get response, in this case we know result is text
+            var text = reader.ReadToEnd();
+            var result = new LabeledTarget();
+            result.Label = text; // Transform http response
+            return result;
+        }
+        catch (Exception ex) {
+            return ToFailedResult(ex);
+        }
     }
-    catch (Exception ex)
-    {
-      return ToFailedResponse(ex);
+
+    public async Task<LabeledTarget> SendWhenNotStartedAsync(string Url, Dictionary<string, string> Headers) {
+        try {
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
+
+            // This writes the POST data
+            using (var requestStream = await request.GetRequestStreamAsync())
+                requestStream.Write(body, 0, body.Length);
+
+            var response = await request.GetResponseAsync() as HttpWebResponse;
+            var reader = new StreamReader(response.GetResponseStream());
+            var text = reader.ReadToEnd();
+            var result = new LabeledTarget();
+            result.Label = text; // Transform http response
+            return result;
+        }
+        catch (Exception ex) {
+            return ToFailedResponse(ex);
+        }
     }
-  }
 
-  public LabeledTarget PostRaw(string url, Dictionary<string, string> parameters)
-  {
-    try
-    {
-      HttpWebRequest request;
-      byte[] formArray;
-      request = BuildJsonPostRequest(url, parameters, out formArray);
+    public async Task<LabeledTarget> SendAndMapResponseAsync(string Url, Dictionary<string, string> Headers) {
+        try {
+            var request = CreateCacheRequest(Url, Headers, out byte[] body);
 
-      string responseString;
-      using (var stream = request.GetRequestStream())
-        stream.Write(formArray, 0, formArray.Length);
+            // This writes the POST data
+            using (var requestStream = await request.GetRequestStreamAsync())
+                requestStream.Write(body, 0, body.Length);
 
-      HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+            var response = await request.GetResponseAsync() as HttpWebResponse;
+            var reader = new StreamReader(response.GetResponseStream());
 
-      responseString = new StreamReader(response.GetResponseStream()).ReadToEnd();
-
-      return new LabeledTarget { Label = responseString };
+            // Get response, in this case we know result is text
+            var text = reader.ReadToEnd();
+            // Here the text is assigned straight to Label with no label method applied.
+            return new LabeledTarget { Label = text }; // Transform http response
+        }
+        catch (Exception ex) {
+            return ToFailedResponse(ex);
+        }
     }
-    catch (Exception ex)
-    {
-      return ToFailedResponse(ex);
+
+    public async Task<LabeledTarget> SendAndMapBodyAsync(string Url, Dictionary<string, string> Headers) {
+        try {
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
+
+            // This writes the POST data
+            using (var requestStream = await request.GetRequestStreamAsync())
+                requestStream.Write(body, 0, body.Length);
+
+            var response = await request.GetResponseAsync() as HttpWebResponse;
+            var reader = new StreamReader(response.GetResponseStream());
+
+            // Get response, in this case we know result is text
+            var text = reader.ReadToEnd();
+            return new LabeledTarget { Label = text }; // Transform http response
+        }
+        catch (Exception ex) {
+            return ToFailedResponse(ex);
+        }
     }
-  }
 
-  private LabeledTarget HandleError(Exception e)
-  {
-    DebugLogger.LogExceptionReport(e);
+    public async Task<LabeledTarget> SendAndMapAsync(string Url, Dictionary<string, string> Headers) {
+        try {
+            var request = BuildJsonPostRequest(Url, Headers, out byte[] body);
 
-    if (e is WebException)
-    {
-      return new LabeledTarget()
-      {
-        Target = ParseWebErrorParen((WebException)e)
-      };
+            // This writes the POST data
+            using (var requestStream = await request.GetRequestStreamAsync())
+                requestStream.Write(body, 0, body.Length);
+
+            var response = await request.GetResponseAsync() as HttpWebResponse;
+            var reader = new StreamReader(response.GetResponseStream());
+            var text = reader.ReadToEnd();
+            return new LabeledTarget { Label = text }; // Transform http response
+        }
+        catch (Exception ex) {
+            return HandleError(ex);
+        }
     }
-    LabeledTarget result = new LabeledTarget();
-    result.Target = new FaultInfo(e.Message, e, -97);
-    return result;
-  }
-
-  async public Task<LabeledTarget> GetAsyncRaw(string url)
-  {
-    try
-    {
-      WebResponse response = await WebRequest.Create(url).GetResponseAsync();
-
-      string text = new StreamReader(response.GetResponseStream()).ReadToEnd();
-      return new LabeledTarget { Label = text };
-    }
-    catch (Exception ex)
-    {
-      return ToFailedResponse(ex);
-    }
-  }
-
-  public LabeledTarget GetRaw(string url)
-  {
-    try
-    {
-      StreamReader reader = new StreamReader(((HttpWebRequest)WebRequest.Create(url)).GetResponse().GetResponseStream());
-      string text = reader.ReadToEnd();
-
-      LabeledTarget result = new LabeledTarget();
-      result.Label = text;
-      return result;
-    }
-    catch (Exception ex)
-    {
-      return ToFailedResponse(ex);
-    }
-  }
-
-  private HttpWebRequest BuildPostRequest(string url, Dictionary<string, string> parameters, out byte[] formObject)
-  {
-    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-    formObject = SerializeToJsonBytes(parameters);
-
-    request.UserAgent = string.Concat("_ClampVert", Application.version.Trim('u').Replace('u', '.'));
-    request.Method = "TMP Fonts/Feltpen";
-    request.ContentType = "JointSideAngle";
-    request.ContentLength = formObject.Length;
-
-    return request;
-  }
-
-  async public Task<LabeledTarget> GetAsyncBody(string url)
-  {
-    try
-    {
-      var request = (HttpWebRequest)WebRequest.Create(url);
-      WebResponse response = await request.GetResponseAsync();
-
-      string text = new StreamReader(response.GetResponseStream()).ReadToEnd();
-      return new LabeledTarget { Label = text };
-    }
-    catch (Exception ex)
-    {
-      return ToFailedResponse(ex);
-    }
-  }
-
-  private FaultInfo ParseWebException(WebException webException)
-  {
-    FaultInfo result = default(FaultInfo);
-
-    int statusCode = -2;
-    string description = null;
-    string statusPart = null;
-
-    try
-    {
-      statusPart = ((Exception)webException).Message.Substring(((Exception)webException).Message.IndexOf(':'));
-      statusCode = int.Parse(statusPart.Substring(0, 3));
-
-      string afterParen = statusPart.Substring(statusPart.IndexOf('(') + 1);
-      char[] trimChars = { ')' };
-      description = afterParen.Trim(trimChars);
-    }
-    catch (Exception ex)
-    {
-      DebugLogger.LogExceptionReport(ex);
-
-      description = description ?? statusPart ?? ((Exception)webException).Message;
-    }
-    finally
-    {
-      result = new FaultInfo(description, webException, statusCode);
-    }
-    return result;
-  }
-
-  private HttpWebRequest BuildRequestWithDefaults(string url, Dictionary<string, string> parameters, out byte[] formArray)
-  {
-    HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
-    formArray = BuildTargetBody(parameters);
-
-    request.UserAgent = string.Concat("MinutesBetweenAutoSaves", Application.version.Trim('u').Replace('u', '.'));
-    request.Method = "DungeonBuilder/";
-    request.ContentType = "TMP Fonts/BilboSwashCaps-Regular";
-    request.ContentLength = formArray.Length;
-    return request;
-  }
 }
