@@ -10,7 +10,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     /// Posts the body from BuildCustomRequest and stores the reply text with UpdateLabel. Any
     /// failure returns the result of ToFailedResponse instead of throwing.
     /// </summary>
-    private async Task<LabeledTarget> ExecuteLbebhnPost(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPost(string url, Dictionary<string, string> headers)
     {
         // The try block also covers building the request, so bad url or header input ends in the
         // failure result too.
@@ -41,10 +41,10 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Takes the same steps as ExecuteLbebhnPost. Only the label call and the failure converter
+    /// Takes the same steps as ExecuteJsonPost. Only the label call and the failure converter
     /// differ.
     /// </summary>
-    private async Task<LabeledTarget> ExecuteLbebhnPostRetry(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostRetry(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -70,7 +70,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     /// Takes the same steps as the other variants, but builds the request with
     /// CreateTaggedPostRequest.
     /// </summary>
-    private async Task<LabeledTarget> ExecuteKnlejjPost(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecutePlainJsonPost(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -92,7 +92,7 @@ public partial class HttpWebRequestClient : ApiClientBase
         }
     }
 
-    private async Task<LabeledTarget> ExecuteMencjmPostWrite0(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostToErrorResponse(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -114,7 +114,7 @@ public partial class HttpWebRequestClient : ApiClientBase
         }
     }
 
-    private async Task<LabeledTarget> ExecuteIiphmfdPost(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostToFailedResult(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -137,10 +137,10 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Shares CreateChangesRequest with ExecuteNgpmfaaPostWrite0 but stores the reply with
+    /// Shares CreateChangesRequest with ExecuteChangesPostHandleError but stores the reply with
     /// RenameLabel.
     /// </summary>
-    private async Task<LabeledTarget> ExecuteNgpmfaaPost(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteChangesPost(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -163,7 +163,7 @@ public partial class HttpWebRequestClient : ApiClientBase
         }
     }
 
-    private async Task<LabeledTarget> ExecuteClneheHapPost(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostInitializer(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -185,7 +185,7 @@ public partial class HttpWebRequestClient : ApiClientBase
         }
     }
 
-    private async Task<LabeledTarget> ExecuteEgaapamPost(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostAsync(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -209,10 +209,10 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Shares CreateChangesRequest with ExecuteNgpmfaaPost but stores the reply with SaveLabel and
+    /// Shares CreateChangesRequest with ExecuteChangesPost but stores the reply with SaveLabel and
     /// maps errors with HandleError.
     /// </summary>
-    private async Task<LabeledTarget> ExecuteNgpmfaaPostWrite0(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteChangesPostHandleError(string url, Dictionary<string, string> headers)
     {
         try
         {
