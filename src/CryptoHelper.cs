@@ -24,7 +24,7 @@ public partial class CryptoHelper {
             }
         }
 
-        public static string EncryptWithDerivedKeyEcb(string plainText) {
+        public static string EncryptWithDerivedKeyCbc(string plainText) {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
@@ -88,7 +88,7 @@ public partial class CryptoHelper {
             } catch { return null; }
         }
 
-        public static string DecryptWithDerivedKeyEcb(string cipherText) {
+        public static string DecryptWithDerivedKeyCbc(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
                 byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
@@ -158,7 +158,7 @@ public partial class CryptoHelper {
             return buf;
         }
 
-        public static string EncryptWithDerivedKeyCfb(string plainText) {
+        public static string EncryptWithDerivedKeySaltIv(string plainText) {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSalt();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);

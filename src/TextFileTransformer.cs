@@ -242,7 +242,7 @@ public class TextFileTransformer
 
     public void WriteTextFile25(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeyEcb(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeyCbc(contents));
     }
 
     public string ReadTextFile24(string path)
@@ -302,7 +302,7 @@ public class TextFileTransformer
 
     public void WriteTextFile33(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeyEcb(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeyCbc(contents));
     }
 
     public string ReadTextFile28(string path)
@@ -367,7 +367,7 @@ public class TextFileTransformer
 
     public void WriteTextFile36(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeyCfb(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeySaltIv(contents));
     }
 
     public string ReadTextFile38(string path)
@@ -397,7 +397,7 @@ public class TextFileTransformer
 
     public void WriteTextFile38(string path, string contents)
     {
-        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeyCfb(contents));
+        System.IO.File.WriteAllText(path, CryptoHelper.EncryptWithDerivedKeySaltIv(contents));
     }
 
     public void WriteTextFile39(string path, string contents)
