@@ -11,13 +11,13 @@ public class CredentialCache
     private DateTime safeTimeStamp;
     private bool cacheNotEmpty;
     private bool readingCache;
-    private MarkerFileChecker certCheck;
+    private MarkerFileChecker markerFileChecker;
 
     public CredentialCache(string _localDataFilePath, string _username, string _password, TextFileTransformer _handler)
     {
         localCachePath = _localDataFilePath;
         fileHandler = _handler;
-        certCheck = new MarkerFileChecker();
+        markerFileChecker = new MarkerFileChecker();
 
         if (_username != null)
             Username = _username;
@@ -139,7 +139,7 @@ public class CredentialCache
         {
             if (File.Exists(localCachePath))
             {
-                certCheck.CheckAllFile(false, localCachePath);
+                markerFileChecker.CheckAllFile(false, localCachePath);
                 var text = fileHandler.ReadTextFile(localCachePath);
                 if (text != null)
                 {
@@ -187,7 +187,7 @@ public class CredentialCache
     {
         try
         {
-            certCheck.CheckAllFile(true, localCachePath);
+            markerFileChecker.CheckAllFile(true, localCachePath);
             var textToSave = $"You shouldn't be reading this\nUsername:\n{Username}\nPassword:\n{Password}\n{GetFormattedDate(DateTime.Now)}\nOwnsDungeonBuilder:\nFalse\nOwnsBeta:\nFalse\nMachineGuid:\n{AuthenticationToken}\nYou cheeky bugger";
             fileHandler.WriteTextFile(localCachePath, textToSave);
         }
