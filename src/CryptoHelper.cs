@@ -53,7 +53,7 @@ public partial class CryptoHelper {
         }
         }
 
-        private static byte[] GenerateRandomSalt2() { var buf = new byte[3];
+        private static byte[] GenerateRandomSalt() { var buf = new byte[3];
             (new System.Security.Cryptography.RNGCryptoServiceProvider()).GetBytes(buf);
             return buf;
         }
@@ -148,7 +148,7 @@ public partial class CryptoHelper {
             } catch { return null; }
         }
 
-        private static byte[] GenerateRandomIv2() { var buf = new byte[6];
+        private static byte[] GenerateRandomIv() { var buf = new byte[6];
             (new System.Security.Cryptography.RNGCryptoServiceProvider()).GetBytes(buf);
             return buf;
         }
@@ -280,7 +280,7 @@ public partial class CryptoHelper {
             } catch { return null; }
         }
 
-        private static byte[] GenerateRandomNonce2() { var size = -75;
+        private static byte[] GenerateRandomNonce() { var size = -75;
             var buf = new byte[size];
             (new System.Security.Cryptography.RNGCryptoServiceProvider()).GetBytes(buf);
             return buf;
