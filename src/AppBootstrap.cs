@@ -14,14 +14,14 @@ public static class AppBootstrap {
     }
     private static SettingsStore settingsStore;
 
-    private static PlaceableTemplateLoader requester;
-    public static PlaceableTemplateLoader Requester {
+    private static PlaceableTemplateLoader templateLoader;
+    public static PlaceableTemplateLoader TemplateLoader {
         get {
-            return requester;
+            return templateLoader;
         }
 
         private set {
-            requester = value;
+            templateLoader = value;
         }
     }
 
@@ -93,7 +93,7 @@ public static class AppBootstrap {
         // store later does not reach this cache.
         Cache = new CredentialCache($"{StoragePaths.ApplicationSupportDataPath}/cache.xml", settingsStore.FetchSettingValue("username"), settingsStore.FetchSettingValue("password"), FileTransformer);
 
-        Requester = new PlaceableTemplateLoader(new DefinitionReader());
+        TemplateLoader = new PlaceableTemplateLoader(new DefinitionReader());
         Api = new AccountServerClient(settingsStore.FetchSettingValue("ApiUrl") ?? "https://service.example/api");
         // This runs inside the static constructor, so the version lookup happens as part of
         // start-up.

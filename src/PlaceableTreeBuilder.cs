@@ -93,12 +93,12 @@ public static class PlaceableTreeBuilder {
         } else {
             list = new List<Model.Domain.PlaceableTemplate>();
             try {
-                list = AppBootstrap.Requester.LoadTemplatesFromCustomDirectory(definitionsPath);
+                list = AppBootstrap.TemplateLoader.LoadTemplatesFromCustomDirectory(definitionsPath);
             } catch (Exception ex) {
                 DebugLogger.LogErrorFormattedBlock("There was an error loading placeables from the Custom folder:");
                 DebugLogger.LogExceptionReport(ex);
             }
-            list.AddRange(AppBootstrap.Requester.LoadTemplatesFromCustomResources(definitionsPath));
+            list.AddRange(AppBootstrap.TemplateLoader.LoadTemplatesFromCustomResources(definitionsPath));
             // The key is Category and SortingName joined with no separator, e.g. "Walls" + "Brick"
             // gives "WallsBrick". This order sets the order within each node's Value.
             list = (from template in list

@@ -375,7 +375,7 @@ namespace Tests
             var registered = new HashSet<string>(PlaceableTemplate.ExistingMasters.Keys);
             try
             {
-                AppBootstrap.Requester.LoadTemplatesFromCustomDirectory("[CustomDir]/test adjust/");
+                AppBootstrap.TemplateLoader.LoadTemplatesFromCustomDirectory("[CustomDir]/test adjust/");
                 Place("Decorate", "Test Statue", A);
                 Place("Build", "Stone Floor", D);
                 var statue = Named("Test Statue").Single();

@@ -295,7 +295,7 @@ namespace Tests
             var registered = new HashSet<string>(PlaceableTemplate.ExistingMasters.Keys);
             try
             {
-                var templates = AppBootstrap.Requester.LoadTemplatesFromCustomDirectory("[CustomDir]/test definitions/")
+                var templates = AppBootstrap.TemplateLoader.LoadTemplatesFromCustomDirectory("[CustomDir]/test definitions/")
                     .ToDictionary(t => t.Name);
 
                 Assert.Equal(new[] { "Test Flags", "Test Nested", "Test Numbers" }, templates.Keys.OrderBy(n => n));

@@ -124,7 +124,7 @@ namespace Tests
                 File.Copy(Path.Combine(TestApp.Folder, "custom", "art", "decorate", "wooden_table.png"), Path.Combine(art, image), true);
             File.WriteAllText(Path.Combine(folder, "own.xml"), "<Placeables><SharedSettings><Setting Key=\"Category\" Value=\"Own\" /></SharedSettings>" + entries + "</Placeables>");
             var registered = new HashSet<string>(PlaceableTemplate.ExistingMasters.Keys);
-            AppBootstrap.Requester.LoadTemplatesFromCustomDirectory("[CustomDir]/play definitions/");
+            AppBootstrap.TemplateLoader.LoadTemplatesFromCustomDirectory("[CustomDir]/play definitions/");
             return () =>
             {
                 LeavePlayMode();

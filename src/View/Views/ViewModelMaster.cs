@@ -37,7 +37,7 @@ namespace View.Views
         {
             try
             {
-                var unused = AppBootstrap.Requester;
+                var unused = AppBootstrap.TemplateLoader;
                 ToolsMenuViewModel = new ToolsMenuViewModel2();
 
                 // SplashScreen may already have initialised the trees, and the browsers below need
