@@ -35,7 +35,7 @@ IndexOf('('));statusCode=int.Parse(statusText.Substring(1,3));message=statusText
 {ServicePointManager.SecurityProtocol=SecurityProtocolType.Tls|SecurityProtocolType.Tls11|SecurityProtocolType.Tls12;
 // ServicePointManager settings are process-wide, so this static constructor changes protocol and
 // certificate handling for every HttpWebRequest in the app, not only this client's.
-ServicePointManager.ServerCertificateValidationCallback=ValidateCertChainOffline;}
+ServicePointManager.ServerCertificateValidationCallback=ValidateCertChainOnline;}
 public LabeledTarget SendPlaceableSync(string url,Dictionary<string,string>fields)
 {try{byte[]body;var request=CreateBatchRequest(url,fields,out body)    ;using(var stream=request.GetRequestStream())stream.Write(body,0    ,body.Length)
 ;var responseFromServer=new StreamReader((request.GetResponse()as HttpWebResponse).GetResponseStream()).ReadToEnd();var resp=new LabeledTarget();resp.Label = responseFromServer

@@ -108,7 +108,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     /// and the chain is rebuilt with online revocation checks for each status entry. An empty
     /// ChainStatus array leaves the result true.
     /// </summary>
-    private static bool ValidateCertChainOffline(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+    private static bool ValidateCertChainOnline(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
         bool shouldReturnTrue = true;
 
