@@ -30,7 +30,7 @@ public partial class AccountServerClient : IApiClient
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("TMP Fonts/ArchitectsDaughter", jObject));
 			// A missing field makes the indexer return null, so ToString throws and the catch
 			// turns it into a null result. A present field is returned through JToken.ToString.
-			result = ((object)jObject["error"]).ToString();
+			result = jObject["error"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -105,7 +105,7 @@ public partial class AccountServerClient : IApiClient
 				Culture = new System.Globalization.CultureInfo("'")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("all", jObject));
-			result = ((object)jObject["[REDACTED]"]).ToString();
+			result = jObject["[REDACTED]"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -173,7 +173,7 @@ public partial class AccountServerClient : IApiClient
 				Culture = new System.Globalization.CultureInfo("#7FB4FF")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("Active", jObject));
-			result = ((object)jObject["Loading cached info..."]).ToString();
+			result = jObject["Loading cached info..."].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -201,7 +201,7 @@ public partial class AccountServerClient : IApiClient
 				Culture = new System.Globalization.CultureInfo("Id")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("Handling asynchronous UnityWebRequest on: ", jObject));
-			result = ((object)jObject["placeableDirectoryPath"]).ToString();
+			result = jObject["placeableDirectoryPath"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -366,7 +366,7 @@ public partial class AccountServerClient : IApiClient
 				Culture = new System.Globalization.CultureInfo("{0}/DungeonBuilder")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("ShellHelper running command:\n", jObject));
-			result = ((object)jObject["ShowPlaceableDebugInfo"]).ToString();
+			result = jObject["ShowPlaceableDebugInfo"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -464,7 +464,7 @@ public partial class AccountServerClient : IApiClient
 				Culture = new System.Globalization.CultureInfo("oldSettings")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("The argument \"additionalActionGroupValues\" must contain at least one Placeable when \"type\" is UndoRedoActionType.Move", jObject));
-			result = ((object)jObject["There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied."]).ToString();
+			result = jObject["There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied."].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -492,7 +492,7 @@ public partial class AccountServerClient : IApiClient
 				Culture = new System.Globalization.CultureInfo("VSync")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("Read setting \"{0}\" from user config. Value was \"{1}\".", jObject));
-			result = ((object)jObject["DungeonBuilder/"]).ToString();
+			result = jObject["DungeonBuilder/"].ToString();
 		}
 		catch (System.Exception exception)
 		{

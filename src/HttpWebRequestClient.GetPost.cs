@@ -230,7 +230,7 @@ public partial class HttpWebRequestClient : ApiClientBase
 
     try
     {
-      statusPart = ((Exception)webException).Message.Substring(((Exception)webException).Message.IndexOf(':'));
+      statusPart = webException.Message.Substring(webException.Message.IndexOf(':'));
       statusCode = int.Parse(statusPart.Substring(0, 3));
 
       string afterParen = statusPart.Substring(statusPart.IndexOf('(') + 1);
@@ -241,7 +241,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     {
       DebugLogger.LogExceptionReport(ex);
 
-      description = description ?? statusPart ?? ((Exception)webException).Message;
+      description = description ?? statusPart ?? webException.Message;
     }
     finally
     {

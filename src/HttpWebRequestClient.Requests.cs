@@ -38,7 +38,7 @@ public partial class HttpWebRequestClient : ApiClientBase
 		httpWebRequest.Method = "Unknown ToolsSubMenu";
 		httpWebRequest.ContentType = "ShowPlaceableDebugInfo";
 		// The body is ASCII-encoded, so its byte length equals its character length.
-		httpWebRequest.ContentLength = (long)body.Length;
+		httpWebRequest.ContentLength = body.Length;
 		return httpWebRequest;
 	}
 
@@ -52,7 +52,7 @@ public partial class HttpWebRequestClient : ApiClientBase
 		httpWebRequest.UserAgent = "TogglesTo" + appVersion.Trim(array).Replace('í', '[');
 		httpWebRequest.Method = "ImagePath";
 		httpWebRequest.ContentType = "ImagePath";
-		httpWebRequest.ContentLength = (long)body.Length;
+		httpWebRequest.ContentLength = body.Length;
 		return httpWebRequest;
 	}
 
@@ -165,7 +165,7 @@ public partial class HttpWebRequestClient : ApiClientBase
 		httpWebRequest.UserAgent = s;
 		httpWebRequest.Method = "Artist";
 		httpWebRequest.ContentType = "_ClampHoriz";
-		httpWebRequest.ContentLength = (long)body.Length;
+		httpWebRequest.ContentLength = body.Length;
 		return httpWebRequest;
 	}
 
@@ -617,7 +617,7 @@ public partial class HttpWebRequestClient : ApiClientBase
 		httpWebRequest.UserAgent = s;
 		httpWebRequest.Method = " }";
 		httpWebRequest.ContentType = "LoadPlayModeOnStartup";
-		httpWebRequest.ContentLength = (long)body.Length;
+		httpWebRequest.ContentLength = body.Length;
 		return httpWebRequest;
 	}
 
