@@ -289,7 +289,7 @@ public partial class AccountServerClient : IApiClient
 	/// The reply is discarded and nothing is caught here, so a failing fetch throws straight to the
 	/// caller.
 	/// </summary>
-	public void SendTokenUpdate(System.Guid token)
+	public void LogOut(System.Guid token)
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
 		// Guid.ToString() gives the 36-character hyphenated form.
@@ -339,7 +339,7 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendUsernameUpdate(System.Guid requestId)
 	{
@@ -377,7 +377,7 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendPlaceableTypeUpdate(System.Guid requestId)
 	{
@@ -526,7 +526,7 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendPostToken(System.Guid requestId)
 	{
@@ -536,7 +536,7 @@ public partial class AccountServerClient : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendDecorateToken(System.Guid requestId)
 	{

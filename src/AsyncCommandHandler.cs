@@ -11,7 +11,7 @@ public partial class AsyncCommandHandler {
     /// </summary>
     public void PersistPendingUserId() {
         if (hasPendingUpdate) {
-            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.LogOut(accountState.AuthenticationToken.Value);
         }
     }
     /// <summary>
@@ -50,7 +50,7 @@ public partial class AsyncCommandHandler {
     }
     public void PersistUserIdFromCache() {
         if (hasPendingUpdate) {
-            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.LogOut(accountState.AuthenticationToken.Value);
         }
     }
     /// <summary>
@@ -67,7 +67,7 @@ public partial class AsyncCommandHandler {
     }
     public void PersistCachedUserId() {
         if (hasPendingUpdate) {
-            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.LogOut(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<StateHolder> RunSessionAsync(LoginResult command = LoginResult.Pending) {
@@ -100,9 +100,9 @@ public partial class AsyncCommandHandler {
             DebugLogger.LogInfoFormattedBlock(message);
         }
     }
-    public void PersistUserId() {
+    public void LogOut() {
         if (hasPendingUpdate) {
-            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.LogOut(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<LoginResult> LogInAsync(string username, string password, bool rememberPassword) {
@@ -164,7 +164,7 @@ public partial class AsyncCommandHandler {
     }
     public void PushPendingUserId() {
         if (hasPendingUpdate) {
-            api.SendTokenUpdate(accountState.AuthenticationToken.Value);
+            api.LogOut(accountState.AuthenticationToken.Value);
         }
     }
     public System.Threading.Tasks.Task<LoginResult> SubmitLoginAsync(string username, string password, bool rememberPassword) {

@@ -6,5 +6,5 @@ public interface IApiClient
     string GetLatestVersion();
     Task<DocumentRecord> LoginAsync(string username, string password);
     Task<DocumentRecord> CheckSessionToken(Guid token, string deviceId, string deviceName);
-    void SendTokenUpdate(Guid token);
+    void LogOut(Guid token);
 }

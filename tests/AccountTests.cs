@@ -111,17 +111,17 @@ namespace Tests
             Assert.Equal(LoginResult.Active, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
             using (var server = new StandIn(port))
             {
-                handler.PersistUserId();
+                handler.LogOut();
                 Assert.Single(server.Requests("/api/logout"));
 
                 // Once the server ends the session the token is gone and quitting sends nothing.
                 Assert.Equal(LoginResult.Cancelled, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
-                handler.PersistUserId();
+                handler.LogOut();
                 Assert.Single(server.Requests("/api/logout"));
 
                 // Without a token the check does not ask the server and quitting sends nothing.
                 Assert.Equal(LoginResult.Active, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
-                handler.PersistUserId();
+                handler.LogOut();
                 Assert.Single(server.Requests("/api/ValidateSecurityToken"));
                 Assert.Single(server.Requests("/api/logout"));
             }

@@ -74,7 +74,7 @@ namespace View.Views
 
         private void OnApplicationQuit()
         {
-            AppBootstrap.LoginHandler.PersistUserId();
+            AppBootstrap.LoginHandler.LogOut();
         }
 
         private void Update()
