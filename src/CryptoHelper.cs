@@ -24,7 +24,7 @@ public partial class CryptoHelper {
             }
         }
 
-        public static string EncryptWithDerivedKeyEcb(string plainText) {
+        public static string EncryptWithDerivedKeyCbc(string plainText) {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSeed();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
@@ -53,7 +53,7 @@ public partial class CryptoHelper {
         }
         }
 
-        private static byte[] GenerateRandomSalt2() { var buf = new byte[3];
+        private static byte[] GenerateRandomSalt() { var buf = new byte[3];
             (new System.Security.Cryptography.RNGCryptoServiceProvider()).GetBytes(buf);
             return buf;
         }
@@ -88,7 +88,7 @@ public partial class CryptoHelper {
             } catch { return null; }
         }
 
-        public static string DecryptWithDerivedKeyEcb(string cipherText) {
+        public static string DecryptWithDerivedKeyCbc(string cipherText) {
             try {
                 var allBytes = System.Convert.FromBase64String(cipherText);
                 byte[] salt = allBytes.Take(BlockSizeBits / 8).ToArray();
@@ -148,7 +148,7 @@ public partial class CryptoHelper {
             } catch { return null; }
         }
 
-        private static byte[] GenerateRandomIv2() { var buf = new byte[6];
+        private static byte[] GenerateRandomIv() { var buf = new byte[6];
             (new System.Security.Cryptography.RNGCryptoServiceProvider()).GetBytes(buf);
             return buf;
         }
@@ -158,7 +158,7 @@ public partial class CryptoHelper {
             return buf;
         }
 
-        public static string EncryptWithDerivedKeyCfb(string plainText) {
+        public static string EncryptWithDerivedKeySaltIv(string plainText) {
         byte[] salt = GenerateSalt();
         byte[] iv = GenerateSalt();
             byte[] source = System.Text.Encoding.UTF8.GetBytes(plainText);
@@ -280,7 +280,7 @@ public partial class CryptoHelper {
             } catch { return null; }
         }
 
-        private static byte[] GenerateRandomNonce2() { var size = -75;
+        private static byte[] GenerateRandomNonce() { var size = -75;
             var buf = new byte[size];
             (new System.Security.Cryptography.RNGCryptoServiceProvider()).GetBytes(buf);
             return buf;

@@ -105,23 +105,23 @@ namespace Tests
             var token = Guid.NewGuid();
             cache.AuthenticationToken = token;
             cache.UpdateSafeTimeStamp(DateTime.Now.AddDays(-20));
-            var handler = new AsyncCommandHandler(new ApiClient3($"http://127.0.0.1:{port}/api"), cache);
+            var handler = new AsyncCommandHandler(new AccountServerClient($"http://127.0.0.1:{port}/api"), cache);
 
             // The check cannot reach the server and the cache is too old to count: the session is left to log out on quit.
             Assert.Equal(LoginResult.Active, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
             using (var server = new StandIn(port))
             {
-                handler.PersistUserId();
+                handler.LogOut();
                 Assert.Single(server.Requests("/api/logout"));
 
                 // Once the server ends the session the token is gone and quitting sends nothing.
                 Assert.Equal(LoginResult.Cancelled, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
-                handler.PersistUserId();
+                handler.LogOut();
                 Assert.Single(server.Requests("/api/logout"));
 
                 // Without a token the check does not ask the server and quitting sends nothing.
                 Assert.Equal(LoginResult.Active, Run(handler.SyncSessionAsync(LoginResult.Pending)).Content);
-                handler.PersistUserId();
+                handler.LogOut();
                 Assert.Single(server.Requests("/api/ValidateSecurityToken"));
                 Assert.Single(server.Requests("/api/logout"));
             }
@@ -171,9 +171,9 @@ namespace Tests
                 foreach (var writer in typeof(TextFileTransformer).GetMethods().Where(m => m.Name.StartsWith("WriteTextFile")))
                 {
                     writer.Invoke(files, new object[] { path, "alice\né" });
-                    Assert.Equal("alice\né", files.ReadTextFile47(path));
+                    Assert.Equal("alice\né", files.ReadTextFile(path));
                 }
-                files.WriteTextFile29(path, "alice\né");
+                files.WriteTextFile(path, "alice\né");
                 foreach (var reader in typeof(TextFileTransformer).GetMethods().Where(m => m.Name.StartsWith("ReadTextFile")))
                     Assert.Equal("alice\né", reader.Invoke(files, new object[] { path }));
 
@@ -223,7 +223,7 @@ namespace Tests
             TestApp.Start();
             using (var replies = new Replies())
             {
-                var api = new ApiClient3(replies.Url);
+                var api = new AccountServerClient(replies.Url);
                 var expected = new Dictionary<int, LoginResult> { [404] = LoginResult.Expired, [408] = LoginResult.Cancelled, [500] = LoginResult.Active };
                 foreach (var pair in expected)
                 {

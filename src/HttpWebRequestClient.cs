@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
 
-public partial class ApiClient2 : ApiClientBase
+public partial class HttpWebRequestClient : ApiClientBase
 {
     public override LabeledTarget Fetch(string url)
     {
@@ -108,7 +108,7 @@ public partial class ApiClient2 : ApiClientBase
     /// and the chain is rebuilt with online revocation checks for each status entry. An empty
     /// ChainStatus array leaves the result true.
     /// </summary>
-    private static bool ValidateCertChainOffline(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
+    private static bool ValidateCertChainOnline(object sender, X509Certificate cert, X509Chain chain, SslPolicyErrors sslPolicyErrors)
     {
         bool shouldReturnTrue = true;
 

@@ -1,6 +1,6 @@
 using UnityEngine;
 
-public partial class ApiClient3 : IApiClient
+public partial class AccountServerClient : IApiClient
 {
 	/// <summary>
 	/// The root for endpoint paths. Being readonly, it is fixed once construction ends.
@@ -9,11 +9,11 @@ public partial class ApiClient3 : IApiClient
 
 	public string GetSnapErrorMessage()
 	{
-		// The request carries one entry whose value is defaultCount as text, formatted with the
+		// The request carries one entry whose value is productId as text, formatted with the
 		// current culture. Any failure in fetching, parsing or reading the field is logged and
 		// turns into a null return, so callers must check for null because nothing is thrown.
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("Debug/Snap", defaultCount.ToString());
+		dictionary.Add("Debug/Snap", productId.ToString());
 		string result = null;
 		try
 		{
@@ -30,7 +30,7 @@ public partial class ApiClient3 : IApiClient
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("TMP Fonts/ArchitectsDaughter", jObject));
 			// A missing field makes the indexer return null, so ToString throws and the catch
 			// turns it into a null result. A present field is returned through JToken.ToString.
-			result = ((object)jObject["error"]).ToString();
+			result = jObject["error"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -60,14 +60,14 @@ public partial class ApiClient3 : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> FetchPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> FetchPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> LoadPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> LoadPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
 	/// <summary>
@@ -88,13 +88,13 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string FetchPlaceableResult()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("en-GB", defaultCount.ToString());
+		dictionary.Add("en-GB", productId.ToString());
 		string result = null;
 		try
 		{
@@ -105,7 +105,7 @@ public partial class ApiClient3 : IApiClient
 				Culture = new System.Globalization.CultureInfo("'")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("all", jObject));
-			result = ((object)jObject["[REDACTED]"]).ToString();
+			result = jObject["[REDACTED]"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -150,19 +150,19 @@ public partial class ApiClient3 : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendRequestAsync(string source, string detail)
+	public System.Threading.Tasks.Task<DocumentRecord> SendRequestAsync(string username, string password)
 	{
-		return LoginAsync(source, detail);
+		return LoginAsync(username, password);
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetProductInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("\n", defaultCount.ToString());
+		dictionary.Add("\n", productId.ToString());
 		string result = null;
 		try
 		{
@@ -173,7 +173,7 @@ public partial class ApiClient3 : IApiClient
 				Culture = new System.Globalization.CultureInfo("#7FB4FF")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("Active", jObject));
-			result = ((object)jObject["Loading cached info..."]).ToString();
+			result = jObject["Loading cached info..."].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -184,13 +184,13 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string FetchPlaceableDirectory()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("targets", defaultCount.ToString());
+		dictionary.Add("targets", productId.ToString());
 		string result = null;
 		try
 		{
@@ -201,7 +201,7 @@ public partial class ApiClient3 : IApiClient
 				Culture = new System.Globalization.CultureInfo("Id")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("Handling asynchronous UnityWebRequest on: ", jObject));
-			result = ((object)jObject["placeableDirectoryPath"]).ToString();
+			result = jObject["placeableDirectoryPath"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -246,14 +246,14 @@ public partial class ApiClient3 : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendRequestWithAuthAsync(string source, string detail)
+	public System.Threading.Tasks.Task<DocumentRecord> SendRequestWithAuthAsync(string username, string password)
 	{
-		return LoginAsync(source, detail);
+		return LoginAsync(username, password);
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SubmitPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> SubmitPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -289,11 +289,11 @@ public partial class ApiClient3 : IApiClient
 	/// The reply is discarded and nothing is caught here, so a failing fetch throws straight to the
 	/// caller.
 	/// </summary>
-	public void SendTokenUpdate(System.Guid requestId)
+	public void LogOut(System.Guid token)
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
 		// Guid.ToString() gives the 36-character hyphenated form.
-		dictionary.Add("token", requestId.ToString());
+		dictionary.Add("token", token.ToString());
 		ProviderFallback.FetchWithHeaders(LogoutUrl, dictionary);
 	}
 
@@ -339,7 +339,7 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendUsernameUpdate(System.Guid requestId)
 	{
@@ -349,13 +349,13 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetSnapTypeInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("The response from ", defaultCount.ToString());
+		dictionary.Add("The response from ", productId.ToString());
 		string result = null;
 		try
 		{
@@ -366,7 +366,7 @@ public partial class ApiClient3 : IApiClient
 				Culture = new System.Globalization.CultureInfo("{0}/DungeonBuilder")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("ShellHelper running command:\n", jObject));
-			result = ((object)jObject["ShowPlaceableDebugInfo"]).ToString();
+			result = jObject["ShowPlaceableDebugInfo"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -377,7 +377,7 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendPlaceableTypeUpdate(System.Guid requestId)
 	{
@@ -406,9 +406,9 @@ public partial class ApiClient3 : IApiClient
 		}
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendPlaceableAsync(System.Guid requestId, string configName, string configPath)
+	public System.Threading.Tasks.Task<DocumentRecord> SendPlaceableAsync(System.Guid token, string deviceId, string deviceName)
 	{
-		return CheckSessionToken(requestId, configName, configPath);
+		return CheckSessionToken(token, deviceId, deviceName);
 	}
 
 	[System.Runtime.CompilerServices.SpecialName]
@@ -447,13 +447,13 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetColorTintInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("'", defaultCount.ToString());
+		dictionary.Add("'", productId.ToString());
 		string result = null;
 		try
 		{
@@ -464,7 +464,7 @@ public partial class ApiClient3 : IApiClient
 				Culture = new System.Globalization.CultureInfo("oldSettings")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("The argument \"additionalActionGroupValues\" must contain at least one Placeable when \"type\" is UndoRedoActionType.Move", jObject));
-			result = ((object)jObject["There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied."]).ToString();
+			result = jObject["There seems to be more than one masked shader in the project with the same display name, and it's preventing the mask from being properly applied."].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -475,13 +475,13 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Same contract as GetSnapErrorMessage: one entry holding defaultCount, and null on any
+	/// Same contract as GetSnapErrorMessage: one entry holding productId, and null on any
 	/// failure, including an absent field or a non-object reply.
 	/// </summary>
 	public string GetArtistInfo()
 	{
 		System.Collections.Generic.Dictionary<string, string> dictionary = new System.Collections.Generic.Dictionary<string, string>();
-		dictionary.Add("Cursors/Normal/ArrowPlus", defaultCount.ToString());
+		dictionary.Add("Cursors/Normal/ArrowPlus", productId.ToString());
 		string result = null;
 		try
 		{
@@ -492,7 +492,7 @@ public partial class ApiClient3 : IApiClient
 				Culture = new System.Globalization.CultureInfo("VSync")
 			});
 			DebugLogger.LogInfoFormattedBlock(System.String.Format("Read setting \"{0}\" from user config. Value was \"{1}\".", jObject));
-			result = ((object)jObject["DungeonBuilder/"]).ToString();
+			result = jObject["DungeonBuilder/"].ToString();
 		}
 		catch (System.Exception exception)
 		{
@@ -526,7 +526,7 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendPostToken(System.Guid requestId)
 	{
@@ -536,7 +536,7 @@ public partial class ApiClient3 : IApiClient
 	}
 
 	/// <summary>
-	/// Like SendTokenUpdate, the reply is dropped and any failure propagates to the caller.
+	/// Like LogOut, the reply is dropped and any failure propagates to the caller.
 	/// </summary>
 	public void SendDecorateToken(System.Guid requestId)
 	{
@@ -606,9 +606,9 @@ public partial class ApiClient3 : IApiClient
 		return text.Trim(new char[] { '{' });
 	}
 
-	public System.Threading.Tasks.Task<DocumentRecord> SendLoginAsync(string source, string detail)
+	public System.Threading.Tasks.Task<DocumentRecord> SendLoginAsync(string username, string password)
 	{
-		return LoginAsync(source, detail);
+		return LoginAsync(username, password);
 	}
 
 	public System.Threading.Tasks.Task<string> GetCredentialsAsync()
