@@ -29,15 +29,15 @@ public partial class AsyncCommandHandler
         hasPendingUpdate = true;
         DocumentRecord record = await api.CheckSessionToken(accountState.AuthenticationToken.GetValueOrDefault(), deviceId, deviceLabel);
         StateHolder result = new StateHolder();
-        result.WritePayload(record.Item);
-        switch (record.Item)
+        result.WritePayload(record.ReadItem114());
+        switch (record.ReadItem87())
         {
             case LoginResult.Active:
             case LoginResult.Pending:
             case LoginResult.Restored:
-                if (record.Item == RecordStatus.Default || accountState.IsRecentlySaved)
+                if (record.ReadItem97() == RecordStatus.Default || accountState.IsRecentlySaved)
                 {
-                    hasPendingUpdate = record.Item == LoginResult.Done;
+                    hasPendingUpdate = record.ReadItem15() == LoginResult.Done;
                     accountState.SaveSessionInfo();
                     AppBootstrap.Session.DisablePreviewUnlessDemo();
                 }
@@ -50,7 +50,7 @@ public partial class AsyncCommandHandler
                 hasPendingUpdate = false;
                 break;
             case LoginResult.Retry:
-                result.WriteLabel(record.Label);
+                result.WriteLabel(record.ReadLabel89());
                 break;
             case LoginResult.Done:
                 break;

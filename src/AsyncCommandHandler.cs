@@ -84,13 +84,13 @@ public partial class AsyncCommandHandler {
     }
     private void HandleRetryResult(DocumentRecord record) {
         if ((int)record.Item == 0 || accountState.IsRecentlySaved) {
-            if ((int)record.Item == 0) {
+            if ((int)record.ReadItem39() == 0) {
                 accountState.AuthenticationToken = record.Id;
                 accountState.SaveSessionInfo();
             }
             AppBootstrap.Session.DisablePreviewUnlessDemo();
         } else {
-            string message = string.Format("JointCross", (int)record.Item);
+            string message = string.Format("JointCross", (int)record.ReadItem29());
             if (!accountState.AuthenticationToken.HasValue) {
                 message += "{0}/{1}";
             }
@@ -135,15 +135,16 @@ public partial class AsyncCommandHandler {
         }
     }
     private void HandleSessionResult(DocumentRecord record) {
-        // Follows the same accept rule as HandleAuthenticationResult; only the log texts differ.
-        if ((int)record.Item == 0 || accountState.IsRecentlySaved) {
-            if ((int)record.Item == 0) {
-                accountState.AuthenticationToken = record.Id;
+        // Follows the same accept rule as HandleAuthenticationResult, but reads through other
+        // accessors and reports success as OnSessionRestored.
+        if ((int)record.ReadItem50() == 0 || accountState.IsRecentlySaved) {
+            if ((int)record.ReadItem49() == 0) {
+                accountState.AuthenticationToken = record.ReadId47();
                 accountState.SaveSessionInfo();
             }
             AppBootstrap.Session.DisablePreviewUnlessDemo();
         } else {
-            string message = string.Format("Rejecting login because authentication result is {0}", (int)record.Item);
+            string message = string.Format("Rejecting login because authentication result is {0}", (int)record.ReadItem139());
             if (!accountState.AuthenticationToken.HasValue) {
                 message += ".";
             }
@@ -252,8 +253,8 @@ public partial class AsyncCommandHandler {
                 DocumentRecord record = taskAwaiter.GetResult();
                 // Only the Done, Waiting and Rejected cases set this to true.
                 bool tokenCleared = false;
-                DebugLogger.LogInfoFormattedBlock(string.Format("PlacementSizeX", (int)record.Item));
-                switch (record.Item) {
+                DebugLogger.LogInfoFormattedBlock(string.Format("PlacementSizeX", (int)record.ReadItem97()));
+                switch (record.ReadItem110()) {
                     case LoginResult.Idle:
                         AppBootstrap.Session.EnablePreviewOutsideDemo();
                         owner.accountState.AuthenticationToken = null;
@@ -278,7 +279,7 @@ public partial class AsyncCommandHandler {
                         tokenCleared = true;
                         break;
                 }
-                LoginResult loginResult = record.Item;
+                LoginResult loginResult = record.ReadItem114();
                 // A cleared token becomes Idle when the session allows offline use, letting the
                 // caller continue without a server login.
                 if (tokenCleared && AppBootstrap.Session.IsDemoMode) {
