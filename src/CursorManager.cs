@@ -38,7 +38,7 @@ public class CursorManager
 		}
 	}
 
-	public static void SetCursorPreset09(Model.Enums.CursorType cursorType)
+	public static void SetCursor(Model.Enums.CursorType cursorType)
 	{
 		switch (cursorType)
 		{

@@ -68,12 +68,12 @@ namespace View.Views
 
         public void LinkMouseEnter()
         {
-            CursorManager.SetCursorPreset09(CursorType.Link);
+            CursorManager.SetCursor(CursorType.Link);
         }
 
         public void LinkMouseExit()
         {
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
         }
 
         #endregion

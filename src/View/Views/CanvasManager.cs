@@ -100,7 +100,7 @@ namespace View.Views
             // Must run after the four blockers are instantiated above.
             UpdateBlockers();
 
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
         }
 
         private bool _blockLocationUpdates;
@@ -125,7 +125,7 @@ namespace View.Views
             {
                 if (ModifierKeyInput.WasAltReleased() || ModifierKeyInput.WasCtrlOrCommandReleased())
                 {
-                    CursorManager.SetCursorPreset09(CursorType.Normal);
+                    CursorManager.SetCursor(CursorType.Normal);
                 }
 
                 // After UnFreeze, three frames pass before input is handled again, so input from
@@ -165,7 +165,7 @@ namespace View.Views
                             UpdateHighlighting();
                             _mapCanvasViewModel.CancelDragIfActive();
 
-                            CursorManager.SetCursorPreset09(CursorType.Normal);
+                            CursorManager.SetCursor(CursorType.Normal);
                         }
                     }
 
@@ -203,8 +203,8 @@ namespace View.Views
             // synthetic frame from Update. Otherwise input drives placement.
             if (_mapCanvasViewModel.IsAdjusting || _mapCanvasViewModel.SelectedTemplate == null || fakeSelectionFrame)
             {
-                if (ModifierKeyInput.IsAltHeld()) CursorManager.SetCursorPreset09(CursorType.ArrowMinus);
-                else if (ModifierKeyInput.IsCtrlOrCommandHeld()) CursorManager.SetCursorPreset09(CursorType.ArrowPlus);
+                if (ModifierKeyInput.IsAltHeld()) CursorManager.SetCursor(CursorType.ArrowMinus);
+                else if (ModifierKeyInput.IsCtrlOrCommandHeld()) CursorManager.SetCursor(CursorType.ArrowPlus);
 
                 var mouseOverPlaceable = GetPlaceableUnderPoint(mouseWorldPosition, _settingsViewModel.IsLocked);
                 var mouseOverSelection = mouseOverPlaceable != null && _selectedPlaceables != null && _selectedPlaceables.Contains(mouseOverPlaceable);
@@ -659,7 +659,7 @@ namespace View.Views
             {
                 Frozen = false;
                 _framesToWaitBeforeResuming = 3;
-                CursorManager.SetCursorPreset09(CursorType.Normal);
+                CursorManager.SetCursor(CursorType.Normal);
             }
         }
 

@@ -66,7 +66,7 @@ namespace View.Views
                 ScalingRegion.Offset.Value = new ElementMargin(0f, 0f, 0f, 0f);
                 BlackOverlay.Alpha.Value = 1f;
                 SceneManager.SetActiveScene(SceneManager.GetSceneByName("DungeonBuilder"));
-                CursorManager.SetCursorPreset09(Model.Enums.CursorType.Normal);
+                CursorManager.SetCursor(Model.Enums.CursorType.Normal);
                 fadingFromBlack = true;
                 _ready = true;
             }

@@ -331,13 +331,13 @@ namespace View.Views
 
         public void LinkMouseEnter()
         {
-            CursorManager.SetCursorPreset09(CursorType.Link);
+            CursorManager.SetCursor(CursorType.Link);
             ToolTip.ShowToolTip("Map Image Directory:", Path.GetFullPath(ExportDirectory), this);
         }
 
         public void LinkMouseExit()
         {
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
             ResetTooltip();
         }
 

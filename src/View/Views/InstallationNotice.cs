@@ -121,12 +121,12 @@ namespace View.Views
 
         public void LinkMouseEnter()
         {
-            CursorManager.SetCursorPreset09(Model.Enums.CursorType.Link);
+            CursorManager.SetCursor(Model.Enums.CursorType.Link);
         }
 
         public void LinkMouseExit()
         {
-            CursorManager.SetCursorPreset09(Model.Enums.CursorType.Normal);
+            CursorManager.SetCursor(Model.Enums.CursorType.Normal);
         }
 
         #endregion

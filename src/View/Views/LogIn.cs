@@ -805,7 +805,7 @@ namespace View.Views
         /// </summary>
         public void LinkMouseEnter()
         {
-            CursorManager.SetCursorPreset09(CursorType.Link);
+            CursorManager.SetCursor(CursorType.Link);
         }
 
         /// <summary>
@@ -813,7 +813,7 @@ namespace View.Views
         /// </summary>
         public void LinkMouseExit()
         {
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
         }
         #endregion
 

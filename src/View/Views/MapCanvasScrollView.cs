@@ -132,7 +132,7 @@ namespace View.Views
             bool worldDragging = Input.GetMouseButton(2) || Input.touchCount > 1;
             if (!worldDragging && _cursorIsGrab)
             {
-                CursorManager.SetCursorPreset09(CursorType.Normal);
+                CursorManager.SetCursor(CursorType.Normal);
                 _cursorIsGrab = false;
             }
 
@@ -162,7 +162,7 @@ namespace View.Views
 
                     if (!_cursorIsGrab)
                     {
-                        CursorManager.SetCursorPreset09(CursorType.Grab);
+                        CursorManager.SetCursor(CursorType.Grab);
                     }
 
                     _cursorIsGrab = true;

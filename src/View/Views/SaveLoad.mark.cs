@@ -155,7 +155,7 @@ namespace View.Views
         {
             ShowSaveLoad = false;
             AppBootstrap.Session.IsLocked.Value = false;
-            CursorManager.SetCursorPreset09(CursorType.Wait);
+            CursorManager.SetCursor(CursorType.Wait);
             // Waiting one frame lets the hidden window and the wait cursor appear before the
             // blocking load.
             yield return null;
@@ -229,7 +229,7 @@ namespace View.Views
             }
             // Groups are set up only after every placeable exists. A null group list is skipped.
             if (mapSave.Groups != null) PlaceableGroup.InitializeGroups(mapSave.Groups);
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
 
             CloseWindow();
         }
@@ -264,7 +264,7 @@ namespace View.Views
 
         public void LinkMouseEnter()
         {
-            CursorManager.SetCursorPreset09(CursorType.Link);
+            CursorManager.SetCursor(CursorType.Link);
 
             ToolTip.ShowToolTip("Map Image Directory:", 
                 Path.GetFullPath(AppBootstrap.Loader.SaveDirectory),
@@ -273,7 +273,7 @@ namespace View.Views
 
         public void LinkMouseExit()
         {
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
 
             ResetTooltip();
         }
