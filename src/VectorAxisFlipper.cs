@@ -187,7 +187,7 @@ public class VectorAxisFlipper {
 	public static Vector3 FlipYZ56(Vector3 vector) {
 		return new Vector3(vector.x, -vector.y, -vector.z);
 	}
-	public static Vector3 FlipYZ57(Vector3 vector) {
+	public static Vector3 FlipYZ(Vector3 vector) {
 		return new Vector3(vector.x, -vector.y, -vector.z);
 	}
 	public static Vector3 FlipYZ58(Vector3 vector) {

@@ -941,7 +941,7 @@ namespace View.Views
                     {
                         textHighlight = Instantiate(TextBoxHighlightPrefab);
                         textHighlight.localScale = new Vector2(((PlaceableText)placeable).Width, ((PlaceableText)placeable).Height);
-                        textHighlight.position = VectorAxisFlipper.FlipYZ57(placeable.Position) + new Vector3(0, 0, 0.075f);
+                        textHighlight.position = VectorAxisFlipper.FlipYZ(placeable.Position) + new Vector3(0, 0, 0.075f);
                         textHighlight.rotation = IsoPlacementMath.GetTextOrientationRotation(((PlaceableText)placeable).Orientation);
                         textHighlight.gameObject.SetActive(true);
                         _textHighlights[placeable] = textHighlight.gameObject;
@@ -1085,7 +1085,7 @@ namespace View.Views
                         {
                             placeable.Position += new Vector3(0, 0, neededZTranslation.Value);
                             placeable.DeltaZ += neededZTranslation.Value;
-                            if (placeable.IsPreview) transformToCorrect.position = VectorAxisFlipper.FlipYZ57(placeable.Position);
+                            if (placeable.IsPreview) transformToCorrect.position = VectorAxisFlipper.FlipYZ(placeable.Position);
                         }
                     }
                 }

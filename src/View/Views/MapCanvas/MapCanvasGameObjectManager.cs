@@ -253,7 +253,7 @@ namespace View.Views.MapCanvas
         {
             Transform placeableGameObject;
             // The converted position is applied only after either branch has built the object.
-            var convertedPosition = VectorAxisFlipper.FlipYZ57(newPlaceable.Position);
+            var convertedPosition = VectorAxisFlipper.FlipYZ(newPlaceable.Position);
 
             var asText = newPlaceable as PlaceableText;
             if (asText == null)
@@ -464,7 +464,7 @@ namespace View.Views.MapCanvas
                 case "Position":
                     // Moving, mirroring, rescaling or rotating can change what lies under a wall
                     // decoration, so its parent is recalculated after each.
-                    _mapPlaceablesToGameObjects[ownerPlaceable].transform.position = VectorAxisFlipper.FlipYZ57(ownerPlaceable.Position);
+                    _mapPlaceablesToGameObjects[ownerPlaceable].transform.position = VectorAxisFlipper.FlipYZ(ownerPlaceable.Position);
                     if (asText != null)
                         CanvasManager.UpdateTextHighlight(asText, null);
                     UpdateWallDecorationParent(ownerPlaceable);

@@ -135,7 +135,7 @@ namespace View.Views.MapCanvas
                 // triggers a new sight pass; only a tile change does.
                 if (!_lastKnownCharacterPositions.ContainsKey(character) || _lastKnownCharacterPositions[character] != positionToLookFrom)
                 {
-                    GenerateSightBlockers((Vector2)VectorAxisFlipper.FlipYZ57(positionToLookFrom), character.SightRadius);
+                    GenerateSightBlockers((Vector2)VectorAxisFlipper.FlipYZ(positionToLookFrom), character.SightRadius);
                 }
                 newCharacterPositions[character] = positionToLookFrom;
             }
@@ -153,7 +153,7 @@ namespace View.Views.MapCanvas
                 if (characterMoved)
                 {
                     someCharacterMoved = true;
-                    HandleSight(character, (Vector2)VectorAxisFlipper.FlipYZ57(positionToLookFrom));
+                    HandleSight(character, (Vector2)VectorAxisFlipper.FlipYZ(positionToLookFrom));
                 }
             }
 
