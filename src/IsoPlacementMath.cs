@@ -195,7 +195,7 @@ public static class IsoPlacementMath {
 		var origin = SnapToGrid(cartesianX, cartesianY, size, mirrorOverride);
 		position = origin;
 		bool mirror = mirrorOverride ?? size.Mirror;
-		var pos = PlacementOffsetMath.ComputeFlippedOffsetPointK(origin.x, origin.y, size.DrawingOffset.x, size.DrawingOffset.y, mirror);
+		var pos = PlacementOffsetMath.ComputeFlippedOffsetPoint(origin.x, origin.y, size.DrawingOffset.x, size.DrawingOffset.y, mirror);
 		// Depth is taken at the offset draw point, while stacking is searched around the snapped
 		// origin.
 		var offsetXZ = CalculateDepth(pos.x, pos.y, origin, size, out displacedPosition, true, mirrorOverride, considerStacking);

@@ -6,7 +6,7 @@ using Model.Domain;
 /// </summary>
 internal class PlacementOffsetMath
 {
-    public static Vector2 ComputeFlippedOffsetPointK(float x, float y, float offsetX, float offsetY, bool mirror) {
+    public static Vector2 ComputeFlippedOffsetPoint(float x, float y, float offsetX, float offsetY, bool mirror) {
         Vector2 result = Vector2.zero;
         // Every axis and both mirror states use RoundToHalf here, so this variant treats mirrored
         // and unmirrored placements alike apart from the offset's sign.
@@ -15,10 +15,10 @@ internal class PlacementOffsetMath
         return result;
     }
 
-    public static Vector3 GetPlaceableWorldPositionT(Placeable placeable)
+    public static Vector3 GetPlaceableWorldPosition(Placeable placeable)
     {
         // This wrapper is the only one here whose variant uses RoundToHalf for every axis.
-        Vector2 offsetPoint = ComputeFlippedOffsetPointK(placeable.Position.x, placeable.Position.y, -placeable.Template.DrawingOffset.x * placeable.CustomScale, -placeable.Template.DrawingOffset.y * placeable.CustomScale, placeable.Mirror);
+        Vector2 offsetPoint = ComputeFlippedOffsetPoint(placeable.Position.x, placeable.Position.y, -placeable.Template.DrawingOffset.x * placeable.CustomScale, -placeable.Template.DrawingOffset.y * placeable.CustomScale, placeable.Mirror);
         return new Vector3(offsetPoint.x, offsetPoint.y, placeable.Position.z);
     }
 }

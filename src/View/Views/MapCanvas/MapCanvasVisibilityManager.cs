@@ -129,7 +129,7 @@ namespace View.Views.MapCanvas
             IEnumerable<PlaceableCharacter> characters = ViewModelMaster.MapCanvasViewModel.CharactersOnMap().Where(x => x.SightRadius > 0);
             foreach (PlaceableCharacter character in characters)
             {
-                Vector3 characterPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(character);
+                Vector3 characterPosition = PlacementOffsetMath.GetPlaceableWorldPosition(character);
                 Vector2 positionToLookFrom = IsoPlacementMath.SnapToGrid(characterPosition.x, characterPosition.y, PlaceableTemplate.Default, null, true);
                 // Positions are snapped to the grid first, so movement inside one tile never
                 // triggers a new sight pass; only a tile change does.
@@ -167,7 +167,7 @@ namespace View.Views.MapCanvas
                     foreach (Transform objectShowingAlt in _placeablesShowingAlt.ToList())
                     {
                         Placeable placeable = MapCanvasGameObjectManager.GetGameObjectPlaceable(objectShowingAlt);
-                        Vector2 offsetPositionInWorld = (Vector2)PlacementOffsetMath.GetPlaceableWorldPositionT(placeable) - placeable.VisibilityColliderStackingOffset;
+                        Vector2 offsetPositionInWorld = (Vector2)PlacementOffsetMath.GetPlaceableWorldPosition(placeable) - placeable.VisibilityColliderStackingOffset;
                         Vector2 objectPositionInWorld = IsoPlacementMath.ToIsometric(offsetPositionInWorld.x, offsetPositionInWorld.y);
                         // Keeps alternatives within (SightRadius + 1) stack steps that lie in
                         // front of the character on the placeable's axis (x when mirrored, y
@@ -404,7 +404,7 @@ namespace View.Views.MapCanvas
                 if (!triggeredPlaceable.TriggerSettings.DisableBuiltinToggle && triggeredPlaceable.Template.TogglesInPlayModeToPlaceableName != null) // one for one, grabs trigger settings from original
                 {
                     TriggerSettings triggerSettings = triggeredPlaceable.TriggerSettings;
-                    Vector3 originalPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(triggeredPlaceable);
+                    Vector3 originalPosition = PlacementOffsetMath.GetPlaceableWorldPosition(triggeredPlaceable);
                     // A master of that name must exist, or First throws.
                     PlaceableTemplate template = PlaceableTemplate.ExistingMasters.Values.First(t => t.Name == triggeredPlaceable.Template.TogglesInPlayModeToPlaceableName);
                     Placeable newPlaceable = ViewModelMaster.MapCanvasViewModel.CreatePreviewPlaceable(originalPosition.x, originalPosition.y, template, null, triggeredPlaceable.Mirror);
@@ -582,7 +582,7 @@ namespace View.Views.MapCanvas
                             {
                                 if (beholder != null)
                                 {
-                                    Vector2 offsetPositionInWorld = (Vector2)PlacementOffsetMath.GetPlaceableWorldPositionT(placeable) - placeable.VisibilityColliderStackingOffset;
+                                    Vector2 offsetPositionInWorld = (Vector2)PlacementOffsetMath.GetPlaceableWorldPosition(placeable) - placeable.VisibilityColliderStackingOffset;
                                     Vector2 objectPositionInWorld = IsoPlacementMath.ToIsometric(offsetPositionInWorld.x, offsetPositionInWorld.y);
                                     Transform placeableGameObject = MapCanvasGameObjectManager.GetPlaceableGameObject(placeable);
                                     if (placeableGameObject != null && (placeable.Mirror && objectPositionInWorld.x > beholderWorldPosition.x || !placeable.Mirror && objectPositionInWorld.y > beholderWorldPosition.y))
@@ -715,9 +715,9 @@ namespace View.Views.MapCanvas
 
         private bool BeholderIsCloserToParentThanDecoration(Placeable beholder, Placeable parent, Placeable decoration)
         {
-            Vector3 beholderPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(beholder);
-            Vector3 parentPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(parent);
-            Vector3 decorationPosition = PlacementOffsetMath.GetPlaceableWorldPositionT(decoration);
+            Vector3 beholderPosition = PlacementOffsetMath.GetPlaceableWorldPosition(beholder);
+            Vector3 parentPosition = PlacementOffsetMath.GetPlaceableWorldPosition(parent);
+            Vector3 decorationPosition = PlacementOffsetMath.GetPlaceableWorldPosition(decoration);
             Vector2 mapForBeholder = IsoPlacementMath.ToIsometric(beholderPosition.x, beholderPosition.y);
             Vector2 mapForParent = IsoPlacementMath.ToIsometric(parentPosition.x, parentPosition.y);
             Vector2 mapForDecoration = IsoPlacementMath.ToIsometric(decorationPosition.x, decorationPosition.y);
