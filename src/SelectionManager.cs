@@ -83,7 +83,7 @@ public class SelectionManager : NotifyingModel
         return _g;
     }
 
-    internal void DeleteGroupUndoableAlt(PlaceableGroup toBeDeletedGroup = null)
+    internal void DeleteGroupUndoable(PlaceableGroup toBeDeletedGroup = null)
     {
         // Without an argument, the selection's group is used; none means nothing is recorded.
         PlaceableGroup _g = toBeDeletedGroup ?? PlaceableGroup.Get(Selection);
@@ -143,7 +143,7 @@ public class SelectionManager : NotifyingModel
         DragClonesCentered = true;
     }
 
-    internal void DuplicateSelectionAlt(Vector3 edgeMove)
+    internal void DuplicateSelection(Vector3 edgeMove)
     {
         List<Placeable> duplicates = null;
         if (DragClones != null && DragClones.Any())

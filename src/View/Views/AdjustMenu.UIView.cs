@@ -766,7 +766,7 @@ namespace View.Views {
             // Acts as a toggle: deletes the current group or creates one, both undoable, then
             // refreshes the group state at once.
             if (CurrentGroup != null) {
-                _adjustMenuViewModel.DeleteGroupUndoableAlt(CurrentGroup);
+                _adjustMenuViewModel.DeleteGroupUndoable(CurrentGroup);
                 UpdateGroup(null);
             } else {
                 var group = _adjustMenuViewModel.CreateGroupUndoable(false);

@@ -256,7 +256,7 @@ namespace View.Views
                     {
                         // Pastes at the pointer, then adopts the resulting selection without
                         // pushing it back to the adjust tab.
-                        _adjustMenuViewModel.DuplicateSelectionAlt(mouseWorldPosition);
+                        _adjustMenuViewModel.DuplicateSelection(mouseWorldPosition);
                         SetSelection(_adjustMenuViewModel.Selection, false);
                     }
 
