@@ -313,17 +313,17 @@ public class PlacementController : NotifyingModel
     private System.Collections.Generic.List<Model.Domain.Placeable> CreateLinePlaceables(Vector2 start, Vector2 end, Model.Domain.PlaceableTemplate template)
     {
         System.Collections.Generic.List<Model.Domain.Placeable> list = new System.Collections.Generic.List<Model.Domain.Placeable>();
-        int d = (start.x > end.x) ? -1 : 1;
+        int stepX = (start.x > end.x) ? -1 : 1;
         // A mirrored piece runs along the other diagonal, so the vertical step is flipped while
         // the horizontal step follows the drag.
-        int d2 = (!this.SelectedTemplate.Mirror) ? d : (-1 * d);
+        int stepY = (!this.SelectedTemplate.Mirror) ? stepX : (-1 * stepX);
         // Inclusive of both ends. Example: a drag of 2.9 tile widths truncates to 2 and yields 3
         // pieces. No horizontal movement yields 1.
-        int num = this.GetLineLength(start, end) + 1;
-        for (int i = 0; i < num; i++)
+        int count = this.GetLineLength(start, end) + 1;
+        for (int i = 0; i < count; i++)
         {
-            float x = start.x + (float)i * IsoPlacementMath.TileWidth * (float)d;
-            float y = start.y + (float)i * IsoPlacementMath.TileHeight * (float)d2;
+            float x = start.x + i * IsoPlacementMath.TileWidth * stepX;
+            float y = start.y + i * IsoPlacementMath.TileHeight * stepY;
             Model.Domain.Placeable placeable = this.CreatePreviewPlaceable(x, y, template, null, null);
             if (placeable != null)
             {
@@ -332,8 +332,8 @@ public class PlacementController : NotifyingModel
                 // that case the new piece is skipped.
                 if (PlacementController.cornerPlaceablesByPosition.ContainsKey(placeable.SnappedPosition))
                 {
-                    Model.Domain.Placeable placeable2 = PlacementController.cornerPlaceablesByPosition[placeable.SnappedPosition];
-                    if (placeable2.Mirror != placeable.Mirror || placeable2.Position.z < placeable.Position.z || placeable2.Template.PlacementType != template.PlacementType)
+                    Model.Domain.Placeable existing = PlacementController.cornerPlaceablesByPosition[placeable.SnappedPosition];
+                    if (existing.Mirror != placeable.Mirror || existing.Position.z < placeable.Position.z || existing.Template.PlacementType != template.PlacementType)
                     {
                         list.Add(placeable);
                     }
@@ -352,8 +352,8 @@ public class PlacementController : NotifyingModel
             }
         }
         // A mirrored line runs along Y, so its length is reported there and the other axis is 1.
-        this.SizeX = new int?(this.SelectedTemplate.Mirror ? 1 : num);
-        this.SizeY = new int?(this.SelectedTemplate.Mirror ? num : 1);
+        this.SizeX = this.SelectedTemplate.Mirror ? 1 : count;
+        this.SizeY = this.SelectedTemplate.Mirror ? count : 1;
         string message = this.SelectedTemplate.Mirror ? string.Format("Length: {0}", this.SizeY) : string.Format("Length: {0}", this.SizeX);
         View.Views.ToolTip.ShowToolTip(null, message, this, true);
         return list;
@@ -361,73 +361,73 @@ public class PlacementController : NotifyingModel
     
     private void UpdateRectanglePreview(Vector2 start, Vector2 end, Model.Domain.PlaceableTemplate template)
     {
-        System.Collections.Generic.List<Model.Domain.Placeable> list = new System.Collections.Generic.List<Model.Domain.Placeable>();
-        System.Collections.Generic.List<Model.Domain.Placeable> list2 = new System.Collections.Generic.List<Model.Domain.Placeable>();
-        Vector2 vector = IsoPlacementMath.ToIsometric(start.x, start.y);
-        Vector2 vector2 = IsoPlacementMath.ToIsometric(end.x, end.y);
+        System.Collections.Generic.List<Model.Domain.Placeable> added = new System.Collections.Generic.List<Model.Domain.Placeable>();
+        System.Collections.Generic.List<Model.Domain.Placeable> removed = new System.Collections.Generic.List<Model.Domain.Placeable>();
+        Vector2 isoStart = IsoPlacementMath.ToIsometric(start.x, start.y);
+        Vector2 isoEnd = IsoPlacementMath.ToIsometric(end.x, end.y);
         // Cell counts along each isometric axis. The delta is rounded before dividing, so float
         // noise from the conversion does not change the count.
-        Vector2 vector3 = new Vector2(Mathf.Round(vector2.x - vector.x) / IsoPlacementMath.StackStep, Mathf.Round(vector2.y - vector.y) / IsoPlacementMath.StackStep);
-        Vector2 vector4 = new Vector2((float)System.Math.Sign(vector3.x), (float)System.Math.Sign(vector3.y));
+        Vector2 steps = new Vector2(Mathf.Round(isoEnd.x - isoStart.x) / IsoPlacementMath.StackStep, Mathf.Round(isoEnd.y - isoStart.y) / IsoPlacementMath.StackStep);
+        Vector2 direction = new Vector2(System.Math.Sign(steps.x), System.Math.Sign(steps.y));
         // Both end cells are included, so a drag that has not left its start cell is 1 x 1.
-        Vector2 vector5 = new Vector2((float)System.Math.Abs(vector3.x) + 1f, (float)System.Math.Abs(vector3.y) + 1f);
+        Vector2 size = new Vector2(System.Math.Abs(steps.x) + 1f, System.Math.Abs(steps.y) + 1f);
         // With no earlier rectangle, or a drag that reversed on either axis, the preview is
         // rebuilt. A zero component equals its own negation, so an axis that stays flat across two
         // updates also rebuilds instead of patching.
-        if (this.lastRectangleDirection == null || vector4.x == this.lastRectangleDirection.Value.x * -1f || vector4.y == this.lastRectangleDirection.Value.y * -1f)
+        if (this.lastRectangleDirection == null || direction.x == this.lastRectangleDirection.Value.x * -1f || direction.y == this.lastRectangleDirection.Value.y * -1f)
         {
-            this.RebuildRectanglePreview(start, end, template, ref list);
+            this.RebuildRectanglePreview(start, end, template, ref added);
         }
         else
         {
             // Walks the union of the old and new rectangles, so one pass finds both the cells to
             // drop and the cells to add. Example: going from 3 x 2 to 4 x 2 walks 4 x 2 and only
             // column 3 is new. Going back to 3 x 2 removes that column.
-            Vector2 vector6 = new Vector2((float)System.Math.Max((float)vector5.x, (float)this.lastRectangleSize.x), (float)System.Math.Max((float)vector5.y, (float)this.lastRectangleSize.y));
+            Vector2 walkSize = new Vector2(System.Math.Max(size.x, this.lastRectangleSize.x), System.Math.Max(size.y, this.lastRectangleSize.y));
             // A flat axis has no sign of its own, so it borrows the previous direction and the
             // walk follows the cells already on screen.
-            Vector2 vector7 = new Vector2((vector4.x != 0f) ? vector4.x : this.lastRectangleDirection.Value.x, (vector4.y != 0f) ? vector4.y : this.lastRectangleDirection.Value.y);
-            for (int i = 0; i < vector6.x; i++)
+            Vector2 walkDirection = new Vector2((direction.x != 0f) ? direction.x : this.lastRectangleDirection.Value.x, (direction.y != 0f) ? direction.y : this.lastRectangleDirection.Value.y);
+            for (int i = 0; i < walkSize.x; i++)
             {
-                for (int j = 0; j < vector6.y; j++)
+                for (int j = 0; j < walkSize.y; j++)
                 {
-                    Vector2 position = new Vector2(vector.x + (float)i * vector7.x * IsoPlacementMath.StackStep, vector.y + (float)j * vector7.y * IsoPlacementMath.StackStep);
-                    Vector2 position2 = IsoPlacementMath.FromIsometric(position.x, position.y);
+                    Vector2 isoPosition = new Vector2(isoStart.x + i * walkDirection.x * IsoPlacementMath.StackStep, isoStart.y + j * walkDirection.y * IsoPlacementMath.StackStep);
+                    Vector2 cartesianPosition = IsoPlacementMath.FromIsometric(isoPosition.x, isoPosition.y);
                     // Cells inside the previous rectangle but outside the new one. They are found
                     // by draw position, the same key ShowPreviewPlaceables uses.
-                    if ((float)i >= (float)vector5.x && (float)j < (float)this.lastRectangleSize.y || (float)j >= (float)vector5.y && (float)i < (float)this.lastRectangleSize.x)
+                    if (i >= size.x && j < this.lastRectangleSize.y || j >= size.y && i < this.lastRectangleSize.x)
                     {
-                        Vector2 vector8;
-                        Vector2 vector9;
-                        Vector3 key = IsoPlacementMath.ComputeDrawPosition(position2.x, position2.y, template, out vector8, out vector9, null, true);
+                        Vector2 snappedPosition;
+                        Vector2 stackingOffset;
+                        Vector3 key = IsoPlacementMath.ComputeDrawPosition(cartesianPosition.x, cartesianPosition.y, template, out snappedPosition, out stackingOffset, null, true);
                         if (this.previewPlaceablesByPosition.ContainsKey(key))
                         {
-                            list2.Add(this.previewPlaceablesByPosition[key]);
+                            removed.Add(this.previewPlaceablesByPosition[key]);
                         }
                     }
                     // Cells inside the new rectangle but outside the previous one.
-                    if ((float)i >= (float)this.lastRectangleSize.x && (float)j < (float)vector5.y || (float)j >= (float)this.lastRectangleSize.y && (float)i < (float)vector5.x)
+                    if (i >= this.lastRectangleSize.x && j < size.y || j >= this.lastRectangleSize.y && i < size.x)
                     {
-                        list.Add(this.CreatePreviewPlaceable(position2.x, position2.y, template, null, null));
+                        added.Add(this.CreatePreviewPlaceable(cartesianPosition.x, cartesianPosition.y, template, null, null));
                     }
                 }
             }
         }
-        if (list2.Any<Model.Domain.Placeable>())
+        if (removed.Any<Model.Domain.Placeable>())
         {
-            this.RemovePreviewPlaceables(list2);
+            this.RemovePreviewPlaceables(removed);
         }
-        if (list.Any<Model.Domain.Placeable>())
+        if (added.Any<Model.Domain.Placeable>())
         {
-            this.ShowPreviewPlaceables(list, true);
+            this.ShowPreviewPlaceables(added, true);
         }
-        this.SizeX = new int?((int)vector5.x);
-        this.SizeY = new int?((int)vector5.y);
+        this.SizeX = (int)size.x;
+        this.SizeY = (int)size.y;
         string message = string.Format("Size: {0} x {1}", this.SizeY, this.SizeX);
         View.Views.ToolTip.ShowToolTip(null, message, this, true);
         // Stored so the next call can patch against this rectangle.
-        this.lastRectangleSize = vector5;
-        this.lastRectangleDirection = new Vector2?(vector4);
+        this.lastRectangleSize = size;
+        this.lastRectangleDirection = direction;
     }
     
     public void ClearAllPlaceables()
@@ -750,25 +750,25 @@ public class PlacementController : NotifyingModel
             }
             // An explicit mirror argument overrides the template.
             placeable.Mirror = (mirror ?? template.Mirror);
-            Vector2 vector;
+            Vector2 snappedPosition;
             Vector2 visibilityColliderStackingOffset;
             // Position is where the piece is drawn, and SnappedPosition is the grid cell used as
             // the index key. Both come from one call.
-            placeable.Position = IsoPlacementMath.ComputeDrawPosition(x, y, template, out vector, out visibilityColliderStackingOffset, new bool?(placeable.Mirror), true);
+            placeable.Position = IsoPlacementMath.ComputeDrawPosition(x, y, template, out snappedPosition, out visibilityColliderStackingOffset, placeable.Mirror, true);
             placeable.VisibilityColliderStackingOffset = visibilityColliderStackingOffset;
-            placeable.SnappedPosition = vector;
+            placeable.SnappedPosition = snappedPosition;
             if (debugPlaceables != null)
             {
                 Model.Domain.Placeable snapPositionDebug = PlaceableDefaults.CreateSnapPositionDebug();
                 // Debug markers sit 0.1, 0.2 and 0.3 above the piece in z, so they draw over it in
                 // a fixed order.
-                snapPositionDebug.Position = new Vector3(vector.x, vector.y, placeable.Position.z + 0.1f);
+                snapPositionDebug.Position = new Vector3(snappedPosition.x, snappedPosition.y, placeable.Position.z + 0.1f);
                 Model.Domain.Placeable positionDebug = PlaceableDefaults.CreateDebugPosition();
                 positionDebug.Position = new Vector3(placeable.Position.x, placeable.Position.y, placeable.Position.z + 0.2f);
                 Model.Domain.Placeable cornerPositionDebug = PlaceableDefaults.CreateCornerPositionDebug();
                 // The corner offset is mirrored on x only.
-                int d = (!placeable.Mirror) ? 1 : -1;
-                cornerPositionDebug.Position = new Vector3(snapPositionDebug.Position.x + d * template.CornerOffset.x, snapPositionDebug.Position.y + template.CornerOffset.y, placeable.Position.z + 0.3f);
+                int mirrorSign = (!placeable.Mirror) ? 1 : -1;
+                cornerPositionDebug.Position = new Vector3(snapPositionDebug.Position.x + mirrorSign * template.CornerOffset.x, snapPositionDebug.Position.y + template.CornerOffset.y, placeable.Position.z + 0.3f);
                 debugPlaceables.Add(snapPositionDebug);
                 debugPlaceables.Add(positionDebug);
                 debugPlaceables.Add(cornerPositionDebug);
@@ -805,20 +805,20 @@ public class PlacementController : NotifyingModel
             // Only a line drag snaps with snapSingle false. The pointer preview and rectangle
             // drags snap as for one piece.
             bool snapSingle = !this.dragStartPosition.HasValue || this.SelectedTemplate.PlacementType != Model.Enums.PlacementType.Line;
-            Vector2 vector = (this.SelectedTemplate != null) ? IsoPlacementMath.SnapToGrid(this.pointerPosition.x, this.pointerPosition.y, this.SelectedTemplate, null, snapSingle) : new Vector2(-2.1474836E+09f, -2.1474836E+09f);
-            bool flag = this.SelectedTemplate != null && this.SelectedTemplate.Mirror;
+            Vector2 snappedPosition = (this.SelectedTemplate != null) ? IsoPlacementMath.SnapToGrid(this.pointerPosition.x, this.pointerPosition.y, this.SelectedTemplate, null, snapSingle) : new Vector2(-2.1474836E+09f, -2.1474836E+09f);
+            bool mirror = this.SelectedTemplate != null && this.SelectedTemplate.Mirror;
             // Pointer motion within one cell changes nothing, unless the mirror flips or a refresh
             // is forced.
-            if (vector != this.lastSnappedPosition || flag != this.lastMirror || this.forceRefresh)
+            if (snappedPosition != this.lastSnappedPosition || mirror != this.lastMirror || this.forceRefresh)
             {
                 // Line steps and rectangle directions depend on the mirror, so a flip ends the
                 // drag.
-                if (flag != this.lastMirror)
+                if (mirror != this.lastMirror)
                 {
                     this.ResetDrag();
                 }
-                this.lastSnappedPosition = vector;
-                this.lastMirror = flag;
+                this.lastSnappedPosition = snappedPosition;
+                this.lastMirror = mirror;
                 if (this.dragStartPosition.HasValue)
                 {
                     if (this.SelectedTemplate.PlacementType == Model.Enums.PlacementType.Line)
@@ -826,12 +826,12 @@ public class PlacementController : NotifyingModel
                         // A line is rebuilt in full on every move, while rectangles are patched by
                         // UpdateRectanglePreview.
                         this.ClearPreview();
-                        this.ShowPreviewPlaceables(this.CreateLinePlaceables(this.dragStartPosition.Value, vector, this.SelectedTemplate), true);
+                        this.ShowPreviewPlaceables(this.CreateLinePlaceables(this.dragStartPosition.Value, snappedPosition, this.SelectedTemplate), true);
                         return;
                     }
                     if (this.SelectedTemplate.PlacementType == Model.Enums.PlacementType.Rectangle)
                     {
-                        this.UpdateRectanglePreview(this.dragStartPosition.Value, vector, this.SelectedTemplate);
+                        this.UpdateRectanglePreview(this.dragStartPosition.Value, snappedPosition, this.SelectedTemplate);
                         return;
                     }
                     // Other placement types show no drag preview.
@@ -920,20 +920,20 @@ public class PlacementController : NotifyingModel
     private System.Collections.Generic.List<Model.Domain.Placeable> CreateRectanglePlaceables(Vector2 start, Vector2 end, Model.Domain.PlaceableTemplate template)
     {
         System.Collections.Generic.List<Model.Domain.Placeable> list = new System.Collections.Generic.List<Model.Domain.Placeable>();
-        Vector2 vector = IsoPlacementMath.ToIsometric(start.x, start.y);
-        Vector2 vector2 = IsoPlacementMath.ToIsometric(end.x, end.y);
-        Vector2 vector3 = new Vector2(Mathf.Round(vector2.x - vector.x) / IsoPlacementMath.StackStep, Mathf.Round(vector2.y - vector.y) / IsoPlacementMath.StackStep);
-        Vector2 vector4 = new Vector2((float)System.Math.Sign(vector3.x), (float)System.Math.Sign(vector3.y));
-        Vector2 vector5 = new Vector2((float)System.Math.Abs(vector3.x) + 1f, (float)System.Math.Abs(vector3.y) + 1f);
-        for (int i = 0; i < vector5.x; i++)
+        Vector2 isoStart = IsoPlacementMath.ToIsometric(start.x, start.y);
+        Vector2 isoEnd = IsoPlacementMath.ToIsometric(end.x, end.y);
+        Vector2 steps = new Vector2(Mathf.Round(isoEnd.x - isoStart.x) / IsoPlacementMath.StackStep, Mathf.Round(isoEnd.y - isoStart.y) / IsoPlacementMath.StackStep);
+        Vector2 direction = new Vector2(System.Math.Sign(steps.x), System.Math.Sign(steps.y));
+        Vector2 size = new Vector2(System.Math.Abs(steps.x) + 1f, System.Math.Abs(steps.y) + 1f);
+        for (int i = 0; i < size.x; i++)
         {
-            for (int j = 0; j < vector5.y; j++)
+            for (int j = 0; j < size.y; j++)
             {
                 // Steps are taken in isometric space and converted back, so each piece lands on
                 // its own grid cell.
-                Vector2 position = new Vector2(vector.x + (float)i * vector4.x * IsoPlacementMath.StackStep, vector.y + (float)j * vector4.y * IsoPlacementMath.StackStep);
-                Vector2 position2 = IsoPlacementMath.FromIsometric(position.x, position.y);
-                list.Add(this.CreatePreviewPlaceable(position2.x, position2.y, template, null, null));
+                Vector2 isoPosition = new Vector2(isoStart.x + i * direction.x * IsoPlacementMath.StackStep, isoStart.y + j * direction.y * IsoPlacementMath.StackStep);
+                Vector2 cartesianPosition = IsoPlacementMath.FromIsometric(isoPosition.x, isoPosition.y);
+                list.Add(this.CreatePreviewPlaceable(cartesianPosition.x, cartesianPosition.y, template, null, null));
             }
         }
         return list;
@@ -948,7 +948,7 @@ public class PlacementController : NotifyingModel
     {
         try
         {
-            System.Collections.Generic.List<Model.Domain.Placeable> list = new System.Collections.Generic.List<Model.Domain.Placeable>();
+            System.Collections.Generic.List<Model.Domain.Placeable> replacedPlaceables = new System.Collections.Generic.List<Model.Domain.Placeable>();
             foreach (Model.Domain.Placeable userCreatedPlaceable in this.userCreatedPlaceables)
             {
                 switch (userCreatedPlaceable.Template.Type)
@@ -962,7 +962,7 @@ public class PlacementController : NotifyingModel
                             // loop, once the new piece already holds its index slot.
                             if (!allowStacking && userCreatedPlaceable.Template.SnapType == Model.Enums.SnapType.Corner && PlacementController.cornerPlaceablesByPosition.ContainsKey(userCreatedPlaceable.SnappedPosition) && userCreatedPlaceable.VisibilityColliderStackingOffset == PlacementController.cornerPlaceablesByPosition[userCreatedPlaceable.SnappedPosition].VisibilityColliderStackingOffset && userCreatedPlaceable.Position.z >= PlacementController.cornerPlaceablesByPosition[userCreatedPlaceable.SnappedPosition].Position.z)
                             {
-                                list.Add(PlacementController.cornerPlaceablesByPosition[userCreatedPlaceable.SnappedPosition]);
+                                replacedPlaceables.Add(PlacementController.cornerPlaceablesByPosition[userCreatedPlaceable.SnappedPosition]);
                             }
                             PlacementController.cornerPlaceablesByPosition[userCreatedPlaceable.SnappedPosition] = userCreatedPlaceable;
                             PlacementController.cornerPositionsByPlaceable[userCreatedPlaceable] = userCreatedPlaceable.SnappedPosition;
@@ -997,7 +997,7 @@ public class PlacementController : NotifyingModel
             }
             // Replaced pieces that came from this same batch must be neither committed nor
             // included in the undo entry below.
-            foreach (Model.Domain.Placeable placeableInQuestion in list)
+            foreach (Model.Domain.Placeable placeableInQuestion in replacedPlaceables)
             {
                 if (this.userCreatedPlaceables.Contains(placeableInQuestion))
                 {
@@ -1013,7 +1013,7 @@ public class PlacementController : NotifyingModel
             // Runs after the index writes above and after the undo entry. The replaced pieces get
             // their own undo step, and the identity check in DeletePlaceables leaves the new
             // entries in place.
-            this.DeletePlaceables(list, true);
+            this.DeletePlaceables(replacedPlaceables, true);
         }
         catch (System.Exception ex)
         {
