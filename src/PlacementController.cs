@@ -226,11 +226,9 @@ public class PlacementController : NotifyingModel
         }
         set
         {
-            int? newValue = value;
-            int? currentValue = this.sizeY;
             // Equal only when both are null or both hold the same number. Going from null to 0
             // counts as a change.
-            if (!(newValue.GetValueOrDefault() == currentValue.GetValueOrDefault() & newValue.HasValue == currentValue.HasValue))
+            if (value != this.sizeY)
             {
                 this.sizeY = value;
                 this.RaisePropertyChanged("PlacementSizeY");
@@ -246,9 +244,7 @@ public class PlacementController : NotifyingModel
         }
         set
         {
-            int? newValue = value;
-            int? currentValue = this.sizeX;
-            if (!(newValue.GetValueOrDefault() == currentValue.GetValueOrDefault() & newValue.HasValue == currentValue.HasValue))
+            if (value != this.sizeX)
             {
                 this.sizeX = value;
                 this.RaisePropertyChanged("PlacementSizeX");
