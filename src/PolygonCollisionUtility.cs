@@ -134,15 +134,15 @@ public class PolygonCollisionUtility
 
         // The zero-direction cast over the bounding rectangle only gathers candidates. Each hit is
         // then checked exactly, and colliders other than polygons and boxes are dropped.
-        Rect BnCnPoly2 = Rect.MinMaxRect(minX, minY, maxX, maxY);
+        Rect bounds = Rect.MinMaxRect(minX, minY, maxX, maxY);
         RaycastHit2D[] hits;
         if (layerMask.HasValue)
         {
-            hits = Physics2D.BoxCastAll(BnCnPoly2.center, BnCnPoly2.size, 0f, Vector2.zero, Mathf.Infinity, layerMask.Value);
+            hits = Physics2D.BoxCastAll(bounds.center, bounds.size, 0f, Vector2.zero, Mathf.Infinity, layerMask.Value);
         }
         else
         {
-            hits = Physics2D.BoxCastAll(BnCnPoly2.center, BnCnPoly2.size, 0f, Vector2.zero);
+            hits = Physics2D.BoxCastAll(bounds.center, bounds.size, 0f, Vector2.zero);
         }
 
         List<RaycastHit2D> result = new List<RaycastHit2D>();

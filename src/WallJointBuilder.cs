@@ -619,23 +619,23 @@ public static class WallJointBuilder
         Placeable placeable,
         PlaceableTemplate template,
         string imagePath,
-        Vector3 zMofidication,
+        Vector3 offset,
         bool rotate,
         bool aboveWall = false // Placeable di atas apa placeable di bawah
     ) {
         var newJointPlaceable = new Placeable(placeable);
         newJointPlaceable.Name = AppendJointSuffix(newJointPlaceable.Name);
         newJointPlaceable.ImagePath = imagePath;
-        var x = newJointPlaceable.Position.x + zMofidication.x;
-        var y = newJointPlaceable.Position.y + zMofidication.y;
+        var x = newJointPlaceable.Position.x + offset.x;
+        var y = newJointPlaceable.Position.y + offset.y;
         newJointPlaceable.SnappedPosition = new Vector2(
-            placeable.SnappedPosition.x + zMofidication.x,
-            placeable.SnappedPosition.y + zMofidication.y
+            placeable.SnappedPosition.x + offset.x,
+            placeable.SnappedPosition.y + offset.y
         );
         
         // Example: a wall at z 10 with a cross joint gives z 11.005 for the lower joint and 13.005
         // for the upper joint.
-        var z = placeable.Position.z + zMofidication.z;
+        var z = placeable.Position.z + offset.z;
         if (aboveWall)
         {
             z += 1;
