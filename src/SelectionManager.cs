@@ -71,27 +71,27 @@ public class SelectionManager : NotifyingModel
 
     internal PlaceableGroup CreateGroupUndoable(bool forceNew = false)
     {
-        PlaceableGroup _g = null;
+        PlaceableGroup group = null;
         if (Selection != null && Selection.Any())
         {
-            _g = new PlaceableGroup();
-            _g.SetItems(Selection.Select(placeable => placeable.Id).ToList());
+            group = new PlaceableGroup();
+            group.SetItems(Selection.Select(placeable => placeable.Id).ToList());
             // Undo of creating a group is recorded as a Delete; returns null when nothing is
             // selected.
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Delete, new List<PlaceableGroup> { _g }, null));
+            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Delete, new List<PlaceableGroup> { group }, null));
         }
-        return _g;
+        return group;
     }
 
     internal void DeleteGroupUndoable(PlaceableGroup toBeDeletedGroup = null)
     {
         // Without an argument, the selection's group is used; none means nothing is recorded.
-        PlaceableGroup _g = toBeDeletedGroup ?? PlaceableGroup.Get(Selection);
-        if (_g != null)
+        PlaceableGroup group = toBeDeletedGroup ?? PlaceableGroup.Get(Selection);
+        if (group != null)
         {
-            _g.Delete();
+            group.Delete();
             // Undo of a deletion is recorded as a Create.
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Create, new List<PlaceableGroup> { _g }));
+            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Create, new List<PlaceableGroup> { group }));
         }
     }
     #endregion
@@ -213,7 +213,7 @@ public class SelectionManager : NotifyingModel
             return;
         }
         // Clones of the pre-move state, stored as the undo record's previous positions.
-        List<Placeable> snappedOn = Placeable.CloneList(_Selection);
+        List<Placeable> previousState = Placeable.CloneList(_Selection);
         // Pivot preference: Center or Edge snapping first, then any snapping, otherwise the first
         // item.
         Placeable movingPlaceablePivot = _Selection.FirstOrDefault(p => p.Template.SnapType == SnapType.Center || p.Template.SnapType == SnapType.Edge)
@@ -226,20 +226,20 @@ public class SelectionManager : NotifyingModel
 
         Vector3 move = movingPlaceablePivot.Position - move0;
         Vector2 posGrid = movingPlaceablePivot.SnappedPosition - posGrid0;
-        foreach (Placeable wantMoveP in _Selection.Where(other => other != movingPlaceablePivot))
+        foreach (Placeable follower in _Selection.Where(other => other != movingPlaceablePivot))
         {
-            wantMoveP.Position += move;
-            wantMoveP.SnappedPosition += posGrid;
-            if (wantMoveP.Template.StackingInfo != null || wantMoveP.Template.SnapType == SnapType.Corner)
+            follower.Position += move;
+            follower.SnappedPosition += posGrid;
+            if (follower.Template.StackingInfo != null || follower.Template.SnapType == SnapType.Corner)
             {
-                wantMoveP.VisibilityColliderStackingOffset = IsoPlacementMath.GetStackingOffset(wantMoveP.SnappedPosition, wantMoveP.Template);
+                follower.VisibilityColliderStackingOffset = IsoPlacementMath.GetStackingOffset(follower.SnappedPosition, follower.Template);
             }
         }
         // A call with runBySoftware false suppresses the undo record of the following call; a call
         // with it true lets the next one be recorded.
         if (!SkipNextMoveUndo)
         {
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableUndoRedoAction(UndoRedoActionType.Move, _Selection, snappedOn));
+            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableUndoRedoAction(UndoRedoActionType.Move, _Selection, previousState));
         }
         SkipNextMoveUndo = !runBySoftware;
     }
@@ -247,12 +247,12 @@ public class SelectionManager : NotifyingModel
     private void SetPositionWrtZAxis(Placeable p, Vector3 delta, bool isEndOfOneTimeMove)
     {
         float moveOffsetZ = 0f;
-        Vector2 offsetNew, offset2New;
+        Vector2 snappedPosition, stackingOffset;
         if (p.Template.StackingInfo != null || p.Template.SnapType == SnapType.Corner)
         {
             if (!MoveOffsets.ContainsKey(p))
             {
-                MoveOffsets[p] = p.Position.z - IsoPlacementMath.ComputeDrawPosition(p.SnappedPosition.x, p.SnappedPosition.y, p.Template, out offsetNew, out offset2New, p.Mirror, false).z;
+                MoveOffsets[p] = p.Position.z - IsoPlacementMath.ComputeDrawPosition(p.SnappedPosition.x, p.SnappedPosition.y, p.Template, out snappedPosition, out stackingOffset, p.Mirror, false).z;
             }
             moveOffsetZ = MoveOffsets[p];
         }
@@ -262,27 +262,27 @@ public class SelectionManager : NotifyingModel
         int mirrorExtra = p.Mirror ? -1 : 1;
         float posX = p.Position.x - mirrorExtra * p.Template.DrawingOffset.x;
         float posY = p.Position.y - p.Template.DrawingOffset.y;
-        Vector3 totalD = IsoPlacementMath.ComputeDrawPosition(posX, posY, p.Template, out offsetNew, out offset2New, p.Mirror, true);
-        p.VisibilityColliderStackingOffset = offset2New;
+        Vector3 drawPosition = IsoPlacementMath.ComputeDrawPosition(posX, posY, p.Template, out snappedPosition, out stackingOffset, p.Mirror, true);
+        p.VisibilityColliderStackingOffset = stackingOffset;
         if (p.Template.StackingInfo != null || p.Template.SnapType == SnapType.Corner)
         {
             // Draw depth at the snapped cell plus the remembered offset; z is raised to it so a
             // stacked object never drops below its stacked height.
-            float highestStackOffsetPriorStamped = IsoPlacementMath.ComputeDrawPosition(offsetNew.x, offsetNew.y, p.Template, out offsetNew, out offset2New, p.Mirror, false).z + moveOffsetZ;
-            if (highestStackOffsetPriorStamped > totalD.z)
+            float highestStackOffsetPriorStamped = IsoPlacementMath.ComputeDrawPosition(snappedPosition.x, snappedPosition.y, p.Template, out snappedPosition, out stackingOffset, p.Mirror, false).z + moveOffsetZ;
+            if (highestStackOffsetPriorStamped > drawPosition.z)
             {
-                totalD.z = highestStackOffsetPriorStamped;
+                drawPosition.z = highestStackOffsetPriorStamped;
             }
         }
         // Only the final step takes the snapped position and grid cell; during a drag x and y
         // follow delta and only z is updated.
         if (isEndOfOneTimeMove)
         {
-            p.Position = totalD;
-            p.SnappedPosition = offsetNew;
+            p.Position = drawPosition;
+            p.SnappedPosition = snappedPosition;
             return;
         }
-        p.Position = new Vector3(p.Position.x, p.Position.y, totalD.z);
+        p.Position = new Vector3(p.Position.x, p.Position.y, drawPosition.z);
     }
     #endregion
 
