@@ -575,7 +575,7 @@ public class PlacementController : NotifyingModel
             {
                 // Recorded with a snapshot list, so later changes to the argument do not alter the
                 // undo entry.
-                this.undoRedo.RecordMove(new PlaceableUndoRedoAction(Model.Enums.UndoRedoActionType.Create, Enumerable.ToList<Model.Domain.Placeable>(placeablesToDelete), null));
+                this.undoRedo.RecordAction(new PlaceableUndoRedoAction(Model.Enums.UndoRedoActionType.Create, Enumerable.ToList<Model.Domain.Placeable>(placeablesToDelete), null));
             }
             foreach (Model.Domain.Placeable placeable in placeablesToDelete)
             {
@@ -1003,7 +1003,7 @@ public class PlacementController : NotifyingModel
             // Undo is recorded only if candidates remain after the replaced pieces are dropped.
             if (recordUndo && this.userCreatedPlaceables.Count > 0)
             {
-                this.undoRedo.RecordMove(new PlaceableUndoRedoAction(Model.Enums.UndoRedoActionType.Delete, Enumerable.ToList<Model.Domain.Placeable>(this.userCreatedPlaceables)));
+                this.undoRedo.RecordAction(new PlaceableUndoRedoAction(Model.Enums.UndoRedoActionType.Delete, Enumerable.ToList<Model.Domain.Placeable>(this.userCreatedPlaceables)));
             }
             this.Finalized?.Invoke(this, new System.EventArgs());
             // Runs after the index writes above and after the undo entry. The replaced pieces get

@@ -78,7 +78,7 @@ public class SelectionManager : NotifyingModel
             group.SetItems(Selection.Select(placeable => placeable.Id).ToList());
             // Undo of creating a group is recorded as a Delete; returns null when nothing is
             // selected.
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Delete, new List<PlaceableGroup> { group }, null));
+            ViewModelMaster.UndoRedoViewModel.RecordAction(new PlaceableGroupAction(UndoRedoActionType.Delete, new List<PlaceableGroup> { group }, null));
         }
         return group;
     }
@@ -91,7 +91,7 @@ public class SelectionManager : NotifyingModel
         {
             group.Delete();
             // Undo of a deletion is recorded as a Create.
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Create, new List<PlaceableGroup> { group }));
+            ViewModelMaster.UndoRedoViewModel.RecordAction(new PlaceableGroupAction(UndoRedoActionType.Create, new List<PlaceableGroup> { group }));
         }
     }
     #endregion
@@ -189,7 +189,7 @@ public class SelectionManager : NotifyingModel
         }
         if (anythingMirrored)
         {
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableUndoRedoAction(UndoRedoActionType.Rotate, Selection));
+            ViewModelMaster.UndoRedoViewModel.RecordAction(new PlaceableUndoRedoAction(UndoRedoActionType.Rotate, Selection));
         }
     }
     #endregion
@@ -239,7 +239,7 @@ public class SelectionManager : NotifyingModel
         // with it true lets the next one be recorded.
         if (!SkipNextMoveUndo)
         {
-            ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableUndoRedoAction(UndoRedoActionType.Move, _Selection, previousState));
+            ViewModelMaster.UndoRedoViewModel.RecordAction(new PlaceableUndoRedoAction(UndoRedoActionType.Move, _Selection, previousState));
         }
         SkipNextMoveUndo = !runBySoftware;
     }
@@ -301,7 +301,7 @@ public class SelectionManager : NotifyingModel
                 {
                     g.Delete();
                 }
-                ViewModelMaster.UndoRedoViewModel.RecordMove(new PlaceableGroupAction(UndoRedoActionType.Create, groups, null));
+                ViewModelMaster.UndoRedoViewModel.RecordAction(new PlaceableGroupAction(UndoRedoActionType.Create, groups, null));
             }
             foreach (Placeable p in Selection)
             {

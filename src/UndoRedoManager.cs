@@ -22,7 +22,7 @@ public class UndoRedoManager
 
     public bool CanRedo => redoSteps.Count > 0;
 
-    public void RecordMove(UndoRedoEntry entry) => AddAction(entry);
+    public void RecordAction(UndoRedoEntry entry) => AddAction(entry);
 
     public void AddCompletedAction(UndoRedoEntry entry) => AddAction(entry);
 

@@ -526,7 +526,7 @@ namespace Tests
             PlaceableUndoRedoAction Mirror(int i) => new PlaceableUndoRedoAction(UndoRedoActionType.Rotate, new[] { items[i] });
 
             undo.AddAction(Mirror(0));
-            undo.RecordMove(Mirror(1));
+            undo.RecordAction(Mirror(1));
             System.Threading.Thread.Sleep(150);
             undo.AddCompletedAction(Mirror(2));
             Assert.Equal(3, changes);
