@@ -45,7 +45,7 @@ public class UndoRedoManager
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
 
-    public void UndoRapidWithin100Ms()
+    public void Undo()
     {
         if (!CanUndo)
         {
@@ -62,7 +62,7 @@ public class UndoRedoManager
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
 
-    public void RedoRapidWithin100Ms()
+    public void Redo()
     {
         if (!CanRedo)
         {

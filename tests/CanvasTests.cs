@@ -530,12 +530,12 @@ namespace Tests
             System.Threading.Thread.Sleep(150);
             undo.AddCompletedAction(Mirror(2));
             Assert.Equal(3, changes);
-            undo.UndoRapidWithin100Ms();
+            undo.Undo();
             Assert.Equal(new[] { false, false, true }, items.Take(3).Select(p => p.Mirror));
-            undo.UndoRapidWithin100Ms();
+            undo.Undo();
             Assert.Equal(new[] { true, true, true }, items.Take(3).Select(p => p.Mirror));
             Assert.False(undo.CanUndo);
-            undo.RedoRapidWithin100Ms();
+            undo.Redo();
             Assert.Equal(new[] { false, false, true }, items.Take(3).Select(p => p.Mirror));
             Assert.True(undo.CanRedo);
             // A new entry drops what could be redone.
@@ -552,8 +552,8 @@ namespace Tests
                     System.Threading.Thread.Sleep(150);
                     undo.AddAction(Mirror(i));
                 }
-                undo.UndoRapidWithin100Ms();
-                undo.UndoRapidWithin100Ms();
+                undo.Undo();
+                undo.Undo();
                 Assert.False(undo.CanUndo);
                 Assert.Equal(new[] { false, true, false }, items.Take(3).Select(p => p.Mirror));
             }

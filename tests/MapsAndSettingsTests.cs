@@ -292,7 +292,7 @@ namespace Tests
                 Host.Program.Frames(1);
                 Assert.False(view.IsVisible.Value);
                 Assert.Equal(3508, Session.MapSizeX.Value);
-                ViewModelMaster.UndoRedoViewModel.UndoRapidWithin100Ms();
+                ViewModelMaster.UndoRedoViewModel.Undo();
                 Assert.Equal(3000, Session.MapSizeX.Value);
             }
             finally

@@ -160,13 +160,13 @@ namespace View.Views
 
         private void UndoClicked()
         {
-            _undoRedoViewModel.UndoRapidWithin100Ms();
+            _undoRedoViewModel.Undo();
             ResetMouseOver();
         }
 
         private void RedoClicked()
         {
-            _undoRedoViewModel.RedoRapidWithin100Ms();
+            _undoRedoViewModel.Redo();
             ResetMouseOver();
         }
 
