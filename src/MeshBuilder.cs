@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 internal class MeshBuilder
 {
-    public static Mesh BuildHelixMesh(List<Vector2> points, string meshName)
+    public static Mesh BuildPolygonMesh(List<Vector2> points, string meshName)
     {
         Mesh mesh = new Mesh();
         // The extra slot repeats points[0] at the end; an empty list throws DivideByZeroException
@@ -29,11 +29,11 @@ internal class MeshBuilder
         int first = 0;
         int second = 1;
         int third = 2;
-        for (int num = 0; num < triangles.Count(); num += 3)
+        for (int i = 0; i < triangles.Count(); i += 3)
         {
-            triangles[num] = first;
-            triangles[num + 1] = second;
-            triangles[num + 2] = third;
+            triangles[i] = first;
+            triangles[i + 1] = second;
+            triangles[i + 2] = third;
             second++;
             third++;
         }

@@ -611,7 +611,7 @@ namespace View.Views
                 }
                 else if (_selectionWorldPolygon != null)
                 {
-                    var mesh = MeshBuilder.BuildHelixMesh(_selectionWorldPolygon, "SelectionMesh");
+                    var mesh = MeshBuilder.BuildPolygonMesh(_selectionWorldPolygon, "SelectionMesh");
 
                     SelectionPolygonMaterial.color = fillColor;
                     _selectionPolygon.GetComponent<MeshRenderer>().material = SelectionPolygonMaterial;
