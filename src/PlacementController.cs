@@ -445,7 +445,7 @@ public class PlacementController : NotifyingModel
         this.undoRedo.ResetHistory();
     }
     
-    public void CommitAllPlaceables()
+    public void DeleteAllPlaceables()
     {
         System.Collections.Generic.List<Model.Domain.Placeable> list = Enumerable.ToList<Model.Domain.Placeable>(this.placeables);
         this.characters.Clear();

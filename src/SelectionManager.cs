@@ -116,7 +116,7 @@ public class SelectionManager : NotifyingModel
         }
     }
 
-    internal void RecaptureSelectionCopy()
+    internal void CutSelection()
     {
         // Captures before deleting, since deletion clears Selection.
         CaptureSelectionCopy();

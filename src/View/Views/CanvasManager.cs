@@ -138,7 +138,7 @@ namespace View.Views
                     {
                         // Copy and cut are handled even when the pointer is outside the canvas.
                         if (Input.GetKeyDown(KeyCode.C)) _adjustMenuViewModel.CaptureSelectionCopy();
-                        else if (Input.GetKeyDown(KeyCode.X)) _adjustMenuViewModel.RecaptureSelectionCopy();
+                        else if (Input.GetKeyDown(KeyCode.X)) _adjustMenuViewModel.CutSelection();
                     }
 
                     if (canvasContainsMouse)

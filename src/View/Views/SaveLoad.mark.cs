@@ -161,7 +161,7 @@ namespace View.Views
             yield return null;
 
             var mapSave = AppBootstrap.Loader.LoadDefaultSave(saveToLoad);
-            ViewModelMaster.MapCanvasViewModel.CommitAllPlaceables();
+            ViewModelMaster.MapCanvasViewModel.DeleteAllPlaceables();
             AppBootstrap.Session.ApplyMapSettings(mapSave.MapSettings);
             yield return null;
             MapCanvasScrollView.Instance.ZoomAllTheWayOut();
