@@ -198,8 +198,8 @@ public static class IsoPlacementMath {
 		var pos = PlacementOffsetMath.ComputeFlippedOffsetPoint(origin.x, origin.y, size.DrawingOffset.x, size.DrawingOffset.y, mirror);
 		// Depth is taken at the offset draw point, while stacking is searched around the snapped
 		// origin.
-		var offsetXZ = CalculateDepth(pos.x, pos.y, origin, size, out displacedPosition, true, mirrorOverride, considerStacking);
-		return new Vector3(pos.x, pos.y, offsetXZ);
+		var depth = CalculateDepth(pos.x, pos.y, origin, size, out displacedPosition, true, mirrorOverride, considerStacking);
+		return new Vector3(pos.x, pos.y, depth);
 	}
 
 	private static float _HandleStacking(Vector2 origin, PlaceableTemplate size, bool snapPosition, out Vector2 displacedPosition) {
