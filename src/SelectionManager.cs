@@ -259,8 +259,8 @@ public class SelectionManager : NotifyingModel
         p.Position += delta;
 
         // The drawing offset is removed before snapping, with its x mirrored for flipped objects.
-        int mirrorExtra = p.Mirror ? -1 : 1;
-        float posX = p.Position.x - mirrorExtra * p.Template.DrawingOffset.x;
+        int mirrorSign = p.Mirror ? -1 : 1;
+        float posX = p.Position.x - mirrorSign * p.Template.DrawingOffset.x;
         float posY = p.Position.y - p.Template.DrawingOffset.y;
         Vector3 drawPosition = IsoPlacementMath.ComputeDrawPosition(posX, posY, p.Template, out snappedPosition, out stackingOffset, p.Mirror, true);
         p.VisibilityColliderStackingOffset = stackingOffset;
@@ -268,10 +268,10 @@ public class SelectionManager : NotifyingModel
         {
             // Draw depth at the snapped cell plus the remembered offset; z is raised to it so a
             // stacked object never drops below its stacked height.
-            float highestStackOffsetPriorStamped = IsoPlacementMath.ComputeDrawPosition(snappedPosition.x, snappedPosition.y, p.Template, out snappedPosition, out stackingOffset, p.Mirror, false).z + moveOffsetZ;
-            if (highestStackOffsetPriorStamped > drawPosition.z)
+            float stackedDepth = IsoPlacementMath.ComputeDrawPosition(snappedPosition.x, snappedPosition.y, p.Template, out snappedPosition, out stackingOffset, p.Mirror, false).z + moveOffsetZ;
+            if (stackedDepth > drawPosition.z)
             {
-                drawPosition.z = highestStackOffsetPriorStamped;
+                drawPosition.z = stackedDepth;
             }
         }
         // Only the final step takes the snapped position and grid cell; during a drag x and y
