@@ -22,7 +22,7 @@ public class UndoRedoManager
 
     public bool CanRedo => redoSteps.Count > 0;
 
-    public void RecordMove(UndoRedoEntry entry) => AddAction(entry);
+    public void RecordAction(UndoRedoEntry entry) => AddAction(entry);
 
     public void AddCompletedAction(UndoRedoEntry entry) => AddAction(entry);
 
@@ -45,7 +45,7 @@ public class UndoRedoManager
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
 
-    public void UndoRapidWithin100Ms()
+    public void Undo()
     {
         if (!CanUndo)
         {
@@ -62,7 +62,7 @@ public class UndoRedoManager
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
 
-    public void RedoRapidWithin100Ms()
+    public void Redo()
     {
         if (!CanRedo)
         {

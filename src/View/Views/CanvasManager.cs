@@ -100,7 +100,7 @@ namespace View.Views
             // Must run after the four blockers are instantiated above.
             UpdateBlockers();
 
-            CursorManager.SetCursorPreset09(CursorType.Normal);
+            CursorManager.SetCursor(CursorType.Normal);
         }
 
         private bool _blockLocationUpdates;
@@ -125,7 +125,7 @@ namespace View.Views
             {
                 if (ModifierKeyInput.WasAltReleased() || ModifierKeyInput.WasCtrlOrCommandReleased())
                 {
-                    CursorManager.SetCursorPreset09(CursorType.Normal);
+                    CursorManager.SetCursor(CursorType.Normal);
                 }
 
                 // After UnFreeze, three frames pass before input is handled again, so input from
@@ -138,7 +138,7 @@ namespace View.Views
                     {
                         // Copy and cut are handled even when the pointer is outside the canvas.
                         if (Input.GetKeyDown(KeyCode.C)) _adjustMenuViewModel.CaptureSelectionCopy();
-                        else if (Input.GetKeyDown(KeyCode.X)) _adjustMenuViewModel.RecaptureSelectionCopy();
+                        else if (Input.GetKeyDown(KeyCode.X)) _adjustMenuViewModel.CutSelection();
                     }
 
                     if (canvasContainsMouse)
@@ -165,7 +165,7 @@ namespace View.Views
                             UpdateHighlighting();
                             _mapCanvasViewModel.CancelDragIfActive();
 
-                            CursorManager.SetCursorPreset09(CursorType.Normal);
+                            CursorManager.SetCursor(CursorType.Normal);
                         }
                     }
 
@@ -203,8 +203,8 @@ namespace View.Views
             // synthetic frame from Update. Otherwise input drives placement.
             if (_mapCanvasViewModel.IsAdjusting || _mapCanvasViewModel.SelectedTemplate == null || fakeSelectionFrame)
             {
-                if (ModifierKeyInput.IsAltHeld()) CursorManager.SetCursorPreset09(CursorType.ArrowMinus);
-                else if (ModifierKeyInput.IsCtrlOrCommandHeld()) CursorManager.SetCursorPreset09(CursorType.ArrowPlus);
+                if (ModifierKeyInput.IsAltHeld()) CursorManager.SetCursor(CursorType.ArrowMinus);
+                else if (ModifierKeyInput.IsCtrlOrCommandHeld()) CursorManager.SetCursor(CursorType.ArrowPlus);
 
                 var mouseOverPlaceable = GetPlaceableUnderPoint(mouseWorldPosition, _settingsViewModel.IsLocked);
                 var mouseOverSelection = mouseOverPlaceable != null && _selectedPlaceables != null && _selectedPlaceables.Contains(mouseOverPlaceable);
@@ -256,7 +256,7 @@ namespace View.Views
                     {
                         // Pastes at the pointer, then adopts the resulting selection without
                         // pushing it back to the adjust tab.
-                        _adjustMenuViewModel.DuplicateSelectionAlt(mouseWorldPosition);
+                        _adjustMenuViewModel.DuplicateSelection(mouseWorldPosition);
                         SetSelection(_adjustMenuViewModel.Selection, false);
                     }
 
@@ -611,7 +611,7 @@ namespace View.Views
                 }
                 else if (_selectionWorldPolygon != null)
                 {
-                    var mesh = MeshBuilder.BuildHelixMesh(_selectionWorldPolygon, "SelectionMesh");
+                    var mesh = MeshBuilder.BuildPolygonMesh(_selectionWorldPolygon, "SelectionMesh");
 
                     SelectionPolygonMaterial.color = fillColor;
                     _selectionPolygon.GetComponent<MeshRenderer>().material = SelectionPolygonMaterial;
@@ -659,7 +659,7 @@ namespace View.Views
             {
                 Frozen = false;
                 _framesToWaitBeforeResuming = 3;
-                CursorManager.SetCursorPreset09(CursorType.Normal);
+                CursorManager.SetCursor(CursorType.Normal);
             }
         }
 
@@ -941,7 +941,7 @@ namespace View.Views
                     {
                         textHighlight = Instantiate(TextBoxHighlightPrefab);
                         textHighlight.localScale = new Vector2(((PlaceableText)placeable).Width, ((PlaceableText)placeable).Height);
-                        textHighlight.position = VectorAxisFlipper.FlipYZ57(placeable.Position) + new Vector3(0, 0, 0.075f);
+                        textHighlight.position = VectorAxisFlipper.FlipYZ(placeable.Position) + new Vector3(0, 0, 0.075f);
                         textHighlight.rotation = IsoPlacementMath.GetTextOrientationRotation(((PlaceableText)placeable).Orientation);
                         textHighlight.gameObject.SetActive(true);
                         _textHighlights[placeable] = textHighlight.gameObject;
@@ -1085,7 +1085,7 @@ namespace View.Views
                         {
                             placeable.Position += new Vector3(0, 0, neededZTranslation.Value);
                             placeable.DeltaZ += neededZTranslation.Value;
-                            if (placeable.IsPreview) transformToCorrect.position = VectorAxisFlipper.FlipYZ57(placeable.Position);
+                            if (placeable.IsPreview) transformToCorrect.position = VectorAxisFlipper.FlipYZ(placeable.Position);
                         }
                     }
                 }
