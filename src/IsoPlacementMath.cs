@@ -38,11 +38,11 @@ public static class IsoPlacementMath {
 	/// </summary>
 	/// <param name="cartesianX">Unclamped original X value (cartesian)</param>
 	/// <param name="cartesianY">Unclamped original Y value (cartesian)</param>
-	public static Vector2 SnapToGrid(float cartesianX, float cartesianY, PlaceableTemplate size, bool? mirrorOverride = null, bool enableSnapping = true) {
+	public static Vector2 SnapToGrid(float cartesianX, float cartesianY, PlaceableTemplate template, bool? mirrorOverride = null, bool enableSnapping = true) {
 		float resultX, resultY;
 		// Edge rounds to the nearest tile multiple (x 100 becomes 139). Corner and Center take the
 		// middle of the containing tile plus 0.1 (x 100 becomes 69.6).
-		switch (size.SnapType) {
+		switch (template.SnapType) {
 			case SnapType.None:
 				resultX = cartesianX;
 				resultY = cartesianY;
@@ -60,12 +60,12 @@ public static class IsoPlacementMath {
 				var origin = new Vector2(cartesianX, cartesianY);
 				var potentialEdge = new Vector2(Mathf.Floor((cartesianX + TileWidth / 2) / TileWidth) * TileWidth, Mathf.Floor((cartesianY + TileHeight / 2) / TileHeight) * TileHeight);
 				var potentialCorner = new Vector2(Mathf.Floor(cartesianX / TileWidth) * TileWidth + TileWidth / 2, Mathf.Floor(cartesianY / TileHeight) * TileHeight + TileHeight / 2);
-				if (enableSnapping && _IsMisaligned((int)potentialEdge.x, (int)potentialEdge.y, size, mirrorOverride, SnapType.Edge)) {
+				if (enableSnapping && _IsMisaligned((int)potentialEdge.x, (int)potentialEdge.y, template, mirrorOverride, SnapType.Edge)) {
 					_Transpose(ref potentialEdge.x, ref potentialEdge.y, cartesianX, cartesianY);
 					// move it 0.01 up to avoid overlapping with the corner
 					potentialEdge.y += 0.01f;
 				}
-				if (enableSnapping && _IsMisaligned((int)potentialCorner.x, (int)potentialCorner.y, size, mirrorOverride, SnapType.Corner)) {
+				if (enableSnapping && _IsMisaligned((int)potentialCorner.x, (int)potentialCorner.y, template, mirrorOverride, SnapType.Corner)) {
 					_Transpose(ref potentialCorner.x, ref potentialCorner.y, cartesianX, cartesianY);
 					potentialCorner.y += 0.01f;
 				}
@@ -83,9 +83,9 @@ public static class IsoPlacementMath {
 			default:
 				throw new NotSupportedException("Unknown PlacementType");
 		}
-		// With snap left null this check uses size.SnapType. None and EdgeOrCorner match no case,
+		// With snap left null this check uses template.SnapType. None and EdgeOrCorner match no case,
 		// so they are never moved here.
-		if (enableSnapping && _IsMisaligned((int)resultX, (int)resultY, size, mirrorOverride)) {
+		if (enableSnapping && _IsMisaligned((int)resultX, (int)resultY, template, mirrorOverride)) {
 			_Transpose(ref resultX, ref resultY, cartesianX, cartesianY);
 			resultY += 0.01f;
 		}
@@ -117,12 +117,12 @@ public static class IsoPlacementMath {
 	/// parity as k, so these checks compare tile-index parity. X and Y are made non-negative because
 	/// C# % keeps the dividend's sign (-3 % 2 is -1).
 	/// </summary>
-	private static bool _IsMisaligned(int cartesianX, int cartesianY, PlaceableTemplate size, bool? mirrorOverride = null, SnapType? snap = null) {
+	private static bool _IsMisaligned(int cartesianX, int cartesianY, PlaceableTemplate template, bool? mirrorOverride = null, SnapType? snap = null) {
 		cartesianX = Mathf.Abs(cartesianX);
 		cartesianY = Mathf.Abs(cartesianY);
 		var result = false;
-		var mirror = mirrorOverride ?? size.Mirror;
-		var snapType = snap ?? size.SnapType;
+		var mirror = mirrorOverride ?? template.Mirror;
+		var snapType = snap ?? template.SnapType;
 		switch (snapType) {
 			case SnapType.Edge:
 				if ((mirror && cartesianX % 2 != cartesianY % 2) || (!mirror && cartesianX % 2 == cartesianY % 2)) {
@@ -171,53 +171,53 @@ public static class IsoPlacementMath {
 
 	/// <param name="cartesianX">Unclamped original X value (cartesian)</param>
 	/// <param name="cartesianY">Unclamped original Y value (cartesian)</param>
-	public static float CalculateDepth(float cartesianX, float cartesianY, Vector2? position, PlaceableTemplate size, out Vector2 displacedPosition, bool snapStacking = true, bool? mirrorOverride = null, bool considerStacking = true) {
+	public static float CalculateDepth(float cartesianX, float cartesianY, Vector2? position, PlaceableTemplate template, out Vector2 displacedPosition, bool snapStacking = true, bool? mirrorOverride = null, bool considerStacking = true) {
 		// float.MinValue lets Max below fall back to the plain depth when no stacking applies.
 		var stackingOffset = float.MinValue;
-		bool mirror = mirrorOverride ?? size.Mirror;
+		bool mirror = mirrorOverride ?? template.Mirror;
 		displacedPosition = Vector2.zero;
-		if (considerStacking && position != null && size.StackingInfo != null) {
-			stackingOffset = _HandleStacking((Vector2) position, size, snapStacking, out displacedPosition);
+		if (considerStacking && position != null && template.StackingInfo != null) {
+			stackingOffset = _HandleStacking((Vector2) position, template, snapStacking, out displacedPosition);
 		}
-		float x = mirror ? cartesianX + size.CornerOffset.x : cartesianX - size.CornerOffset.x;
-		float y = cartesianY + size.CornerOffset.y;
+		float x = mirror ? cartesianX + template.CornerOffset.x : cartesianX - template.CornerOffset.x;
+		float y = cartesianY + template.CornerOffset.y;
 		var off = ToIsometric(x, y);
 		// For a zero offset, (0, 77) gives (77 + 139) / 100 = 2.16 and (139, 0) gives (77 - 139) /
 		// 100 = -0.62. Depth rises with y and falls with x.
-		return Mathf.Max((off.x * TileHeight + off.y * TileWidth) / 100 + size.DrawingOffset.z, stackingOffset);
+		return Mathf.Max((off.x * TileHeight + off.y * TileWidth) / 100 + template.DrawingOffset.z, stackingOffset);
 	}
 
 	/// <summary>
 	/// position receives the snapped origin. The returned z is the depth, raised so the object
 	/// stands on any matching placeable below it.
 	/// </summary>
-	public static Vector3 ComputeDrawPosition(float cartesianX, float cartesianY, PlaceableTemplate size, out Vector2 position, out Vector2 displacedPosition, bool? mirrorOverride = null, bool considerStacking = true) {
-		var origin = SnapToGrid(cartesianX, cartesianY, size, mirrorOverride);
+	public static Vector3 ComputeDrawPosition(float cartesianX, float cartesianY, PlaceableTemplate template, out Vector2 position, out Vector2 displacedPosition, bool? mirrorOverride = null, bool considerStacking = true) {
+		var origin = SnapToGrid(cartesianX, cartesianY, template, mirrorOverride);
 		position = origin;
-		bool mirror = mirrorOverride ?? size.Mirror;
-		var pos = PlacementOffsetMath.ComputeFlippedOffsetPoint(origin.x, origin.y, size.DrawingOffset.x, size.DrawingOffset.y, mirror);
+		bool mirror = mirrorOverride ?? template.Mirror;
+		var pos = PlacementOffsetMath.ComputeFlippedOffsetPoint(origin.x, origin.y, template.DrawingOffset.x, template.DrawingOffset.y, mirror);
 		// Depth is taken at the offset draw point, while stacking is searched around the snapped
 		// origin.
-		var depth = CalculateDepth(pos.x, pos.y, origin, size, out displacedPosition, true, mirrorOverride, considerStacking);
+		var depth = CalculateDepth(pos.x, pos.y, origin, template, out displacedPosition, true, mirrorOverride, considerStacking);
 		return new Vector3(pos.x, pos.y, depth);
 	}
 
-	private static float _HandleStacking(Vector2 origin, PlaceableTemplate size, bool snapPosition, out Vector2 displacedPosition) {
+	private static float _HandleStacking(Vector2 origin, PlaceableTemplate template, bool snapPosition, out Vector2 displacedPosition) {
 		float result = float.MinValue;
 		displacedPosition = Vector2.zero;
-		if (size.StackingInfo != null) {
-			foreach (var stackingInfo in size.StackingInfo) {
-				var ingameLocation = _GetRelativeStackingLocation(origin, size, stackingInfo);
+		if (template.StackingInfo != null) {
+			foreach (var stackingInfo in template.StackingInfo) {
+				var ingameLocation = _GetRelativeStackingLocation(origin, template, stackingInfo);
 				// Lookups need exact Vector2 key equality, so the location is snapped onto the
-				// grid when snapPosition is set. Snapping here uses size.Mirror.
-				var snapped = snapPosition ? SnapToGrid(ingameLocation.x, ingameLocation.y, size, null) : ingameLocation;
+				// grid when snapPosition is set. Snapping here uses template.Mirror.
+				var snapped = snapPosition ? SnapToGrid(ingameLocation.x, ingameLocation.y, template, null) : ingameLocation;
 				foreach (Dictionary<Vector2, Placeable> dictionary in PlacementController.positionIndexes) {
 					// Name matching is a case-insensitive substring test. The highest z across all
 					// indexes wins, and only a higher z replaces the displacement.
 					if (!dictionary.ContainsKey(snapped) || !dictionary[snapped].Name.ToLowerInvariant().Contains(stackingInfo.PlaceableName.ToLowerInvariant()) ||
 					    !(dictionary[snapped].Position.z > result)) continue;
 					result = dictionary[snapped].Position.z;
-					if (size.BlocksLineOfSight) {
+					if (template.BlocksLineOfSight) {
 						displacedPosition = origin - snapped + dictionary[snapped].VisibilityColliderStackingOffset;
 					}
 				}
@@ -229,10 +229,10 @@ public static class IsoPlacementMath {
 		return result;
 	}
 
-	private static Vector2 _GetRelativeStackingLocation(Vector2 origin, PlaceableTemplate size, StackingInfo stackingInfo) {
+	private static Vector2 _GetRelativeStackingLocation(Vector2 origin, PlaceableTemplate template, StackingInfo stackingInfo) {
 		// Mirroring swaps the iso axes. With StackStep 2, a relative position (1, 0) lands (139,
 		// 77) away from the origin.
-		var iso = size.Mirror ? new Vector2(stackingInfo.RelativeIsoPosition.y, stackingInfo.RelativeIsoPosition.x) : stackingInfo.RelativeIsoPosition;
+		var iso = template.Mirror ? new Vector2(stackingInfo.RelativeIsoPosition.y, stackingInfo.RelativeIsoPosition.x) : stackingInfo.RelativeIsoPosition;
 		var result = ToIsometric(origin.x, origin.y) + iso * StackStep;
 		return FromIsometric(result.x, result.y);
 	}
@@ -242,8 +242,8 @@ public static class IsoPlacementMath {
 	/// Returns only the displacement. It stays zero when nothing matches or the template does not
 	/// block line of sight.
 	/// </summary>
-	public static Vector2 GetStackingOffset(Vector2 origin, PlaceableTemplate size) {
-		_HandleStacking(origin, size, true, out var displacement);
+	public static Vector2 GetStackingOffset(Vector2 origin, PlaceableTemplate template) {
+		_HandleStacking(origin, template, true, out var displacement);
 		return displacement;
 	}
 }
