@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public partial class HttpWebRequestClient : ApiClientBase
 {
     /// <summary>
-    /// Posts the body from BuildCustomRequest and stores the reply text with UpdateLabel. Any
+    /// Posts the body from BuildJsonPostRequest and stores the reply text in Label. Any
     /// failure returns the result of ToFailedResponse instead of throwing.
     /// </summary>
     private async Task<LabeledTarget> ExecuteJsonPost(string url, Dictionary<string, string> headers)
@@ -41,10 +41,9 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Takes the same steps as ExecuteJsonPost. Only the label call and the failure converter
-    /// differ.
+    /// Takes the same steps as ExecuteJsonPost.
     /// </summary>
-    private async Task<LabeledTarget> ExecuteJsonPostRetry(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostCopy(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -67,8 +66,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Takes the same steps as the other variants, but builds the request with
-    /// CreateTaggedPostRequest.
+    /// Takes the same steps as ExecuteJsonPost.
     /// </summary>
     private async Task<LabeledTarget> ExecutePlainJsonPost(string url, Dictionary<string, string> headers)
     {
@@ -137,8 +135,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Shares CreateChangesRequest with ExecuteChangesPostHandleError but stores the reply with
-    /// RenameLabel.
+    /// Shares CreateChangesRequest with ExecuteChangesPostHandleError.
     /// </summary>
     private async Task<LabeledTarget> ExecuteChangesPost(string url, Dictionary<string, string> headers)
     {
@@ -175,8 +172,7 @@ public partial class HttpWebRequestClient : ApiClientBase
             }
 
             string responseText = new StreamReader(((HttpWebResponse)await request.GetResponseAsync()).GetResponseStream()).ReadToEnd();
-            // Unlike the other variants, this sets Label directly instead of calling a label
-            // method.
+            // Unlike the other variants, this sets Label in an object initializer.
             return new LabeledTarget { Label = responseText };
         }
         catch (Exception exception)
@@ -185,7 +181,7 @@ public partial class HttpWebRequestClient : ApiClientBase
         }
     }
 
-    private async Task<LabeledTarget> ExecuteJsonPostAsync(string url, Dictionary<string, string> headers)
+    private async Task<LabeledTarget> ExecuteJsonPostAlt(string url, Dictionary<string, string> headers)
     {
         try
         {
@@ -209,8 +205,7 @@ public partial class HttpWebRequestClient : ApiClientBase
     }
 
     /// <summary>
-    /// Shares CreateChangesRequest with ExecuteChangesPost but stores the reply with SaveLabel and
-    /// maps errors with HandleError.
+    /// Shares CreateChangesRequest with ExecuteChangesPost but maps errors with HandleError.
     /// </summary>
     private async Task<LabeledTarget> ExecuteChangesPostHandleError(string url, Dictionary<string, string> headers)
     {
